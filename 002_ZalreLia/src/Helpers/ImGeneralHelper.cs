@@ -1,0 +1,998 @@
+using ZalreLia.Abstractions.Interfaces;
+using ZalreLia.Abstractions.Types;
+using ZalreLia.AudioFormats.Aiff;
+using ZalreLia.AudioFormats.DSF;
+using ZalreLia.AudioFormats.M4A;
+using ZalreLia.TagFormats;
+using ZalreLia.TagFormats.APEv2;
+using ZalreLia.TagFormats.ID3v2;
+using ZalreLia.TagFormats.ValviDex;
+using ZalreLia.TagFormats.M4A;
+using ZalreLia.TagFormats.Vorbis;
+using ZalreLia.TagFormats.Wave;
+
+namespace ZalreLia.Helpers
+{
+    public static class ImGeneralHelper
+    {
+        public static Id3V2TagModes DefaultTagModes
+        {
+            get
+            {
+                // These are the tag modes for intermediate loads: compatible mode, ID3v2.4 and
+                // Unicode are all enabled.
+                Id3V2TagModes id3v2TagModes = new Id3V2TagModes();
+                id3v2TagModes.CompatibleMode = true;
+                id3v2TagModes.SaveId3V24 = true;
+                id3v2TagModes.SaveInUnicode = true;
+                return id3v2TagModes;
+            }
+        }
+
+        public static string GetTxxxContent(string key, IMAudioFile af)
+        {
+            var result = string.Empty;
+            var t = af.Id3V2Tag.FindTxxxFrame(key);
+            if (t != null)
+            {
+                result = t.Content;
+                // TXXX content is cut at the first null, and remaining nulls and spaces are
+                // trimmed. "-6.2 dB\0x" becomes "-6.2 dB". A missing frame yields an empty string.
+                var pos = result.IndexOf('\0');
+                if (pos != -1)
+                {
+                    result = result.Substring(0, pos).Trim(['\0', ' ']);
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Rewrite audio file structure using cached version of APEV2 tag to create new file
+        /// then overwrite the original file with it
+        /// </summary>
+        private static void ApplyCachedApe2Tag(this IMAudioFile source, string filename, string id3V1CacheName, string apeCacheFile)
+        {
+            var updateTime = true;
+            if (source.ValviDexSettings is not null)
+            {
+                updateTime = source.ValviDexSettings.UpdateFileTimeOnSave;
+            }
+            var oldCreated = System.IO.File.GetCreationTime(filename);
+
+            var ts = new System.IO.FileInfo(apeCacheFile);
+            long apeSize = ts.Length;
+            var fs = new System.IO.FileInfo(filename);
+            long filesize = fs.Length;
+            long newSize = source.AudioDataSize + apeSize;
+            byte[] id3V1Data = null;
+            byte[] apeData = new byte[apeSize];
+            if (System.IO.File.Exists(id3V1CacheName))
+            {
+                System.IO.FileStream ts1 = new System.IO.FileStream(id3V1CacheName, System.IO.FileMode.Open);
+                id3V1Data = new byte[ts1.Length];
+                ts1.ReadExactly(id3V1Data, 0, id3V1Data.Length);
+                ts1.Close();
+            }
+            System.IO.FileStream ts3 = new System.IO.FileStream(apeCacheFile, System.IO.FileMode.Open);
+            ts3.ReadExactly(apeData, 0, apeData.Length);
+            ts3.Close();
+            // If the audio plus the new APE tag is at least the current file length, the writes
+            // from AudioEndPosition cover all old trailing bytes. A shorter result would leave
+            // stale bytes, so the file is recreated instead.
+            if (newSize >= filesize)
+            {
+                // we can simply attach the ape tag to the ends ow the file
+                var ts2 = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite, System.IO.FileShare.ReadWrite)
+                {
+                    Position = source.AudioEndPosition
+                };
+                ts2.Write(apeData, 0, apeData.Length);
+                if (source.Lyrics3Tag.Exists)
+                {
+                    source.Lyrics3Tag.SaveToStream(ts2);
+                }
+                if (id3V1Data != null)
+                {
+                    ts2.Write(id3V1Data, 0, id3V1Data.Length);
+                }
+                else if (source.Id3V1Tag.Exists)
+                {
+                    source.Id3V1Tag.SaveToStream(ts2);
+                }
+
+                ts2.Close();
+            }
+            else
+            {
+                // we can't append the tag to the end so we have to rewrite the file
+                byte[] audioData = new byte[source.AudioDataSize];
+                var ts2 = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite, System.IO.FileShare.ReadWrite)
+                {
+                    Position = source.AudioStartPosition
+                };
+                ts2.ReadExactly(audioData, 0, audioData.Length);
+                ts2.Close();
+                // FileMode.Create truncates the file, so the audio must already be held in memory
+                // before this reopen.
+                ts2 = new System.IO.FileStream(filename, System.IO.FileMode.Create);
+                ts2.Write(audioData, 0, audioData.Length);
+                ts2.Write(apeData, 0, apeData.Length);
+                if (source.Lyrics3Tag.Exists)
+                {
+                    source.Lyrics3Tag.SaveToStream(ts2);
+                }
+                if (id3V1Data != null)
+                {
+                    ts2.Write(id3V1Data, 0, id3V1Data.Length);
+                }
+                else if (source.Id3V1Tag.Exists)
+                {
+                    source.Id3V1Tag.SaveToStream(ts2);
+                }
+
+                ts2.Close();
+            }
+            // Creation time is captured before any write and restored only when
+            // UpdateFileTimeOnSave is off.
+            if (!updateTime)
+            {
+                System.IO.File.SetCreationTime(filename, oldCreated);
+            }
+        }
+
+        public static void WriteApeTagToFileFromId3V2Tag(this IMAudioFile source, string filename, string id3V1CacheName,
+            string id3V2CacheName, bool copyOriginalFields = false)
+        {
+            var isReadOnly = ValviDexHelpers.FileIsReadOnly(filename);
+            var readOnlyAttribRemoved = false;
+            // A read-only file is written only if OverrideReadOnlyAttributeOnSave is on and
+            // removing the attribute succeeds; otherwise an IOException is thrown before anything
+            // changes.
+            if (isReadOnly)
+            {
+                if (source.ValviDexSettings is not null)
+                {
+                    if (source.ValviDexSettings.OverrideReadOnlyAttributeOnSave)
+                    {
+                        readOnlyAttribRemoved = ValviDexHelpers.RemoveReadOnlyAttribute(filename);
+                    }
+                }
+                if (!readOnlyAttribRemoved)
+                {
+                    throw new System.IO.IOException("File is read only");
+                }
+            }
+
+            var ts = new APEv2Tag();
+            var loadedTags = false;
+            var ts1 = new IMAudioFile(DefaultTagModes, source.ValviDexSettings, source.CustomFieldMapper);
+            if (copyOriginalFields)
+            {
+                ts1.LoadFile(filename);
+                if (ts1.GetTags().ApeV2)
+                {
+                    ts.CopyFrom(ts1.APEv2Tag);
+                }
+                loadedTags = true;
+            }
+            if (!loadedTags)
+            {
+                ts1.LoadFile(filename);
+            }
+
+            if (ts1.GetTags().ApeV2)
+            {
+                ts.CopyNeededFields(ts1.APEv2Tag);
+            }
+
+            if (System.IO.File.Exists(id3V2CacheName))
+            {
+                ts1.LoadFile(id3V2CacheName);
+            }
+
+            // The fields copied earlier are cleared here, so the saved APE tag holds only what
+            // SetTagFieldsFromGetter sets from the ID3v2 cache.
+            ts.ClearFrames();
+            string apeCacheFile = System.IO.Path.ChangeExtension(id3V2CacheName, ".ape2");            
+
+            ValviDexHelpers.SetTagFieldsFromGetter(ts1.Id3V2Tag, (IValviDex)ts);
+            System.IO.FileStream ts2 = new System.IO.FileStream(apeCacheFile, System.IO.FileMode.Create);
+            ts.SaveToStream(ts2);
+            ts2.Close();
+            // The file is reloaded so that the audio positions and the Lyrics3 and ID3v1 tags
+            // passed to ApplyCachedApe2Tag describe the file on disk, not the cache.
+            ts1.LoadFile(filename);
+            ApplyCachedApe2Tag(ts1, filename, id3V1CacheName, apeCacheFile);
+            if (readOnlyAttribRemoved)
+            {
+                ValviDexHelpers.AddReadOnlyAttribute(filename);
+            }
+        }
+
+        public static void WriteOggTagFromId3V2Cache(this IMAudioFile source, string filename, string cacheName)
+        {
+            var ts = new IMAudioFile(DefaultTagModes, source.ValviDexSettings, source.CustomFieldMapper);
+            ts.LoadFile(cacheName);
+            source.OggTag.SaveTag(filename, ts.Id3V2Tag);
+        }
+
+        public static void WriteWmaTagFromId3V2Cache(this IMAudioFile source, string filename, string cacheName)
+        {
+            var ts = new IMAudioFile(DefaultTagModes, source.ValviDexSettings, source.CustomFieldMapper);
+            ts.LoadFile(cacheName);
+            source.WmaTag.SaveTag(filename, ts.Id3V2Tag);
+        }
+
+        public static void WriteM4ATagToFileFromId3V2Tag(this IMAudioFile source, string filename, string id3V2CacheName)
+        {
+            var isReadOnly = ValviDexHelpers.FileIsReadOnly(filename);
+            var readOnlyAttribRemoved = false;
+            if (isReadOnly)
+            {
+                if (source.ValviDexSettings is not null)
+                {
+                    if (source.ValviDexSettings.OverrideReadOnlyAttributeOnSave)
+                    {
+                        readOnlyAttribRemoved = ValviDexHelpers.RemoveReadOnlyAttribute(filename);
+                    }
+                }
+                if (!readOnlyAttribRemoved)
+                {
+                    throw new System.IO.IOException("File is read only");
+                }
+            }
+
+            var createCopy = false;
+            var id3V2Tag = new IMAudioFile(DefaultTagModes, source.ValviDexSettings, source.CustomFieldMapper);
+            var ts = new M4AAudioFile();
+            var ts1 = new M4AAudioFile();
+            var cacheFileName = System.IO.Path.GetTempFileName();
+            bool moovAppearsAfterMdat = false, endSizeBigger = false;
+            uint sizeChange = 0;
+            var needsInitialVersion = false;
+            using (var inputStream = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
+            {
+                ts.LoadStco = true;
+                ts.LoadFromStream(inputStream, filename, 0);
+                var initialMetaAtom = ts.MetaAtom ?? ts.CreateMetaAtom();
+                if (initialMetaAtom is null)
+                {
+                    needsInitialVersion = true;
+                }
+            }
+
+            // When no meta atom exists and none can be created, TagLib writes a placeholder title
+            // so the file gains a tag structure. It is then reloaded and its fields are replaced
+            // from the cache.
+            if (needsInitialVersion)
+            {
+                var tf = TagLib.File.Create(filename);
+                tf.Tag.Title = "temp";
+                tf.Save();
+                tf.Dispose();
+            }
+
+            using (var inputStream = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
+            using (var outputStream = new System.IO.FileStream(cacheFileName, System.IO.FileMode.Create))
+            {
+                ts.LoadStco = true;
+                ts.LoadFromStream(inputStream, filename, 0);
+                var tag = ts.MetaAtom ?? ts.CreateMetaAtom();
+                if (tag is not null)
+                {
+                    var ts2 = new M4ATag(source.ValviDexSettings, source.CustomFieldMapper);
+                    // The meta atom's payload starts 8 bytes past its offset, after its 4-byte
+                    // size and 4-byte type.
+                    ts2.LoadFromStream(inputStream, filename, System.IO.SeekOrigin.Begin, (int)tag.Offset + 8);
+                    if (System.IO.File.Exists(id3V2CacheName))
+                    {
+                        id3V2Tag.LoadFile(id3V2CacheName);
+                    }
+                    ValviDexHelpers.SetTagFieldsFromGetter(id3V2Tag.Id3V2Tag, (IValviDex)ts2);
+                    // The flag is the negation of MoovAtomAppearsAfterMdatAtom. When it is set,
+                    // the stco chunk offsets are shifted by the meta size change.
+                    moovAppearsAfterMdat = !ts.MoovAtomAppearsAfterMdatAtom;
+                    // sizeChange is stored as an unsigned magnitude, and endSizeBigger records the
+                    // direction. For example, an old meta of 500 and a new meta of 420 give a
+                    // sizeChange of 80 with endSizeBigger true, so each parent size shrinks by 80.
+                    endSizeBigger = tag.Size > ts2.MetaDataSize;
+                    if (endSizeBigger)
+                    {
+                        sizeChange = tag.Size - ts2.MetaDataSize;
+                    }
+                    else
+                    {
+                        sizeChange = ts2.MetaDataSize - tag.Size;
+                    }
+                    inputStream.Position = 0;
+                    // The output is the bytes before the meta atom, then the new meta, then
+                    // everything after the old meta's end. Only the meta region changes length.
+                    ValviDexHelpers.CopyStream(inputStream, outputStream, tag.Offset);
+                    ts2.SaveToStream(outputStream);
+                    inputStream.Position = tag.Offset + tag.Size;
+                    var data = inputStream.Length - inputStream.Position;
+                    if (data > 0)
+                    {
+                        ValviDexHelpers.CopyStream(inputStream, outputStream, data);
+                    }
+                    // Every ancestor atom's 32-bit big-endian size field is rewritten in the
+                    // output, so container sizes still enclose the resized meta atom.
+                    var parent = tag;
+                    while (parent is not null)
+                    {
+                        parent = ts.ParentAtom(parent);
+                        if (parent is not null)
+                        {
+                        outputStream.Position = parent.Offset;
+                            uint newSize;
+                            if (endSizeBigger)
+                            {
+                                newSize = parent.Size - sizeChange;
+                            }
+                            else
+                            {
+                                newSize = parent.Size + sizeChange;
+                            }
+                            M4AHelpers.WriteBigEndian(outputStream, (int)newSize);
+                        }
+                    }
+                    createCopy = true;
+                }
+            }
+
+            if (moovAppearsAfterMdat)
+            {
+                using (var inputStream1 = new System.IO.FileStream(cacheFileName, System.IO.FileMode.Open))
+                {
+                    inputStream1.Position = 0;
+                    ts1.LoadStco = true;
+                    ts1.LoadFromStream(inputStream1, cacheFileName, 0);
+
+                    var stco1 = ts1.M4AstcoAtom;
+                    var pos = stco1.Offset;
+                    var stco2 = ts.M4AstcoAtom;
+                    inputStream1.Position = pos;
+                    // The stco entries start 8 bytes into the atom's data. Each chunk offset is
+                    // rewritten in place by the same sizeChange as the meta atom.
+                    inputStream1.Position += 8;
+                    for (var i = 0; i < stco2.NumberOfEntries; i++)
+                    {
+                        if (endSizeBigger)
+                        {
+                            stco2.ChunkList[i] = stco2.ChunkList[i] - sizeChange;
+                        }
+                        else
+                        {
+                            stco2.ChunkList[i] = stco2.ChunkList[i] + sizeChange;
+                        }
+                        var val = stco2.ChunkList[i];
+                        M4AHelpers.WriteBigEndian(inputStream1, (int)val);
+                    }
+                }
+            }
+
+            // The original is replaced only if a meta atom was found and the temp copy was
+            // written; otherwise the temp file is left unused.
+            if (createCopy)
+            {
+                var updateTime = true;
+                if (source.ValviDexSettings is not null)
+                {
+                    updateTime = source.ValviDexSettings.UpdateFileTimeOnSave;
+                }
+                if (!updateTime)
+                {
+                    var oldDate = System.IO.File.GetCreationTime(filename);
+                    System.IO.File.SetCreationTime(cacheFileName, oldDate);
+                }
+                System.IO.File.Delete(filename);
+                System.IO.File.Move(cacheFileName, filename);
+                if (readOnlyAttribRemoved)
+                {
+                    ValviDexHelpers.AddReadOnlyAttribute(filename);
+                }
+            }
+        }
+
+        public static void WriteWaveTagFromId3V2Cache(this IMAudioFile source, string filename, string cacheName, bool copyOriginalFields = false, IValviDexLogger log = null)
+        {
+            var isReadOnly = ValviDexHelpers.FileIsReadOnly(filename);
+            var readOnlyAttribRemoved = false;
+            if (isReadOnly)
+            {
+                if (source.ValviDexSettings is not null)
+                {
+                    if (source.ValviDexSettings.OverrideReadOnlyAttributeOnSave)
+                    {
+                        readOnlyAttribRemoved = ValviDexHelpers.RemoveReadOnlyAttribute(filename);
+                    }
+                }
+                if (!readOnlyAttribRemoved)
+                {
+                    throw new System.IO.IOException("File is read only");
+                }
+            }
+
+            var ts = new IMAudioFile(DefaultTagModes, source.ValviDexSettings, source.CustomFieldMapper);
+            var loadedTags = false;
+            var ts1 = new WaveTag(source.ValviDexSettings, source.CustomFieldMapper);
+            if (copyOriginalFields)
+            {
+                ts.LoadFile(filename);
+                if (ts.GetTags().Wave)
+                {
+                    ts1.CopyFrom(ts.WaveTag);
+                }
+                loadedTags = true;
+            }
+            if (!loadedTags)
+            {
+                ts.LoadFile(filename);
+            }
+
+            if (ts.GetTags().Wave)
+            {
+                ts1.CopyNeededFields(ts.WaveTag);
+            }
+
+            // With no cache file, the Wave tag and the WAV-specific fields are cleared, so the
+            // save removes the existing metadata.
+            if (System.IO.File.Exists(cacheName))
+            {
+                ts.LoadFile(cacheName);
+                if (source.ValviDexSettings is not null)
+                {
+                    if (source.ValviDexSettings.ForceClearWaveIntergerTags)
+                    {
+                        ts.ClearWaveIntegerTags();
+                    }
+                }
+            }
+            else
+            {
+                ts1.Clear();
+                ts.ClearWaveTag();
+            }
+
+            ValviDexHelpers.SetTagFieldsFromGetter(ts.Id3V2Tag, (IValviDex)ts1);
+            var updateTime = true;
+            if (source.ValviDexSettings is not null)
+            {
+                updateTime = source.ValviDexSettings.UpdateFileTimeOnSave;
+            }
+            source.WaveAudioFile.SaveTag(filename, ts1, updateTime, readOnlyAttribRemoved, log, cacheName);
+        }
+
+        public static void WriteVorbisTagForFlacFileFromId3V2Cache(this IMAudioFile source, string filename, string cacheName, string vendorName, bool copyOriginalFields = false)
+        {
+            var isReadOnly = ValviDexHelpers.FileIsReadOnly(filename);
+            var readOnlyAttribRemoved = false;
+            if (isReadOnly)
+            {
+                if (source.ValviDexSettings is not null)
+                {
+                    if (source.ValviDexSettings.OverrideReadOnlyAttributeOnSave)
+                    {
+                        readOnlyAttribRemoved = ValviDexHelpers.RemoveReadOnlyAttribute(filename);
+                    }
+                }
+                if (!readOnlyAttribRemoved)
+                {
+                    throw new System.IO.IOException("File is read only");
+                }
+            }
+
+            var loadedTags = false;
+            var ts = new VorbisTag(source.ValviDexSettings, source.CustomFieldMapper);
+            var ts1 = new IMAudioFile(DefaultTagModes, source.ValviDexSettings, source.CustomFieldMapper);
+            if (copyOriginalFields)
+            {
+                ts1.LoadFile(filename);
+                if (ts1.GetTags().Vorbis)
+                {
+                    ts.CopyFrom(ts1.VorbisTag);
+                }
+                loadedTags = true;
+            }
+            if (!loadedTags)
+            {
+                ts1.LoadFile(filename);
+            }
+
+            // FLAC layout facts are read from the original file before ts1 is reloaded from the
+            // cache, because after that reload they would describe the cache.
+            var hasPadding = ts1.FlacAudioFile.HasPadding;
+            var rawStart = ts1.FlacAudioFile.RawDataStart;
+            var hasUnknown = ts1.FlacAudioFile.HasUnknownBlocks;
+            var howManyUnknown = ts1.FlacAudioFile.NumberOfUnknownBlocks;
+
+            if (ts1.GetTags().Vorbis)
+            {
+                ts.CopyNeededFields(ts1.VorbisTag);
+            }
+
+            if (System.IO.File.Exists(cacheName))
+            {
+                ts1.LoadFile(cacheName);
+            }            
+
+            if (source.ValviDexSettings is not null)
+            {
+                if (source.ValviDexSettings.RemoveExistingVorbisFieldsOnSave)
+                {
+                    ts.ClearTag();
+                }
+
+                if (source.ValviDexSettings.ForceSaveGainTags)
+                {
+                    ts.SetField("REPLAYGAIN_ALBUM_GAIN", GetTxxxContent("REPLAYGAIN_ALBUM_GAIN", ts1));
+                    ts.SetField("REPLAYGAIN_TRACK_GAIN", GetTxxxContent("REPLAYGAIN_TRACK_GAIN", ts1));
+                    ts.SetField("REPLAYGAIN_ALBUM_PEAK", GetTxxxContent("REPLAYGAIN_ALBUM_PEAK", ts1));
+                    ts.SetField("REPLAYGAIN_TRACK_PEAK", GetTxxxContent("REPLAYGAIN_TRACK_PEAK", ts1));
+                }
+            }
+
+            // The ordering matters here. Clearing fields and forcing ReplayGain values come before
+            // SetTagFieldsFromGetter, and the subtrack clear comes after it so the cache cannot
+            // restore subtracks.
+            ts.ClearOldFields();
+            ValviDexHelpers.SetTagFieldsFromGetter(ts1.Id3V2Tag, (IValviDex)ts);
+
+            if (source.ValviDexSettings is not null)
+            {
+                if (source.ValviDexSettings.ForceClearSubtracks)
+                {
+                    ts.SetSubtracks(string.Empty);
+                }
+            }
+            var updateTime = true;
+            if (source.ValviDexSettings is not null)
+            {
+                updateTime = source.ValviDexSettings.UpdateFileTimeOnSave;
+            }
+
+            ts.VendorName = vendorName;
+
+            source.FlacAudioFile.SaveTag(
+                filename,
+                ts,
+                source.Id3V1Tag.Exists,
+                hasPadding,
+                hasUnknown,
+                rawStart,
+                howManyUnknown,
+                updateTime,
+                readOnlyAttribRemoved,
+                source.Log);
+        }
+
+        public static void WriteId3TagsForAiffFileFromId3v2Cache(this IMAudioFile source, string filename, string cacheName)
+        {
+            source.Log.Debug("WriteId3TagsForAiffFileFromId3v2Cache: " + filename + ", c:" + cacheName);
+            AiffAudioFile.SaveTags(filename, cacheName);
+        }
+
+        public static void WriteId3TagsForDsfFileFromId3v2Cache(this IMAudioFile source, string filename, string cacheName)
+        {
+            source.Log.Debug("WriteId3TagsForDsfFileFromId3v2Cache: " + filename + ", c:" + cacheName);
+            DsfAudioFile.SaveTags(filename, cacheName);
+        }
+
+        /// <summary>
+        ///         -- Byte values of Present Tags
+        ///         -- Bit 0, Id3v1
+        ///         -- Bit 1, Id3v2
+        ///         -- Bit 2, Lyrics3
+        ///         -- Bit 3, Ape
+        ///         -- Bit 4, Vorbis
+        ///         -- Bit 5, M4A
+        ///         -- Bit 6, Wave
+        ///         -- Bit 7, Wm
+        /// </summary>
+        public static byte PresentTagsAsByte(this IMAudioFile source)
+        {
+            // For FLAC and Ogg, bit 0 means Vorbis, not ID3v1 as in the summary. M4A and WMA
+            // report only bit 0. Other types use the summary's bits 0 to 3.
+            var val = 0;
+            switch (source.ActiveFileType)
+            {
+                case AudioFileTypes.Flac:
+                    if (source.VorbisTag.Exists)
+                    {
+                        val = 1;
+                    }
+                    if (source.Id3V2Tag.Exists)
+                    {
+                        val += 2;
+                    }
+
+                    return (byte)val;
+
+                case AudioFileTypes.Ogg:
+                    if (source.VorbisTag.Exists)
+                    {
+                        val = 1;
+                    }
+                    if (source.Id3V2Tag.Exists)
+                    {
+                        val += 2;
+                    }
+
+                    return (byte)val;
+
+                case AudioFileTypes.M4A:
+                    return source.M4ATag.Exists ? (byte)1 : (byte)0;
+
+                case AudioFileTypes.Wmv:
+                    return source.WmaTag.Exists ? (byte)1 : (byte)0;
+            }
+
+            if (source.Id3V1Tag.Exists)
+            {
+                // Each tag adds its own bit. ID3v1 with APEv2, for example, gives 1 + 8 = 9.
+                val++;
+            }
+            if (source.Id3V2Tag.Exists)
+            {
+                val += 2;
+            }
+            if (source.Lyrics3Tag.Exists)
+            {
+                val += 4;
+            }
+            if (source.APEv2Tag.Exists)
+            {
+                val += 8;
+            }
+
+            return (byte)val;
+        }
+
+        public static void WriteId3TagsForMpegFileFromId3v2Cache(
+            this IMAudioFile source,
+            string filename,
+            string id3V2CacheName,
+            string id3V1CacheName,
+            string lyrics3CacheName,
+            bool clearId3V1 = false)
+        {
+            byte[] id3V2Data = null;
+            byte[] id3V1Data = null;
+            byte[] lyrics3Data;
+
+            if (System.IO.File.Exists(id3V2CacheName))
+            {
+                // In compatible mode, the album artist is adjusted and the cache file is rewritten
+                // before its bytes are read, so the written tag includes the adjustment.
+                if (source.Id3V2Tag.TagModes.SaveInCompatibleID3v2Mode)
+                {
+                    var ts2 = new IMAudioFile(source.Id3V2Tag.TagModes, source.ValviDexSettings, source.CustomFieldMapper);
+                    ts2.LoadFile(id3V2CacheName);
+                    ts2.Id3V2Tag.AdjustAlbumArtistForCompatibleMode();
+                    ts2.SaveId3V2CacheAsFile(id3V2CacheName, true);
+                }
+                System.IO.FileStream ts = new System.IO.FileStream(id3V2CacheName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
+                id3V2Data = new byte[ts.Length];
+                ts.ReadExactly(id3V2Data, 0, id3V2Data.Length);
+                ts.Close();
+            }
+            else
+            {
+                if (source.Id3V2Tag.Exists)
+                {
+                    var ms = new System.IO.MemoryStream();
+                    if (source.Id3V2Tag.TagModes.SaveInCompatibleID3v2Mode)
+                    {
+                        source.Id3V2Tag.AdjustAlbumArtistForCompatibleMode();
+                    }
+                    source.SaveId3V2Cache(ms);
+                    ms.Position = 0;
+                    id3V2Data = new byte[ms.Length];
+                    ms.ReadExactly(id3V2Data, 0, id3V2Data.Length);
+                    ms.Close();
+                }
+            }
+
+            lyrics3Data = null;
+            if (System.IO.File.Exists(lyrics3CacheName))
+            {
+                System.IO.FileStream ts1 = new System.IO.FileStream(lyrics3CacheName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
+                lyrics3Data = new byte[ts1.Length];
+                ts1.ReadExactly(lyrics3Data, 0, lyrics3Data.Length);
+                ts1.Close();
+            }
+
+            if (System.IO.File.Exists(id3V1CacheName))
+            {
+                System.IO.FileStream ts1 = new System.IO.FileStream(id3V1CacheName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
+                id3V1Data = new byte[ts1.Length];
+                ts1.ReadExactly(id3V1Data, 0, id3V1Data.Length);
+                ts1.Close();
+                // An ID3v1 cache judged empty counts as no ID3v1 data. If the file currently has
+                // an ID3v1 tag, this triggers a rebuild that drops it.
+                if (ValviDexHelpers.CheckEmptyId3V1Tag(id3V1Data))
+                {
+                    id3V1Data = null;
+                }
+            }
+            else
+            {
+                if (source.Id3V1Tag.Exists)
+                {
+                    var ms = new System.IO.MemoryStream();
+                    source.SaveId3V1Cache(ms);
+                    ms.Position = 0;
+                    id3V1Data = new byte[ms.Length];
+                    ms.ReadExactly(id3V1Data, 0, id3V1Data.Length);
+                    ms.Close();
+                }
+            }
+
+            DoWriteId3TagsForMpegFileFromId3V2Cache(source, filename, id3V2Data, id3V1Data, lyrics3Data, clearId3V1);
+        }
+
+        /// <summary>
+        /// The size is in bytes: 31457280 = 30 * 1024 * 1024.
+        /// </summary>
+        private const int MAXIMUM_REBUILD_SIZE = 31457280; // 30 Mb
+
+        private static void DoWriteId3TagsForMpegFileFromId3V2Cache(
+            IMAudioFile source,
+            string filename,
+            byte[] id3V2Cache,
+            byte[] id3V1Cache,
+            byte[] lyrics3V2Cache,
+            bool clearId3V1)
+        {
+
+            var id3V2CacheSize = 0;
+            if (id3V2Cache is not null)
+            {
+                id3V2CacheSize = id3V2Cache.Length;
+            }
+            var id3V1CacheSize = 0;
+            if (id3V1Cache is not null)
+            {
+                id3V1CacheSize = id3V1Cache.Length;
+            }
+            var lyrics3CacheSize = 0;
+            if (lyrics3V2Cache is not null)
+            {
+                lyrics3CacheSize = lyrics3V2Cache.Length;
+            }
+
+            var updateTime = true;
+            if (source.ValviDexSettings is not null)
+            {
+                updateTime = source.ValviDexSettings.UpdateFileTimeOnSave;
+            }
+
+            var isReadOnly = ValviDexHelpers.FileIsReadOnly(filename);
+            var readOnlyAttribRemoved = false;
+            if (isReadOnly)
+            {
+                if (source.ValviDexSettings is not null)
+                {
+                    if (source.ValviDexSettings.OverrideReadOnlyAttributeOnSave)
+                    {
+                        readOnlyAttribRemoved = ValviDexHelpers.RemoveReadOnlyAttribute(filename);
+                    }
+                }
+                if (!readOnlyAttribRemoved)
+                {
+                    throw new System.IO.IOException("File is read only");
+                }
+            }
+
+            var rebuildFile = false;
+            var oldId3V2Size = source.Id3V2Tag.Size;
+            var oldId3V1Size = 0;
+            // A smaller ID3v2 cache fits into the old tag space, so the file is patched in place.
+            // An equal or larger one forces a rebuild, except when the sizes match exactly.
+            if (id3V2CacheSize < oldId3V2Size)
+            {
+                rebuildFile = false;
+            }
+            else
+            {
+                if (oldId3V2Size == id3V2CacheSize)
+                {
+                    if (lyrics3CacheSize > 0)
+                    {
+                        // oldId3V1Size is always 0 here, so this comparison is never true and an
+                        // equal-size ID3v2 cache alone never triggers a rebuild.
+                        if (lyrics3CacheSize < oldId3V1Size)
+                        {
+                            rebuildFile = true;
+                        }
+                    }
+                }
+                else
+                {
+                    rebuildFile = true;
+                }
+            }
+            if (!rebuildFile)
+            {
+                if (source.Id3V1Tag.Exists)
+                {
+                    // A file that holds an ID3v1 tag is rebuilt when no ID3v1 data will replace it
+                    // or clearing was requested, because the in-place path only overwrites and
+                    // cannot shorten the file.
+                    if (id3V1CacheSize == 0 | clearId3V1)
+                    {
+                        rebuildFile = true;
+                    }
+                }
+            }
+
+            var oldCreated = System.IO.File.GetCreationTime(filename); //old creation date
+
+            if (rebuildFile)
+            {
+                byte[] audioData = null;
+                // Payloads above MAXIMUM_REBUILD_SIZE (30 MB) are streamed into a temp file and
+                // then moved over the original. Smaller payloads are read fully into memory, so
+                // the original can be truncated and rewritten directly.
+                var largeAudioDataFile = source.AudioDataSize > MAXIMUM_REBUILD_SIZE;
+                var destFileName = filename;
+                if (!largeAudioDataFile)
+                {
+                    //load audio payload directly into memory
+                    var ts1 = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite)
+                    {
+                        Position = source.AudioStartPosition
+                    };
+                    audioData = new byte[source.AudioDataSize];
+                    ts1.ReadExactly(audioData, 0, audioData.Length);
+                    ts1.Close();
+                }
+                else
+                {
+                    //prepare a alt filename
+                    destFileName = System.IO.Path.GetTempFileName();
+                }
+                System.IO.FileStream ts2 = new System.IO.FileStream(destFileName, System.IO.FileMode.Create);
+
+                //write ID3v2
+                if (id3V2CacheSize > 0 && id3V2Cache is not null)
+                {
+                    var header = new Id3V2InternalHeader();
+                    header.LoadFromBuffer(id3V2Cache);
+                    var padding = new byte[2048];
+                    header.UpdateHeaderSize(header.SizeOnDisc + 2048);
+                    UpdateId3V2HeaderWithPaddingSize(id3V2Cache, header);
+                    ts2.Write(padding, 0, padding.Length);
+                    ts2.Position = 0;
+                    ts2.Write(id3V2Cache, 0, id3V2Cache.Length);
+                    // Seeks to the end of the header-declared tag area, so the audio lands after
+                    // the padding and not straight after the cached frames.
+                    ts2.Position = header.SizeOnDisc;
+                }
+
+                //write audio payload                
+                if (largeAudioDataFile)
+                {
+                    //payload to large to load into memory copy it from originating file to destination file
+                    var ts1 = new System.IO.FileStream(filename, System.IO.FileMode.Open)
+                    {
+                        Position = source.AudioStartPosition
+                    };
+                    ValviDexHelpers.CopyStream(ts1, ts2, source.AudioDataSize);
+                    ts1.Close();
+                }
+                else
+                {
+                    //payload small enough so it could load in memory already
+                    ts2.Write(audioData, 0, audioData.Length);
+                }
+
+                if (source.APEv2Tag.Exists)
+                {
+                    // This dereferences ValviDexSettings without the null check used elsewhere, so a
+                    // file with an APEv2 tag needs settings present on this path.
+                    if (!source.ValviDexSettings.DoNotClearApeTagsWhenSavingId3v2)
+                    {
+                        source.APEv2Tag.ClearAllExceptReplayGain();
+                    }
+                    source.APEv2Tag.SaveToStream(ts2);
+                }
+
+                //write lyrics to new file
+                if (lyrics3CacheSize > 0 && lyrics3V2Cache is not null)
+                {
+                    ts2.Write(lyrics3V2Cache, 0, lyrics3V2Cache.Length);
+                }
+
+                //write id3v1 to new file
+                if (id3V1CacheSize > 0 && id3V1Cache is not null && !clearId3V1)
+                {
+                    ts2.Write(id3V1Cache, 0, id3V1Cache.Length);
+                }
+                ts2.Close();
+                //replace old file with new one
+                if (largeAudioDataFile)
+                {
+                    System.IO.File.Delete(filename);
+                    System.IO.File.Move(destFileName, filename);
+                }
+            }
+            else
+            {
+                //rewrite metadata in place, leaving audio payload unaltered
+                var ts2 = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Write, System.IO.FileShare.ReadWrite);
+
+                //update ID3v2
+                if (id3V2CacheSize > 0 && id3V2Cache is not null)
+                {
+                    //fill up old id3v2 space with null bytes
+                    var inBetweenPadding = new byte[oldId3V2Size];
+                    ts2.Write(inBetweenPadding, 0, inBetweenPadding.Length);
+                    ts2.Position = 0;
+
+                    //write new id3v2 in place
+                    var header = new Id3V2InternalHeader();
+                    header.LoadFromBuffer(id3V2Cache);
+                    // The header's size field excludes its own 10 bytes, so an old tag of 4096
+                    // bytes on disc gets a declared size of 4086. The rewritten tag keeps the old
+                    // footprint and the audio offset is unchanged.
+                    header.UpdateHeaderSize((int)oldId3V2Size - 10);
+                    UpdateId3V2HeaderWithPaddingSize(id3V2Cache, header);
+                    ts2.Write(id3V2Cache, 0, id3V2Cache.Length);
+                }
+
+                //update ape
+                ts2.Position = source.AudioEndPosition;
+                if (source.APEv2Tag.Exists)
+                {
+                    source.APEv2Tag.SaveToStream(ts2);
+                }
+
+                //update lyrics
+                if (lyrics3CacheSize > 0 && lyrics3V2Cache is not null)
+                {
+                    ts2.Write(lyrics3V2Cache, 0, lyrics3V2Cache.Length);
+                }
+
+                //update id3v1
+                if (id3V1CacheSize > 0 && id3V1Cache is not null)
+                {
+                    ts2.Write(id3V1Cache, 0, id3V1Cache.Length);
+                }
+                ts2.Close();
+            }
+            // Creation time is captured before writing and restored afterwards, because recreating
+            // or moving the file changes it.
+            if (!updateTime)
+            {
+                System.IO.File.SetCreationTime(filename, oldCreated);
+            }
+            // The read-only attribute is put back last, after every write and timestamp change,
+            // because those operations need the file to be writable.
+            if (readOnlyAttribRemoved)
+            {
+                ValviDexHelpers.AddReadOnlyAttribute(filename);
+            }
+        }
+
+        /// <summary>
+        /// Only the first 10 bytes, the ID3v2 header, are replaced in the buffer, so its size field
+        /// matches the padded area without touching the frames.
+        /// </summary>
+        private static void UpdateId3V2HeaderWithPaddingSize(byte[] id3V2Cache, Id3V2InternalHeader header)
+        {
+            using (var ts = new System.IO.MemoryStream())
+            {
+                header.SaveToStream(ts);
+                var ts1 = new byte[10];
+                ts.Position = 0;
+                ts.ReadExactly(ts1, 0, ts1.Length);
+                for (var i = 0; i < ts1.Length; i++)
+                {
+                    id3V2Cache[i] = ts1[i];
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,49 @@
+/*
+ * Holds a play-count frame as a single unsigned 32-bit value. It is read after the base header and
+ * written back the same way, and its size is fixed at four bytes.
+ */
+using System.Text;
+using ZalreLia.Abstractions.Interfaces;
+
+namespace ZalreLia.TagFormats.ID3v2;
+
+public class Id3V2PCNTFrame : Id3V2BaseTagFrame
+{
+    public Id3V2PCNTFrame(Id3V2FrameHeader header, string key = "") : base(header, key)
+    {
+    }
+
+    public uint Counter { get; set; }
+
+    public override void LoadFromStream(Stream stream, bool unsynchroization = false)
+    {
+        base.LoadFromStream(stream, unsynchroization);
+        // BinaryReader reads little-endian, and with leaveOpen set to true it does not close the
+        // caller's stream when disposed.
+        using var reader = new BinaryReader(stream, Encoding.ASCII, true);
+        this.Counter = reader.ReadUInt32();
+    }
+
+    public override void SaveToStream(Stream stream, Id3V2TagModes modes, IIMTagSettings session)
+    {
+        base.SaveToStream(stream, modes, session);
+        using var writer = new BinaryWriter(stream, Encoding.ASCII, true);
+        writer.Write(this.Counter);
+    }
+
+    protected override void UpdateTagSize(Id3V2TagModes modes)
+    {
+        frameSize = 4;
+    }
+
+    protected override void Clear()
+    {
+        this.Counter = 0;
+    }
+
+    protected override bool GetExists()
+    {
+        // A zero count is treated as an absent frame.
+        return this.Counter != 0;
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZalreLia.TagFormats.Vorbis
+{
+    public static class VorbisFrameMapper
+    {
+        public static VorbisFrameConverter FrameConverter = new VorbisFrameConverter();
+    }
+}

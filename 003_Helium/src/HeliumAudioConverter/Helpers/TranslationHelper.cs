@@ -1,0 +1,35 @@
+using Helium.App.Infrastructure.Translation;
+
+namespace HeliumAudioConverter.Helpers;
+
+public static class TranslationHelper
+{
+    public static string GetString(string key, StringCasing casing = StringCasing.Normal)
+    {
+        var translated = TranslationManager.Instance.Translate(key);
+
+        if (translated == null)
+        {
+            return "zzz" + key; //show in Gui flagging missing translations
+        }
+
+        var str = (string)translated;
+
+        string tempStr = string.Empty;
+
+        switch (casing)
+        {
+            case StringCasing.Normal:
+                tempStr = str;
+                break;
+            case StringCasing.Lower:
+                tempStr = str.ToLower();
+                break;
+            case StringCasing.Upper:
+                tempStr = str.ToUpper();
+                break;
+        }
+
+        return tempStr;
+    }
+}
