@@ -1,0 +1,6 @@
+namespace Helium.Abstractions.Interfaces;
+
+/// <summary>One track's conversion job.</summary>
+public interface IConvertItem
+{
+}
