@@ -39,7 +39,7 @@ public partial class App : Application
     {
         var log = ServiceLocator.Log;
 
-        var languageDir = Path.Combine(AppPathsHelper.AppRootFolder, "languages\\");
+        var languageDir = AppPathsHelper.LanguagesFolder;
         var defaultFile = Path.Combine(languageDir, "Translation.resx");
 
         var langFile = string.IsNullOrEmpty(HacGlobal.Instance.ActiveLanguageFile)
@@ -53,7 +53,7 @@ public partial class App : Application
         // file or none.
         if (File.Exists(defaultFile))
         {
-            translationProvider.PopulateFromFile(defaultFile);
+            translationProvider.PopulateFromFile(defaultFile, true);
         }
         else
         {

@@ -14,7 +14,7 @@ using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
-using static HeliumConverter64.Bootstrapper;
+using HeliumConverter64.Bootstrapper;
 using HeliumConverter64.Classes;
 using HeliumConverter64.Helpers;
 using HeliumConverter64.Models;

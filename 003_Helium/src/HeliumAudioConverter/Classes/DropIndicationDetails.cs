@@ -1,6 +1,6 @@
 using Telerik.Windows.Controls;
 
-namespace HeliumAudioConverter.Classes
+namespace HeliumConverter64.Classes
 {
     /// <summary>
     /// Drag state shown by the drag visual. Each setter raises change notification only when the

@@ -2,7 +2,7 @@ using Helium.Abstractions.Interfaces;
 using System;
 using System.Collections.Generic;
 
-namespace HeliumAudioConverter.Classes
+namespace HeliumConverter64.Classes
 {
     /// <summary>
     /// IImTelemetryClient implementation backed by the Telemetry helper.

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace HeliumAudioConverter.Classes
+namespace HeliumConverter64.Classes
 {
     /// <summary>
     /// Telemetry helper; tracking calls are currently no-ops.

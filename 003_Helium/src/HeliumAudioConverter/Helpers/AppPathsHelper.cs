@@ -1,4 +1,4 @@
-namespace HeliumAudioConverter.Helpers;
+namespace HeliumConverter64.Helpers;
 
 public static class AppPathsHelper
 {
@@ -12,6 +12,11 @@ public static class AppPathsHelper
     }
 
     public static string AppRootFolder => GetAppDataFolder();
+
+    /// <summary>
+    /// The translation files ship with the program, in the languages folder beside it.
+    /// </summary>
+    public static string LanguagesFolder => Path.Combine(AppContext.BaseDirectory, "languages");
 
     public static string AppSettingsFile => Path.Combine(AppRootFolder, "hac.json");
 

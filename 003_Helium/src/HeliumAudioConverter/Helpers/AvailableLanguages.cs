@@ -1,4 +1,4 @@
-namespace HeliumAudioConverter.Helpers;
+namespace HeliumConverter64.Helpers;
 
 public class HeliumLanguage
 {
@@ -14,7 +14,7 @@ public class AvailableLanguages
     public void DefaultPopulate()
     {
         var langs = new List<HeliumLanguage>();
-        var dir = Path.Combine(AppPathsHelper.AppRootFolder, "languages\\");
+        var dir = AppPathsHelper.LanguagesFolder;
 
         var defaults = new List<HeliumLanguage>()
         {

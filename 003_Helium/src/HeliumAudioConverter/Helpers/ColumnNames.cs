@@ -1,4 +1,4 @@
-namespace HeliumAudioConverter.Helpers;
+namespace HeliumConverter64.Helpers;
 
 public static class ColumnNames
 {

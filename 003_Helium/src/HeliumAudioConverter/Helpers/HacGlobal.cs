@@ -1,9 +1,9 @@
 using System.Text.Json;
-using HeliumAudioConverter.Models;
+using HeliumConverter64.Models;
 using ZalreLia.Abstractions.Interfaces;
 using ZalreLia.Abstractions.Types;
 
-namespace HeliumAudioConverter.Helpers;
+namespace HeliumConverter64.Helpers;
 
 public class HacGlobal : IIMTagSettings, Helium.Abstractions.Interfaces.IApplicationPaths
 {
@@ -132,6 +132,8 @@ public class HacGlobal : IIMTagSettings, Helium.Abstractions.Interfaces.IApplica
 
     public static void EnsureFolders()
     {
+        Directory.CreateDirectory(AppPathsHelper.AppRootFolder);
+
         // Ensure temp directory by default
         var tempDir = AppPathsHelper.GetTempFolder();
 

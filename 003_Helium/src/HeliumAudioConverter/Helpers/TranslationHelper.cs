@@ -1,6 +1,6 @@
 using Helium.App.Infrastructure.Translation;
 
-namespace HeliumAudioConverter.Helpers;
+namespace HeliumConverter64.Helpers;
 
 public static class TranslationHelper
 {

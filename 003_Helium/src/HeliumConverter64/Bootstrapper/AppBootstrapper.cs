@@ -54,7 +54,11 @@ public class AppBootstrapper
         // HacGlobal.Instance holds at that moment.
         builder.Register(_ => HacGlobal.Instance).As<IApplicationPaths>(); 
         builder.RegisterType<TagLogServiceProxy>().As<IValviDexLogger>().SingleInstance();
+        // The audio-file factory reads the tag settings from HacGlobal and maps no custom fields.
+        builder.Register(_ => HacGlobal.Instance).As<IIMTagSettings>();
+        builder.RegisterType<CustomFieldMapper>().As<ICustomFieldMapper>().SingleInstance();
         builder.RegisterType<IMAudioFileFactory>().As<IIMAudioFileFactory>();
+        builder.RegisterType<ImTelemetryClient>().As<IImTelemetryClient>().SingleInstance();
         builder.RegisterType<EncoderSettings>()
             .As<IEncoderSettings>()
             .SingleInstance();

@@ -15,7 +15,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using Telerik.Windows.Controls;
 using Telerik.Windows.DragDrop;
-using Telerik.Windows.DragDrop.Behaviors;
 using Telerik.Windows.Controls.GridView;
 using HeliumConverter64.Bootstrapper;
 using HeliumConverter64.ViewModels;

@@ -86,11 +86,12 @@ public class LogService : IImLog
 
     public void Warning(string message)
     {
+        _logger.Log(typeof(LogService), new LogEventInfo(LogLevel.Warn, LOG_NAME, _className + ":" + message));
     }
 
     public void Trace(string message)
     {
-        _logger.Log(typeof(LogService), new LogEventInfo(LogLevel.Error, LOG_NAME, _className + ":" + message));
+        _logger.Log(typeof(LogService), new LogEventInfo(LogLevel.Trace, LOG_NAME, _className + ":" + message));
     }
 
     public void Error(string message)
@@ -100,11 +101,11 @@ public class LogService : IImLog
 
     public void Error(string message, Exception exception)
     {
-        _logger.Log(typeof(LogService), new LogEventInfo(LogLevel.Error, LOG_NAME, _className + ":" + message));
+        _logger.Log(typeof(LogService), new LogEventInfo(LogLevel.Error, LOG_NAME, _className + ":" + message) { Exception = exception });
     }
 
     public void Error(string message, Exception exception, Dictionary<string, string> props)
     {
-        _logger.Log(typeof(LogService), new LogEventInfo(LogLevel.Error, LOG_NAME, _className + ":" + message));
+        _logger.Log(typeof(LogService), new LogEventInfo(LogLevel.Error, LOG_NAME, _className + ":" + message) { Exception = exception });
     }
 }

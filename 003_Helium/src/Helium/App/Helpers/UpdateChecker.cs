@@ -1,7 +1,5 @@
-using Helium.Abstractions.Extensions;
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Types;
-using Helium.App.Facades;
 using System.Net;
 using System.Net.Http;
 using System.Text;

@@ -1,11 +1,7 @@
 using System;
 using Exceptionless;
-using Helium.Abstractions.Services.Integration;
-using Helium.Core.Utils.Win.Models;
 using HeliumConverter64.Bootstrapper;
 using HeliumConverter64.Helpers;
-using Helium.Core.Utils.Win.Helpers;
-using Helium.Core.Utils.Win.Navigation;
 using Telerik.Windows.Controls;
 
 namespace Helium.App.ViewModels

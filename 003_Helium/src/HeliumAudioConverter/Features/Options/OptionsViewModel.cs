@@ -3,10 +3,10 @@ using Helium.App.Dialogs;
 using Helium.App.Helpers;
 using System.Text;
 using Telerik.Windows.Controls;
-using HeliumAudioConverter.Helpers;
+using HeliumConverter64.Helpers;
 using System.Diagnostics;
 
-namespace HeliumAudioConverter.Features.Options;
+namespace HeliumConverter64.Features.Options;
 
 public class OptionsViewModel : ViewModelBase
 {

@@ -7,7 +7,7 @@ using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace HeliumAudioConverter.Features.Options
+namespace HeliumConverter64.Features.Options
 {
     public partial class OptionsWindow : ImBaseWindow
     {
@@ -45,7 +45,7 @@ namespace HeliumAudioConverter.Features.Options
             }
         }
 
-        private readonly OptionsViewModel _viewModel = new OptionsViewModel();
+        private readonly OptionsViewModel _viewModel = new OptionsViewModel(HeliumConverter64.Bootstrapper.ServiceLocator.Resolve<Helium.Abstractions.Interfaces.IImTelemetryClient>());
 
         public OptionsWindow()
         {

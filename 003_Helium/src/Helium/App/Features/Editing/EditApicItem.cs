@@ -1,6 +1,5 @@
 using ZalreLia.Abstractions.Types;
 using Telerik.Windows.Controls;
-using Helium.Core.Utils.Win.Extensions;
 using ZalreLia.Abstractions.Helpers;
 
 

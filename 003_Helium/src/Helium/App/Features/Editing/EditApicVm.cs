@@ -3,12 +3,10 @@ using System.IO;
 using System.Windows.Media.Imaging;
 using ZalreLia.Abstractions.Helpers;
 using ZalreLia.Abstractions.Types;
-using Helium.Core.Utils.Win.Models;
 using HeliumConverter64.Bootstrapper;
 using Telerik.Windows.Controls;
 using HeliumConverter64.Helpers;
 using Exceptionless;
-using Helium.Core.Utils.Win.Helpers;
 
 namespace Helium.App.Features.Editing
 {

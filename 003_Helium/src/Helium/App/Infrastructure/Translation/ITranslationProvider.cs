@@ -10,6 +10,5 @@ namespace Helium.App.Infrastructure.Translation
     {
         IEnumerable<CultureInfo> Languages { get; }
         string Translate(string key);
-        string TranslateDefault(string key);
     }
 }

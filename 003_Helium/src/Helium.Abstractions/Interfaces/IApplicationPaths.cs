@@ -1,0 +1,6 @@
+namespace Helium.Abstractions.Interfaces;
+
+/// <summary>The program's settings object that knows its folders.</summary>
+public interface IApplicationPaths
+{
+}

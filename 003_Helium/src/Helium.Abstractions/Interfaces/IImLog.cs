@@ -1,0 +1,14 @@
+namespace Helium.Abstractions.Interfaces;
+
+/// <summary>
+/// The program's log: one method per level. The older name ILog meant the same service.
+/// </summary>
+public interface IImLog
+{
+    void Debug(string message);
+    void Info(string message);
+    void Warning(string message);
+    void Trace(string message);
+    void Error(string message);
+    void Error(string message, Exception exception);
+}

@@ -1,0 +1,244 @@
+/*
+ * The main window's view model: the track list, the output formats and the conversion. Tracks are
+ * added from dialogs or drops: each supported file is read through the tag library, folders are
+ * searched with their subfolders, and the list is cleared first when the settings say so. The
+ * convert command hands the listed files to the conversion engine on a background task with the
+ * settings' format, output folder, conflict mode and delete-source choice. Progress and texts go
+ * out through the delegates the window sets. It touches no WPF type.
+ */
+using System.Collections.ObjectModel;
+using Helium.Abstractions.Interfaces;
+using Helium.Abstractions.Types;
+using Helium.Core.Utils.Win.Convert;
+using HeliumConverter64.Bootstrapper;
+using HeliumConverter64.Helpers;
+using HeliumConverter64.Models;
+using Telerik.Windows.Controls;
+
+namespace HeliumConverter64.ViewModels;
+
+public class MainViewModel : ViewModelBase
+{
+    private readonly IEncoderSettings _encoderSettings;
+    private ConversionComboItem _selectedConversionComboItem;
+    private bool _isConverting;
+
+    public MainViewModel(IEncoderSettings encoderSettings)
+    {
+        _encoderSettings = encoderSettings;
+
+        ConversionItems =
+        [
+            new ConversionComboItem(ConversionModes.MP3, "MP3"),
+            new ConversionComboItem(ConversionModes.OGG, "OGG Vorbis"),
+            new ConversionComboItem(ConversionModes.FLAC, "FLAC"),
+            new ConversionComboItem(ConversionModes.AAC, "AAC"),
+            new ConversionComboItem(ConversionModes.M4A, "M4A"),
+            new ConversionComboItem(ConversionModes.MP4, "MP4"),
+            new ConversionComboItem(ConversionModes.WMA, "WMA"),
+            new ConversionComboItem(ConversionModes.WAVPACK, "WavPack"),
+            new ConversionComboItem(ConversionModes.WAV, "WAV")
+        ];
+
+        AddFilesCommand = new RelayCommand(_ => AddFiles(GeneralAppHelpers.SelectFiles(HacGlobal.Instance.LastUsedFolder,
+            ServiceLocator.SupportedFileExtensions.AudioFileFilterOpenDialog)), () => !_isConverting);
+        AddFolderCommand = new RelayCommand(_ =>
+        {
+            var folder = GeneralAppHelpers.SelectFolder(HacGlobal.Instance.LastUsedFolder);
+            if (folder.Item1)
+            {
+                AddFolders([folder.Item2]);
+            }
+        }, () => !_isConverting);
+        RemoveCommand = new RelayCommand(_ => RemoveTracks(SelectedTracksFunc?.Invoke() ?? SelectedTracks), () => !_isConverting);
+        ConvertCommand = new RelayCommand(_ => ConvertAsync(), () => !_isConverting && Tracks.Count > 0);
+    }
+
+    /// <summary>
+    /// Called with (done, total) while tracks are added.
+    /// </summary>
+    public Action<int, int> UpdateProgressAction { get; set; }
+
+    /// <summary>
+    /// Called with (current file, total files, fraction done 0 to 1) while converting.
+    /// </summary>
+    public Action<int, int, double> UpdateProgressConvertingAction { get; set; }
+
+    public Action<string> UpdateProgressTextAction { get; set; }
+
+    /// <summary>
+    /// Returns the tracks selected in the window's grid.
+    /// </summary>
+    public Func<List<HeliumTrack>> SelectedTracksFunc { get; set; }
+
+    public List<HeliumTrack> SelectedTracks { get; set; } = [];
+
+    public ObservableCollection<HeliumTrack> Tracks { get; } = [];
+
+    public List<ConversionComboItem> ConversionItems { get; }
+
+    /// <summary>
+    /// The chosen output format; choosing one keeps it in the settings.
+    /// </summary>
+    public ConversionComboItem SelectedConversionComboItem
+    {
+        get => _selectedConversionComboItem;
+        set
+        {
+            _selectedConversionComboItem = value;
+            if (value != null)
+            {
+                HacGlobal.Instance.ConvertToEncodingMode = (int)value.Mode;
+            }
+            OnPropertyChanged(() => SelectedConversionComboItem);
+        }
+    }
+
+    public RelayCommand AddFilesCommand { get; }
+
+    public RelayCommand AddFolderCommand { get; }
+
+    public RelayCommand RemoveCommand { get; }
+
+    public RelayCommand ConvertCommand { get; }
+
+    /// <summary>
+    /// The text of the chosen format's encoder settings.
+    /// </summary>
+    public string EncoderDisplayText => _selectedConversionComboItem == null
+        ? string.Empty
+        : _encoderSettings.EncoderDisplayText(_selectedConversionComboItem.Mode);
+
+    public void AddFilesFromDrop(List<string> files)
+    {
+        AddFiles(files);
+    }
+
+    public void AddFoldersFromDrop(List<string> folders)
+    {
+        AddFolders(folders);
+    }
+
+    /// <summary>
+    /// Adds the supported files found in the folders and all their subfolders.
+    /// </summary>
+    private void AddFolders(IEnumerable<string> folders)
+    {
+        var files = new List<string>();
+        foreach (var folder in folders)
+        {
+            files.AddRange(Directory.EnumerateFiles(folder, "*", SearchOption.AllDirectories).OrderBy(x => x, StringComparer.OrdinalIgnoreCase));
+            HacGlobal.Instance.LastUsedFolder = folder;
+        }
+        AddFiles(files);
+    }
+
+    /// <summary>
+    /// Reads each supported file into a track and lists it; files the tag library cannot load are
+    /// logged and left out.
+    /// </summary>
+    private void AddFiles(IEnumerable<string> files)
+    {
+        var supported = files.Where(x => ServiceLocator.SupportedFileExtensions.IsValidAudioFile(x)).ToList();
+        if (supported.Count == 0)
+        {
+            return;
+        }
+
+        if (HacGlobal.Instance.ClearTracklistOnAddFiles)
+        {
+            Tracks.Clear();
+        }
+
+        for (var i = 0; i < supported.Count; i++)
+        {
+            UpdateProgressAction?.Invoke(i, supported.Count);
+            UpdateProgressTextAction?.Invoke(Path.GetFileName(supported[i]));
+            var track = ReadTrack(supported[i]);
+            if (track != null)
+            {
+                Tracks.Add(track);
+            }
+        }
+
+        HacGlobal.Instance.LastUsedFolder = Path.GetDirectoryName(supported[^1]);
+        UpdateProgressAction?.Invoke(supported.Count, supported.Count);
+        UpdateProgressTextAction?.Invoke($"{Tracks.Count} {TranslationHelper.GetString("Tracks")}");
+    }
+
+    private static HeliumTrack ReadTrack(string filename)
+    {
+        try
+        {
+            var audioFile = GeneralAppHelpers.AudioFileFactory.GetInstance(false);
+            if (!audioFile.LoadFile(filename, false))
+            {
+                ServiceLocator.Log.Warning("Unable to read: " + filename);
+                return null;
+            }
+
+            var props = audioFile.GetAudioProperties;
+            return new HeliumTrack
+            {
+                Filename = filename,
+                Artist = audioFile.Artist,
+                Title = audioFile.Title,
+                Album = audioFile.Album,
+                Duration = GeneralAppHelpers.FormatTime((long)props.Duration),
+                Bitrate = props.Bitrate,
+                Size = props.FileSize,
+                Format = audioFile.ActiveFileType.ToString()
+            };
+        }
+        catch (Exception ex)
+        {
+            ServiceLocator.Log.Error("Unable to read: " + filename, ex);
+            return null;
+        }
+    }
+
+    private void RemoveTracks(List<HeliumTrack> tracks)
+    {
+        foreach (var track in tracks.ToList())
+        {
+            Tracks.Remove(track);
+        }
+        UpdateProgressTextAction?.Invoke($"{Tracks.Count} {TranslationHelper.GetString("Tracks")}");
+    }
+
+    /// <summary>
+    /// Converts every listed track on a background task; the returned task ends with the engine's
+    /// results. Failures are logged, and the text tells how many files were converted.
+    /// </summary>
+    public Task<List<ConvertItem>> ConvertAsync()
+    {
+        var files = Tracks.Select(x => x.Filename).ToList();
+        var settings = HacGlobal.Instance;
+        var mode = (ConversionModes)settings.ConvertToEncodingMode;
+        var outputFolder = settings.ConvertToOutputToSamePath ? null : settings.OutputFolder;
+        var conflictMode = (ConvertConflictMode)settings.ConvertToConvertConflictMode;
+        _isConverting = true;
+
+        return Task.Run(async () =>
+        {
+            try
+            {
+                var engine = ServiceLocator.Resolve<ConvertFile>();
+                var results = await engine.ConvertAsync(files, mode, outputFolder, conflictMode, settings.DeleteSourceFiles,
+                    (current, total, fraction) => UpdateProgressConvertingAction?.Invoke(current, total, fraction),
+                    text => UpdateProgressTextAction?.Invoke(text));
+
+                foreach (var failed in results.Where(x => !x.Success))
+                {
+                    ServiceLocator.Log.Error($"Unable to convert {failed.Source}: {failed.Error}");
+                }
+                UpdateProgressTextAction?.Invoke($"{TranslationHelper.GetString("Converted")} {results.Count(x => x.Success)}/{files.Count}");
+                return results;
+            }
+            finally
+            {
+                _isConverting = false;
+            }
+        });
+    }
+}
