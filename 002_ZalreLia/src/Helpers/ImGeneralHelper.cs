@@ -6,7 +6,6 @@ using ZalreLia.AudioFormats.M4A;
 using ZalreLia.TagFormats;
 using ZalreLia.TagFormats.APEv2;
 using ZalreLia.TagFormats.ID3v2;
-using ZalreLia.TagFormats.ValviDex;
 using ZalreLia.TagFormats.M4A;
 using ZalreLia.TagFormats.Vorbis;
 using ZalreLia.TagFormats.Wave;
@@ -196,7 +195,7 @@ namespace ZalreLia.Helpers
             ts.ClearFrames();
             string apeCacheFile = System.IO.Path.ChangeExtension(id3V2CacheName, ".ape2");            
 
-            ValviDexHelpers.SetTagFieldsFromGetter(ts1.Id3V2Tag, (IValviDex)ts);
+            ValviDexHelpers.SetTagFieldsFromGetter(ts1.Id3V2Tag, (ITagPropertySetter)ts);
             System.IO.FileStream ts2 = new System.IO.FileStream(apeCacheFile, System.IO.FileMode.Create);
             ts.SaveToStream(ts2);
             ts2.Close();
@@ -289,7 +288,7 @@ namespace ZalreLia.Helpers
                     {
                         id3V2Tag.LoadFile(id3V2CacheName);
                     }
-                    ValviDexHelpers.SetTagFieldsFromGetter(id3V2Tag.Id3V2Tag, (IValviDex)ts2);
+                    ValviDexHelpers.SetTagFieldsFromGetter(id3V2Tag.Id3V2Tag, (ITagPropertySetter)ts2);
                     // The flag is the negation of MoovAtomAppearsAfterMdatAtom. When it is set,
                     // the stco chunk offsets are shifted by the meta size change.
                     moovAppearsAfterMdat = !ts.MoovAtomAppearsAfterMdatAtom;
@@ -455,7 +454,7 @@ namespace ZalreLia.Helpers
                 ts.ClearWaveTag();
             }
 
-            ValviDexHelpers.SetTagFieldsFromGetter(ts.Id3V2Tag, (IValviDex)ts1);
+            ValviDexHelpers.SetTagFieldsFromGetter(ts.Id3V2Tag, (ITagPropertySetter)ts1);
             var updateTime = true;
             if (source.ValviDexSettings is not null)
             {
@@ -537,7 +536,7 @@ namespace ZalreLia.Helpers
             // SetTagFieldsFromGetter, and the subtrack clear comes after it so the cache cannot
             // restore subtracks.
             ts.ClearOldFields();
-            ValviDexHelpers.SetTagFieldsFromGetter(ts1.Id3V2Tag, (IValviDex)ts);
+            ValviDexHelpers.SetTagFieldsFromGetter(ts1.Id3V2Tag, (ITagPropertySetter)ts);
 
             if (source.ValviDexSettings is not null)
             {

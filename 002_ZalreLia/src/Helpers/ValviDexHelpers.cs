@@ -203,7 +203,7 @@ namespace ZalreLia.Helpers
         /// Writes size as four big-endian bytes, most significant first. Example: 300 writes 0, 0,
         /// 1, 44, because 300 / 256 = 1 and 300 % 256 = 44.
         /// </summary>
-        public static void WriteSize(Stream stream, int size)
+        public static void WriteSize(this Stream stream, int size)
         {
             var value = size;
             var num1 = (byte)(value / 16777216);
@@ -223,7 +223,7 @@ namespace ZalreLia.Helpers
         /// sync-safe layout. While the value is below 268435456, no byte sets its top bit. Example:
         /// 300 writes 0, 0, 2, 44, because 300 / 128 = 2 and 300 % 128 = 44.
         /// </summary>
-        public static void WriteSyncSafeInteger(Stream stream, int size)
+        public static void WriteSyncSafeInteger(this Stream stream, int size)
         {
             var value = size;
             var num1 = (byte)(value / 2097152);
@@ -313,7 +313,7 @@ namespace ZalreLia.Helpers
         /// without reading. A seekable stream with too few bytes left throws EndOfStreamException
         /// before anything is consumed.
         /// </summary>
-        public static string GetFixedSizeString(Stream stream, int length)
+        public static string GetFixedSizeString(this Stream stream, int length)
         {
             if (length < 0)
                 return string.Empty;

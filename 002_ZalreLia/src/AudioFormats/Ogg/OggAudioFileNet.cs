@@ -16,14 +16,13 @@ using ZalreLia.Abstractions.Models;
 using ZalreLia.Abstractions.Structs;
 using ZalreLia.Abstractions.Types;
 using ZalreLia.Helpers;
-using ZalreLia.TagFormats.ApeV2;
+using ZalreLia.TagFormats.APEv2;
 using ZalreLia.TagFormats.ID3v2;
-using ZalreLia.TagFormats.Mp4;
+using ZalreLia.TagFormats.M4A;
 using ZalreLia.TagFormats.Vorbis;
 using TagLib;
 using TagLib.Ogg;
 using File = TagLib.File;
-using FrameConverter = ZalreLia.TagFormats.Vorbis.VorbisFrameMapper.FrameConverter;
 
 namespace ZalreLia.AudioFormats.Ogg;
 
@@ -32,6 +31,8 @@ namespace ZalreLia.AudioFormats.Ogg;
 /// </summary>
 public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySetter, ITagDictionary
 {
+    private static VorbisFrameConverter FrameConverter => VorbisFrameMapper.FrameConverter;
+
     /// <summary>
     /// Plain IPicture holder, so stored ImPictureFrame values can be handed to the Xiph tag's
     /// Pictures array on save; SaveTag, its only user, never fills Filename.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -1426,6 +1427,14 @@ namespace ZalreLia.TagFormats.APEv2
         public ImDate TaggingTime => new ImDate { Year = GetIntOrDefault("H2_TaggingTime") };
 
         public ImDate ReleaseDate => GetImDateOrDefault("ReleaseYear");
+
+        /// <summary>
+        /// Read with the invariant culture; an absent or unparseable item gives 0.
+        /// </summary>
+        public float Temperature =>
+            float.TryParse(GetStringOrDefault("Temperature"), NumberStyles.Float, CultureInfo.InvariantCulture, out var temperature)
+                ? temperature
+                : 0f;
         #endregion ITagPropertyGetter Getter Implementations
 
         #region ITagPropertySetter Implementations
@@ -1594,6 +1603,15 @@ namespace ZalreLia.TagFormats.APEv2
         public void SetTempo(string tempo)
         {
             SetString("Tempo", tempo);
+        }
+
+        /// <summary>
+        /// Stored with two decimals and the invariant culture; 0 is stored as an empty item,
+        /// which is not written.
+        /// </summary>
+        public void SetTemperature(float temperature)
+        {
+            SetString("Temperature", temperature == 0f ? string.Empty : temperature.ToString("F2", CultureInfo.InvariantCulture));
         }
 
         public void SetOriginalTitle(string originalTitle)

@@ -15,7 +15,7 @@ namespace ZalreLia.TagFormats.ID3v1;
 /// The implementation is based of documentation found at
 /// http://www.id3.org/
 /// </summary>
-public class Id3V1Tag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagDictionary
+public class Id3V1Tag : IBaseTag, ITagPropertyGetter, ITagDictionary
 {
 	#region PRIVATE STATIC FIELDS
 
@@ -736,6 +736,11 @@ public class Id3V1Tag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagDi
 	/// <inheritdoc/>
 	/// </summary>
 	public ImDate ReleaseDate => new ImDate { Year = _yearFrame.Content };
+
+	/// <summary>
+	/// ID3v1 has no temperature field.
+	/// </summary>
+	public float Temperature => 0f;
 	#endregion
 
 	#region PUBLIC METHODS

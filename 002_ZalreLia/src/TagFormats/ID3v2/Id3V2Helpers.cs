@@ -146,7 +146,7 @@ public static class Id3V2Helpers
     /// Despite the name, this is a plain big-endian 8-bit-per-byte value; bytes 00 00 02 01 give
     /// 513.
     /// </summary>
-    public static int GetSyncSafeInteger(byte[] data)
+    public static int GetSyncSafeInteger(this byte[] data)
     {
         return (data[0] * 16777216 + data[1] * 65536 + data[2] * 256 + data[3]);
     }

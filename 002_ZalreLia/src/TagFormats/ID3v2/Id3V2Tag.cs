@@ -2258,6 +2258,34 @@ namespace ZalreLia.TagFormats.ID3v2
             SetTxxxContent("TEMPO", tempo);
         }
 
+        /// <summary>
+        /// Kept in the TXXX frame "TEMPERATURE" as text with two decimals and the invariant
+        /// culture; absent or unparseable text reads 0, and 0 is stored as no frame.
+        /// </summary>
+        public float Temperature =>
+            float.TryParse(GetTxxxFrameContent("TEMPERATURE"), NumberStyles.Float, CultureInfo.InvariantCulture, out var temperature)
+                ? temperature
+                : 0f;
+
+        public void SetTemperature(float temperature)
+        {
+            SetTxxxContent("TEMPERATURE", temperature == 0f ? string.Empty : temperature.ToString("F2", CultureInfo.InvariantCulture));
+        }
+
+        public void DeleteTemperatureFrame()
+        {
+            var frame = FindTxxxFrame("TEMPERATURE");
+            if (frame != null)
+            {
+                _frameList.Remove(frame);
+            }
+        }
+
+        public void DeletePlayCounterFrame()
+        {
+            _frameList.RemoveAll(k => k.Key == "PCNT");
+        }
+
         public void SetOriginalTitle(string originalTitle)
         {
             SetTextContent("TOAL", originalTitle);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -548,6 +549,14 @@ public class VorbisTag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagD
     public string? Situation => GetContent(VorbisFrameMapper.FrameConverter.SituationList);
     public string? Studio => GetContent(VorbisFrameMapper.FrameConverter.StudioList);
     public string? Tempo => GetContent(VorbisFrameMapper.FrameConverter.TempoList);
+
+    /// <summary>
+    /// Read with the invariant culture; absent or unparseable text gives 0.
+    /// </summary>
+    public float Temperature =>
+        float.TryParse(GetContent(VorbisFrameMapper.FrameConverter.TemperatureList), NumberStyles.Float, CultureInfo.InvariantCulture, out var temperature)
+            ? temperature
+            : 0f;
     public string? OriginalTitle => GetContent(VorbisFrameMapper.FrameConverter.OriginalTitleList);
     public string? OriginalArtist => GetContent(VorbisFrameMapper.FrameConverter.OriginalArtistList);
     public string? ArtistUrl => GetContent(VorbisFrameMapper.FrameConverter.ArtistUrlList);
@@ -855,6 +864,15 @@ public class VorbisTag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagD
     public void SetTempo(string? tempo)
     {
         SetString("TEMPO", tempo);
+    }
+
+    /// <summary>
+    /// Stored with two decimals and the invariant culture, as OggAudioFileNet does; 0 is stored as
+    /// an empty value.
+    /// </summary>
+    public void SetTemperature(float temperature)
+    {
+        SetString("TEMPERATURE", temperature == 0f ? string.Empty : temperature.ToString("F2", CultureInfo.InvariantCulture));
     }
 
     public void SetOriginalTitle(string? originalTitle)
