@@ -30,7 +30,7 @@ public class HeliumTrack
     public long Size { get; set; }
 
     /// <summary>
-    /// The audio format the tag library found, e.g. Mp3 or Flac.
+    /// The audio format as the tag library names it, e.g. FLAC.
     /// </summary>
     public string Format { get; set; }
 }

@@ -184,10 +184,10 @@ public class MainViewModel : ViewModelBase
                 Artist = audioFile.Artist,
                 Title = audioFile.Title,
                 Album = audioFile.Album,
-                Duration = GeneralAppHelpers.FormatTime((long)props.Duration),
+                Duration = GeneralAppHelpers.FormatTime(props.Duration),
                 Bitrate = props.Bitrate,
                 Size = props.FileSize,
-                Format = audioFile.ActiveFileType.ToString()
+                Format = props.Filetype
             };
         }
         catch (Exception ex)

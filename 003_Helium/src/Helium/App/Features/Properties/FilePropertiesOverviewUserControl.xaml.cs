@@ -58,7 +58,7 @@ namespace Helium.App.Features.Properties
             // and the value, and the previous text stays in place underneath.
             if (af.MpegAudioFile.Exists)
             {
-                var channels = (af.GetAudioProperties.Channels) switch
+                var channels = ((IAudioFile.ChannelType)af.GetAudioProperties.Channels) switch
                 {
                     IAudioFile.ChannelType.Stereo => "Stereo",
                     IAudioFile.ChannelType.JointStereo => "Joint stereo",
