@@ -35,8 +35,16 @@ public class SelectionChangeEventArgs : EventArgs
     public System.Collections.IList RemovedItems { get; }
 }
 
+/// <summary>
+/// A text column; DataMemberBinding is the value it shows.
+/// </summary>
 public class GridViewDataColumn : DataGridTextColumn
 {
+    public System.Windows.Data.BindingBase DataMemberBinding
+    {
+        get => Binding;
+        set => Binding = value;
+    }
 }
 
 public class RadComboBox : ComboBox
@@ -56,7 +64,7 @@ public class RadListBox : ListBox
 /// </summary>
 public class RadContextMenu : ContextMenu
 {
-    public static readonly DependencyProperty ContextMenuProperty =
+    public static new readonly DependencyProperty ContextMenuProperty =
         DependencyProperty.RegisterAttached("ContextMenu", typeof(RadContextMenu), typeof(RadContextMenu),
             new PropertyMetadata(null, (d, e) => ((FrameworkElement)d).ContextMenu = (ContextMenu)e.NewValue));
 
