@@ -512,8 +512,7 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
    /// <summary>
    /// The branch is chosen from the extension of ActiveFileName, not from ActiveFileType. A forced
    /// cache mode, or an Unknown type after a failed parse, therefore still routes by extension. The
-   /// id3V2 argument reaches every branch, while id3V1 and lyrics3 are used only by MPEG. Helper
-   /// results are discarded, so write failures are not reported here.
+   /// id3V2 argument reaches every branch, while id3V1 and lyrics3 are used only by MPEG.
    /// </summary>
    public void WriteTagsToFile(string filename, string id3V2, string id3V1, string lyrics3, bool copyOriginalFields = false)
    {
@@ -538,12 +537,12 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
             var iimFile = new IMAudioFile(ImGeneralHelper.DefaultTagModes, _iimTagSettings, _customFieldMapper);
             iimFile.LoadFile(filename);
 
-            _ = ImGeneralHelper.WriteVorbisTagForFlacFileFromId3V2Cache(this, filename, id3V2, iimFile.VorbisTag.VendorName, copyOriginalFields);
+            ImGeneralHelper.WriteVorbisTagForFlacFileFromId3V2Cache(this, filename, id3V2, iimFile.VorbisTag.VendorName, copyOriginalFields);
             break;
 
          case AudioFileTypes.Aac:
             // aac does not have an official file format - we will use apev2
-            _ = ImGeneralHelper.WriteApeTagToFileFromId3V2Tag(this, filename, string.Empty, id3V2, false);
+            ImGeneralHelper.WriteApeTagToFileFromId3V2Tag(this, filename, string.Empty, id3V2, false);
             break;
 
          case AudioFileTypes.M4A:
@@ -551,7 +550,7 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
             break;
 
          case AudioFileTypes.Wave:
-            _ = ImGeneralHelper.WriteWaveTagFromId3V2Cache(this, filename, id3V2, false, Log);
+            ImGeneralHelper.WriteWaveTagFromId3V2Cache(this, filename, id3V2, false, Log);
             break;
 
          case AudioFileTypes.Wma:
@@ -559,15 +558,15 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
             break;
 
          case AudioFileTypes.WavPack: // it is using ape..
-            _ = ImGeneralHelper.WriteApeTagToFileFromId3V2Tag(this, filename, string.Empty, id3V2, false);
+            ImGeneralHelper.WriteApeTagToFileFromId3V2Tag(this, filename, string.Empty, id3V2, false);
             break;
 
          case AudioFileTypes.Musepack: // ape
-            _ = ImGeneralHelper.WriteApeTagToFileFromId3V2Tag(this, filename, string.Empty, id3V2, false);
+            ImGeneralHelper.WriteApeTagToFileFromId3V2Tag(this, filename, string.Empty, id3V2, false);
             break;
 
          case AudioFileTypes.Ape5: //ape
-            _ = ImGeneralHelper.WriteApeTagToFileFromId3V2Tag(this, filename, string.Empty, id3V2, false);
+            ImGeneralHelper.WriteApeTagToFileFromId3V2Tag(this, filename, string.Empty, id3V2, false);
             break;
 
          case AudioFileTypes.Dsf:
@@ -710,7 +709,7 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
          case AudioFileTypes.Wave:
             if (tagTypes.Contains(TagDeleteTypes.Riff))
             {
-               _ = WaveAudioFile.DeleteWaveTag(filename, Log);
+               WaveAudioFile.DeleteWaveTag(filename, Log);
             }
             break;
 

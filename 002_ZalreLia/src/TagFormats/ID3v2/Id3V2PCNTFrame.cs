@@ -33,6 +33,7 @@ public class Id3V2PCNTFrame : Id3V2BaseTagFrame
 
     protected override void UpdateTagSize(Id3V2TagModes modes)
     {
+        // Always four bytes, matching the single uint written in SaveToStream.
         frameSize = 4;
     }
 
@@ -43,7 +44,8 @@ public class Id3V2PCNTFrame : Id3V2BaseTagFrame
 
     protected override bool GetExists()
     {
-        // A zero count is treated as an absent frame.
+        // A counter of zero reports the frame as absent, so a reset count is never treated as
+        // present.
         return this.Counter != 0;
     }
 }

@@ -9,6 +9,8 @@ namespace ZalreLia.TagFormats.ID3v2;
 /// </summary>
 public static class Id3V2UnhandledFrames
 {
+    #region Variables
+
     private static readonly List<string> Frames = [
         "AENC",
         "ASPI",
@@ -27,12 +29,20 @@ public static class Id3V2UnhandledFrames
         "USER"
     ];
 
+    #endregion
+
+    #region Public Methods
+
     /// <summary>
     /// Returns true if the frame is an unhandled frame that shouldn't be messed with.
+    /// Exact, case-sensitive match on the four-character key. Every key here is also accepted by
+    /// ValidId3V2Frames.
     /// </summary>
     public static bool IsUnhandledFrame(string key)
     {
         // Uses an exact, case-sensitive match against the list, and any other key returns false.
         return Frames.IndexOf(key) > -1;
     }
+
+    #endregion
 }

@@ -11,23 +11,27 @@ namespace ZalreLia.TagFormats.ID3v2;
 /// </summary>
 public static class ValidId3V2Frames
 {
+    #region Variables
+
     /// <summary>
     /// Order does not matter because lookups scan the whole list, so adding an ID here is all it
     /// takes to make that ID valid.
+    /// Mixes v2.3 and v2.4 IDs plus a few nonstandard ones, and the tag version is not checked, so
+    /// a v2.4-only key passes inside a v2.3 tag.
     /// </summary>
     private static readonly List<string> Frames = [
         "AENC",
-        "ASPI",
-        "APIC",
-        "COMM",
+        "ASPI", // 2.4
+        "APIC", // Album Artwork
+        "COMM", // Comments
         "COMR",
         "ENCR",
-        "EQU2",
+        "EQU2", // 2.4
         "ETCO",
         "GEOB",
         "GRID",
         "LINK",
-        "MCDI",
+        "MCDI", // CD ID
         "MLLT",
         "OWNE",
         "PRIV",
@@ -35,67 +39,67 @@ public static class ValidId3V2Frames
         "POPM",
         "POSS",
         "RBUF",
-        "RVA2",
+        "RVA2", // 2.4
         "RVRB",
-        "SEEK",
-        "SIGN",
+        "SEEK", // 2.4
+        "SIGN", // 2.4
         "SYLT",
         "SYTC",
-        "TALB",
-        "TBPM",
-        "TCMP",
-        "TCOM",
-        "TCON",
-        "TCOP",
+        "TALB", // Album/Movie/Show title
+        "TBPM", // BPM (beats per minute)
+        "TCMP", // iTunes Compilation Flag
+        "TCOM", // Composer
+        "TCON", // Content type
+        "TCOP", // Copyright (c)
         "TDAT",
-        "TDEN",
+        "TDEN", //2.4
         "TDLY",
-        "TDOR",
-        "TDRC",
-        "TDRL",
-        "TDTG",
+        "TDOR", //2.4
+        "TDRC", //2.4
+        "TDRL", //2.4
+        "TDTG", //2.4
         "TENC",
         "TEXT",
         "TFLT",
-        "TIPL",
-        "TIT1",
-        "TIT2",
-        "TIT3",
-        "TKEY",
-        "TLAN",
-        "TLEN",
-        "TMCL",
-        "TMED",
+        "TIPL", //2.4
+        "TIT1", // Content group description
+        "TIT2", // Title
+        "TIT3", // Subtitle/Description refinement
+        "TKEY", // Initial key
+        "TLAN", // Language(s)
+        "TLEN", // Length
+        "TMCL", //2.4
+        "TMED", // Media type
         "TMOO",
-        "TOAL",
+        "TOAL", // Original album/movie/show title
         "TOFN",
-        "TOLY",
-        "TOPE",
-        "TOWN",
-        "TPE1",
-        "TPE2",
-        "TPE3",
-        "TPE4",
-        "TPOS",
+        "TOLY", // Original lyricist(s)/text writer(s)
+        "TOPE", // Original artist(s)/performer(s)
+        "TOWN", // File owner/licensee
+        "TPE1", // Lead performer(s)/Soloist(s)
+        "TPE2", // Band/orchestra/accompaniment
+        "TPE3", // Conductor/performer refinement
+        "TPE4", // Interpreted, remixed, or otherwise modified by
+        "TPOS", // Part of a set
         "TPRO",
-        "TPUB",
-        "TRCK",
+        "TPUB", // Publisher
+        "TRCK", // Track number/Position in set
         "TRSN",
         "TRSO",
         "TSIZ",
-        "TSO2",
-        "TSOA",
-        "TSOP",
-        "TSOT",
+        "TSO2", //2.4
+        "TSOA", //2.4
+        "TSOP", //2.4
+        "TSOT", //2.4
         "TSRC",
-        "TSSE",
-        "TSST",
-        "TSTU",
-        "TXXX",
-        "TYER",
-        "UFID",
+        "TSSE", // Software/hardware and settings used for encoding
+        "TSST", //2.4
+        "TSTU", //2.4
+        "TXXX", // User defined text information frame
+        "TYER", // Year
+        "UFID", // Unique file identifier
         "USER",
-        "USLT",
+        "USLT", // Unsynchronized lyric/text transcription
         "WCOM",
         "WCOP",
         "WOAF",
@@ -104,17 +108,23 @@ public static class ValidId3V2Frames
         "WORS",
         "WPAY",
         "WPUB",
-        "WXXX",
+        "WXXX", // User defined URL link frame
         "IPLS",
         "TORY",
+        // Invalid frames that are ID3v2.3 and 2.4 frames that were written incorrectly by a poorly-written tagger.
         "RGAD",
         "TT22",
         "RVAD",
         "TSOC"
     ];
 
+    #endregion
+    #region Public Methods
+
     /// <summary>
     /// Returns true if the key is a valid ID3 frame.
+    /// Linear, case-sensitive search, so "tit2" is rejected. A null key returns false and does not
+    /// throw.
     /// </summary>
     public static bool IsValid(string key)
     {
@@ -133,4 +143,6 @@ public static class ValidId3V2Frames
         // comparisons, which use ordinal string equality.
         return IsValid(key) || key == "TCMP" || key == "IPLS" || key == "TORY" || key == "TYER";
     }
+
+    #endregion
 }
