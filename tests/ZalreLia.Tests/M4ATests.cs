@@ -39,6 +39,7 @@ public class M4ATests
         Assert.Equal(2, audio.Duration);
         Assert.Equal(16, audio.Bitrate);
         Assert.Equal(8000, audio.SampleRate);
+        Assert.Equal(1, audio.Channels);
         Assert.Equal(stream.Length, audio.FileSize);
         Assert.Equal(moovAfterMdat, audio.MoovAtomAppearsAfterMdatAtom);
 

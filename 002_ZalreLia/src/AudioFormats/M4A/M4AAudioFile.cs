@@ -202,6 +202,16 @@ public class M4AAudioFile : IAudioFile
         {
             IsValid = !file.PossiblyCorrupt;
             Channels = (byte)file.Properties.AudioChannels;
+            // The sample entry of an MP4 file usually holds a fixed 2; the AAC decoder
+            // configuration in esds holds the real count in bits 3-6 of its second byte, unless an
+            // escape code (object type 31, frequency index 15) moves it or it is 0 (given
+            // elsewhere).
+            var esds = file.Properties.Codecs.OfType<TagLib.Mpeg4.IsoAudioSampleEntry>().FirstOrDefault()?.GetChildRecursively("esds") as TagLib.Mpeg4.AppleElementaryStreamDescriptor;
+            if (esds?.DecoderConfig is { Count: >= 2 } config && config[0] >> 3 != 31 && (((config[0] & 7) << 1) | (config[1] >> 7)) != 15 && ((config[1] >> 3) & 0x0F) > 0)
+            {
+                Channels = (byte)((config[1] >> 3) & 0x0F);
+            }
+
             BitsPerSample = file.Properties.BitsPerSample;
             Bitrate = file.Properties.AudioBitrate;
             Duration = (long)file.Properties.Duration.TotalSeconds;
