@@ -71,7 +71,7 @@ public class M4ATests
     {
         using var stream = File.OpenRead(DataFile("m4a-moov-first.m4a"));
         var audio = new M4AAudioFile();
-        audio.LoadFromStream(stream, string.Empty, 0);
+        audio.LoadFromStream(stream, stream.Name, 0);
         var tag = LoadTag(stream, audio.MetaAtom);
 
         tag.SetTitle("Neuer Titel ©");
@@ -114,7 +114,7 @@ public class M4ATests
     {
         using var stream = File.OpenRead(DataFile("m4a-moov-last.m4a"));
         var audio = new M4AAudioFile();
-        audio.LoadFromStream(stream, string.Empty, 0);
+        audio.LoadFromStream(stream, stream.Name, 0);
         var udta = audio.ParentAtom(audio.MetaAtom);
 
         var created = audio.CreateMetaAtom();

@@ -76,7 +76,7 @@ public class M4AAudioFile : IAudioFile
         IsVideo = false;
         Filename = filename;
         FileSize = stream.Length;
-        Filetime = File.Exists(filename) ? File.GetLastWriteTime(filename).ToFileTime() : 0;
+        Filetime = File.GetLastWriteTime(filename).ToFileTime();
 
         stream.Position = offset;
         ReadAtoms(stream, stream.Length, null);
