@@ -85,6 +85,7 @@ public class StartTests
     public void Settings_AreSavedAndReadBackOnNextStart()
     {
         var settings = HacGlobal.Instance;
+        Assert.StartsWith(TestSetup.Root, AppPathsHelper.AppRootFolder);
         Assert.True(Directory.Exists(AppPathsHelper.AppRootFolder));
         var index = JsonSerializer.Deserialize<AvailableLanguages>(File.ReadAllText(AppPathsHelper.LanguageIndexFile));
         Assert.Contains(index.Languages, x => x.Filename == "Translation.resx");

@@ -17,9 +17,9 @@ internal static class TestSetup
     [ModuleInitializer]
     internal static void Init()
     {
-        Directory.CreateDirectory(Root);
-        // The application data folder on Linux and macOS; on Windows the tests do not run.
-        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "config"));
+        // The application data folder on Linux; .NET names it only when it exists.
+        var config = Directory.CreateDirectory(Path.Combine(Root, "config")).FullName;
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
         AppBootstrapper.ConfigureApplication();
     }
 

@@ -22,11 +22,11 @@ namespace HeliumAudioConverter.Bootstrapper
             return Autofac.ResolutionExtensions.Resolve<T>(Container);
         }
 
-        public ILog Log
+        public IImLog Log
         {
             get
             {
-                return this.Resolve<ILog>();
+                return this.Resolve<IImLog>();
             }
         }
 
