@@ -40,13 +40,21 @@ public class MainViewModel : ViewModelBase
             new ConversionComboItem(ConversionModes.WAV, "WAV")
         ];
 
-        AddFilesCommand = new RelayCommand(_ => AddFiles(GeneralAppHelpers.SelectFiles(HacGlobal.Instance.LastUsedFolder,
-            ServiceLocator.SupportedFileExtensions.AudioFileFilterOpenDialog)), () => !_isConverting);
+        AddFilesCommand = new RelayCommand(_ =>
+        {
+            var files = GeneralAppHelpers.SelectFiles(HacGlobal.Instance.LastUsedFolder, ServiceLocator.SupportedFileExtensions.AudioFileFilterOpenDialog);
+            if (files.Length > 0)
+            {
+                HacGlobal.Instance.LastUsedFolder = Path.GetDirectoryName(files[0]);
+                AddFiles(files);
+            }
+        }, () => !_isConverting);
         AddFolderCommand = new RelayCommand(_ =>
         {
             var folder = GeneralAppHelpers.SelectFolder(HacGlobal.Instance.LastUsedFolder);
             if (folder.Item1)
             {
+                HacGlobal.Instance.LastUsedFolder = folder.Item2;
                 AddFolders([folder.Item2]);
             }
         }, () => !_isConverting);
@@ -91,6 +99,7 @@ public class MainViewModel : ViewModelBase
                 HacGlobal.Instance.ConvertToEncodingMode = (int)value.Mode;
             }
             OnPropertyChanged(() => SelectedConversionComboItem);
+            OnPropertyChanged(() => EncoderDisplayText);
         }
     }
 
@@ -103,7 +112,7 @@ public class MainViewModel : ViewModelBase
     public RelayCommand ConvertCommand { get; }
 
     /// <summary>
-    /// The text of the chosen format's encoder settings.
+    /// The chosen format's encoder settings as text, shown beside the format.
     /// </summary>
     public string EncoderDisplayText => _selectedConversionComboItem == null
         ? string.Empty
@@ -128,7 +137,6 @@ public class MainViewModel : ViewModelBase
         foreach (var folder in folders)
         {
             files.AddRange(Directory.EnumerateFiles(folder, "*", SearchOption.AllDirectories).OrderBy(x => x, StringComparer.OrdinalIgnoreCase));
-            HacGlobal.Instance.LastUsedFolder = folder;
         }
         AddFiles(files);
     }
@@ -161,7 +169,6 @@ public class MainViewModel : ViewModelBase
             }
         }
 
-        HacGlobal.Instance.LastUsedFolder = Path.GetDirectoryName(supported[^1]);
         UpdateProgressAction?.Invoke(supported.Count, supported.Count);
         UpdateProgressTextAction?.Invoke($"{Tracks.Count} {TranslationHelper.GetString("Tracks")}");
     }
