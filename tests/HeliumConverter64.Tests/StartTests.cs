@@ -68,7 +68,7 @@ public class StartTests
 
         string[] keys =
         [
-            "ConvertingFile", "Converted", "Tracks", "AddFiles", "AddFolder", "Remove", "Convert", "ReversedTitleOptions", "options", "Updates", "UnableToPerformUpdateCheck",
+            "ConvertingFile", "Converted", "Tracks", "AddFiles", "AddFolder", "Remove", "Convert", "SameFolder", "ReversedTitleOptions", "options", "Updates", "UnableToPerformUpdateCheck",
             "NoUpdatesAreAvailable", "ThemeChangedRestart", "AudioProperties", "FileType", "Profile", "Version", "Bitrate",
             "BitsPerSample", "SongLength", "FileSize", "FileTime", "VBR", "SampleRate", "Yes", "No", "Filename", "Artist",
             "Title", "Album", "Duration", "Size", "Format"

@@ -58,6 +58,14 @@ public class MainViewModel : ViewModelBase
                 AddFolders([folder.Item2]);
             }
         }, () => !_isConverting);
+        ChooseOutputFolderCommand = new RelayCommand(_ =>
+        {
+            var folder = GeneralAppHelpers.SelectFolder(OutputFolder);
+            if (folder.Item1)
+            {
+                OutputFolder = folder.Item2;
+            }
+        }, () => !_isConverting);
         RemoveCommand = new RelayCommand(_ => RemoveTracks(SelectedTracksFunc?.Invoke() ?? SelectedTracks), () => !_isConverting);
         ConvertCommand = new RelayCommand(_ => ConvertAsync(), () => !_isConverting && Tracks.Count > 0);
     }
@@ -102,6 +110,34 @@ public class MainViewModel : ViewModelBase
             OnPropertyChanged(() => EncoderDisplayText);
         }
     }
+
+    /// <summary>
+    /// The folder converted files go to, kept in the settings.
+    /// </summary>
+    public string OutputFolder
+    {
+        get => HacGlobal.Instance.OutputFolder;
+        set
+        {
+            HacGlobal.Instance.OutputFolder = value;
+            OnPropertyChanged(() => OutputFolder);
+        }
+    }
+
+    /// <summary>
+    /// Whether each converted file goes to its source's folder instead, kept in the settings.
+    /// </summary>
+    public bool OutputToSamePath
+    {
+        get => HacGlobal.Instance.ConvertToOutputToSamePath;
+        set
+        {
+            HacGlobal.Instance.ConvertToOutputToSamePath = value;
+            OnPropertyChanged(() => OutputToSamePath);
+        }
+    }
+
+    public RelayCommand ChooseOutputFolderCommand { get; }
 
     public RelayCommand AddFilesCommand { get; }
 
