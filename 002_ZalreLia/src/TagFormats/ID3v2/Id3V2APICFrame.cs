@@ -3,9 +3,9 @@
  * terminated), a picture type byte, a terminated description in the frame's encoding and the
  * image bytes. Frames that cannot be parsed are flagged with HasErrors so Id3V2Tag can skip them;
  * IncorrectMime flags a MIME type that names another image format than the data's signature.
- * MapToImPictureFrame / MapFromImPicture convert to and from the library's picture model.
+ * MapToImPictureFrame / MapFromImPicture convert to and from the library's picture model. The
+ * frame keeps the tag's settings (Session) but reads none of them.
  */
-using System.Text;
 using ZalreLia.Abstractions.Interfaces;
 using ZalreLia.Abstractions.Types;
 using ZalreLia.Helpers;
@@ -164,15 +164,14 @@ public class Id3V2APICFrame : Id3V2BaseTagFrame
     }
 
     /// <summary>
-    /// Takes over the picture; without a MIME type one is taken from the data's signature.
+    /// Takes over the picture. Null data, description or MIME type are stored empty; a picture
+    /// without data does not exist and is not saved.
     /// </summary>
     public void MapFromImPicture(ImPictureFrame pic)
     {
         _pictureData = pic.Data ?? [];
         Description = pic.Description ?? string.Empty;
-        _mime = string.IsNullOrEmpty(pic.MIMEType)
-            ? ImageFormatHelpers.GetMimeFromFormat(ImageFormatHelpers.GetImageFormat(pic.Data))
-            : pic.MIMEType;
+        _mime = pic.MIMEType ?? string.Empty;
         PictureType = pic.PictureType;
     }
 
