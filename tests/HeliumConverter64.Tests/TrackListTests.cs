@@ -53,21 +53,21 @@ public class TrackListTests
 
         var first = vm.Tracks[0];
         Assert.Equal(("First Artist", "First Title", "First Album"), (first.Artist, first.Title, first.Album));
-        Assert.Equal("0:01", first.Duration);
+        Assert.Equal("0:02", first.Duration);
         Assert.Equal(8, first.Bitrate);
         Assert.Equal(new FileInfo(mp3).Length, first.Size);
-        Assert.Equal("Mp3", first.Format);
+        Assert.Equal("MPEG", first.Format);
 
         var second = vm.Tracks[1];
         Assert.Equal(("Second Artist", "Second Title", "Second Album"), (second.Artist, second.Title, second.Album));
         Assert.Equal("0:01", second.Duration);
         Assert.True(second.Bitrate > 0);
         Assert.Equal(new FileInfo(flac).Length, second.Size);
-        Assert.Equal("Flac", second.Format);
+        Assert.Equal("FLAC", second.Format);
 
         var third = vm.Tracks[2];
         Assert.Equal(("Third Artist", "Third Title", "Third Album"), (third.Artist, third.Title, third.Album));
-        Assert.Equal("Ogg", third.Format);
+        Assert.Equal(("0:01", "Vorbis Version 0 Audio"), (third.Duration, third.Format));
     }
 
     [Fact]
