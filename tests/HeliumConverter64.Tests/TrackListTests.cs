@@ -27,7 +27,7 @@ public class TrackListTests
     private static MainViewModel NewViewModel() => new(ServiceLocator.Instance.EncoderSettings);
 
     [Fact]
-    public void DroppedFilesAndFolders_AreListedWithTheirTagsAndProperties()
+    public async Task DroppedFilesAndFolders_AreListedWithTheirTagsAndProperties()
     {
         HacGlobal.Instance.ClearTracklistOnAddFiles = false;
         var files = NewFolder();
@@ -44,8 +44,8 @@ public class TrackListTests
         var vm = NewViewModel();
         var progress = new List<(int, int)>();
         vm.UpdateProgressAction += (current, total) => progress.Add((current, total));
-        vm.AddFilesFromDrop([mp3, flac]);
-        vm.AddFoldersFromDrop([folder]);
+        await vm.AddFilesFromDrop([mp3, flac]);
+        await vm.AddFoldersFromDrop([folder]);
 
         Assert.Equal([mp3, flac, ogg], vm.Tracks.Select(x => x.Filename));
         Assert.Equal((2, 2), progress[2]);
@@ -71,7 +71,7 @@ public class TrackListTests
     }
 
     [Fact]
-    public void ClearTracklistOnAddFiles_ReplacesTheListOnEachAdd()
+    public async Task ClearTracklistOnAddFiles_ReplacesTheListOnEachAdd()
     {
         var folder = NewFolder();
         var mp3 = CopyData("one.mp3", folder);
@@ -79,22 +79,22 @@ public class TrackListTests
         var vm = NewViewModel();
 
         HacGlobal.Instance.ClearTracklistOnAddFiles = true;
-        vm.AddFilesFromDrop([mp3]);
-        vm.AddFilesFromDrop([flac]);
+        await vm.AddFilesFromDrop([mp3]);
+        await vm.AddFilesFromDrop([flac]);
         Assert.Equal([flac], vm.Tracks.Select(x => x.Filename));
 
         HacGlobal.Instance.ClearTracklistOnAddFiles = false;
-        vm.AddFilesFromDrop([mp3]);
+        await vm.AddFilesFromDrop([mp3]);
         Assert.Equal([flac, mp3], vm.Tracks.Select(x => x.Filename));
     }
 
     [Fact]
-    public void Remove_TakesTheSelectedTracksOut()
+    public async Task Remove_TakesTheSelectedTracksOut()
     {
         HacGlobal.Instance.ClearTracklistOnAddFiles = false;
         var folder = NewFolder();
         var vm = NewViewModel();
-        vm.AddFilesFromDrop([CopyData("one.mp3", folder), CopyData("two.flac", folder), CopyData("three.ogg", folder)]);
+        await vm.AddFilesFromDrop([CopyData("one.mp3", folder), CopyData("two.flac", folder), CopyData("three.ogg", folder)]);
 
         vm.SelectedTracksFunc = () => [vm.Tracks[0], vm.Tracks[2]];
         vm.RemoveCommand.Execute(null);

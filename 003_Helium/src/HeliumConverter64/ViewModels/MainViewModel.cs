@@ -1,7 +1,8 @@
 /*
  * The main window's view model: the track list, the output formats and the conversion. Tracks are
- * added from dialogs or drops: each supported file is read through the tag library, folders are
- * searched with their subfolders, and the list is cleared first when the settings say so. The
+ * added from dialogs or drops on a background task: each supported file is read through the tag
+ * library, folders are searched with their subfolders, and the list is cleared first when the
+ * settings say so. The
  * convert command hands the listed files to the conversion engine on a background task with the
  * settings' format, output folder, conflict mode and delete-source choice. Progress and texts go
  * out through the delegates the window sets. It touches no WPF type.
@@ -46,7 +47,7 @@ public class MainViewModel : ViewModelBase
             if (files.Length > 0)
             {
                 HacGlobal.Instance.LastUsedFolder = Path.GetDirectoryName(files[0]);
-                AddFiles(files);
+                AddFilesAsync(() => files);
             }
         }, () => !_isConverting);
         AddFolderCommand = new RelayCommand(_ =>
@@ -55,7 +56,7 @@ public class MainViewModel : ViewModelBase
             if (folder.Item1)
             {
                 HacGlobal.Instance.LastUsedFolder = folder.Item2;
-                AddFolders([folder.Item2]);
+                AddFoldersFromDrop([folder.Item2]);
             }
         }, () => !_isConverting);
         ChooseOutputFolderCommand = new RelayCommand(_ =>
@@ -154,59 +155,62 @@ public class MainViewModel : ViewModelBase
         ? string.Empty
         : _encoderSettings.EncoderDisplayText(_selectedConversionComboItem.Mode);
 
-    public void AddFilesFromDrop(List<string> files)
-    {
-        AddFiles(files);
-    }
+    public Task AddFilesFromDrop(List<string> files) => AddFilesAsync(() => files);
 
-    public void AddFoldersFromDrop(List<string> folders)
-    {
-        AddFolders(folders);
-    }
+    public Task AddFoldersFromDrop(List<string> folders) => AddFilesAsync(() => FilesInFolders(folders));
 
     /// <summary>
-    /// Adds the supported files found in the folders and all their subfolders.
+    /// Every file in the folders and all their subfolders.
     /// </summary>
-    private void AddFolders(IEnumerable<string> folders)
-    {
-        var files = new List<string>();
-        foreach (var folder in folders)
-        {
-            files.AddRange(Directory.EnumerateFiles(folder, "*", SearchOption.AllDirectories).OrderBy(x => x, StringComparer.OrdinalIgnoreCase));
-        }
-        AddFiles(files);
-    }
+    private static IEnumerable<string> FilesInFolders(IEnumerable<string> folders) =>
+        folders.SelectMany(folder => Directory.EnumerateFiles(folder, "*", SearchOption.AllDirectories).OrderBy(x => x, StringComparer.OrdinalIgnoreCase));
 
     /// <summary>
-    /// Reads each supported file into a track and lists it; files the tag library cannot load are
-    /// logged and left out.
+    /// On a background task, reads each supported file into a track; files the tag library cannot
+    /// load are logged and left out. The list is changed on the thread that called, the window's.
     /// </summary>
-    private void AddFiles(IEnumerable<string> files)
+    private Task AddFilesAsync(Func<IEnumerable<string>> listFiles)
     {
-        var supported = files.Where(x => ServiceLocator.SupportedFileExtensions.IsValidAudioFile(x)).ToList();
-        if (supported.Count == 0)
+        var caller = SynchronizationContext.Current;
+        void OnCaller(Action action)
         {
-            return;
-        }
-
-        if (HacGlobal.Instance.ClearTracklistOnAddFiles)
-        {
-            Tracks.Clear();
-        }
-
-        for (var i = 0; i < supported.Count; i++)
-        {
-            UpdateProgressAction?.Invoke(i, supported.Count);
-            UpdateProgressTextAction?.Invoke(Path.GetFileName(supported[i]));
-            var track = ReadTrack(supported[i]);
-            if (track != null)
+            if (caller == null)
             {
-                Tracks.Add(track);
+                action();
+            }
+            else
+            {
+                caller.Send(_ => action(), null);
             }
         }
 
-        UpdateProgressAction?.Invoke(supported.Count, supported.Count);
-        UpdateProgressTextAction?.Invoke($"{Tracks.Count} {TranslationHelper.GetString("Tracks")}");
+        return Task.Run(() =>
+        {
+            var supported = listFiles().Where(x => ServiceLocator.SupportedFileExtensions.IsValidAudioFile(x)).ToList();
+            if (supported.Count == 0)
+            {
+                return;
+            }
+
+            if (HacGlobal.Instance.ClearTracklistOnAddFiles)
+            {
+                OnCaller(Tracks.Clear);
+            }
+
+            for (var i = 0; i < supported.Count; i++)
+            {
+                UpdateProgressAction?.Invoke(i, supported.Count);
+                UpdateProgressTextAction?.Invoke(Path.GetFileName(supported[i]));
+                var track = ReadTrack(supported[i]);
+                if (track != null)
+                {
+                    OnCaller(() => Tracks.Add(track));
+                }
+            }
+
+            UpdateProgressAction?.Invoke(supported.Count, supported.Count);
+            UpdateProgressTextAction?.Invoke($"{Tracks.Count} {TranslationHelper.GetString("Tracks")}");
+        });
     }
 
     private static HeliumTrack ReadTrack(string filename)
