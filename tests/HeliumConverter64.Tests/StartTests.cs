@@ -5,6 +5,7 @@
 using System.Reflection;
 using System.Text.Json;
 using Autofac;
+using Exceptionless;
 using Helium.Abstractions.Interfaces;
 using Helium.App.Infrastructure.Translation;
 using Helium.Core.Utils.Win.Convert;
@@ -25,6 +26,8 @@ public class StartTests
     [Fact]
     public void Bootstrapper_ResolvesEveryRegisteredService()
     {
+        // As the program starts: the placeholder key, then the container.
+        ExceptionlessClient.Default.Configuration.ApiKey = "YOUR_EXCEPTIONLESS_API_KEY";
         AppBootstrapper.ConfigureApplication();
 
         Assert.IsType<NullExceptionReportingService>(ServiceLocator.Resolve<IExceptionReportingService>());
