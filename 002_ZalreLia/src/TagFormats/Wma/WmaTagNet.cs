@@ -247,7 +247,7 @@ public class WmaTagNet : IAudioFile, ITagPropertyGetter, ITagDictionary
     /// <summary>
     /// Writes every field of the getter into the file: text, numbers, dates, the rating (as the
     /// 0 to 99 WM/SharedUserRating) and the pictures. Empty text, a number of 0 or less, an empty
-    /// date, a zero rating and an empty picture list remove the attribute. The instance is not
+    /// date, a zero rating and an empty (or null) picture list remove the attribute. The instance is not
     /// reloaded.
     /// </summary>
     public void SaveTag(string filename, ITagPropertyGetter getter)
@@ -291,7 +291,7 @@ public class WmaTagNet : IAudioFile, ITagPropertyGetter, ITagDictionary
                 : string.Empty);
             SetText(tag, RATING_KEY, getter.Rating > 0 ? PopmToRating(getter.Rating).ToString(CultureInfo.InvariantCulture) : string.Empty);
 
-            tag.Pictures = getter.Pictures.Select(p => (IPicture)new Picture
+            tag.Pictures = (getter.Pictures ?? []).Select(p => (IPicture)new Picture
             {
                 Data = new ByteVector(p.Data),
                 Description = p.Description,
@@ -310,10 +310,22 @@ public class WmaTagNet : IAudioFile, ITagPropertyGetter, ITagDictionary
 
     /// <summary>
     /// The four content description attributes go to their object; every other name is an
-    /// extended content descriptor, which TagLibSharp removes when the value is empty.
+    /// extended content descriptor, which TagLibSharp removes when the value is empty. Extended
+    /// descriptors whose name differs only in case (some encoders also write "title") are removed
+    /// first, so the value written is the only one read back.
     /// </summary>
     private static void SetText(TagLib.Asf.Tag tag, string key, string value)
     {
+        var sameNames = tag.ExtendedContentDescriptionObject
+            .Select(d => d.Name)
+            .Where(n => n.Equals(key, StringComparison.OrdinalIgnoreCase))
+            .Distinct()
+            .ToList();
+        foreach (var name in sameNames)
+        {
+            tag.RemoveDescriptors(name);
+        }
+
         var description = tag.ContentDescriptionObject;
         switch (key)
         {
