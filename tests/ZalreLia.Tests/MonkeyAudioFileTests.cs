@@ -10,19 +10,22 @@ namespace ZalreLia.Tests;
 public class MonkeyAudioFileTests
 {
     private const int Id3V2Size = 10;
-    private const int FileLength = 20010;
+    private const int FileLength = Id3V2Size + 20000;
 
-    private static MemoryStream MonkeyStream()
+    /// <summary>
+    /// 20,000 bytes of Monkey's Audio (header and zero audio bytes) after prefix bytes.
+    /// </summary>
+    internal static byte[] MonkeyBytes(int prefix)
     {
-        var data = new byte[FileLength];
+        var data = new byte[prefix + 20000];
         using var w = new BinaryWriter(new MemoryStream(data));
-        w.Seek(Id3V2Size, SeekOrigin.Begin);
+        w.Seek(prefix, SeekOrigin.Begin);
         w.Write("MAC "u8);
         w.Write((ushort)3990);   // version
         w.Write((ushort)0);      // padding
         w.Write(52u);            // descriptor bytes
         w.Write(24u);            // header bytes
-        w.Seek(Id3V2Size + 52, SeekOrigin.Begin);
+        w.Seek(prefix + 52, SeekOrigin.Begin);
         w.Write((ushort)2000);   // compression level: normal
         w.Write((ushort)0);      // format flags
         w.Write(73728u);         // blocks per frame
@@ -31,8 +34,10 @@ public class MonkeyAudioFileTests
         w.Write((ushort)16);     // bits per sample
         w.Write((ushort)1);      // channels
         w.Write(8000u);          // sample rate
-        return new MemoryStream(data);
+        return data;
     }
+
+    private static MemoryStream MonkeyStream() => new(MonkeyBytes(Id3V2Size));
 
     [Fact]
     public void LoadFromStream_ReadsTheHeaderAfterTheId3V2Tag()

@@ -2,7 +2,8 @@
  * WmaTagNet on a tiny WMA file (0.3 s of a mono 8 kHz sine, wmav2 at 24 kbit/s, title and artist
  * set; made once with ffmpeg).
  */
-using ZalreLia.TagFormats.ID3v1;
+using ZalreLia.Helpers;
+using ZalreLia.TagFormats.ID3v2;
 using ZalreLia.TagFormats.Wma;
 
 namespace ZalreLia.Tests;
@@ -36,13 +37,13 @@ public class WmaTagNetTests
     }
 
     [Fact]
-    public void SaveTag_WritesTheCacheFields()
+    public void SaveTag_WritesTheId3V2CacheFields_AndAnEmptyCacheClears()
     {
         var path = Path.Combine(Path.GetTempPath(), $"wma-{Guid.NewGuid():N}.wma");
         File.Copy(DataFile("wma-mono-8k.wma"), path);
         try
         {
-            var cache = new Id3V1Tag();
+            var cache = new Id3V2Tag(new TestSettings(), new CustomFieldMapper());
             cache.SetTitle("New Title");
             cache.SetArtist("New Artist");
             cache.SetAlbum("New Album");
@@ -56,7 +57,7 @@ public class WmaTagNetTests
             Assert.Equal(8000, wma.SampleRate);
 
             // An empty cache is how WMA tags are cleared.
-            wma.SaveTag(path, new Id3V1Tag());
+            wma.SaveTag(path, new Id3V2Tag(new TestSettings(), new CustomFieldMapper()));
 
             wma = Load(path);
             Assert.Equal("", wma.Title);
