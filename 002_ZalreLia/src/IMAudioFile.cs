@@ -683,8 +683,8 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
    }
 
    /// <summary>
-   /// First removes tags native to the container when asked. AIFF and DSF return straight after
-   /// their own clear and skip the rebuild. Every other type then goes through InternalClearTags
+   /// First removes tags native to the container when asked. WMA, AIFF and DSF return straight
+   /// after their own clear and skip the rebuild. Every other type then goes through InternalClearTags
    /// for ID3v2, APEv2, Lyrics3 and ID3v1 removal, where exceptions are only logged.
    /// </summary>
    public void RemoveSpecificTags(string filename, TagDeleteTypes[] tagTypes)
@@ -696,7 +696,7 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
             {
                ClearWmaTags(filename);
             }
-            break;
+            return;
 
          case AudioFileTypes.Aiff:
             AiffAudioFile.ClearTags(filename);
