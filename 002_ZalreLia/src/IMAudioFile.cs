@@ -683,8 +683,8 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
    }
 
    /// <summary>
-   /// First removes tags native to the container when asked. WMA, AIFF and DSF return straight
-   /// after their own clear and skip the rebuild. Every other type then goes through InternalClearTags
+   /// First removes tags native to the container when asked. WMA, WAV, AIFF and DSF return
+   /// straight after their own clear and skip the rebuild. Every other type then goes through InternalClearTags
    /// for ID3v2, APEv2, Lyrics3 and ID3v1 removal, where exceptions are only logged.
    /// </summary>
    public void RemoveSpecificTags(string filename, TagDeleteTypes[] tagTypes)
@@ -711,7 +711,7 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
             {
                WaveAudioFile.DeleteWaveTag(filename, Log);
             }
-            break;
+            return;
 
          case AudioFileTypes.Ogg:
             if (tagTypes.Contains(TagDeleteTypes.OggVorbis))

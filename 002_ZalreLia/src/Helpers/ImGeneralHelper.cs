@@ -568,13 +568,13 @@ namespace ZalreLia.Helpers
 
         public static void WriteId3TagsForAiffFileFromId3v2Cache(this IMAudioFile source, string filename, string cacheName)
         {
-            source.Log.Debug("WriteId3TagsForAiffFileFromId3v2Cache: " + filename + ", c:" + cacheName);
+            source.Log?.Debug("WriteId3TagsForAiffFileFromId3v2Cache: " + filename + ", c:" + cacheName);
             AiffAudioFile.SaveTags(filename, cacheName);
         }
 
         public static void WriteId3TagsForDsfFileFromId3v2Cache(this IMAudioFile source, string filename, string cacheName)
         {
-            source.Log.Debug("WriteId3TagsForDsfFileFromId3v2Cache: " + filename + ", c:" + cacheName);
+            source.Log?.Debug("WriteId3TagsForDsfFileFromId3v2Cache: " + filename + ", c:" + cacheName);
             DsfAudioFile.SaveTags(filename, cacheName);
         }
 

@@ -29,9 +29,9 @@ public class AACAudioFileNet : IAudioFile
     public bool Exists { get; set; }
     public int BitsPerSample { get; private set; }
     /// <summary>
-    /// FileSize and Filetime have only getters and no initializer, so they always read 0.
+    /// Filetime has only a getter and no initializer, so it always reads 0.
     /// </summary>
-    public long FileSize { get; }
+    public long FileSize { get; private set; }
     public int Bitrate { get; private set; }
     public long Duration { get; private set; }
     public int SampleRate { get; private set; }
@@ -79,6 +79,7 @@ public class AACAudioFileNet : IAudioFile
             IsVbr = true;              // ADTS AAC is always frame-based VBR by definition
             Channels = (byte)channelCount;
             Exists = true;
+            FileSize = stream.Length;
             BitsPerSample = 0;          // n/a for ADTS containers (see class doc)
             // Rounded down to whole kbit/s: 126787 bit/s becomes 126.
             Bitrate = (int)(bitrateBps / 1000);

@@ -9,7 +9,7 @@ namespace ZalreLia.AudioFormats.WavPack
         public byte Channels { get; private set; }
         public bool Exists { get; set; }
         public int BitsPerSample { get; private set; }
-        public long FileSize { get; }
+        public long FileSize { get; private set; }
         public int Bitrate { get; private set; }
         public long Duration { get; private set; }
         public int SampleRate { get; private set; }
@@ -20,7 +20,7 @@ namespace ZalreLia.AudioFormats.WavPack
         public bool IsValid { get; private set; }
 
         /// <summary>
-        /// The stream and offset are not used; TagLib reopens the file by name.
+        /// Only the stream's length is used; TagLib reopens the file by name.
         /// </summary>
         public void LoadFromStream(Stream stream, string filename, int offset = 0)
         {
@@ -41,6 +41,7 @@ namespace ZalreLia.AudioFormats.WavPack
                 IsVbr = true;
                 Channels = (byte)f.Properties.AudioChannels;
                 Exists = true;
+                FileSize = stream.Length;
                 BitsPerSample = f.Properties.BitsPerSample;
                 Bitrate = f.Properties.AudioBitrate;
                 // Fractional seconds are truncated, so a 3.9 second file reports 3.

@@ -649,6 +649,7 @@ namespace ZalreLia.AudioFormats.Wave
             using var destWriter = new BinaryWriter(destStream, Encoding.ASCII);
             // Copy RIFF header
             char[] riffHeader = sourceReader.ReadChars(4);
+            sourceReader.ReadInt32(); // RIFF size, rewritten below
             char[] fileType = sourceReader.ReadChars(4);
             destWriter.Write(riffHeader);
             // Patched at offset 4 after copying.
@@ -716,7 +717,7 @@ namespace ZalreLia.AudioFormats.Wave
             catch (Exception ex)
             {
                 // A failed replace is logged, not thrown; the temp file is left behind.
-                log.Error("Unable to remove tags for file " + filename + ", " + ex.Message);
+                log?.Error("Unable to remove tags for file " + filename + ", " + ex.Message);
             }
         }
     }
