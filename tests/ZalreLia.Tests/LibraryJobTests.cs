@@ -67,17 +67,22 @@ public sealed class LibraryJobTests : IDisposable
         return ms.ToArray();
     }
 
-    /// <summary>FORM/AIFF: COMM (mono, 8000 frames, 8 bit, 8000 Hz as 80-bit float) and SSND.</summary>
-    internal static byte[] Aiff()
+    /// <summary>
+    /// FORM/AIFF: COMM (mono, 8000 frames, 8 bit, 8000 Hz as 80-bit float) and SSND; AIFC adds
+    /// the compression type NONE and an empty name to COMM.
+    /// </summary>
+    internal static byte[] Aiff(bool aifc = false)
     {
         byte[] BigEndian(int v) => [(byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v];
+        byte[] compression = aifc ? [.. "NONE"u8, 0, 0] : [];
         var ms = new MemoryStream();
         var w = new BinaryWriter(ms);
         w.Write("FORM"u8);
-        w.Write(BigEndian(4 + 26 + 16 + 8000));
-        w.Write("AIFFCOMM"u8);
-        w.Write(BigEndian(18));
-        w.Write([0, 1, .. BigEndian(8000), 0, 8, 0x40, 0x0B, 0xFA, 0, 0, 0, 0, 0, 0, 0]);
+        w.Write(BigEndian(4 + 26 + compression.Length + 16 + 8000));
+        w.Write(aifc ? "AIFC"u8 : "AIFF"u8);
+        w.Write("COMM"u8);
+        w.Write(BigEndian(18 + compression.Length));
+        w.Write([0, 1, .. BigEndian(8000), 0, 8, 0x40, 0x0B, 0xFA, 0, 0, 0, 0, 0, 0, 0, .. compression]);
         w.Write("SSND"u8);
         w.Write(BigEndian(8 + 8000));
         w.Write(new byte[8]);
@@ -120,6 +125,7 @@ public sealed class LibraryJobTests : IDisposable
         { "ogg-mono-8k.ogg", AudioFileTypes.Ogg, 8000, 1, "Tiny Title", true },
         { "built.wav", AudioFileTypes.Wave, 8000, 1, "", true },
         { "built.aiff", AudioFileTypes.Aiff, 8000, 1, "", true },
+        { "built.aifc", AudioFileTypes.Aiff, 8000, 1, "", true },
         { "built.dsf", AudioFileTypes.Dsf, 2822400, 1, "", true },
         { "m4a-moov-first.m4a", AudioFileTypes.M4A, 8000, 2, "Test Title", false },
         { "aac-mono-8k.aac", AudioFileTypes.Aac, 8000, 1, "", true },
@@ -133,6 +139,7 @@ public sealed class LibraryJobTests : IDisposable
     {
         "built.wav" => Built(name, Wav()),
         "built.aiff" => Built(name, Aiff()),
+        "built.aifc" => Built(name, Aiff(true)),
         "built.dsf" => Built(name, Dsf()),
         "built.ape" => Built(name, MonkeyAudioFileTests.MonkeyBytes(0)),
         _ => Data(name)
@@ -186,20 +193,152 @@ public sealed class LibraryJobTests : IDisposable
         Assert.Equal(Png, picture.Data);
         Assert.Equal(ImPictureTypes.FrontCover, picture.PictureType);
         Assert.Equal(Png, File.ReadAllBytes(picture.SaveToFile(Path.Combine(_folder, "cover"))));
-        File.Copy(file, "/tmp/lib-data/dbg-written-" + name, true);
 
         written.RemoveSpecificTags(file, AllTags);
 
         var cleared = LoadIntact(file, type, sampleRate, duration);
-        File.Copy(file, "/tmp/lib-data/dbg-cleared-" + name, true);
         Assert.Equal(removable ? string.Empty : "New Title", cleared.Title);
         Assert.Equal(removable ? 0 : 1, cleared.Pictures.Count);
 
         // Written again once the tags are gone: no tag now marks where the audio ends.
         Write(cleared, file, "Again", []);
         var again = LoadIntact(file, type, sampleRate, duration);
-        File.Copy(file, "/tmp/lib-data/dbg-again-" + name, true);
         Assert.Equal(("Again", "New Artist"), (again.Title, again.Artist));
         Assert.Empty(again.Pictures);
+    }
+
+    /// <summary>
+    /// Copies the tags of source onto dest the way the converter's tag transcoder does: one
+    /// instance loads the source, saves its ID3v2 and ID3v1 caches, loads dest and writes them.
+    /// </summary>
+    private void Transcode(string source, string dest)
+    {
+        var id32 = Path.Combine(_folder, "transcode.id32");
+        var id31 = Path.Combine(_folder, "transcode.id31");
+        var file = (IMAudioFile)_factory.Create();
+        file.LoadFile(source, false);
+        file.CopyActiveTagTypeToId3V2();
+        file.SaveId3V2CacheAsFile(id32, false);
+        file.SaveId3V1CacheAsFile(id31, true);
+        file.LoadFile(dest, false);
+        file.WriteTagsToFile(dest, id32, id31, string.Empty, false);
+    }
+
+    [Fact]
+    public void TagsCopiedFromMp3ToFlacAndBackArrive()
+    {
+        var mp3 = Data("mpeg-cbr-8k.mp3");
+        Write(Load(mp3), mp3, "Copied Title", [Cover()]);
+        var flac = Data("flac-mono-8k.flac");
+        var back = Data("mpeg-vbr-8k.mp3");
+
+        Transcode(mp3, flac);
+        Transcode(flac, back);
+
+        foreach (var file in new[] { flac, back })
+        {
+            var copy = Load(file);
+            Assert.Equal(("Copied Title", "New Artist", "New Album", 5, 9), (copy.Title, copy.Artist, copy.Album, copy.CurrentTrack, copy.TotalTracks));
+            Assert.Equal(Png, Assert.Single(copy.Pictures).Data);
+        }
+
+        Assert.Equal(8000, Load(flac).GetAudioProperties.SampleRate);
+    }
+
+    [Fact]
+    public void EachFormatReadsItsOwnTagFirstAndFallsBackToId3V1()
+    {
+        // MP3: ID3v2 wins over ID3v1; a field empty in ID3v2 comes from ID3v1.
+        var mp3 = Data("mpeg-cbr-8k.mp3");
+        var id32 = Path.Combine(_folder, "cache.id32");
+        var id31 = Path.Combine(_folder, "cache.id31");
+        var source = Load(mp3);
+        source.SetArtist("Id3v2 Artist");
+        source.SaveId3V2CacheAsFile(id32, false);
+        source.Id3V1Tag.SetTitle("Id3v1 Title");
+        source.Id3V1Tag.SetArtist("Id3v1 Artist");
+        source.SaveId3V1CacheAsFile(id31, false);
+        source.WriteTagsToFile(mp3, id32, id31, string.Empty);
+        var both = Load(mp3);
+        Assert.Equal(("Id3v1 Title", "Id3v2 Artist"), (both.Title, both.Artist));
+
+        // FLAC: the vorbis comment wins over an ID3v2 tag in front of the stream, which is
+        // skipped to find the audio.
+        var flac = Path.Combine(_folder, "id3.flac");
+        File.WriteAllBytes(flac, [.. File.ReadAllBytes(id32), .. File.ReadAllBytes(Data("flac-mono-8k.flac"))]);
+        var vorbis = Load(flac);
+        Assert.Equal(AudioFileTypes.Flac, vorbis.ActiveFileType);
+        Assert.Equal(1, vorbis.GetAudioProperties.Duration);
+        Assert.Equal(("Tiny Title", "Tiny Artist"), (vorbis.Title, vorbis.Artist));
+    }
+
+    [Fact]
+    public void PlayCounterIsReadBigEndian()
+    {
+        // ID3v2.3 tag with one PCNT frame counting 5 plays, before the MPEG audio.
+        byte[] tag = [.. "ID3"u8, 3, 0, 0, 0, 0, 0, 14, .. "PCNT"u8, 0, 0, 0, 4, 0, 0, 0, 0, 0, 5];
+        var mp3 = Built("counted.mp3", [.. tag, .. File.ReadAllBytes(Data("mpeg-cbr-8k.mp3"))]);
+        Assert.Equal(5, Load(mp3).PlayCounter);
+    }
+
+    [Theory]
+    [InlineData(".mp3", AudioFileTypes.Unknown, true)]
+    [InlineData(".flac", AudioFileTypes.Unknown, true)]
+    [InlineData(".wav", AudioFileTypes.Unknown, true)]
+    [InlineData(".aiff", AudioFileTypes.Unknown, true)]
+    [InlineData(".dsf", AudioFileTypes.Unknown, true)]
+    [InlineData(".m4a", AudioFileTypes.Unknown, true)]
+    [InlineData(".aac", AudioFileTypes.Unknown, true)]
+    [InlineData(".wv", AudioFileTypes.Unknown, true)]
+    [InlineData(".mpc", AudioFileTypes.Unknown, true)]
+    [InlineData(".ape", AudioFileTypes.Unknown, true)]
+    [InlineData(".txt", AudioFileTypes.Unknown, true)]
+    [InlineData(".ogg", AudioFileTypes.Ogg, false)]
+    [InlineData(".wma", AudioFileTypes.Wma, false)]
+    public void AFileThatIsNotItsFormatLoadsAsUnknownOrInvalid(string extension, AudioFileTypes type, bool valid)
+    {
+        var file = Built("noise" + extension, Audio(4096));
+        var audio = (IMAudioFile)_factory.Create();
+        Assert.True(audio.LoadFile(file));
+        Assert.Equal((type, valid, string.Empty), (audio.ActiveFileType, audio.IsValid, audio.Title));
+    }
+
+    [Fact]
+    public void AMissingOrTooSmallFileIsNotLoaded()
+    {
+        var audio = (IMAudioFile)_factory.Create();
+        Assert.False(audio.LoadFile(Path.Combine(_folder, "missing.mp3")));
+        Assert.False(audio.LoadFile(Built("short.mp3", File.ReadAllBytes(Data("mpeg-cbr-8k.mp3"))[..2000])));
+        Assert.False(audio.IsValid);
+    }
+
+    private sealed class Platform(HostPlatforms host, bool dsf) : IPlatformProvider
+    {
+        public HostPlatforms GetHostPlatform => host;
+        public bool SupportsDsf => dsf;
+    }
+
+    [Fact]
+    public void SupportedFileExtensionsAcceptWhatTheLibraryLoads()
+    {
+        // The converter reports its own host and DSF support: no WMA, and no DSF in the filter.
+        var converter = new SupportedFileExtensions(new Platform(HostPlatforms.HeliumAudioConverter, true));
+        Assert.True(converter.IsValidAudioFile("a/B.FLAC"));
+        Assert.True(converter.IsValidAudioFile("b.dsf"));
+        Assert.False(converter.IsValidAudioFile("c.wma"));
+        Assert.False(converter.IsValidAudioFile("d.txt"));
+        Assert.False(converter.IsValidAudioFile("noextension"));
+        Assert.DoesNotContain("*.wma", converter.AudioFileFilterOpenDialog);
+        Assert.DoesNotContain("*.dsf", converter.AudioFileFilterOpenDialog);
+
+        var windows = new SupportedFileExtensions(new Platform(HostPlatforms.Windows, true));
+        Assert.True(windows.IsValidAudioFile("c.wma"));
+        Assert.Contains("*.wma", windows.AudioFileFilterOpenDialog);
+        Assert.Contains("*.dsf", windows.AudioFileFilterOpenDialog);
+        Assert.DoesNotContain("*.dsf", new SupportedFileExtensions(new Platform(HostPlatforms.Windows, false)).AudioFileFilterOpenDialog);
+
+        // Every accepted extension but protected .m4p routes to a loader.
+        Assert.All(windows.AllAudioFilesFilterList.Where(e => e != ".m4p"),
+            e => Assert.NotEqual(AudioFileTypes.Unknown, ValviDexHelpers.ActiveFileTypeFromFilename("a" + e)));
     }
 }

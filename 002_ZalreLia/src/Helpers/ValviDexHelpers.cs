@@ -803,7 +803,7 @@ namespace ZalreLia.Helpers
                 ".AAC" => AudioFileTypes.Aac,
                 ".WAV" or ".WAVE" => AudioFileTypes.Wav,
                 ".WVC" or ".WV" => AudioFileTypes.WavPack,
-                ".AIF" or ".AIFF" => AudioFileTypes.AIFF,
+                ".AIF" or ".AIFF" or ".AIFC" => AudioFileTypes.AIFF,
                 ".DSF" => AudioFileTypes.DirectStreamDigital,
                 _ => AudioFileTypes.Unknown,
             };

@@ -49,8 +49,15 @@ namespace ZalreLia.AudioFormats.DSF
 
         public void LoadFromStream(Stream stream, string filename, int offset = 0)
         {
-            _info = InternalReadStream(stream, filename);
-            Exists = true;
+            try
+            {
+                _info = InternalReadStream(stream, filename);
+                Exists = true;
+            }
+            catch (InvalidDataException)
+            {
+                Exists = false;
+            }
         }
 
         /// <summary>

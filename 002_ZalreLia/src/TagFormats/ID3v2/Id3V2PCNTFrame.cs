@@ -1,7 +1,8 @@
 /*
- * Holds a play-count frame as a single unsigned 32-bit value. It is read after the base header and
- * written back the same way, and its size is fixed at four bytes.
+ * Holds a play-count frame as a single unsigned 32-bit big-endian value. It is read after the base
+ * header and written back the same way, and its size is fixed at four bytes.
  */
+using System.Buffers.Binary;
 using System.Text;
 using ZalreLia.Abstractions.Interfaces;
 
@@ -18,17 +19,17 @@ public class Id3V2PCNTFrame : Id3V2BaseTagFrame
     public override void LoadFromStream(Stream stream, bool unsynchroization = false)
     {
         base.LoadFromStream(stream, unsynchroization);
-        // BinaryReader reads little-endian, and with leaveOpen set to true it does not close the
-        // caller's stream when disposed.
+        // ID3v2 stores the counter big-endian and BinaryReader reads little-endian, so the value is
+        // reversed. With leaveOpen set to true the reader does not close the caller's stream.
         using var reader = new BinaryReader(stream, Encoding.ASCII, true);
-        this.Counter = reader.ReadUInt32();
+        this.Counter = BinaryPrimitives.ReverseEndianness(reader.ReadUInt32());
     }
 
     public override void SaveToStream(Stream stream, Id3V2TagModes modes, IIMTagSettings session)
     {
         base.SaveToStream(stream, modes, session);
         using var writer = new BinaryWriter(stream, Encoding.ASCII, true);
-        writer.Write(this.Counter);
+        writer.Write(BinaryPrimitives.ReverseEndianness(this.Counter));
     }
 
     protected override void UpdateTagSize(Id3V2TagModes modes)
