@@ -156,6 +156,7 @@ public sealed class LibraryJobTests : IDisposable
         Assert.True(audio.IsValid);
         Assert.Equal(type, audio.ActiveFileType);
         Assert.Equal((sampleRate, duration), (audio.GetAudioProperties.SampleRate, audio.GetAudioProperties.Duration));
+        Assert.Equal(File.GetLastWriteTime(file).ToFileTime(), audio.GetAudioProperties.Filetime);
         return audio;
     }
 

@@ -28,15 +28,12 @@ public class AACAudioFileNet : IAudioFile
     public byte Channels { get; private set; }
     public bool Exists { get; set; }
     public int BitsPerSample { get; private set; }
-    /// <summary>
-    /// Filetime has only a getter and no initializer, so it always reads 0.
-    /// </summary>
     public long FileSize { get; private set; }
     public int Bitrate { get; private set; }
     public long Duration { get; private set; }
     public int SampleRate { get; private set; }
     public string ProfileName { get; private set; } = string.Empty;
-    public long Filetime { get; }
+    public long Filetime { get; private set; }
     public string Filetype { get; private set; } = string.Empty;
     public string Filename { get; private set; } = string.Empty;
     public bool IsValid { get; private set; }
@@ -80,6 +77,7 @@ public class AACAudioFileNet : IAudioFile
             Channels = (byte)channelCount;
             Exists = true;
             FileSize = stream.Length;
+            Filetime = File.GetLastWriteTime(filename).ToFileTime();
             BitsPerSample = 0;          // n/a for ADTS containers (see class doc)
             // Rounded down to whole kbit/s: 126787 bit/s becomes 126.
             Bitrate = (int)(bitrateBps / 1000);

@@ -14,7 +14,7 @@ namespace ZalreLia.AudioFormats.WavPack
         public long Duration { get; private set; }
         public int SampleRate { get; private set; }
         public string ProfileName { get; private set; }
-        public long Filetime { get; }
+        public long Filetime { get; private set; }
         public string Filetype { get; private set; }
         public string Filename { get; private set; }
         public bool IsValid { get; private set; }
@@ -42,6 +42,7 @@ namespace ZalreLia.AudioFormats.WavPack
                 Channels = (byte)f.Properties.AudioChannels;
                 Exists = true;
                 FileSize = stream.Length;
+                Filetime = File.GetLastWriteTime(filename).ToFileTime();
                 BitsPerSample = f.Properties.BitsPerSample;
                 Bitrate = f.Properties.AudioBitrate;
                 // Fractional seconds are truncated, so a 3.9 second file reports 3.
