@@ -35,9 +35,9 @@ public sealed class LibraryJobTests : IDisposable
 
     private IMAudioFile Load(string file) => (IMAudioFile)_factory.Load(file);
 
-    private string Data(string name)
+    private string Data(string name, string copyName = null)
     {
-        var file = Path.Combine(_folder, name);
+        var file = Path.Combine(_folder, copyName ?? name);
         File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", name), file);
         return file;
     }
@@ -225,25 +225,26 @@ public sealed class LibraryJobTests : IDisposable
         file.WriteTagsToFile(dest, id32, id31, string.Empty, false);
     }
 
-    [Fact]
-    public void TagsCopiedFromMp3ToFlacAndBackArrive()
+    [Theory]
+    [MemberData(nameof(Formats))]
+    public void TagsCopiedFromMp3ToTheFormatAndBackArrive(string name, AudioFileTypes type, int sampleRate, long duration, string title, bool removable)
     {
-        var mp3 = Data("mpeg-cbr-8k.mp3");
+        var mp3 = Data("mpeg-cbr-8k.mp3", "source.mp3");
         Write(Load(mp3), mp3, "Copied Title", [Cover()]);
-        var flac = Data("flac-mono-8k.flac");
-        var back = Data("mpeg-vbr-8k.mp3");
+        var other = FileFor(name);
+        var back = Data("mpeg-vbr-8k.mp3", "back.mp3");
 
-        Transcode(mp3, flac);
-        Transcode(flac, back);
+        Transcode(mp3, other);
+        Transcode(other, back);
 
-        foreach (var file in new[] { flac, back })
+        foreach (var file in new[] { other, back })
         {
             var copy = Load(file);
             Assert.Equal(("Copied Title", "New Artist", "New Album", 5, 9), (copy.Title, copy.Artist, copy.Album, copy.CurrentTrack, copy.TotalTracks));
             Assert.Equal(Png, Assert.Single(copy.Pictures).Data);
         }
 
-        Assert.Equal(8000, Load(flac).GetAudioProperties.SampleRate);
+        LoadIntact(other, type, sampleRate, duration);
     }
 
     [Fact]
