@@ -166,6 +166,7 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
       _vorbisTag = new VorbisTag(iimTagSettings, customFieldMapper);
       _flacAudioFile = new FlacAudioFile(iimTagSettings);
       _oggTag = new OggAudioFileNet(iimTagSettings, customFieldMapper);
+      _apev2Tag.BindInterfaces(iimTagSettings, customFieldMapper);
       _id3V2Tag.TagModes = modes;
    }
 

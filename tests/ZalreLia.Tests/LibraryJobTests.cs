@@ -275,6 +275,25 @@ public sealed class LibraryJobTests : IDisposable
     }
 
     [Fact]
+    public void TheSettingsAndFieldMapperReachTheApeTag()
+    {
+        var factory = new IMAudioFileFactory(new TestSettings { PadTrackNumbersWithZeros = true },
+            new CustomFieldMapper { CustomFieldMap1 = "CATALOGUE NOTE" }, null);
+        var wv = Data("wv-mono-8k.wv");
+        var id32 = Path.Combine(_folder, "cache.id32");
+        var source = (IMAudioFile)factory.Load(wv);
+        source.CopyActiveTagTypeToId3V2();
+        source.SetTrack(new ImTrackNumber { Current = 5, Total = 9 });
+        source.SetCustomTagField1("A note");
+        source.SaveId3V2CacheAsFile(id32, false);
+        source.WriteTagsToFile(wv, id32, string.Empty, string.Empty);
+
+        var frames = ((IMAudioFile)factory.Load(wv)).APEv2Tag.Frames;
+        Assert.Equal("05/09", frames.Single(f => f.Key == "Track").Value);
+        Assert.Equal("A note", frames.Single(f => f.Key == "CATALOGUE NOTE").Value);
+    }
+
+    [Fact]
     public void PlayCounterIsReadBigEndian()
     {
         // ID3v2.3 tag with one PCNT frame counting 5 plays, before the MPEG audio.

@@ -164,6 +164,7 @@ namespace ZalreLia.Helpers
             }
 
             var ts = new APEv2Tag();
+            ts.BindInterfaces(source.ValviDexSettings, source.CustomFieldMapper);
             var loadedTags = false;
             var ts1 = new IMAudioFile(DefaultTagModes, source.ValviDexSettings, source.CustomFieldMapper);
             if (copyOriginalFields)
