@@ -6,7 +6,6 @@
  * FLAC, Ogg, WavPack and AAC files are tiny committed files (1 s, mono, 8 kHz); WAV, AIFF, DSF
  * and Monkey's Audio files are built here from their layouts.
  */
-using System.Text;
 using Helium.Abstractions.Types;
 using ZalreLia.Abstractions.Interfaces;
 using ZalreLia.Abstractions.Structs;
@@ -225,9 +224,11 @@ public sealed class LibraryJobTests : IDisposable
         file.WriteTagsToFile(dest, id32, id31, string.Empty, false);
     }
 
+    public static IEnumerable<object[]> CopyFormats => Formats.Select(row => row[..4]);
+
     [Theory]
-    [MemberData(nameof(Formats))]
-    public void TagsCopiedFromMp3ToTheFormatAndBackArrive(string name, AudioFileTypes type, int sampleRate, long duration, string title, bool removable)
+    [MemberData(nameof(CopyFormats))]
+    public void TagsCopiedFromMp3ToTheFormatAndBackArrive(string name, AudioFileTypes type, int sampleRate, long duration)
     {
         var mp3 = Data("mpeg-cbr-8k.mp3", "source.mp3");
         Write(Load(mp3), mp3, "Copied Title", [Cover()]);
