@@ -166,6 +166,7 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
       _vorbisTag = new VorbisTag(iimTagSettings, customFieldMapper);
       _flacAudioFile = new FlacAudioFile(iimTagSettings);
       _oggTag = new OggAudioFileNet(iimTagSettings, customFieldMapper);
+      _apev2Tag.BindInterfaces(iimTagSettings, customFieldMapper);
       _id3V2Tag.TagModes = modes;
    }
 
@@ -683,8 +684,8 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
    }
 
    /// <summary>
-   /// First removes tags native to the container when asked. WMA, AIFF and DSF return straight
-   /// after their own clear and skip the rebuild. Every other type then goes through InternalClearTags
+   /// First removes tags native to the container when asked. WMA, WAV, AIFF and DSF return
+   /// straight after their own clear and skip the rebuild. Every other type then goes through InternalClearTags
    /// for ID3v2, APEv2, Lyrics3 and ID3v1 removal, where exceptions are only logged.
    /// </summary>
    public void RemoveSpecificTags(string filename, TagDeleteTypes[] tagTypes)
@@ -711,7 +712,7 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
             {
                WaveAudioFile.DeleteWaveTag(filename, Log);
             }
-            break;
+            return;
 
          case AudioFileTypes.Ogg:
             if (tagTypes.Contains(TagDeleteTypes.OggVorbis))
