@@ -1,8 +1,8 @@
 /*
  * Keeps per-format encoder choices as indexes into display lists, turns those indexes into encoder
  * values and display text, and saves and loads them as JSON. The constructor sets the working
- * defaults. LoadSettings copies the AAC, FLAC, M4A, OGG and MP3 values from a saved file onto an
- * existing instance. SaveSettings writes every public readable property except those marked
+ * defaults. LoadSettings copies every saved setting from a saved file onto an existing instance.
+ * SaveSettings writes every public readable property except those marked
  * JsonIgnore. EncoderDisplayText and the Actual and Remapped members all read the same indexes, so
  * each index must stay within its matching list.
  */
@@ -431,8 +431,6 @@ public class EncoderSettings : IEncoderSettings
             // reach the caller.
             var es = JsonSerializer.Deserialize<EncoderSettings>(jsonString);
 
-            // Only these values are copied; every other property of this instance keeps what it
-            // held before the call.
             AACQuality = es.AACQuality;
             FlacCompression = es.FlacCompression;
             FlacUseNormalize = es.FlacUseNormalize;
@@ -445,6 +443,16 @@ public class EncoderSettings : IEncoderSettings
             Mp3VbrQuality = es.Mp3VbrQuality;
             Mp3UseNormalize = es.Mp3UseNormalize;
             Mp3TrackNormalization = es.Mp3TrackNormalization;
+            Mp3StereoMode = es.Mp3StereoMode;
+            Mp4Quality = es.Mp4Quality;
+            WaveForce16Bit = es.WaveForce16Bit;
+            WavPackHighQuality = es.WavPackHighQuality;
+            WavPackFastMode = es.WavPackFastMode;
+            WavPackUseNormalize = es.WavPackUseNormalize;
+            WavPackTrackNormalization = es.WavPackTrackNormalization;
+            WmaUseConstantBitrate = es.WmaUseConstantBitrate;
+            WmaConstantBitrateQuality = es.WmaConstantBitrateQuality;
+            WmaVbrQuality = es.WmaVbrQuality;
         }
     }
 
