@@ -3,7 +3,8 @@
  * decodes PCM WAV files itself (8, 16, 24 or 32 bits, handing out the samples at the file's own
  * resolution) and reports any other file as BASS does an unknown format (BASS_ERROR_FILEFORM).
  * Encoders attached to a decoding channel (Un4seen.Bass.Misc) receive each block of samples that
- * BASS_ChannelGetData returns. As in BASS, the error code belongs to the calling thread.
+ * BASS_ChannelGetData returns, after a DSP_Gain's gain. As in BASS, the error code belongs to the
+ * calling thread.
  */
 using System.Text;
 
@@ -111,6 +112,9 @@ public static class Bass
             return Fail(BASSError.BASS_ERROR_ENDED, -1);
 
         channel.Position += count;
+        if (channel.Gain != 1)
+            channel.ApplyGain(buffer, count);
+
         foreach (var encoder in channel.Encoders.ToArray())
             encoder.Write(buffer, count);
 
@@ -208,7 +212,10 @@ public static class Bass
     }
 }
 
-/// <summary>A decoding channel: the open WAV file, its format and the encoders fed from it.</summary>
+/// <summary>
+/// A decoding channel: the open WAV file, its format, the gain set by a DSP_Gain and the encoders
+/// fed from it.
+/// </summary>
 internal sealed class Channel
 {
     public FileStream File;
@@ -219,5 +226,38 @@ internal sealed class Channel
     public long DataStart;
     public long DataLength;
     public long Position;
+    public double Gain = 1;
     public readonly List<Misc.BaseEncoder> Encoders = new();
+
+    /// <summary>
+    /// The sample at the offset as a fraction of full scale (-1 to 1); 8-bit samples are unsigned,
+    /// wider ones signed little-endian.
+    /// </summary>
+    public static double ReadSample(byte[] buffer, int offset, int bits)
+    {
+        if (bits == 8)
+            return (buffer[offset] - 128) / 128.0;
+
+        var value = 0;
+        for (var b = 0; b < bits / 8; b++)
+            value |= buffer[offset + b] << (b * 8 + 32 - bits);
+        return value / 2147483648.0;
+    }
+
+    public void ApplyGain(byte[] buffer, int count)
+    {
+        for (var i = 0; i < count; i += Bits / 8)
+        {
+            var scaled = Math.Clamp(ReadSample(buffer, i, Bits) * Gain, -1.0, 1.0) * 2147483648.0;
+            var value = (int)Math.Clamp(scaled, int.MinValue, int.MaxValue);
+            if (Bits == 8)
+            {
+                buffer[i] = (byte)((value >> 24) + 128);
+                continue;
+            }
+
+            for (var b = 0; b < Bits / 8; b++)
+                buffer[i + b] = (byte)(value >> (b * 8 + 32 - Bits));
+        }
+    }
 }

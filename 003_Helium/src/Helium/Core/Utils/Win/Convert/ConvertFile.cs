@@ -2,9 +2,11 @@
  * The conversion engine. Each source is decoded through BASS and fed to the encoder of the chosen
  * format, set from the encoder settings. The destination takes the source's name with the format's
  * extension, in the output folder or else the source's own folder; an existing destination is
- * overwritten, skipped or given a free "name (n).ext" as the conflict mode says. After a track is
- * encoded its tags are copied onto the new file, and the source is deleted when asked. A track
- * that fails is reported in its item and the batch goes on.
+ * overwritten, skipped or given a free "name (n).ext" as the conflict mode says. Where the format's
+ * settings ask for normalization, each track's peak is raised to full scale (track), or every track
+ * gets the one gain that does so for the loudest of the batch (album). After a track is encoded its
+ * tags are copied onto the new file, without gain tags when normalized, and the source is deleted
+ * when asked. A track that fails is reported in its item and the batch goes on.
  */
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Types;
@@ -39,6 +41,7 @@ public class ConvertFile : IConvertFile
         {
             var items = new List<ConvertItem>();
             var total = sourceFiles.Count;
+            var gainOf = NormalizationGain(mode, sourceFiles);
 
             for (var i = 0; i < total; i++)
             {
@@ -49,7 +52,7 @@ public class ConvertFile : IConvertFile
                 progressText(Path.GetFileName(item.Source));
                 try
                 {
-                    ConvertTrack(item, mode, outputFolder, conflictMode, deleteSource,
+                    ConvertTrack(item, mode, outputFolder, conflictMode, deleteSource, gainOf,
                         fraction => progress(current + 1, total, (current + fraction) / total));
                 }
                 catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
@@ -66,7 +69,7 @@ public class ConvertFile : IConvertFile
     }
 
     private void ConvertTrack(ConvertItem item, ConversionModes mode, string outputFolder,
-        ConvertConflictMode conflictMode, bool deleteSource, Action<double> progress)
+        ConvertConflictMode conflictMode, bool deleteSource, Func<string, float> gainOf, Action<double> progress)
     {
         var folder = string.IsNullOrEmpty(outputFolder) ? Path.GetDirectoryName(item.Source) : outputFolder;
         Directory.CreateDirectory(folder);
@@ -98,6 +101,9 @@ public class ConvertFile : IConvertFile
 
         try
         {
+            if (gainOf != null)
+                _ = new DSP_Gain(stream, 0) { Gain = gainOf(item.Source) };
+
             var encoder = CreateEncoder(mode, stream);
             encoder.OutputFile = destination;
             if (!encoder.Start(null, IntPtr.Zero, false))
@@ -128,12 +134,46 @@ public class ConvertFile : IConvertFile
             Bass.BASS_StreamFree(stream);
         }
 
-        TagTranscoder.TranscodeTags(item.Source, destination);
+        TagTranscoder.TranscodeTags(item.Source, destination, gainOf != null);
 
         if (deleteSource)
             File.Delete(item.Source);
 
         item.Success = true;
+    }
+
+    /// <summary>
+    /// The gain for each source when the format's settings ask for normalization, else null. FLAC
+    /// has no album choice, so it normalizes each track.
+    /// </summary>
+    private Func<string, float> NormalizationGain(ConversionModes mode, IList<string> sourceFiles)
+    {
+        var settings = _encoderSettings;
+        var (normalize, track) = mode switch
+        {
+            ConversionModes.MP3 => (settings.Mp3UseNormalize, settings.Mp3TrackNormalization),
+            ConversionModes.OGG => (settings.OggUseNormalize, settings.OggTrackNormalization),
+            ConversionModes.WAVPACK => (settings.WavPackUseNormalize, settings.WavPackTrackNormalization),
+            ConversionModes.FLAC => (settings.FlacUseNormalize, true),
+            _ => (false, false)
+        };
+
+        if (!normalize)
+            return null;
+
+        if (track)
+            return FullScaleGain;
+
+        // The loudest track decides; sources that cannot be decoded (-1) take no part.
+        var albumGain = sourceFiles.Select(FullScaleGain).Where(gain => gain > 0).DefaultIfEmpty(1).Min();
+        return _ => albumGain;
+    }
+
+    /// <summary>The factor that raises the source's highest sample to full scale; 1 when silent.</summary>
+    private static float FullScaleGain(string source)
+    {
+        var peak = 0f;
+        return Un4seen.Bass.Utils.GetNormalizationGain(source, 1, -1, -1, ref peak);
     }
 
     /// <summary>The encoder for the format, set from the encoder settings.</summary>
