@@ -26,7 +26,7 @@ public abstract class BaseEncoder
         ChannelHandle = channel;
     }
 
-    public int ChannelHandle { get; set; }
+    public int ChannelHandle { get; }
 
     public string OutputFile { get; set; }
 
