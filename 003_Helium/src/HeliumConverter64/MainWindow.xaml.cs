@@ -1,5 +1,6 @@
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Types;
+using Helium.App.Dialogs;
 using Helium.App.Helpers;
 using Helium.App.UserControls;
 using System.Linq;
@@ -141,6 +142,17 @@ public partial class MainWindow
     private void GridView_OnSelectionChanged(object? sender, SelectionChangeEventArgs e)
     {
         _viewModel.SelectedTracks = GridView.SelectedItems.Cast<HeliumTrack>().ToList();
+    }
+
+    /// <summary>
+    /// Opens the file properties dialog for the tracks selected in the grid; with none selected
+    /// the dialog closes at once.
+    /// </summary>
+    private async void PropertiesButton_OnClick(object sender, RoutedEventArgs e)
+    {
+        var dialog = new FilePropertiesDialog();
+        dialog.Show();
+        await dialog.InitializeToolAsync(GridView.SelectedItems.Cast<HeliumTrack>().ToList());
     }
 
     private void MainWindow_OnLoaded(object sender, RoutedEventArgs e)

@@ -1,10 +1,11 @@
 /*
  * Shows the tag properties of a list of tracks, one file at a time, with Previous and Next buttons
  * to step through them. The caller awaits InitializeToolAsync with the tracks. LoadFileAsync then
- * reads the current file through the audio file factory and passes it to the overview, details and
- * pictures panels. Four nav buttons share one handler that shows exactly one panel. The view
- * model's update callback moves the view off the playlists panel when there are none. Window size
- * and position are restored on load and saved when the window closes.
+ * reads the current file through the audio file factory and passes it to the overview panel, the
+ * view model (whose frames the details panel lists) and the pictures panel. Four nav buttons share
+ * one handler that shows exactly one panel; Cancel closes the window. The view model's update
+ * callback moves the view off the playlists panel when there are none. Window size and position
+ * are restored on load and saved when the window closes.
  */
 using System;
 using System.Collections.Generic;
@@ -47,6 +48,11 @@ namespace Helium.App.Dialogs
             // Starts hidden, and this class never shows it again.
             this.PlaylistsButton.Visibility = Visibility.Collapsed;
             this.ActiveFileTb.Style = (Style)System.Windows.Application.Current.FindResource("Header");
+            // Text is a plain property, so the labels are looked up here rather than bound in XAML.
+            this.OverviewButton.Text = TranslationHelper.GetString("Overview");
+            this.DetailsButton.Text = TranslationHelper.GetString("Details");
+            this.PictursButton.Text = TranslationHelper.GetString("Pictures");
+            this.PlaylistsButton.Text = TranslationHelper.GetString("Playlists");
 
             this.OverviewButton.OnSelected = NavButtonSelected;
             this.DetailsButton.OnSelected = NavButtonSelected;
@@ -144,10 +150,10 @@ namespace Helium.App.Dialogs
             {
                 var trackNr = 0;
                 IMAudioFile imAudioFile = GeneralAppHelpers.AudioFileFactory.GetInstance(false);
-                // The file is loaded once, and the same instance is passed to all three panels.
+                // The file is loaded once, and the same instance fills all three panels.
                 imAudioFile.LoadFile(this._activeFilename, false);
                 this.OverviewControl.SetProps(this._activeFilename, imAudioFile, trackNr);
-                this.DetailsControl.SetProps(imAudioFile);
+                _vm.SetProps(imAudioFile);
                 this.APICControl.SetProps(imAudioFile, _activeFilename);
                 // The pictures button appears only when the pictures panel found embedded pictures
                 // in this file.
@@ -194,6 +200,11 @@ namespace Helium.App.Dialogs
 
             this._iterator++;
             await LoadFileAsync();
+        }
+
+        private void BtnCancel_Click(object sender, RoutedEventArgs e)
+        {
+            this.Close();
         }
 
         private void FilePropertiesDialog_OnLoaded(object sender, RoutedEventArgs e)

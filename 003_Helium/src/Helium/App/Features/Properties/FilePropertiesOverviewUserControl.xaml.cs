@@ -49,33 +49,27 @@ namespace Helium.App.Features.Properties
             LblCreated.Text = File.GetCreationTime(ActiveFilename).ToString(CultureInfo.CurrentCulture.DateTimeFormat);
             LblAccessed.Text = File.GetLastAccessTime(ActiveFilename).ToString(CultureInfo.CurrentCulture.DateTimeFormat);
             LblModified.Text = File.GetLastWriteTime(ActiveFilename).ToString(CultureInfo.CurrentCulture.DateTimeFormat);
+            var attributes = File.GetAttributes(ActiveFilename);
+            CbReadOnly.IsChecked = attributes.HasFlag(FileAttributes.ReadOnly);
+            CbHidden.IsChecked = attributes.HasFlag(FileAttributes.Hidden);
 
             LblSongLength.Text = InternalFormatTime(af.GetAudioProperties.Duration);
             LblBitrate.Text = $"{af.GetAudioProperties.Bitrate} kbps";
             LblFrequency.Text = $"{af.GetAudioProperties.SampleRate} Hz";
 
-            // The channel row is shown only for MPEG files. Other formats hide both the caption
-            // and the value, and the previous text stays in place underneath.
-            if (af.MpegAudioFile.Exists)
+            // MPEG reports its channel mode, numbered as ChannelType; the other formats report a
+            // channel count, where 1 is mono and 2 stereo, and any other count is shown as it is.
+            var channelType = af.MpegAudioFile.Exists ? (IAudioFile.ChannelType)props.Channels
+                : props.Channels == 1 ? IAudioFile.ChannelType.Mono
+                : props.Channels == 2 ? IAudioFile.ChannelType.Stereo : (IAudioFile.ChannelType)(-1);
+            LblChannels.Text = channelType switch
             {
-                var channels = ((IAudioFile.ChannelType)af.GetAudioProperties.Channels) switch
-                {
-                    IAudioFile.ChannelType.Stereo => "Stereo",
-                    IAudioFile.ChannelType.JointStereo => "Joint stereo",
-                    IAudioFile.ChannelType.DualChannel => "Dual channel",
-                    IAudioFile.ChannelType.Mono => "Mono",
-                    _ => "Unknown"
-                };
-
-                ChannelsLabel.Visibility = System.Windows.Visibility.Visible;
-                LblChannels.Visibility = System.Windows.Visibility.Visible;
-                LblChannels.Text = channels;
-            }
-            else
-            {
-                ChannelsLabel.Visibility = System.Windows.Visibility.Hidden;
-                LblChannels.Visibility = System.Windows.Visibility.Hidden;
-            }
+                IAudioFile.ChannelType.Stereo => "Stereo",
+                IAudioFile.ChannelType.JointStereo => "Joint stereo",
+                IAudioFile.ChannelType.DualChannel => "Dual channel",
+                IAudioFile.ChannelType.Mono => "Mono",
+                _ => props.Channels.ToString()
+            };
 
             LblBitsPerSecond.Text = bits;
             LblFileSize.Text = $"{af.GetAudioProperties.FileSize} bytes";
