@@ -8,9 +8,11 @@ using System.Diagnostics;
 using System.Text.Json;
 using Helium.Abstractions.Types;
 using Helium.Core.Utils.Win.Convert;
+using HeliumConverter64.Bootstrapper;
 using HeliumConverter64.Classes;
 using HeliumConverter64.Helpers;
 using HeliumConverter64.Models;
+using HeliumConverter64.ViewModels;
 
 namespace HeliumConverter64.Tests;
 
@@ -43,8 +45,20 @@ public class ConvertTests : IDisposable
         var output = Path.Combine(_folder, "out");
         var progress = new List<(int Current, int Total, double Fraction)>();
 
-        var items = await new ConvertFile(new EncoderSettings()).ConvertAsync([source], mode, output,
-            ConvertConflictMode.Overwrite, false, (c, t, f) => progress.Add((c, t, f)), _ => { });
+        // Through the main window's view model, as the Convert button runs it.
+        HacGlobal.Instance.ClearTracklistOnAddFiles = true;
+        HacGlobal.Instance.ConvertToConvertConflictMode = (int)ConvertConflictMode.Overwrite;
+        HacGlobal.Instance.DeleteSourceFiles = false;
+        var vm = new MainViewModel(ServiceLocator.Instance.EncoderSettings)
+        {
+            UpdateProgressConvertingAction = (c, t, f) => progress.Add((c, t, f)),
+            OutputToSamePath = false,
+            OutputFolder = output
+        };
+        await vm.AddFilesFromDrop([source]);
+        vm.SelectedConversionComboItem = vm.ConversionItems.First(x => x.Mode == mode);
+
+        var items = await vm.ConvertAsync();
 
         var item = Assert.Single(items);
         Assert.True(item.Success, item.Error);
