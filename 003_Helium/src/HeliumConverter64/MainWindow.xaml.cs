@@ -172,4 +172,21 @@ public partial class MainWindow
     {
         GeneralAppHelpers.OpenUrl(e.Uri.ToString());
     }
+
+    /// <summary>
+    /// Opens the encoder options of the chosen format on the encoder settings file; afterwards the
+    /// format's display text shows what was saved.
+    /// </summary>
+    private void EncoderOptionsButton_OnClick(object sender, RoutedEventArgs e)
+    {
+        var dialog = new Helium.App.Dialogs.EncoderOptions();
+        dialog.Populate(_viewModel.SelectedConversionComboItem.Mode, AppPathsHelper.EncoderSettingsFile);
+        dialog.ShowDialog();
+        _viewModel.EncoderSettingsChanged();
+    }
+
+    private void OptionsButton_OnClick(object sender, RoutedEventArgs e)
+    {
+        Features.Options.OptionsWindow.ShowOptions();
+    }
 }

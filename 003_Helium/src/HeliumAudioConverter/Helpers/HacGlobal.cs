@@ -142,7 +142,11 @@ public class HacGlobal : IIMTagSettings, Helium.Abstractions.Interfaces.IApplica
             Directory.CreateDirectory(tempDir);
         }
 
-        _instance.TempPath = AppPathsHelper.IncludeTrailingBackslash(tempDir);
+        // A temp folder the user chose is kept.
+        if (string.IsNullOrEmpty(_instance._tempPath))
+        {
+            _instance.TempPath = AppPathsHelper.IncludeTrailingBackslash(tempDir);
+        }
     }
 
     private static void EnsureLanguagesIndexFile()

@@ -5,7 +5,8 @@
  * settings say so. The
  * convert command hands the listed files to the conversion engine on a background task with the
  * settings' format, output folder, conflict mode and delete-source choice. Progress and texts go
- * out through the delegates the window sets. It touches no WPF type.
+ * out through the delegates the window sets. The saved encoder settings are loaded when it is made.
+ * It touches no WPF type.
  */
 using System.Collections.ObjectModel;
 using Helium.Abstractions.Interfaces;
@@ -27,6 +28,8 @@ public class MainViewModel : ViewModelBase
     public MainViewModel(IEncoderSettings encoderSettings)
     {
         _encoderSettings = encoderSettings;
+        // The saved encoder choices, which the display text and the conversions use.
+        _encoderSettings.LoadSettings(AppPathsHelper.EncoderSettingsFile);
 
         ConversionItems =
         [
@@ -154,6 +157,11 @@ public class MainViewModel : ViewModelBase
     public string EncoderDisplayText => _selectedConversionComboItem == null
         ? string.Empty
         : _encoderSettings.EncoderDisplayText(_selectedConversionComboItem.Mode);
+
+    /// <summary>
+    /// Tells the window that the encoder settings changed, so the display text is read again.
+    /// </summary>
+    public void EncoderSettingsChanged() => OnPropertyChanged(() => EncoderDisplayText);
 
     public Task AddFilesFromDrop(List<string> files) => AddFilesAsync(() => files);
 

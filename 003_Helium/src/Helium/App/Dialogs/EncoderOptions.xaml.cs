@@ -3,6 +3,7 @@
  * Populate must run first: it loads the stored settings for the given file, sets the header text
  * and moves the frame to the page for the mode. The OK button asks the current page to write its
  * values, then saves the settings store back to that same file. After that the window closes.
+ * Cancel closes it without saving.
  */
 using System.Windows;
 using Helium.Abstractions.Interfaces;
@@ -165,6 +166,14 @@ namespace Helium.App.Dialogs
             {
                 SaveSettings(_activeFilename);
             }
+            this.Close();
+        }
+
+        /// <summary>
+        /// Closes without saving.
+        /// </summary>
+        private void CancelButton_OnClick(object sender, RoutedEventArgs e)
+        {
             this.Close();
         }
     }

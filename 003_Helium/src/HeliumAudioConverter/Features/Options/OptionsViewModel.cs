@@ -42,6 +42,14 @@ public class OptionsViewModel : ViewModelBase
 
             AvailableLanguages = System.Text.Json.JsonSerializer.Deserialize<AvailableLanguages>(srlz);
         }
+        else
+        {
+            // Without the index the languages beside the program are listed.
+            AvailableLanguages = new AvailableLanguages();
+            AvailableLanguages.DefaultPopulate();
+        }
+
+        _tempPath = HacGlobal.Instance.TempPath;
 
         ChangeTempFolderCommand = new RelayCommand(o =>
         {
@@ -50,7 +58,6 @@ public class OptionsViewModel : ViewModelBase
             if (retVal.Item1)
             {
                 TempPath = retVal.Item2;
-                HacGlobal.Instance.TempPath = TempPath;
             }
         });
 

@@ -30,6 +30,7 @@ namespace HeliumConverter64.Features.Options
                 // Save runs after ShowDialog returns, which reads the controls of the closed
                 // window. Cancel or the title-bar close leave every setting untouched.
                 window.Save();
+                HacGlobal.SaveSettings();
 
                 bool themeChanged = HacGlobal.Instance.UseLightTheme != oldLighTheme;
                 bool langChanged = HacGlobal.Instance.ActiveLanguageFile != oldLang;
@@ -113,6 +114,8 @@ namespace HeliumConverter64.Features.Options
             HacGlobal.Instance.UseLightTheme = LightThemeCb.IsChecked == true;
 
             HacGlobal.Instance.ClearTracklistOnAddFiles = ClearTrackListCb.IsChecked == true;
+
+            HacGlobal.Instance.TempPath = _viewModel.TempPath;
 
             var langIndex = ComboBoxLanguage.SelectedIndex;
             // SelectedIndex is -1 when nothing is selected, so this guard avoids an out-of-range
