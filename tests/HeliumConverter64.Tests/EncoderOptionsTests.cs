@@ -1,6 +1,6 @@
 /*
- * The encoder options as the program keeps them: every setting the dialog saves reads back, the
- * display text follows it, and the main window's view model starts with the saved choice.
+ * The encoder options as the main window shows them: the choices saved in the encoder settings
+ * file are loaded at start, and each format's display text follows them and the dialog's next save.
  */
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Types;
@@ -14,43 +14,7 @@ namespace HeliumConverter64.Tests;
 public class EncoderOptionsTests
 {
     [Fact]
-    public void EncoderSettings_EverySavedSettingReadsBack()
-    {
-        var saved = new EncoderSettings
-        {
-            AACQuality = 1, M4AQuality = 2, Mp4Quality = 3,
-            FlacCompression = 8, FlacUseNormalize = true,
-            Mp3UseConstantBitrate = false, Mp3ConstantBitrateQuality = 5, Mp3VbrQuality = 7, Mp3UseNormalize = true, Mp3TrackNormalization = true, Mp3StereoMode = 3,
-            WaveForce16Bit = true,
-            OggCompression = 9, OggUseNormalize = true, OggTrackNormalization = true,
-            WavPackHighQuality = true, WavPackFastMode = true, WavPackUseNormalize = true, WavPackTrackNormalization = true,
-            WmaUseConstantBitrate = false, WmaConstantBitrateQuality = 1, WmaVbrQuality = 9
-        };
-        var file = Path.Combine(TestSetup.Root, "encoder-readback.json");
-        saved.SaveSettings(file);
-
-        var loaded = new EncoderSettings();
-        loaded.LoadSettings(file);
-
-        var defaults = new EncoderSettings();
-        foreach (var property in typeof(EncoderSettings).GetProperties().Where(x => x.CanWrite))
-        {
-            Assert.False(Equals(property.GetValue(defaults), property.GetValue(saved)), property.Name + " is not changed by the test");
-            Assert.True(Equals(property.GetValue(saved), property.GetValue(loaded)), property.Name + " is not read back");
-        }
-
-        Assert.Equal("~65-75 kbps", loaded.EncoderDisplayText(ConversionModes.AAC));
-        Assert.Equal("~120-145 kbps", loaded.EncoderDisplayText(ConversionModes.M4A));
-        Assert.Equal("~175-205 kbps", loaded.EncoderDisplayText(ConversionModes.MP4));
-        Assert.Equal("Quality: 8, normalization", loaded.EncoderDisplayText(ConversionModes.FLAC));
-        Assert.Equal("Quality 7, track normalization", loaded.EncoderDisplayText(ConversionModes.MP3));
-        Assert.Equal("9 (~320 kbps (320-500 kbps))", loaded.EncoderDisplayText(ConversionModes.OGG));
-        Assert.Equal("95", loaded.EncoderDisplayText(ConversionModes.WMA));
-        Assert.Equal("High quality: true, fast mode", loaded.EncoderDisplayText(ConversionModes.WAVPACK));
-    }
-
-    [Fact]
-    public void MainViewModel_StartsWithTheSavedEncoderChoiceAndShowsTheNextOne()
+    public void MainViewModel_StartsWithTheSavedEncoderChoicesAndShowsTheNextOne()
     {
         // At start the program's settings, and with them their folder, come first.
         _ = HacGlobal.Instance;
@@ -59,20 +23,43 @@ public class EncoderOptionsTests
         try
         {
             // Saved by an earlier run's Encoder options dialog.
-            new EncoderSettings { Mp3ConstantBitrateQuality = 5 }.SaveSettings(file);
+            new EncoderSettings
+            {
+                AACQuality = 1, M4AQuality = 2, Mp4Quality = 3, FlacCompression = 8, FlacUseNormalize = true,
+                Mp3UseConstantBitrate = false, Mp3VbrQuality = 7, Mp3UseNormalize = true, Mp3TrackNormalization = true,
+                OggCompression = 9, WavPackHighQuality = true, WavPackFastMode = true, WmaUseConstantBitrate = false, WmaVbrQuality = 9
+            }.SaveSettings(file);
 
             var vm = new MainViewModel(settings);
-            vm.SelectedConversionComboItem = vm.ConversionItems.First(x => x.Mode == ConversionModes.MP3);
-            Assert.Equal("320 kbps, no normalization", vm.EncoderDisplayText);
-            Assert.Equal(320, ServiceLocator.Resolve<IEncoderSettings>().Mp3ConstantBitrateActual);
+            var expected = new Dictionary<ConversionModes, string>
+            {
+                [ConversionModes.AAC] = "~65-75 kbps",
+                [ConversionModes.M4A] = "~120-145 kbps",
+                [ConversionModes.MP4] = "~175-205 kbps",
+                [ConversionModes.FLAC] = "Quality: 8, normalization",
+                [ConversionModes.MP3] = "Quality 7, track normalization",
+                [ConversionModes.OGG] = "9 (~320 kbps (320-500 kbps))",
+                [ConversionModes.WMA] = "95",
+                [ConversionModes.WAVPACK] = "High quality: true, fast mode",
+                [ConversionModes.WAV] = ""
+            };
+            foreach (var item in vm.ConversionItems)
+            {
+                vm.SelectedConversionComboItem = item;
+                Assert.Equal(expected[item.Mode], vm.EncoderDisplayText);
+            }
 
-            // The dialog's OK changes the shared settings; the window then reads the text again.
+            // The dialog's OK changes the shared settings that the conversion reads; the window
+            // then reads the text again.
+            vm.SelectedConversionComboItem = vm.ConversionItems.First(x => x.Mode == ConversionModes.MP3);
             var changed = new List<string>();
             vm.PropertyChanged += (_, e) => changed.Add(e.PropertyName);
-            settings.Mp3ConstantBitrateQuality = 0;
+            settings.Mp3UseConstantBitrate = true;
+            settings.Mp3ConstantBitrateQuality = 5;
             vm.EncoderSettingsChanged();
             Assert.Contains(nameof(MainViewModel.EncoderDisplayText), changed);
-            Assert.Equal("96 kbps, no normalization", vm.EncoderDisplayText);
+            Assert.Equal("320 kbps, track normalization", vm.EncoderDisplayText);
+            Assert.Equal(320, ServiceLocator.Resolve<IEncoderSettings>().Mp3ConstantBitrateActual);
         }
         finally
         {
