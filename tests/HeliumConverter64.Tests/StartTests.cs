@@ -74,7 +74,8 @@ public class StartTests
             "ConvertingFile", "Converted", "Tracks", "AddFiles", "AddFolder", "Remove", "Convert", "SameFolder", "ReversedTitleOptions", "options", "Updates", "UnableToPerformUpdateCheck",
             "NoUpdatesAreAvailable", "ThemeChangedRestart", "AudioProperties", "FileType", "Profile", "Version", "Bitrate",
             "BitsPerSample", "SongLength", "FileSize", "FileTime", "VBR", "SampleRate", "Yes", "No", "Filename", "Artist",
-            "Title", "Album", "Duration", "Size", "Format"
+            "Title", "Album", "Duration", "Size", "Format", "EncoderOptions", "ProgramOptions", "Ok", "Cancel", "Properties",
+            "Previous", "Next", "Overview", "Details", "Pictures", "Playlists", "ViewOriginal"
         ];
         foreach (var key in keys)
         {
