@@ -57,19 +57,28 @@ namespace Helium.App.Features.Properties
             LblBitrate.Text = $"{af.GetAudioProperties.Bitrate} kbps";
             LblFrequency.Text = $"{af.GetAudioProperties.SampleRate} Hz";
 
-            // MPEG reports its channel mode, numbered as ChannelType; the other formats report a
-            // channel count, where 1 is mono and 2 stereo, and any other count is shown as it is.
-            var channelType = af.MpegAudioFile.Exists ? (IAudioFile.ChannelType)props.Channels
-                : props.Channels == 1 ? IAudioFile.ChannelType.Mono
-                : props.Channels == 2 ? IAudioFile.ChannelType.Stereo : (IAudioFile.ChannelType)(-1);
-            LblChannels.Text = channelType switch
+            // The channel row is shown only for MPEG files. Other formats hide both the caption
+            // and the value, and the previous text stays in place underneath.
+            if (af.MpegAudioFile.Exists)
             {
-                IAudioFile.ChannelType.Stereo => "Stereo",
-                IAudioFile.ChannelType.JointStereo => "Joint stereo",
-                IAudioFile.ChannelType.DualChannel => "Dual channel",
-                IAudioFile.ChannelType.Mono => "Mono",
-                _ => props.Channels.ToString()
-            };
+                var channels = ((IAudioFile.ChannelType)af.GetAudioProperties.Channels) switch
+                {
+                    IAudioFile.ChannelType.Stereo => "Stereo",
+                    IAudioFile.ChannelType.JointStereo => "Joint stereo",
+                    IAudioFile.ChannelType.DualChannel => "Dual channel",
+                    IAudioFile.ChannelType.Mono => "Mono",
+                    _ => "Unknown"
+                };
+
+                ChannelsLabel.Visibility = System.Windows.Visibility.Visible;
+                LblChannels.Visibility = System.Windows.Visibility.Visible;
+                LblChannels.Text = channels;
+            }
+            else
+            {
+                ChannelsLabel.Visibility = System.Windows.Visibility.Hidden;
+                LblChannels.Visibility = System.Windows.Visibility.Hidden;
+            }
 
             LblBitsPerSecond.Text = bits;
             LblFileSize.Text = $"{af.GetAudioProperties.FileSize} bytes";
