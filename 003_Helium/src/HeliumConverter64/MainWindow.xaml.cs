@@ -77,6 +77,9 @@ public partial class MainWindow
             Dispatcher.Invoke(() =>
             {
                 TotalMessageLabel.Text = text;
+                // The track count and the converting flag change off the UI thread, which WPF does
+                // not notice: the commands' CanExecute is asked again here.
+                System.Windows.Input.CommandManager.InvalidateRequerySuggested();
             });
         };
 
