@@ -104,6 +104,7 @@ public class M4ATests
         Assert.Equal("mb-album", back.MusicBrainzAlbumId);
         Assert.Equal(ReleaseTypes.Compilation, back.ReleaseType);
         Assert.Equal(196, back.Rating);
+        Assert.Equal("user", Assert.Single(back.Ratings).EMail);
         Assert.Equal(2001, back.RecordingDate.Year);
         Assert.Equal(3, back.RecordingDate.Month);
         Assert.Equal(96, Assert.Single(back.Pictures).Data.Length);

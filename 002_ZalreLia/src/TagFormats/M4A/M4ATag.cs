@@ -460,9 +460,9 @@ public class M4ATag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagDict
     }
 
     /// <summary>
-    /// h2ra holds "email=rating" pairs separated by ";"; rati holds one 0..255 rating, added as
-    /// a frame with an empty e-mail. A pair without "=" is a bare rating; text that does not
-    /// parse becomes 0.
+    /// h2ra holds "email=rating" pairs separated by ";"; rati holds one 0..255 rating, read as
+    /// a frame with an empty e-mail only when h2ra holds none, since SetRating writes both. A pair
+    /// without "=" is a bare rating; text that does not parse becomes 0.
     /// </summary>
     private List<Id3V2POPMFrame> GetRatings()
     {
@@ -482,7 +482,7 @@ public class M4ATag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagDict
             }
         }
 
-        if (int.TryParse(GetText(M4ATagConstants.ITUNES_RATING), out var single))
+        if (result.Count == 0 && int.TryParse(GetText(M4ATagConstants.ITUNES_RATING), out var single))
         {
             result.Add(new Id3V2POPMFrame("POPM")
             {
