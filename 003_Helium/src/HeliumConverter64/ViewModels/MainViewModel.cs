@@ -283,7 +283,7 @@ public class MainViewModel : ViewModelBase
                     (current, total, fraction) => UpdateProgressConvertingAction?.Invoke(current, total, fraction),
                     text => UpdateProgressTextAction?.Invoke(text));
 
-                foreach (var failed in results.Where(x => !x.Success))
+                foreach (var failed in results.Where(x => !x.Success && !x.Skipped))
                 {
                     ServiceLocator.Log.Error($"Unable to convert {failed.Source}: {failed.Error}");
                 }
