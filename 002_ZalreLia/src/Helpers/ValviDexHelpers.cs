@@ -149,6 +149,33 @@ namespace ZalreLia.Helpers
             }
         }
 
+        /// <summary>
+        /// Reads "email=rating" pairs separated by ';' into rating frames. An entry without '=' is
+        /// a bare rating with an empty email, and a number that fails to parse becomes 0. Empty
+        /// text gives no frame.
+        /// </summary>
+        public static List<Id3V2POPMFrame> ParseRatingPairs(string text)
+        {
+            var result = new List<Id3V2POPMFrame>();
+            if (string.IsNullOrEmpty(text))
+            {
+                return result;
+            }
+
+            foreach (var entry in text.Split(';'))
+            {
+                var position = entry.IndexOf('=');
+                int.TryParse(position == -1 ? entry : entry[(position + 1)..], out var rating);
+                result.Add(new Id3V2POPMFrame("POPM")
+                {
+                    EMail = position == -1 ? string.Empty : entry[..position],
+                    Rating = (byte)rating
+                });
+            }
+
+            return result;
+        }
+
         public static bool IsNumericChar(char c)
         {
             // Only the ASCII digits 0 to 9 count. Unlike char.IsDigit, other Unicode digit

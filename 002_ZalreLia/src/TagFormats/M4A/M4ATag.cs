@@ -466,21 +466,7 @@ public class M4ATag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagDict
     /// </summary>
     private List<Id3V2POPMFrame> GetRatings()
     {
-        var result = new List<Id3V2POPMFrame>();
-        var pairs = GetText(M4ATagConstants.ITUNES_HMM_RATING);
-        if (!string.IsNullOrEmpty(pairs))
-        {
-            foreach (var pair in pairs.Split(';'))
-            {
-                var position = pair.IndexOf('=');
-                int.TryParse(position == -1 ? pair : pair[(position + 1)..], out var rating);
-                result.Add(new Id3V2POPMFrame("POPM")
-                {
-                    EMail = position == -1 ? string.Empty : pair[..position],
-                    Rating = (byte)rating
-                });
-            }
-        }
+        var result = ValviDexHelpers.ParseRatingPairs(GetText(M4ATagConstants.ITUNES_HMM_RATING));
 
         if (result.Count == 0 && int.TryParse(GetText(M4ATagConstants.ITUNES_RATING), out var single))
         {

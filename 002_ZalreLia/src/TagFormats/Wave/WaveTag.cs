@@ -447,23 +447,7 @@ public class WaveTag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagDic
     private void ConvertRatings()
     {
         _ratingsList.Clear();
-        var text = GetString(WaveConstants.WAV_RATING);
-        if (string.IsNullOrEmpty(text))
-        {
-            return;
-        }
-
-        foreach (var entry in text.Split(';'))
-        {
-            var position = entry.IndexOf('=');
-            var email = position != -1 ? entry[..position] : string.Empty;
-            int.TryParse(position != -1 ? entry[(position + 1)..] : entry, out var rating);
-            _ratingsList.Add(new Id3V2POPMFrame("POPM")
-            {
-                EMail = email,
-                Rating = (byte)rating
-            });
-        }
+        _ratingsList.AddRange(ValviDexHelpers.ParseRatingPairs(GetString(WaveConstants.WAV_RATING)));
     }
 
     #endregion Field access
