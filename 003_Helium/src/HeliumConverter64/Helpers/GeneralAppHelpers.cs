@@ -11,7 +11,6 @@ using HeliumConverter64.Models;
 using Telerik.Windows.Controls;
 using ZalreLia;
 using ZalreLia.Helpers;
-using ZalreLia.TagFormats.ID3v2;
 
 namespace HeliumConverter64.Helpers;
 
@@ -30,13 +29,7 @@ public static class GeneralAppHelpers
         /// </summary>
         public IMAudioFile GetInstance(bool fastDecoding = false)
         {
-            var modes = new Id3V2TagModes
-            {
-                CompatibleMode = true,
-                SaveId3V24 = true,
-                SaveInUnicode = true
-            };
-            return new IMAudioFile(modes, HacGlobal.Instance, new CustomFieldMapper(), fastDecoding, new TagLogServiceProxy());
+            return new IMAudioFile(ImGeneralHelper.DefaultTagModes, HacGlobal.Instance, new CustomFieldMapper(), fastDecoding, new TagLogServiceProxy());
         }
     }
 

@@ -2,11 +2,10 @@
  * The main window's view model: the track list, the output formats and the conversion. Tracks are
  * added from dialogs or drops on a background task: each supported file is read through the tag
  * library, folders are searched with their subfolders, and the list is cleared first when the
- * settings say so. The
- * convert command hands the listed files to the conversion engine on a background task with the
- * settings' format, output folder, conflict mode and delete-source choice. Progress and texts go
- * out through the delegates the window sets. The saved encoder settings are loaded when it is made.
- * It touches no WPF type.
+ * settings say so. The convert command hands the listed files to the conversion engine on a
+ * background task with the settings' format, output folder, conflict mode and delete-source
+ * choice. Progress and texts go out through the delegates the window sets. The saved encoder
+ * settings are loaded when it is made. It touches no WPF type.
  */
 using System.Collections.ObjectModel;
 using Helium.Abstractions.Interfaces;
