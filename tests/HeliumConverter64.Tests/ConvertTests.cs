@@ -22,14 +22,17 @@ public class ConvertTests : IDisposable
     private const string Artist = "Converted artist";
 
     private readonly string _folder = Path.Combine(Path.GetTempPath(), "ConvertTests-" + Guid.NewGuid().ToString("N"));
+    private readonly string _tempPath = HacGlobal.Instance.TempPath;
 
     public ConvertTests()
     {
-        Directory.CreateDirectory(_folder);
+        // The tag caches go to a temp folder of this test's own, with the separator the options add.
+        HacGlobal.Instance.TempPath = Directory.CreateDirectory(Path.Combine(_folder, "temp")).FullName + Path.DirectorySeparatorChar;
     }
 
     public void Dispose()
     {
+        HacGlobal.Instance.TempPath = _tempPath;
         Directory.Delete(_folder, true);
     }
 
@@ -65,6 +68,7 @@ public class ConvertTests : IDisposable
         Assert.Equal(Path.Combine(output, "song" + extension), item.Destination);
         Assert.Equal((1, 1, 1.0), progress[^1]);
         Assert.True(File.Exists(source));
+        Assert.Empty(Directory.GetFiles(HacGlobal.Instance.TempPath));
 
         var file = Load(item.Destination);
         Assert.Equal(2, file.GetAudioProperties.Duration);

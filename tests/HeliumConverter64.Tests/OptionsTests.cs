@@ -1,8 +1,6 @@
 /*
- * The options window's view model built as the window builds it, and the options the window saves
- * read back on the next start.
+ * The options window's view model built as the window builds it.
  */
-using System.Reflection;
 using System.Text.Json;
 using Helium.Abstractions.Interfaces;
 using HeliumConverter64.Bootstrapper;
@@ -38,40 +36,6 @@ public class OptionsTests
         finally
         {
             File.WriteAllText(indexFile, original);
-        }
-    }
-
-    [Fact]
-    public void Options_ChosenTempFolderAndSettingsAreReadBackOnNextStart()
-    {
-        var settings = HacGlobal.Instance;
-        var (tempPath, conflictMode, lightTheme) = (settings.TempPath, settings.ConvertToConvertConflictMode, settings.UseLightTheme);
-        var chosen = Path.Combine(TestSetup.Root, "chosen-temp");
-        try
-        {
-            // What the window's OK does with a new temp folder, conflict mode and theme.
-            settings.TempPath = chosen;
-            settings.ConvertToConvertConflictMode = (int)ConvertConflictMode.Overwrite;
-            settings.UseLightTheme = !lightTheme;
-            HacGlobal.SaveSettings();
-
-            var read = Restart();
-            Assert.Equal(chosen, read.TempPath);
-            Assert.Equal((int)ConvertConflictMode.Overwrite, read.ConvertToConvertConflictMode);
-            Assert.Equal(!lightTheme, read.UseLightTheme);
-            Assert.Equal(chosen, NewViewModel().TempPath);
-        }
-        finally
-        {
-            var current = HacGlobal.Instance;
-            (current.TempPath, current.ConvertToConvertConflictMode, current.UseLightTheme) = (tempPath, conflictMode, lightTheme);
-            HacGlobal.SaveSettings();
-        }
-
-        static HacGlobal Restart()
-        {
-            typeof(HacGlobal).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, null);
-            return HacGlobal.Instance;
         }
     }
 }

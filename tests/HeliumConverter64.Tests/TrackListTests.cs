@@ -29,7 +29,7 @@ public class TrackListTests
     [Fact]
     public async Task DroppedFilesAndFolders_AreListedWithTheirTagsAndProperties()
     {
-        HacGlobal.Instance.ClearTracklistOnAddFiles = false;
+        HacGlobal.Instance.ClearTracklistOnAddFiles = true;
         var files = NewFolder();
         var mp3 = CopyData("one.mp3", files);
         var flac = CopyData("two.flac", files);
@@ -42,30 +42,33 @@ public class TrackListTests
         File.WriteAllText(Path.Combine(folder, "notes.txt"), "not audio");
 
         var vm = NewViewModel();
+        await vm.AddFilesFromDrop([CopyData("one.mp3", NewFolder())]);
         var progress = new List<(int, int)>();
         vm.UpdateProgressAction += (current, total) => progress.Add((current, total));
+        // One drop, as the grid reports it: its folders, then its files, without waiting between.
+        var folders = vm.AddFoldersFromDrop([folder]);
         await vm.AddFilesFromDrop([mp3, flac]);
-        await vm.AddFoldersFromDrop([folder]);
+        await folders;
 
-        Assert.Equal([mp3, flac, ogg], vm.Tracks.Select(x => x.Filename));
-        Assert.Equal((2, 2), progress[2]);
-        Assert.Equal((1, 1), progress[^1]);
+        Assert.Equal([ogg, mp3, flac], vm.Tracks.Select(x => x.Filename));
+        Assert.Equal((1, 1), progress[1]);
+        Assert.Equal((2, 2), progress[^1]);
 
-        var first = vm.Tracks[0];
+        var first = vm.Tracks[1];
         Assert.Equal(("First Artist", "First Title", "First Album"), (first.Artist, first.Title, first.Album));
         Assert.Equal("0:02", first.Duration);
         Assert.Equal(8, first.Bitrate);
         Assert.Equal(new FileInfo(mp3).Length, first.Size);
         Assert.Equal("MPEG", first.Format);
 
-        var second = vm.Tracks[1];
+        var second = vm.Tracks[2];
         Assert.Equal(("Second Artist", "Second Title", "Second Album"), (second.Artist, second.Title, second.Album));
         Assert.Equal("0:01", second.Duration);
         Assert.True(second.Bitrate > 0);
         Assert.Equal(new FileInfo(flac).Length, second.Size);
         Assert.Equal("FLAC", second.Format);
 
-        var third = vm.Tracks[2];
+        var third = vm.Tracks[0];
         Assert.Equal(("Third Artist", "Third Title", "Third Album"), (third.Artist, third.Title, third.Album));
         Assert.Equal(("0:01", "Vorbis Version 0 Audio"), (third.Duration, third.Format));
     }

@@ -142,11 +142,7 @@ public class HacGlobal : IIMTagSettings, Helium.Abstractions.Interfaces.IApplica
             Directory.CreateDirectory(tempDir);
         }
 
-        // A temp folder the user chose is kept.
-        if (string.IsNullOrEmpty(_instance._tempPath))
-        {
-            _instance.TempPath = AppPathsHelper.IncludeTrailingBackslash(tempDir);
-        }
+        _instance.TempPath = AppPathsHelper.IncludeTrailingBackslash(tempDir);
     }
 
     private static void EnsureLanguagesIndexFile()

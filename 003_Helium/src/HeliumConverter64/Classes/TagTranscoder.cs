@@ -33,7 +33,7 @@ public static class TagTranscoder
         // the three names to this one call.
         var id32TempPath = $"{tempPath}{guid}.id32";
         var id31TempPath = $"{tempPath}{guid}.id31";
-        var apeTempPath = $"{tempPath}{guid}.ape";
+        var apeTempPath = $"{tempPath}{guid}.ape2";
 
         // Both deletions happen before the caches are saved, so they decide which gain tags reach
         // the destination.

@@ -23,6 +23,8 @@ public class MainViewModel : ViewModelBase
     private readonly IEncoderSettings _encoderSettings;
     private ConversionComboItem _selectedConversionComboItem;
     private bool _isConverting;
+    private Task _adding = Task.CompletedTask;
+    private bool _clearOnNextAdd;
 
     public MainViewModel(IEncoderSettings encoderSettings)
     {
@@ -175,6 +177,8 @@ public class MainViewModel : ViewModelBase
     /// <summary>
     /// On a background task, reads each supported file into a track; files the tag library cannot
     /// load are logged and left out. The list is changed on the thread that called, the window's.
+    /// Adds run one after the other in the order asked; one asked while another is still running
+    /// (the folders, then the files of one drop) joins it, so the list is cleared once for both.
     /// </summary>
     private Task AddFilesAsync(Func<IEnumerable<string>> listFiles)
     {
@@ -191,7 +195,12 @@ public class MainViewModel : ViewModelBase
             }
         }
 
-        return Task.Run(() =>
+        if (_adding.IsCompleted)
+        {
+            _clearOnNextAdd = HacGlobal.Instance.ClearTracklistOnAddFiles;
+        }
+
+        return _adding = _adding.ContinueWith(_ =>
         {
             var supported = listFiles().Where(x => ServiceLocator.SupportedFileExtensions.IsValidAudioFile(x)).ToList();
             if (supported.Count == 0)
@@ -199,8 +208,9 @@ public class MainViewModel : ViewModelBase
                 return;
             }
 
-            if (HacGlobal.Instance.ClearTracklistOnAddFiles)
+            if (_clearOnNextAdd)
             {
+                _clearOnNextAdd = false;
                 OnCaller(Tracks.Clear);
             }
 
@@ -217,7 +227,7 @@ public class MainViewModel : ViewModelBase
 
             UpdateProgressAction?.Invoke(supported.Count, supported.Count);
             UpdateProgressTextAction?.Invoke($"{Tracks.Count} {TranslationHelper.GetString("Tracks")}");
-        });
+        }, TaskScheduler.Default);
     }
 
     private static HeliumTrack ReadTrack(string filename)
@@ -286,6 +296,8 @@ public class MainViewModel : ViewModelBase
                 {
                     ServiceLocator.Log.Error($"Unable to convert {failed.Source}: {failed.Error}");
                 }
+                // Reset before the last text, on which the window asks the commands again.
+                _isConverting = false;
                 UpdateProgressTextAction?.Invoke($"{TranslationHelper.GetString("Converted")} {results.Count(x => x.Success)}/{files.Count}");
                 return results;
             }

@@ -57,7 +57,8 @@ public class OptionsViewModel : ViewModelBase
 
             if (retVal.Item1)
             {
-                TempPath = retVal.Item2;
+                TempPath = AppPathsHelper.IncludeTrailingBackslash(retVal.Item2);
+                HacGlobal.Instance.TempPath = TempPath;
             }
         });
 

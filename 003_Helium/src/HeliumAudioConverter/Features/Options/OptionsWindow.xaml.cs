@@ -115,8 +115,6 @@ namespace HeliumConverter64.Features.Options
 
             HacGlobal.Instance.ClearTracklistOnAddFiles = ClearTrackListCb.IsChecked == true;
 
-            HacGlobal.Instance.TempPath = _viewModel.TempPath;
-
             var langIndex = ComboBoxLanguage.SelectedIndex;
             // SelectedIndex is -1 when nothing is selected, so this guard avoids an out-of-range
             // index.
