@@ -1,11 +1,15 @@
 /*
  * A stand-in for the BASS engine's wrapper class. There is no sound output and no plug-in: it
  * decodes PCM WAV files itself (8, 16, 24 or 32 bits, handing out the samples at the file's own
- * resolution) and reports any other file as BASS does an unknown format (BASS_ERROR_FILEFORM).
+ * resolution) and has Debian's "ffmpeg" decode any other file to a temporary 16-bit PCM WAV file,
+ * removed when the stream is freed. A file that ffmpeg cannot decode, or any other file where
+ * ffmpeg is missing, is reported as BASS does an unknown format (BASS_ERROR_FILEFORM).
  * Encoders attached to a decoding channel (Un4seen.Bass.Misc) receive each block of samples that
  * BASS_ChannelGetData returns, after a DSP_Gain's gain. As in BASS, the error code belongs to the
  * calling thread.
  */
+using System.ComponentModel;
+using System.Diagnostics;
 using System.Text;
 
 namespace Un4seen.Bass;
@@ -42,9 +46,9 @@ public static class Bass
     }
 
     /// <summary>
-    /// Opens a PCM WAV file for decoding and returns its handle, or 0 when the file cannot be
-    /// opened (BASS_ERROR_FILEOPEN) or is not PCM WAV (BASS_ERROR_FILEFORM). The stand-in always
-    /// decodes the whole file, whatever the offset, length and flags.
+    /// Opens a file for decoding, through ffmpeg unless it is PCM WAV, and returns its handle, or 0
+    /// when the file cannot be opened (BASS_ERROR_FILEOPEN) or decoded (BASS_ERROR_FILEFORM). The
+    /// stand-in always decodes the whole file, whatever the offset, length and flags.
     /// </summary>
     public static int BASS_StreamCreateFile(string file, long offset, long length, BASSFlag flags)
     {
@@ -62,6 +66,13 @@ public static class Bass
         if (channel == null)
         {
             stream.Dispose();
+            stream = DecodeWithFfmpeg(file);
+            channel = stream == null ? null : ReadWaveHeader(stream);
+        }
+
+        if (channel == null)
+        {
+            stream?.Dispose();
             return Fail(BASSError.BASS_ERROR_FILEFORM, 0);
         }
 
@@ -155,6 +166,35 @@ public static class Bass
     }
 
     /// <summary>
+    /// Has ffmpeg decode the file to a temporary PCM WAV file and opens that, to be deleted when it
+    /// is closed; null when ffmpeg is missing or cannot decode the file.
+    /// </summary>
+    private static FileStream DecodeWithFfmpeg(string file)
+    {
+        var wave = Path.GetTempFileName();
+        var startInfo = new ProcessStartInfo("ffmpeg", ["-nostdin", "-v", "quiet", "-y", "-i", file, "-f", "wav", wave])
+        {
+            UseShellExecute = false,
+            CreateNoWindow = true
+        };
+
+        try
+        {
+            using var process = Process.Start(startInfo);
+            process.WaitForExit();
+            if (process.ExitCode == 0)
+                return new FileStream(wave, FileMode.Open, FileAccess.Read, FileShare.Read, 4096, FileOptions.DeleteOnClose);
+        }
+        catch (Win32Exception)
+        {
+            // No ffmpeg.
+        }
+
+        File.Delete(wave);
+        return null;
+    }
+
+    /// <summary>
     /// Walks the RIFF chunks up to "data". Returns null unless the file is WAVE with PCM samples
     /// (plain or WAVE_FORMAT_EXTENSIBLE) of 8, 16, 24 or 32 bits.
     /// </summary>
@@ -213,8 +253,8 @@ public static class Bass
 }
 
 /// <summary>
-/// A decoding channel: the open WAV file, its format, the gain set by a DSP_Gain and the encoders
-/// fed from it.
+/// A decoding channel: the open WAV file (or the temporary one that ffmpeg decoded), its format,
+/// the gain set by a DSP_Gain and the encoders fed from it.
 /// </summary>
 internal sealed class Channel
 {

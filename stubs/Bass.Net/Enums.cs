@@ -45,8 +45,6 @@ public enum BASSError
     BASS_ERROR_FILEFORM = 41,
     /// <summary>The channel has reached its end.</summary>
     BASS_ERROR_ENDED = 45,
-    /// <summary>The Windows Media modules are not installed.</summary>
-    BASS_ERROR_WMA = 1001,
     BASS_ERROR_UNKNOWN = -1
 }
 

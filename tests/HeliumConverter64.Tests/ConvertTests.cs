@@ -1,8 +1,8 @@
 /*
  * Tests of the conversion engine (ConvertFile) and of the encoder settings it reads. The WAV
  * sources are made here and tagged through the tag library; they are converted through the Bass.Net
- * stand-in and Debian's encoders (lame, flac, oggenc, wavpack), and each result is read back with
- * the tag library.
+ * stand-in and Debian's encoders (lame, flac, oggenc, wavpack, ffmpeg), and each result is read back
+ * with the tag library.
  */
 using System.Diagnostics;
 using System.Text.Json;
@@ -39,6 +39,10 @@ public class ConvertTests : IDisposable
     [InlineData(ConversionModes.OGG, ".ogg")]
     [InlineData(ConversionModes.WAVPACK, ".wv")]
     [InlineData(ConversionModes.WAV, ".wav")]
+    [InlineData(ConversionModes.AAC, ".aac")]
+    [InlineData(ConversionModes.M4A, ".m4a")]
+    [InlineData(ConversionModes.MP4, ".mp4")]
+    [InlineData(ConversionModes.WMA, ".wma")]
     public async Task ConvertsATaggedWave(ConversionModes mode, string extension)
     {
         var source = MakeWave("song.wav", tagged: true);
@@ -71,6 +75,23 @@ public class ConvertTests : IDisposable
         Assert.Equal(44100, file.GetAudioProperties.SampleRate);
         Assert.Equal(Title, file.Title);
         Assert.Equal(Artist, file.Artist);
+    }
+
+    /// <summary>A FLAC source is decoded through ffmpeg.</summary>
+    [Fact]
+    public async Task ConvertsAFlacSource()
+    {
+        var source = Path.Combine(_folder, "two.flac");
+        File.Copy(TestSetup.Data("two.flac"), source);
+
+        var item = (await new ConvertFile(new EncoderSettings()).ConvertAsync([source], ConversionModes.MP3, null,
+            ConvertConflictMode.Overwrite, false, (_, _, _) => { }, _ => { })).Single();
+
+        Assert.True(item.Success, item.Error);
+        var file = Load(item.Destination);
+        Assert.Equal(1, file.GetAudioProperties.Duration);
+        Assert.Equal("Second Title", file.Title);
+        Assert.Equal("Second Artist", file.Artist);
     }
 
     [Fact]
@@ -140,13 +161,13 @@ public class ConvertTests : IDisposable
     {
         var broken = Path.Combine(_folder, "broken.wav");
         File.WriteAllText(broken, "RIFF but not a wave file");
-        var notWave = Path.Combine(_folder, "other.flac");
-        File.WriteAllBytes(notWave, new byte[4096]);
+        var notAudio = Path.Combine(_folder, "other.flac");
+        File.WriteAllBytes(notAudio, new byte[4096]);
         var good = MakeWave("good.wav");
         var texts = new List<string>();
         var progress = new List<(int Current, int Total, double Fraction)>();
 
-        var items = await new ConvertFile(new EncoderSettings()).ConvertAsync([broken, notWave, good], ConversionModes.OGG,
+        var items = await new ConvertFile(new EncoderSettings()).ConvertAsync([broken, notAudio, good], ConversionModes.OGG,
             Path.Combine(_folder, "out"), ConvertConflictMode.Overwrite, true, (c, t, f) => progress.Add((c, t, f)), texts.Add);
 
         Assert.All(items.Take(2), item =>
@@ -160,22 +181,6 @@ public class ConvertTests : IDisposable
         Assert.True(items[2].Success, items[2].Error);
         Assert.False(File.Exists(good));
         Assert.Equal((3, 3, 1.0), progress[^1]);
-    }
-
-    /// <summary>No AAC encoder program and no Windows Media modules are installed here.</summary>
-    [Theory]
-    [InlineData(ConversionModes.M4A, "BASS_ERROR_FILEOPEN")]
-    [InlineData(ConversionModes.WMA, "BASS_ERROR_WMA")]
-    public async Task ReportsAMissingEncoder(ConversionModes mode, string error)
-    {
-        var source = MakeWave("song.wav");
-
-        var item = (await new ConvertFile(new EncoderSettings()).ConvertAsync([source], mode, null,
-            ConvertConflictMode.Overwrite, true, (_, _, _) => { }, _ => { })).Single();
-
-        Assert.False(item.Success);
-        Assert.Equal(error, item.Error);
-        Assert.True(File.Exists(source));
     }
 
     [Fact]

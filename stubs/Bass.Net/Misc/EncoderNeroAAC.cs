@@ -1,10 +1,11 @@
 /*
- * A stand-in for the wrapper's AAC encoder class: runs the "neroAacEnc" program, which writes an
- * MP4 container. Where that program is missing, Start fails as BASS reports it
- * (BASS_ERROR_FILEOPEN).
+ * A stand-in for the wrapper's AAC encoder class. Nero's encoder is not in Debian, so it runs
+ * Debian's "ffmpeg" with its own AAC encoder; the container follows the output file's extension
+ * (.aac ADTS, .m4a and .mp4 MP4). That encoder's quality mode is experimental, so NERO_Quality
+ * becomes an average bitrate: 320 kbps times the quality (the 0.4 default gives 128 kbps, the
+ * program's 0.02 to 1.0 give 6 to 320 kbps). Where ffmpeg is missing, Start fails as BASS reports
+ * it (BASS_ERROR_FILEOPEN).
  */
-using System.Globalization;
-
 namespace Un4seen.Bass.Misc;
 
 public class EncoderNeroAAC : BaseEncoder
@@ -17,5 +18,5 @@ public class EncoderNeroAAC : BaseEncoder
     public double NERO_Quality { get; set; } = 0.4;
 
     public override string EncoderCommandLine =>
-        $"neroAacEnc -ignorelength -q {NERO_Quality.ToString("0.00", CultureInfo.InvariantCulture)} -if - -of \"{OutputFile}\"";
+        $"ffmpeg -nostdin -v error -y -i - -c:a aac -b:a {(int)(NERO_Quality * 320)}k \"{OutputFile}\"";
 }

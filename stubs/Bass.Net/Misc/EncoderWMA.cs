@@ -1,6 +1,9 @@
 /*
- * A stand-in for the wrapper's Windows Media encoder class. It runs no program: the Windows Media
- * modules are never there, so Start fails as BASS reports that (BASS_ERROR_WMA).
+ * A stand-in for the wrapper's Windows Media encoder class. The Windows Media modules are not on
+ * Debian, so it runs Debian's "ffmpeg" with its WMA version 2 encoder, which writes an ASF file
+ * at a constant bitrate: WMA_Bitrate, or with WMA_UseVBR 3.2 kbps times WMA_VBRQuality (10 to 100
+ * gives 32 to 320 kbps). ffmpeg takes no less than 24 kbps. Where ffmpeg is missing, Start fails
+ * as BASS reports it (BASS_ERROR_FILEOPEN).
  */
 namespace Un4seen.Bass.Misc;
 
@@ -18,10 +21,6 @@ public class EncoderWMA : BaseEncoder
     /// <summary>Variable bitrate quality, 10 to 100.</summary>
     public int WMA_VBRQuality { get; set; } = 75;
 
-    public override string EncoderCommandLine => string.Empty;
-
-    protected override Stream OpenOutput()
-    {
-        return Bass.Fail<Stream>(BASSError.BASS_ERROR_WMA, null);
-    }
+    public override string EncoderCommandLine =>
+        $"ffmpeg -nostdin -v error -y -i - -c:a wmav2 -b:a {(WMA_UseVBR ? WMA_VBRQuality * 32 / 10 : WMA_Bitrate)}k \"{OutputFile}\"";
 }
