@@ -299,7 +299,22 @@ public class WmaTagNet : IAudioFile, ITagPropertyGetter, ITagDictionary
                 Type = (PictureType)(byte)p.PictureType
             }).ToArray();
 
-            file.Save();
+            try
+            {
+                file.Save();
+            }
+            catch (ArgumentOutOfRangeException)
+            {
+                // TagLibSharp cannot write padding of under 24 bytes, which it needs when the header
+                // shrinks by less than that in a file with no padding (as ffmpeg writes it). With a
+                // filler attribute the header grows and gets 4096 bytes of padding instead; saved
+                // again without the filler, it shrinks into that padding.
+                const string filler = "ZalreLia/Filler";
+                tag.SetDescriptorString(filler, filler);
+                file.Save();
+                tag.RemoveDescriptors(filler);
+                file.Save();
+            }
         }
 
         if (readOnlyRemoved)
