@@ -359,8 +359,8 @@ public sealed class LibraryJobTests : IDisposable
         Assert.Contains("*.dsf", windows.AudioFileFilterOpenDialog);
         Assert.DoesNotContain("*.dsf", new SupportedFileExtensions(new Platform(HostPlatforms.Windows, false)).AudioFileFilterOpenDialog);
 
-        // Every accepted extension but protected .m4p routes to a loader.
-        Assert.All(windows.AllAudioFilesFilterList.Where(e => e != ".m4p"),
+        // Every accepted extension routes to a loader.
+        Assert.All(windows.AllAudioFilesFilterList,
             e => Assert.NotEqual(AudioFileTypes.Unknown, ValviDexHelpers.ActiveFileTypeFromFilename("a" + e)));
     }
 }

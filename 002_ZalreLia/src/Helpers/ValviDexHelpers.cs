@@ -826,7 +826,7 @@ namespace ZalreLia.Helpers
                 ".OGG" => AudioFileTypes.Vorbis,
                 ".ID32" => AudioFileTypes.ID3,
                 ".L3" => AudioFileTypes.MagicInfo,
-                ".M4A" or ".MP4" or ".M4B" => AudioFileTypes.Mpeg4,
+                ".M4A" or ".MP4" or ".M4B" or ".M4P" => AudioFileTypes.Mpeg4,
                 ".AAC" => AudioFileTypes.Aac,
                 ".WAV" or ".WAVE" => AudioFileTypes.Wav,
                 ".WVC" or ".WV" => AudioFileTypes.WavPack,
