@@ -4,7 +4,8 @@
  * WriteTagsToFile from the ID3v2/ID3v1 caches, read, save and set pictures, remove tags, copy tags
  * from one file to another as the converter's tag transcoder does, and the accepted extensions.
  * FLAC, Ogg, WavPack and AAC files are tiny committed files (1 s, mono, 8 kHz); WAV, AIFF, DSF
- * and Monkey's Audio files are built here from their layouts.
+ * and Monkey's Audio files are built here from their layouts, and the MP3 a copy starts from by
+ * lame.
  */
 using Helium.Abstractions.Types;
 using ZalreLia.Abstractions.Interfaces;
@@ -230,7 +231,10 @@ public sealed class LibraryJobTests : IDisposable
     [MemberData(nameof(CopyFormats))]
     public void TagsCopiedFromMp3ToTheFormatAndBackArrive(string name, AudioFileTypes type, int sampleRate, long duration)
     {
-        var mp3 = Data("mpeg-cbr-8k.mp3", "source.mp3");
+        // The source comes from lame with a comment, which lame keeps in a COMM frame.
+        var wav = Built("source.wav", Wav());
+        var mp3 = Path.Combine(_folder, "source.mp3");
+        System.Diagnostics.Process.Start("lame", ["--quiet", "-b", "32", "--id3v2-only", "--tc", "Lame comment", wav, mp3]).WaitForExit();
         Write(Load(mp3), mp3, "Copied Title", [Cover()]);
         var other = FileFor(name);
         var back = Data("mpeg-vbr-8k.mp3", "back.mp3");
@@ -241,7 +245,7 @@ public sealed class LibraryJobTests : IDisposable
         foreach (var file in new[] { other, back })
         {
             var copy = Load(file);
-            Assert.Equal(("Copied Title", "New Artist", "New Album", 5, 9), (copy.Title, copy.Artist, copy.Album, copy.CurrentTrack, copy.TotalTracks));
+            Assert.Equal(("Copied Title", "New Artist", "New Album", 5, 9, "Lame comment"), (copy.Title, copy.Artist, copy.Album, copy.CurrentTrack, copy.TotalTracks, copy.Comment));
             Assert.Equal(Png, Assert.Single(copy.Pictures).Data);
         }
 

@@ -1478,7 +1478,7 @@ namespace ZalreLia.TagFormats.ID3v2
 
         public string Album => GetTextFrameContent("TALB");
 
-        public string Comment => GetTxxxFrameContent("Comment");
+        public string Comment => GetCommFrameContent(string.Empty);
 
         public string Genre
         {
@@ -2115,7 +2115,7 @@ namespace ZalreLia.TagFormats.ID3v2
 
         public void SetComment(string comment)
         {
-            SetTxxxContent("Comment", comment);
+            SetCommContent(string.Empty, comment);
         }
 
         public void SetGenre(string genre)
