@@ -186,10 +186,20 @@ public sealed class LibraryJobTests : IDisposable
         var source = LoadIntact(file, type, sampleRate, duration);
         Assert.Equal(title, source.Title);
 
-        Write(source, file, "New Title", [Cover()]);
+        Write(source, file, "Zoë's Title", [Cover()]);
+
+        // An APEv2 tag's size field counts the bytes from the end of its header to the end of its
+        // footer, so a reader can seek back from the footer.
+        var bytes = File.ReadAllBytes(file);
+        var apeHeader = bytes.AsSpan().IndexOf("APETAGEX"u8);
+        var apeFooter = bytes.AsSpan().LastIndexOf("APETAGEX"u8);
+        if (apeHeader >= 0)
+        {
+            Assert.Equal(apeFooter - apeHeader, BitConverter.ToInt32(bytes, apeFooter + 12));
+        }
 
         var written = LoadIntact(file, type, sampleRate, duration);
-        Assert.Equal(("New Title", "New Artist", "New Album", 5), (written.Title, written.Artist, written.Album, written.CurrentTrack));
+        Assert.Equal(("Zoë's Title", "New Artist", "New Album", 5), (written.Title, written.Artist, written.Album, written.CurrentTrack));
         var picture = Assert.Single(written.Pictures);
         Assert.Equal(Png, picture.Data);
         Assert.Equal(ImPictureTypes.FrontCover, picture.PictureType);
@@ -198,7 +208,7 @@ public sealed class LibraryJobTests : IDisposable
         written.RemoveSpecificTags(file, AllTags);
 
         var cleared = LoadIntact(file, type, sampleRate, duration);
-        Assert.Equal(removable ? string.Empty : "New Title", cleared.Title);
+        Assert.Equal(removable ? string.Empty : "Zoë's Title", cleared.Title);
         Assert.Equal(removable ? 0 : 1, cleared.Pictures.Count);
 
         // Written again once the tags are gone: no tag now marks where the audio ends.

@@ -400,7 +400,7 @@ namespace ZalreLia.TagFormats.APEv2
                         // "Song" counts 8 + 5 + 1 + 4 = 18, and a tag holding only that item
                         // reports 32 + 18 = 50. These counts must match what the frames'
                         // SaveToStream writes, because a reader seeks back by this size.
-                        length += 8 + textFrame.Key.Length + 1 + textFrame.Content.Length;
+                        length += 8 + Encoding.UTF8.GetByteCount(textFrame.Key) + 1 + Encoding.UTF8.GetByteCount(textFrame.Content);
                         numItems++;
                     }
                 }
@@ -411,7 +411,7 @@ namespace ZalreLia.TagFormats.APEv2
                         var typeString = TagHelpers.PictureTypeDisplayName(pictureFrame.PictureType);
                         // A picture item adds the picture type's display name, a null, the
                         // description, another null and the raw image bytes.
-                        length += 8 + typeString.Length + 1 + pictureFrame.Description.Length + 1 + pictureFrame.PictureData.Length;
+                        length += 8 + Encoding.UTF8.GetByteCount(typeString) + 1 + Encoding.UTF8.GetByteCount(pictureFrame.Description) + 1 + pictureFrame.PictureData.Length;
                         numItems++;
                     }
                 }
