@@ -1,12 +1,14 @@
 /*
  * Tests of the RIFF LIST/INFO tag of WAV files: loading through WaveAudioFile and WaveTag the way
  * IMAudioFile does, saving through WaveAudioFile.SaveTag the way the ID3v2-cache writer does, the
- * integer-tag clearing rule and the native-over-ID3v2 overlay. The WAV files are built here from
- * the RIFF layout: a mono 8-bit PCM "fmt " chunk, a LIST/INFO chunk and a 16-byte "data" chunk.
+ * integer-tag clearing rule, the native-over-ID3v2 overlay and an "ID3 " chunk read through the
+ * factory. The WAV files are built here from the RIFF layout: a mono 8-bit PCM "fmt " chunk, a
+ * LIST/INFO chunk and a 16-byte "data" chunk.
  */
 using System.Text;
 using ZalreLia.Abstractions.Structs;
 using ZalreLia.AudioFormats.Wave;
+using ZalreLia.Factories;
 using ZalreLia.Helpers;
 using ZalreLia.TagFormats.Wave;
 
@@ -181,6 +183,23 @@ public sealed class WaveTagTests : IDisposable
         Assert.Equal(0, (int)tag.ReleaseType);
         Assert.Equal(0, (int)tag.Quality);
         Assert.Single(tag.Frames);
+    }
+
+    [Fact]
+    public void UpperCaseId3Chunk_IsReadThroughTheFactory()
+    {
+        // Many taggers name the chunk "ID3 ": here it holds an ID3v2.3 tag with one TIT2 frame,
+        // after the audio of a WAV file long enough for the factory to load.
+        byte[] id3 = [.. "ID3 "u8, 23, 0, 0, 0, .. "ID3"u8, 3, 0, 0, 0, 0, 0, 13, .. "TIT2"u8, 0, 0, 0, 3, 0, 0, 0, .. "Up"u8, 0];
+        byte[] bytes = [.. LibraryJobTests.Wav(), .. id3];
+        BitConverter.GetBytes(bytes.Length - 8).CopyTo(bytes, 4);
+        var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".wav");
+        _files.Add(file);
+        File.WriteAllBytes(file, bytes);
+
+        var audio = (IMAudioFile)new IMAudioFileFactory(new TestSettings(), new CustomFieldMapper(), null).Load(file);
+
+        Assert.Equal("Up", audio.Title);
     }
 
     [Fact]

@@ -166,7 +166,7 @@ namespace ZalreLia.AudioFormats.Wave
                     {
                         ProcessListChunk(reader, listChunk.Size);
                     }
-                    else if (listChunk.Header.TrimEnd().Equals("id3"))
+                    else if (listChunk.Header.TrimEnd().Equals("id3", StringComparison.OrdinalIgnoreCase))
                     {
                         // The ID3 position points at the chunk data, just past its 8-byte header.
                         Id3Position = stream.Position;
@@ -217,7 +217,7 @@ namespace ZalreLia.AudioFormats.Wave
                 {
                     ProcessListChunk(reader, listChunk.Size);
                 }
-                else if (listChunk.Header.TrimEnd().Equals("id3"))
+                else if (listChunk.Header.TrimEnd().Equals("id3", StringComparison.OrdinalIgnoreCase))
                 {
                     Id3Position = stream.Position;
                     Id3Size = listChunk.Size;
