@@ -4,7 +4,8 @@
  * WriteTagsToFile from the ID3v2/ID3v1 caches, read, save and set pictures, remove tags, copy tags
  * from one file to another as the converter's tag transcoder does, and the accepted extensions.
  * FLAC, Ogg, WavPack and AAC files are tiny committed files (1 s, mono, 8 kHz); WAV, AIFF, DSF
- * and Monkey's Audio files are built here from their layouts.
+ * and Monkey's Audio files are built here from their layouts, and the MP3 a copy starts from by
+ * lame.
  */
 using Helium.Abstractions.Types;
 using ZalreLia.Abstractions.Interfaces;
@@ -185,10 +186,20 @@ public sealed class LibraryJobTests : IDisposable
         var source = LoadIntact(file, type, sampleRate, duration);
         Assert.Equal(title, source.Title);
 
-        Write(source, file, "New Title", [Cover()]);
+        Write(source, file, "Zoë's Title", [Cover()]);
+
+        // An APEv2 tag's size field counts the bytes from the end of its header to the end of its
+        // footer, so a reader can seek back from the footer.
+        var bytes = File.ReadAllBytes(file);
+        var apeHeader = bytes.AsSpan().IndexOf("APETAGEX"u8);
+        var apeFooter = bytes.AsSpan().LastIndexOf("APETAGEX"u8);
+        if (apeHeader >= 0)
+        {
+            Assert.Equal(apeFooter - apeHeader, BitConverter.ToInt32(bytes, apeFooter + 12));
+        }
 
         var written = LoadIntact(file, type, sampleRate, duration);
-        Assert.Equal(("New Title", "New Artist", "New Album", 5), (written.Title, written.Artist, written.Album, written.CurrentTrack));
+        Assert.Equal(("Zoë's Title", "New Artist", "New Album", 5), (written.Title, written.Artist, written.Album, written.CurrentTrack));
         var picture = Assert.Single(written.Pictures);
         Assert.Equal(Png, picture.Data);
         Assert.Equal(ImPictureTypes.FrontCover, picture.PictureType);
@@ -197,7 +208,7 @@ public sealed class LibraryJobTests : IDisposable
         written.RemoveSpecificTags(file, AllTags);
 
         var cleared = LoadIntact(file, type, sampleRate, duration);
-        Assert.Equal(removable ? string.Empty : "New Title", cleared.Title);
+        Assert.Equal(removable ? string.Empty : "Zoë's Title", cleared.Title);
         Assert.Equal(removable ? 0 : 1, cleared.Pictures.Count);
 
         // Written again once the tags are gone: no tag now marks where the audio ends.
@@ -230,7 +241,10 @@ public sealed class LibraryJobTests : IDisposable
     [MemberData(nameof(CopyFormats))]
     public void TagsCopiedFromMp3ToTheFormatAndBackArrive(string name, AudioFileTypes type, int sampleRate, long duration)
     {
-        var mp3 = Data("mpeg-cbr-8k.mp3", "source.mp3");
+        // The source comes from lame with a comment, which lame keeps in a COMM frame.
+        var wav = Built("source.wav", Wav());
+        var mp3 = Path.Combine(_folder, "source.mp3");
+        System.Diagnostics.Process.Start("lame", ["--quiet", "-b", "32", "--id3v2-only", "--tc", "Lame comment", wav, mp3]).WaitForExit();
         Write(Load(mp3), mp3, "Copied Title", [Cover()]);
         var other = FileFor(name);
         var back = Data("mpeg-vbr-8k.mp3", "back.mp3");
@@ -241,7 +255,7 @@ public sealed class LibraryJobTests : IDisposable
         foreach (var file in new[] { other, back })
         {
             var copy = Load(file);
-            Assert.Equal(("Copied Title", "New Artist", "New Album", 5, 9), (copy.Title, copy.Artist, copy.Album, copy.CurrentTrack, copy.TotalTracks));
+            Assert.Equal(("Copied Title", "New Artist", "New Album", 5, 9, "Lame comment"), (copy.Title, copy.Artist, copy.Album, copy.CurrentTrack, copy.TotalTracks, copy.Comment));
             Assert.Equal(Png, Assert.Single(copy.Pictures).Data);
         }
 
@@ -359,8 +373,8 @@ public sealed class LibraryJobTests : IDisposable
         Assert.Contains("*.dsf", windows.AudioFileFilterOpenDialog);
         Assert.DoesNotContain("*.dsf", new SupportedFileExtensions(new Platform(HostPlatforms.Windows, false)).AudioFileFilterOpenDialog);
 
-        // Every accepted extension but protected .m4p routes to a loader.
-        Assert.All(windows.AllAudioFilesFilterList.Where(e => e != ".m4p"),
+        // Every accepted extension routes to a loader.
+        Assert.All(windows.AllAudioFilesFilterList,
             e => Assert.NotEqual(AudioFileTypes.Unknown, ValviDexHelpers.ActiveFileTypeFromFilename("a" + e)));
     }
 }
