@@ -1,12 +1,10 @@
 /*
- * The file properties dialog's view models, filled from files made for the test the way the dialog
- * loads them: a tagged MP3 given a front cover through the tag library, a FLAC and a WAV with a
- * RIFF INFO list. The panels themselves are WPF and do not run here, nor does EditApicVm.Populate,
- * which reads each picture's pixel size through WPF; the picture is saved the way Populate saves it.
+ * The file properties dialog's pictures view model, filled from a tagged MP3 given a front cover
+ * through the tag library and loaded the way the dialog loads it. The panels themselves are WPF and
+ * do not run here, nor does EditApicVm.Populate, which reads each picture's pixel size through WPF;
+ * the picture is saved the way Populate saves it.
  */
-using System.Text;
 using Helium.App.Features.Editing;
-using Helium.App.ViewModels;
 using HeliumConverter64.Helpers;
 using ZalreLia;
 using ZalreLia.Abstractions.Types;
@@ -45,69 +43,6 @@ public class FilePropertiesTests
         audio.SaveId3V1CacheAsFile(id31);
         audio.WriteTagsToFile(mp3, id32, id31, string.Empty);
         return mp3;
-    }
-
-    /// <summary>
-    /// One second of 16-bit mono PCM at 8000 Hz, followed by a LIST INFO chunk with a title and
-    /// an artist.
-    /// </summary>
-    private string Wav()
-    {
-        // An INFO field holds its text with a NUL, padded to an even length.
-        byte[] Field(string id, string text) => [.. Encoding.ASCII.GetBytes(id), .. BitConverter.GetBytes(text.Length + 1), .. Encoding.ASCII.GetBytes(text.PadRight(text.Length / 2 * 2 + 2, '\0'))];
-        byte[] Chunk(string id, byte[] body) => [.. Encoding.ASCII.GetBytes(id), .. BitConverter.GetBytes(body.Length), .. body];
-
-        byte[] fmt = [.. BitConverter.GetBytes((short)1), .. BitConverter.GetBytes((short)1), .. BitConverter.GetBytes(8000), .. BitConverter.GetBytes(16000), .. BitConverter.GetBytes((short)2), .. BitConverter.GetBytes((short)16)];
-        byte[] info = [.. Encoding.ASCII.GetBytes("INFO"), .. Field("INAM", "Wave Title"), .. Field("IART", "Wave Artist")];
-        byte[] body = [.. Encoding.ASCII.GetBytes("WAVE"), .. Chunk("fmt ", fmt), .. Chunk("data", new byte[16000]), .. Chunk("LIST", info)];
-        var wav = Path.Combine(_folder, "info.wav");
-        File.WriteAllBytes(wav, Chunk("RIFF", body));
-        return wav;
-    }
-
-    public static TheoryData<string> Files => ["mp3", "flac", "wav"];
-
-    [Theory]
-    [MemberData(nameof(Files))]
-    public void Details_ListTheAudioPropertiesThenEachTagsFramesWithKeyAndValue(string format)
-    {
-        var file = format switch
-        {
-            "mp3" => Mp3WithCover(),
-            "flac" => TestSetup.Data("two.flac"),
-            _ => Wav()
-        };
-        var vm = new FilePropertiesVm();
-        vm.SetProps(Load(file));
-
-        var frames = vm.Frames.Select(f => (f.Key, f.Value)).ToList();
-        string Property(string key) => vm.Frames.Single(f => f.Key == TranslationHelper.GetString(key)).Value;
-        // Each block starts with a header: the audio properties first, then one per tag found.
-        var headers = vm.Frames.Where(f => f.IsHeader).Select(f => f.Key).Skip(1).ToList();
-        Assert.True(vm.Frames[0].IsHeader);
-        Assert.Equal("8000 Hz", Property("SampleRate"));
-
-        switch (format)
-        {
-            case "mp3":
-                Assert.Equal(("MPEG", "8 kbps", "-", "0:02"), (Property("FileType"), Property("Bitrate"), Property("BitsPerSample"), Property("SongLength")));
-                Assert.Equal(["ID3 v2.4.0", "ID3 v1.1"], headers);
-                Assert.Contains(("TIT2", "First Title"), frames);
-                Assert.Contains(("TPE1", "First Artist"), frames);
-                Assert.Contains(("APIC", "Description: Cover, Type:FrontCover, Size: 66"), frames);
-                Assert.Contains(("Album", "First Album"), frames);
-                break;
-            case "flac":
-                Assert.Equal(("FLAC", "16", "0:01"), (Property("FileType"), Property("BitsPerSample"), Property("SongLength")));
-                Assert.Equal(["Vorbis"], headers);
-                Assert.Equal([("ARTIST", "Second Artist"), ("TITLE", "Second Title"), ("ALBUM", "Second Album")], frames[^3..]);
-                break;
-            default:
-                Assert.Equal(("WAV", "128 kbps", "16", "0:01"), (Property("FileType"), Property("Bitrate"), Property("BitsPerSample"), Property("SongLength")));
-                Assert.Equal(["WAVE"], headers);
-                Assert.Equal([("INAM", "Wave Title"), ("IART", "Wave Artist")], frames[^2..]);
-                break;
-        }
     }
 
     [Fact]

@@ -1,11 +1,10 @@
 /*
  * Shows the tag properties of a list of tracks, one file at a time, with Previous and Next buttons
  * to step through them. The caller awaits InitializeToolAsync with the tracks. LoadFileAsync then
- * reads the current file through the audio file factory and passes it to the overview panel, the
- * view model (whose frames the details panel lists) and the pictures panel. Four nav buttons share
- * one handler that shows exactly one panel; Cancel closes the window. The view model's update
- * callback moves the view off the playlists panel when there are none. Window size and position
- * are restored on load and saved when the window closes.
+ * reads the current file through the audio file factory and passes it to the overview, details and
+ * pictures panels. Four nav buttons share one handler that shows exactly one panel. The view
+ * model's update callback moves the view off the playlists panel when there are none. Window size
+ * and position are restored on load and saved when the window closes.
  */
 using System;
 using System.Collections.Generic;
@@ -150,10 +149,10 @@ namespace Helium.App.Dialogs
             {
                 var trackNr = 0;
                 IMAudioFile imAudioFile = GeneralAppHelpers.AudioFileFactory.GetInstance(false);
-                // The file is loaded once, and the same instance fills all three panels.
+                // The file is loaded once, and the same instance is passed to all three panels.
                 imAudioFile.LoadFile(this._activeFilename, false);
                 this.OverviewControl.SetProps(this._activeFilename, imAudioFile, trackNr);
-                _vm.SetProps(imAudioFile);
+                this.DetailsControl.SetProps(imAudioFile);
                 this.APICControl.SetProps(imAudioFile, _activeFilename);
                 // The pictures button appears only when the pictures panel found embedded pictures
                 // in this file.
