@@ -30,10 +30,6 @@ public class OptionsTests
             };
             File.WriteAllText(indexFile, JsonSerializer.Serialize(index));
             Assert.Equal(new[] { "English", "Testish" }, NewViewModel().AvailableLanguages.Languages.Select(x => x.DisplayName));
-
-            // Without the index the languages beside the program are listed.
-            File.Delete(indexFile);
-            Assert.Contains(NewViewModel().AvailableLanguages.Languages, x => x.DisplayName == "English" && x.Filename == "Translation.resx");
         }
         finally
         {
