@@ -1,7 +1,7 @@
 namespace Helium.Abstractions.Interfaces;
 
 /// <summary>
-/// The program's log: one method per level. The older name ILog meant the same service.
+/// The program's log: one method per level.
 /// </summary>
 public interface IImLog
 {

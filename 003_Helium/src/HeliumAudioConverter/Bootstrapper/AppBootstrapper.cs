@@ -28,7 +28,7 @@ namespace HeliumAudioConverter.Bootstrapper
             builder.RegisterType<HeliumConverterPlatformProvider>().As<ZalreLia.Abstractions.Interfaces.IPlatformProvider>().SingleInstance();
 
             builder.RegisterType<SupportedFileExtensions>().As<ZalreLia.Abstractions.Interfaces.ISupportedFileExtensions>().SingleInstance();
-            builder.RegisterType<LogService>().As<IImLog>().SingleInstance();
+            builder.RegisterType<LogService>().As<ILog>().SingleInstance();
 
             // Not marked SingleInstance, but the lambda always returns the same
             // HacGlobal.Instance.

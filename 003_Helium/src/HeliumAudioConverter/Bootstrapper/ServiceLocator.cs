@@ -22,11 +22,11 @@ namespace HeliumAudioConverter.Bootstrapper
             return Autofac.ResolutionExtensions.Resolve<T>(Container);
         }
 
-        public IImLog Log
+        public ILog Log
         {
             get
             {
-                return this.Resolve<IImLog>();
+                return this.Resolve<ILog>();
             }
         }
 

@@ -9,10 +9,10 @@ using System.IO;
 namespace HeliumAudioConverter.Classes
 {
     /// <summary>
-    /// NLog-backed IImLog. Every message is prefixed with the class name from SetClassName, so
+    /// NLog-backed ILog. Every message is prefixed with the class name from SetClassName, so
     /// "Started" becomes "Main:Started", or ":Started" before any name is set.
     /// </summary>
-    public class LogService : IImLog
+    public class LogService : ILog
     {
         private readonly Logger _logger;
 

@@ -4,19 +4,19 @@ using System;
 namespace HeliumAudioConverter.Classes
 {
     /// <summary>
-    /// Routes tag library log calls to the application's IImLog.
+    /// Routes tag library log calls to the application's ILog.
     /// </summary>
     public class TagLogServiceProxy : ZalreLia.Abstractions.Interfaces.IValviDexLogger
     {
         /// <summary>
         /// Resolved on every call rather than cached, so the container must be built before the
-        /// first log call. IImLog is a single instance, so every call gets the same logger.
+        /// first log call. ILog is a single instance, so every call gets the same logger.
         /// </summary>
-        private Helium.Abstractions.Interfaces.IImLog _logger
+        private Helium.Abstractions.Interfaces.ILog _logger
         {
             get
             {
-                return ServiceLocator.Instance.Resolve<Helium.Abstractions.Interfaces.IImLog>();
+                return ServiceLocator.Instance.Resolve<Helium.Abstractions.Interfaces.ILog>();
             }
         }
 

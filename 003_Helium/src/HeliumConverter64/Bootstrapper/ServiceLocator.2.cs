@@ -30,7 +30,7 @@ namespace HeliumConverter64.Bootstrapper
         /// Resolved on every read, not cached here; the container's registration decides whether
         /// the same instance returns.
         /// </summary>
-        public static IImLog Log => Resolve<IImLog>();
+        public static ILog Log => Resolve<ILog>();
 
         public IEncoderSettings EncoderSettings => Resolve<IEncoderSettings>();
 
