@@ -1,6 +1,6 @@
 /*
  * Stand-in for the Exceptionless error-reporting client. It sends nothing anywhere: it holds the
- * configuration the program sets and records whether Register was called.
+ * configuration the program sets.
  */
 namespace Exceptionless;
 
@@ -9,11 +9,6 @@ public class ExceptionlessClient
     public static ExceptionlessClient Default { get; } = new ExceptionlessClient();
 
     public ExceptionlessConfiguration Configuration { get; } = new ExceptionlessConfiguration();
-
-    /// <summary>
-    /// True once Register has run.
-    /// </summary>
-    public bool IsRegistered { get; internal set; }
 }
 
 public class ExceptionlessConfiguration
@@ -32,11 +27,10 @@ public static class ExceptionlessClientExtensions
     }
 
     /// <summary>
-    /// The real client starts listening for unhandled errors here; the stand-in only marks itself
-    /// registered.
+    /// The real client starts listening for unhandled errors here; the stand-in sends nothing, so
+    /// it has nothing to start.
     /// </summary>
     public static void Register(this ExceptionlessClient client, bool showDialog = true)
     {
-        client.IsRegistered = true;
     }
 }

@@ -16,7 +16,7 @@ public class RadGridView : DataGrid
     public RadGridView()
     {
         AutoGenerateColumns = false;
-        base.SelectionChanged += (s, e) => SelectionChanged?.Invoke(this, new SelectionChangeEventArgs(e.AddedItems, e.RemovedItems));
+        base.SelectionChanged += (s, e) => SelectionChanged?.Invoke(this, new SelectionChangeEventArgs());
     }
 
     public new event EventHandler<SelectionChangeEventArgs> SelectionChanged;
@@ -24,15 +24,6 @@ public class RadGridView : DataGrid
 
 public class SelectionChangeEventArgs : EventArgs
 {
-    public SelectionChangeEventArgs(System.Collections.IList addedItems, System.Collections.IList removedItems)
-    {
-        AddedItems = addedItems;
-        RemovedItems = removedItems;
-    }
-
-    public System.Collections.IList AddedItems { get; }
-
-    public System.Collections.IList RemovedItems { get; }
 }
 
 /// <summary>
@@ -68,8 +59,6 @@ public class RadContextMenu : ContextMenu
         DependencyProperty.RegisterAttached("ContextMenu", typeof(RadContextMenu), typeof(RadContextMenu),
             new PropertyMetadata(null, (d, e) => ((FrameworkElement)d).ContextMenu = (ContextMenu)e.NewValue));
 
-    public static RadContextMenu GetContextMenu(DependencyObject element) => (RadContextMenu)element.GetValue(ContextMenuProperty);
-
     public static void SetContextMenu(DependencyObject element, RadContextMenu value) => element.SetValue(ContextMenuProperty, value);
 }
 
@@ -92,8 +81,6 @@ public class DragVisual : ContentControl
 
 public enum DropPosition
 {
-    Before,
-    After,
     Inside
 }
 

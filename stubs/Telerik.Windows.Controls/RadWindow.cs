@@ -53,17 +53,14 @@ public class RadWindow : Window
 
     protected override void OnClosing(CancelEventArgs e)
     {
-        var args = new WindowPreviewClosedEventArgs();
-        PreviewClosed?.Invoke(this, args);
-        e.Cancel = args.Cancel == true;
+        PreviewClosed?.Invoke(this, new WindowPreviewClosedEventArgs());
         base.OnClosing(e);
     }
 }
 
 /// <summary>
-/// Arguments of RadWindow.PreviewClosed; setting Cancel keeps the window open.
+/// Arguments of RadWindow.PreviewClosed.
 /// </summary>
 public class WindowPreviewClosedEventArgs : EventArgs
 {
-    public bool? Cancel { get; set; }
 }

@@ -13,11 +13,6 @@ public abstract class ViewModelBase : INotifyPropertyChanged
 
     protected void OnPropertyChanged<T>(Expression<Func<T>> propertyExpression)
     {
-        OnPropertyChanged(((MemberExpression)propertyExpression.Body).Member.Name);
-    }
-
-    protected virtual void OnPropertyChanged(string propertyName)
-    {
-        PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(((MemberExpression)propertyExpression.Body).Member.Name));
     }
 }

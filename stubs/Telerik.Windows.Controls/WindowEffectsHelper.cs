@@ -8,9 +8,7 @@ namespace Telerik.Windows.Controls.Theming.Helpers;
 
 public enum BackdropMaterialType
 {
-    None,
-    Mica,
-    Acrylic
+    Mica
 }
 
 public static class WindowEffectsHelper
