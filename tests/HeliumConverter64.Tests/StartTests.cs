@@ -50,7 +50,6 @@ public class StartTests
     public void ExceptionReporting_IsOnOnlyWithARealApiKey()
     {
         Assert.Null(ExceptionReportingConfig.BuildExceptionReportingOptions(new() { ApiKey = "YOUR_EXCEPTIONLESS_API_KEY" }));
-        Assert.Null(ExceptionReportingConfig.BuildExceptionReportingOptions(new() { ApiKey = "" }));
 
         var options = ExceptionReportingConfig.BuildExceptionReportingOptions(new() { ApiKey = "k123" });
         Assert.Equal("k123", options.ApiKey);

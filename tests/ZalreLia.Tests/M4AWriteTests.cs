@@ -1,11 +1,9 @@
 /*
  * Writing an M4A tag the way the converter does: load the file, copy its tag into the ID3v2 cache,
  * change a field, save the cache as a file and write it back with WriteTagsToFile, which replaces
- * the meta atom, resizes its ancestors and, when moov comes before mdat, shifts the chunk offsets.
- * The test project compiles this file only once ImGeneralHelper is part of the library build.
+ * the meta atom and resizes its ancestors; with moov after mdat the chunk offsets stay where they
+ * are (the file with moov first is written in LibraryJobTests).
  */
-using System.Collections.Generic;
-using ZalreLia.Abstractions.Interfaces;
 using ZalreLia.Abstractions.Types;
 using ZalreLia.AudioFormats.M4A;
 using ZalreLia.Helpers;
@@ -14,44 +12,14 @@ namespace ZalreLia.Tests;
 
 public class M4AWriteTests
 {
-    private sealed class Settings : IIMTagSettings
-    {
-        public string ActiveAudioFile { get; set; }
-        public int ActiveUserId => 0;
-        public string ActiveUserName => string.Empty;
-        public bool ApplyUnmatchedRating => false;
-        public bool ClearId3v1 => false;
-        public bool ConvertTdrcToTyer => false;
-        public bool DoNotClearApeTagsWhenSavingId3v2 => false;
-        public bool FallbackYear => false;
-        public bool ForceClearSubtracks => false;
-        public bool ForceClearWaveIntergerTags => false;
-        public int ForceRatingUserId => -1;
-        public bool ForceSaveGainTags => false;
-        public bool IsDefaultUser => true;
-        public bool OverrideReadOnlyAttributeOnSave => false;
-        public bool PadTrackNumbersWithZeros => false;
-        public bool ReadAlbumArtistFromTPE2 => false;
-        public Dictionary<ReleaseTypes, string> ReleaseTypeMapper => new();
-        public bool RemoveExistingVorbisFieldsOnSave => false;
-        public bool SaveBpmAsInt => false;
-        public bool SaveInCompatibleID3v2Mode => false;
-        public bool SaveTaggingTime => false;
-        public bool StoreITunesTags => false;
-        public bool UpdateFileTimeOnSave => true;
-        public IUserManager UserManager => null;
-    }
-
-    [Theory]
-    [InlineData("m4a-moov-first.m4a")]
-    [InlineData("m4a-moov-last.m4a")]
-    public void WriteTagsToFileReplacesTheTagAndKeepsTheAudioInPlace(string name)
+    [Fact]
+    public void WriteTagsToFileReplacesTheTagAndKeepsTheAudioInPlace()
     {
         var folder = Directory.CreateTempSubdirectory().FullName;
-        var file = Path.Combine(folder, name);
-        File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", name), file);
+        var file = Path.Combine(folder, "m4a-moov-last.m4a");
+        File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", "m4a-moov-last.m4a"), file);
         var cache = Path.Combine(folder, "cache.id32");
-        var settings = new Settings();
+        var settings = new TestSettings();
         var mapper = new CustomFieldMapper();
         try
         {

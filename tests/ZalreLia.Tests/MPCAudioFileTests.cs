@@ -1,6 +1,6 @@
 /*
- * MPCAudioFile on a tiny Musepack SV8 file (1.5 s of a mono 32 kHz sine, made once with mpcenc)
- * and on an SV7 header built here (no SV7 encoder is at hand).
+ * MPCAudioFile on an SV7 header built here (no SV7 encoder is at hand); the SV8 file of the test
+ * data is loaded in LibraryJobTests.
  */
 using System.Buffers.Binary;
 using ZalreLia.AudioFormats.MPC;
@@ -9,27 +9,6 @@ namespace ZalreLia.Tests;
 
 public class MPCAudioFileTests
 {
-    private static string DataFile(string name) => Path.Combine(AppContext.BaseDirectory, "Data", name);
-
-    [Fact]
-    public void LoadFromStream_ReadsTheStreamHeader()
-    {
-        var path = DataFile("mpc-sv8-mono-32k.mpc");
-        using var stream = File.OpenRead(path);
-        var mpc = new MPCAudioFile();
-
-        mpc.LoadFromStream(stream, path, 0);
-
-        Assert.True(mpc.Exists);
-        Assert.Equal(32000, mpc.SampleRate);
-        Assert.Equal(1, mpc.Channels);
-        Assert.Equal(1, mpc.Duration);
-        Assert.Equal(4011, mpc.FileSize);
-        Assert.Equal("8", mpc.Version);
-        // 4,011 bytes over 48,000 samples at 32 kHz (1.5 s): 21.39 kbit/s.
-        Assert.Equal(21, mpc.Bitrate);
-    }
-
     /// <summary>
     /// An SV7 header built from the format's layout after 10 bytes that stand for an ID3v2 tag:
     /// 84 frames at 48 kHz, true gapless with 100 samples in the last frame, so
@@ -56,17 +35,5 @@ public class MPCAudioFileTests
         Assert.Equal(1, mpc.Duration);
         // The 4,000 bytes from the header on over 1.994 s.
         Assert.Equal(16, mpc.Bitrate);
-    }
-
-    [Fact]
-    public void LoadFromStream_OtherFormat_DoesNotExist()
-    {
-        var path = DataFile("wma-mono-8k.wma");
-        using var stream = File.OpenRead(path);
-        var mpc = new MPCAudioFile();
-
-        mpc.LoadFromStream(stream, path, 0);
-
-        Assert.False(mpc.Exists);
     }
 }

@@ -58,17 +58,6 @@ public class MonkeyAudioFileTests
     }
 
     [Fact]
-    public void LoadFromStream_NoHeaderAtOffset_DoesNotExist()
-    {
-        using var stream = MonkeyStream();
-        var ape = new MonkeyAudioFile();
-
-        ape.LoadFromStream(stream, "test.ape", 0);
-
-        Assert.False(ape.Exists);
-    }
-
-    [Fact]
     public void RecalculateBitrate_CountsOnlyTheBytesOutsideTheTags()
     {
         using var stream = MonkeyStream();

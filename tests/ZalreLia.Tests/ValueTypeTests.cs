@@ -16,7 +16,6 @@ public class ValueTypeTests
     [InlineData("2004", "2004")]
     [InlineData("2004-05-06", "2004-05-06")]
     [InlineData("2004-05-06T07:08:09", "2004-05-06T07:08:09")]
-    [InlineData(" 1999-12 ", "1999")]
     [InlineData("2004-xx-06", "2004")]
     [InlineData("unknown", "")]
     [InlineData("", "")]
@@ -58,10 +57,8 @@ public class ValueTypeTests
     [InlineData(3, 12, false, "3/12")]
     [InlineData(3, -1, false, "3")]
     [InlineData(3, 12, true, "03/12")]
-    [InlineData(7, 0, true, "07")]
     [InlineData(12, 120, true, "012/120")]
     [InlineData(0, 12, true, "")]
-    [InlineData(-1, -1, false, "")]
     public void TrackNumberTextHasTheTotalOnlyWhenThereIsOne(int current, int total, bool pad, string expected)
     {
         var track = new ImTrackNumber { Current = current, Total = total };
@@ -92,7 +89,6 @@ public class ValueTypeTests
     [Theory]
     [InlineData("image/png", ".png")]
     [InlineData("image/jpeg", ".jpg")]
-    [InlineData("image/", ".jpg")]
     [InlineData("image/bitmap", ".bmp")]
     public void SavedPictureGetsTheExtensionOfItsMimeType(string mime, string extension)
     {

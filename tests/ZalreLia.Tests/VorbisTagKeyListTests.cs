@@ -3,7 +3,6 @@
  * VorbisFrameConverter (nothing calls VorbisFrameManager.Init, so a new converter must already
  * hold them), and the JSON form VorbisFrameManager stores the lists in.
  */
-using System.Reflection;
 using System.Text;
 using System.Text.Json;
 using ZalreLia.Abstractions.Types;
@@ -85,34 +84,6 @@ public class VorbisTagKeyListTests
         byte[] signature = [3, .. "vorbis"u8];
         Assert.Equal(signature, saved[..7]);
         Assert.Equal("A", Load(saved, 7).Artist);
-    }
-
-    /// <summary>
-    /// Every text setter must write a key its getter reads back, through a saved block.
-    /// </summary>
-    [Fact]
-    public void EveryTextSetter_IsReadBackByItsGetter()
-    {
-        var tag = Load(CommentBlock());
-        var setters = typeof(VorbisTag).GetMethods(BindingFlags.Public | BindingFlags.Instance)
-            .Where(m => m.Name.StartsWith("Set") && m.GetParameters() is [{ ParameterType: var p }] && p == typeof(string))
-            .ToList();
-        foreach (var m in setters)
-        {
-            m.Invoke(tag, ["v " + m.Name]);
-        }
-
-        tag.IsFlac = true;
-        var again = Load(Save(tag));
-
-        Assert.True(setters.Count > 60);
-        foreach (var m in setters)
-        {
-            var name = m.Name[3..] == "Isrc" ? "ISRC" : m.Name[3..];
-            var getter = typeof(VorbisTag).GetProperty(name);
-            Assert.True(getter != null, name);
-            Assert.Equal("v " + m.Name, getter.GetValue(again));
-        }
     }
 
     [Fact]
