@@ -145,7 +145,7 @@ public sealed class LibraryJobTests : IDisposable
         _ => Data(name)
     };
 
-    private static ImPictureFrame Cover() => new() { Data = Png, MIMEType = "image/png", PictureType = ImPictureTypes.FrontCover, Description = "" };
+    private static ImPictureFrame Cover() => new() { Data = Png, MIMEType = "image/png", PictureType = ImPictureTypes.FrontCover, Description = "Zoë" };
 
     /// <summary>
     /// Loads the file with the factory, checks its type and audio properties, and returns it.

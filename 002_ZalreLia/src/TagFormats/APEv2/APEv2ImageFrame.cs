@@ -108,8 +108,8 @@ namespace ZalreLia.TagFormats.APEv2
         {
             using (BinaryWriter writer = new BinaryWriter(stream, Encoding.UTF8, true))
             {
-                // write size (description plus null char plus picture data)
-                int size = (Description.Length + 1);
+                // write size (description's UTF-8 bytes plus null char plus picture data)
+                int size = (Encoding.UTF8.GetByteCount(Description) + 1);
                 size += PictureData.Length;
                 writer.Write(size);
                 
@@ -153,8 +153,7 @@ namespace ZalreLia.TagFormats.APEv2
         public void MapFromImPictureFrame(ImPictureFrame pic)
         {
             PictureData = pic.Data;
-            // A null description is stored as empty, so Description.Length in SaveToStream never
-            // sees null.
+            // A null description is stored as empty, so SaveToStream never counts a null.
             Description = pic.Description ?? "";
             PictureType = pic.PictureType;
         }
