@@ -44,11 +44,20 @@ public class TrackListTests
         var vm = NewViewModel();
         await vm.AddFilesFromDrop([CopyData("one.mp3", NewFolder())]);
         var progress = new List<(int, int)>();
-        vm.UpdateProgressAction += (current, total) => progress.Add((current, total));
+        // The window's progress callback waits for the window's thread, which is busy with the
+        // drop until both of its callbacks have returned.
+        var dropDone = new ManualResetEventSlim();
+        vm.UpdateProgressAction += (current, total) =>
+        {
+            dropDone.Wait();
+            progress.Add((current, total));
+        };
         // One drop, as the grid reports it: its folders, then its files, without waiting between.
         var folders = vm.AddFoldersFromDrop([folder]);
-        await vm.AddFilesFromDrop([mp3, flac]);
+        var added = vm.AddFilesFromDrop([mp3, flac]);
+        dropDone.Set();
         await folders;
+        await added;
 
         Assert.Equal([ogg, mp3, flac], vm.Tracks.Select(x => x.Filename));
         Assert.Equal((1, 1), progress[1]);
