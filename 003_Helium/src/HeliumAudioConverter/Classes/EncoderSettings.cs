@@ -227,7 +227,8 @@ namespace HeliumAudioConverter.Classes
         {
             get
             {
-                // Indexes 0 to 9 map to 10 to 100. Unknown indexes give 60, the value for index 3.
+                // Indexes 0 to 10 map to 10 to 100 in wmaVbrList order; index 4, "(Default)", gives
+                // the encoder's default 75. Unknown indexes give 60, the value for index 3.
                 switch (this.WmaVbrQuality)
                 {
                     case 0:
@@ -239,16 +240,17 @@ namespace HeliumAudioConverter.Classes
                     case 3:
                         return 60;
                     case 4:
-                        return 75;
                     case 5:
-                        return 80;
+                        return 75;
                     case 6:
-                        return 85;
+                        return 80;
                     case 7:
-                        return 90;
+                        return 85;
                     case 8:
-                        return 95;
+                        return 90;
                     case 9:
+                        return 95;
+                    case 10:
                         return 100;
                     default:
                         return 60;
@@ -284,6 +286,16 @@ namespace HeliumAudioConverter.Classes
                 this.Mp3VbrQuality = instance.Mp3VbrQuality;
                 this.Mp3UseNormalize = instance.Mp3UseNormalize;
                 this.Mp3TrackNormalization = instance.Mp3TrackNormalization;
+                this.Mp3StereoMode = instance.Mp3StereoMode;
+                this.Mp4Quality = instance.Mp4Quality;
+                this.WaveForce16Bit = instance.WaveForce16Bit;
+                this.WavPackHighQuality = instance.WavPackHighQuality;
+                this.WavPackFastMode = instance.WavPackFastMode;
+                this.WavPackUseNormalize = instance.WavPackUseNormalize;
+                this.WavPackTrackNormalization = instance.WavPackTrackNormalization;
+                this.WmaUseConstantBitrate = instance.WmaUseConstantBitrate;
+                this.WmaConstantBitrateQuality = instance.WmaConstantBitrateQuality;
+                this.WmaVbrQuality = instance.WmaVbrQuality;
             }
         }
 

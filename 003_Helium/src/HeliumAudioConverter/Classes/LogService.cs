@@ -31,6 +31,11 @@ namespace HeliumAudioConverter.Classes
         public void Error(string message, Exception exception, IList<KeyValuePair<string, string>> extraData)
         {
             LogEventInfo le = new LogEventInfo(NLog.LogLevel.Error, LOG_NAME, this.className + ":" + message);
+            le.Exception = exception;
+            foreach (KeyValuePair<string, string> item in extraData)
+            {
+                le.Properties[item.Key] = item.Value;
+            }
             // Passing typeof(LogService) as the wrapper type lets NLog report the caller's call
             // site rather than this class.
             _logger.Log(typeof(LogService), le);
@@ -71,12 +76,13 @@ namespace HeliumAudioConverter.Classes
 
         public void Warning(string message)
         {
-
+            LogEventInfo le = new LogEventInfo(NLog.LogLevel.Warn, LOG_NAME, this.className + ":" + message);
+            _logger.Log(typeof(LogService), le);
         }
 
         public void Trace(string message)
         {
-            LogEventInfo le = new LogEventInfo(NLog.LogLevel.Error, LOG_NAME, this.className + ":" + message);
+            LogEventInfo le = new LogEventInfo(NLog.LogLevel.Trace, LOG_NAME, this.className + ":" + message);
             _logger.Log(typeof(LogService), le);
         }
 
@@ -89,12 +95,18 @@ namespace HeliumAudioConverter.Classes
         public void Error(string message, Exception exception)
         {
             LogEventInfo le = new LogEventInfo(NLog.LogLevel.Error, LOG_NAME, this.className + ":" + message);
+            le.Exception = exception;
             _logger.Log(typeof(LogService), le);
         }
 
         public void Error(string message, Exception exception, Dictionary<string, string> props)
         {
             LogEventInfo le = new LogEventInfo(NLog.LogLevel.Error, LOG_NAME, this.className + ":" + message);
+            le.Exception = exception;
+            foreach (KeyValuePair<string, string> item in props)
+            {
+                le.Properties[item.Key] = item.Value;
+            }
             _logger.Log(typeof(LogService), le);
         }
     }

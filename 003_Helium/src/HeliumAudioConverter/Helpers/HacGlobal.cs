@@ -1,4 +1,5 @@
 using System.Text.Json;
+using System.Text.Json.Serialization;
 using HeliumConverter64.Models;
 using ZalreLia.Abstractions.Interfaces;
 using ZalreLia.Abstractions.Types;
@@ -36,6 +37,7 @@ public class HacGlobal : IIMTagSettings, Helium.Abstractions.Interfaces.IApplica
 
     public string ActiveLanguageFile { get; set; }
 
+    [JsonIgnore]
     public string LogFilename { get; set; }
 
     public bool ExtendedLogging { get; set; }

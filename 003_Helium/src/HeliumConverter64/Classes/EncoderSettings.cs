@@ -375,8 +375,8 @@ public class EncoderSettings : IEncoderSettings
     };
 
     /// <summary>
-    /// Derived from WmaVbrQuality and excluded from JSON; it covers indexes 0-9 and gives 60 for
-    /// anything else.
+    /// Derived from WmaVbrQuality in WmaVbrList order and excluded from JSON; it covers indexes 0-10
+    /// ("(Default)", index 4, gives the encoder's default 75) and gives 60 for anything else.
     /// </summary>
     [JsonIgnore]
     public int WmaVbrActual => WmaVbrQuality switch
@@ -386,11 +386,12 @@ public class EncoderSettings : IEncoderSettings
         2 => 50,
         3 => 60,
         4 => 75,
-        5 => 80,
-        6 => 85,
-        7 => 90,
-        8 => 95,
-        9 => 100,
+        5 => 75,
+        6 => 80,
+        7 => 85,
+        8 => 90,
+        9 => 95,
+        10 => 100,
         _ => 60,
     };
 

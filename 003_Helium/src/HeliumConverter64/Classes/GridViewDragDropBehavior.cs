@@ -10,6 +10,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
@@ -31,10 +32,11 @@ public class GridViewDragDropBehavior
     /// <summary>
     /// Maps each grid to a single behavior, so a later disable reaches the same instance whose
     /// OnDrop delegate was added. A delegate from a new instance would not match in
-    /// RemoveDropHandler.
+    /// RemoveDropHandler. The table holds its grids weakly, so a closed window's grid and its
+    /// behavior can be collected.
     /// </summary>
-    private static readonly Dictionary<RadGridView, GridViewDragDropBehavior> Instances =
-        new Dictionary<RadGridView, GridViewDragDropBehavior>();
+    private static readonly ConditionalWeakTable<RadGridView, GridViewDragDropBehavior> Instances =
+        new ConditionalWeakTable<RadGridView, GridViewDragDropBehavior>();
 
     private RadGridView _associatedObject;
 
@@ -88,7 +90,7 @@ public class GridViewDragDropBehavior
         if (!Instances.TryGetValue(gridview, out gridViewDndBehavior))
         {
             gridViewDndBehavior = new GridViewDragDropBehavior() { AssociatedObject = gridview };
-            Instances[gridview] = gridViewDndBehavior;
+            Instances.AddOrUpdate(gridview, gridViewDndBehavior);
         }
         return gridViewDndBehavior;
     }

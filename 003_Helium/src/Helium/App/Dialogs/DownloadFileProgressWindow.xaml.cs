@@ -43,7 +43,7 @@ namespace Helium.App.Dialogs
         /// </summary>
         private async void DownloadFileProgressWindow_OnLoaded(object sender, RoutedEventArgs e)
         {
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             client.DefaultRequestHeaders.Add("User-Agent", "Neon/1.0");
             LocalFilename = Path.Combine(HeliumConverter64.Helpers.HacGlobal.Instance.TempPath, Path.GetFileName(this.DownloadUrl));
             // Clears any earlier copy first; a failed delete is ignored, and FileMode.Create below

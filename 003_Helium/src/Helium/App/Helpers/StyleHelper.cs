@@ -33,11 +33,11 @@ public static class StyleHelper
         get
         {
             var accent = Windows11Palette.Palette.AccentColor;
-            // Brightens each channel by half, e.g. R 100 becomes 150. Color is a struct, so the
-            // palette's own accent is left unchanged.
-            accent.R = (byte)(accent.R * 1.5);
-            accent.G = (byte)(accent.G * 1.5);
-            accent.B = (byte)(accent.B * 1.5);
+            // Brightens each channel by half, capped at 255, e.g. R 100 becomes 150 and R 200 becomes
+            // 255. Color is a struct, so the palette's own accent is left unchanged.
+            accent.R = (byte)Math.Min(accent.R * 1.5, 255);
+            accent.G = (byte)Math.Min(accent.G * 1.5, 255);
+            accent.B = (byte)Math.Min(accent.B * 1.5, 255);
             return accent;
         }
     }

@@ -107,7 +107,7 @@ namespace Helium.App.Features.Properties
 
         public void SetVolumesVisibility(bool visible)
         {
-            VolumesGrid.Visibility = System.Windows.Visibility.Hidden;
+            VolumesGrid.Visibility = visible ? System.Windows.Visibility.Visible : System.Windows.Visibility.Hidden;
         }
 
         private static void ShowButton(Button button, bool show)
