@@ -106,6 +106,11 @@ public class LogService : IImLog
 
     public void Error(string message, Exception exception, Dictionary<string, string> props)
     {
-        _logger.Log(typeof(LogService), new LogEventInfo(LogLevel.Error, LOG_NAME, _className + ":" + message) { Exception = exception });
+        var le = new LogEventInfo(LogLevel.Error, LOG_NAME, _className + ":" + message) { Exception = exception };
+        foreach (var item in props)
+        {
+            le.Properties[item.Key] = item.Value;
+        }
+        _logger.Log(typeof(LogService), le);
     }
 }

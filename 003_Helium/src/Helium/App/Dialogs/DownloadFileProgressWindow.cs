@@ -22,7 +22,7 @@ public partial class DownloadFileProgressWindow
 
     private async void DownloadFileProgressWindow_OnLoaded(object sender, RoutedEventArgs e)
     {
-        var httpClient = new HttpClient();
+        using var httpClient = new HttpClient();
         httpClient.DefaultRequestHeaders.Add("User-Agent", "Neon/1.0");
         LocalFilename = Path.Combine(HacGlobal.Instance.TempPath, Path.GetFileName(DownloadUrl));
         if (File.Exists(LocalFilename))
