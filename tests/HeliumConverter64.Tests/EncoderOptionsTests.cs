@@ -68,4 +68,16 @@ public class EncoderOptionsTests
             File.Delete(file);
         }
     }
+
+    [Fact]
+    public void WmaVbrEntryGivesTheQualityItShows()
+    {
+        var settings = new EncoderSettings();
+        for (var i = 0; i < settings.WmaVbrList.Count; i++)
+        {
+            settings.WmaVbrQuality = i;
+            var shown = settings.WmaVbrList[i].Split(' ')[0];
+            Assert.Equal(shown == "(Default)" ? "75" : shown, settings.WmaVbrActual.ToString());
+        }
+    }
 }
