@@ -26,6 +26,11 @@ public class AiffAudioFile : IAudioFile
     /// after recording an ID3 chunk, so that chunk, when found, is always the last entry.
     /// </summary>
     private readonly List<string> _chunks = [];
+    /// <summary>
+    /// Where the found ID3 chunk ends, its pad byte included; compared with the file size to tell
+    /// whether any chunk follows the tag.
+    /// </summary>
+    private long _id3ChunkEnd;
     private byte _channels;
     private readonly long _frames;
     private readonly short _sampleSize;
@@ -68,10 +73,11 @@ public class AiffAudioFile : IAudioFile
     public bool HasId3V2 { get; set; }
 
     /// <summary>
-    /// True whenever an ID3 chunk was found, because the walk records nothing after it; it says
-    /// nothing about chunks that follow the tag in the file.
+    /// True when an ID3 chunk was found and nothing follows it in the file; a tag that lies
+    /// before the sound data is not the last chunk, so SaveTags and ClearTags leave such a file
+    /// as it is.
     /// </summary>
-    public bool Id3IsLastChunk => _chunks.Count > 0 && _chunks[_chunks.Count - 1].StartsWith("ID3");
+    public bool Id3IsLastChunk => HasId3V2 && _id3ChunkEnd >= _fileSize;
 
     /// <summary>
     /// Reads the first four bytes as a big-endian size: 00 00 01 02 gives 258. The result is an
@@ -130,7 +136,7 @@ public class AiffAudioFile : IAudioFile
                 chunk.LoadFromStream(stream);
                 // Stops on zero-filled padding or on a size that runs past the end: at position
                 // 100 with size 50 in a 120-byte stream, 150 > 120, so the walk ends there.
-                if (chunk.ChunkName == "\0\0\0\0" || chunk.ChunkName.Contains("\0\0\0") || stream.Position + chunk.Size > stream.Length)
+                if (chunk.ChunkName == "\0\0\0\0" || chunk.ChunkName.Contains("\0\0\0") || chunk.Size < 0 || stream.Position + chunk.Size > stream.Length)
                 {
                     break; // error or EOF
                 }
@@ -141,11 +147,13 @@ public class AiffAudioFile : IAudioFile
                     // The position is just past the 8-byte header, so subtracting 8 points at the
                     // chunk name; SaveTags writes its new chunk from that point.
                     Id3V2Offset = stream.Position - 8;
+                    _id3ChunkEnd = stream.Position + chunk.Size + (chunk.Size % 2);
                     HasId3V2 = true;
                     break;
                 }
 
-                stream.Position += chunk.Size;
+                // A chunk of odd size is followed by a pad byte.
+                stream.Position += chunk.Size + (chunk.Size % 2);
             }
 
             try
@@ -189,7 +197,7 @@ public class AiffAudioFile : IAudioFile
 
     /// <summary>
     /// Writes the whole content of cacheFilename as an "ID3 " chunk into filename: over the found
-    /// ID3 chunk, or at the end of the file when there is none.
+    /// ID3 chunk when it is the last chunk, or at the end of the file when there is none.
     /// </summary>
     public static void SaveTags(string filename, string cacheFilename)
     {
@@ -242,12 +250,16 @@ public class AiffAudioFile : IAudioFile
             bufferStream.Position = 0;
             bufferStream.ReadExactly(buffer, 0, (int)bufferStream.Length);
             writeStream.Write(buffer, 0, buffer.Length);
+            // Cut what is left of a larger old tag and make the FORM size match the file.
+            writeStream.SetLength(writeStream.Position);
+            writeStream.Position = 4;
+            ValviDexHelpers.WriteSize(writeStream, (int)writeStream.Length - 8);
         }
     }
 
     /// <summary>
-    /// Cuts the file at the start of the ID3 chunk's header, removing that chunk and everything
-    /// after it; a file with no ID3 chunk is left as it is.
+    /// Cuts the file at the start of the ID3 chunk's header when that chunk is the last one; a
+    /// file with no ID3 chunk, or with chunks after it, is left as it is.
     /// </summary>
     public static void ClearTags(string filename)
     {
@@ -273,6 +285,8 @@ public class AiffAudioFile : IAudioFile
             // 85000 becomes 85000 bytes long.
             long newLength = length - (length - id3Offset);
             stream.SetLength(newLength);
+            stream.Position = 4;
+            ValviDexHelpers.WriteSize(stream, (int)newLength - 8);
         }
     }
 

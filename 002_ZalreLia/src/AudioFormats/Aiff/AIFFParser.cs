@@ -129,8 +129,9 @@ public class AiffParser
                 {
                     // 8. Skip other chunks
                     long paddedSize = chunkSize + (chunkSize % 2); // AIFF chunks are word-aligned
-                    // A chunk running past the end ends the walk with IsValid still false.
-                    if (fs.Position + paddedSize > fs.Length)
+                    // A chunk running past the end, or with a negative size, ends the walk with
+                    // IsValid still false.
+                    if (chunkSize < 0 || fs.Position + paddedSize > fs.Length)
                     {
                         break; // Avoid unhandled exception
                     }
