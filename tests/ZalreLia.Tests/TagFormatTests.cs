@@ -193,6 +193,8 @@ public class TagFormatTests
         Assert.Equal("ape", ValviDexFieldHelper.WeigthenedStringExtended(mp3, false, " \0", "ape", "", "", "", "", "", "", "id3v1"));
         Assert.Equal("id3v1", ValviDexFieldHelper.WeigthenedStringExtended(mp3, false, "", "", "vorbis", "", "", "", "", "", "id3v1"));
         Assert.Equal("A B", ValviDexFieldHelper.WeigthenedStringExtended(mp3, false, "A\0B\0", "", "", "", "", "", "", "", ""));
+        Assert.Equal("ape", ValviDexFieldHelper.WeigthenedStringExtended(mp3, false, null, "ape", "", "", "", "", "", "", "id3v1"));
+        Assert.Equal("lyrics3", ValviDexFieldHelper.WeigthenedStringExtended(mp3, true, null, "", "", "", "", "", "", "lyrics3", ""));
         Assert.Equal(5, ValviDexFieldHelper.WeigthenedInt(ValviDexHelpers.ActiveFileTypeFromFilename("a.flac"), false, 1, 2, 0, 4, 6, 7, 8, 9, 5));
 
         var flacDate = ValviDexFieldHelper.WeigthenedDate(ValviDexHelpers.ActiveFileTypeFromFilename("a.flac"), false,

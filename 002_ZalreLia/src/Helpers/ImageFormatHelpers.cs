@@ -63,7 +63,7 @@ namespace ZalreLia.Helpers
             switch(format)
             {
                 case ImageFormat.Bmp:
-                    return "image/bitmap";                    
+                    return "image/bmp";                    
                 case ImageFormat.Gif:
                     return "image/gif";                   
                 case ImageFormat.Jpeg:

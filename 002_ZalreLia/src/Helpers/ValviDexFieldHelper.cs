@@ -77,7 +77,7 @@ namespace ZalreLia.Helpers
                         result = ape.TrimEnd(separator);
                         if (string.IsNullOrEmpty(result))
                         {
-                            result = id3V2.TrimEnd(separator);
+                            result = id3V2?.TrimEnd(separator);
                         }
                     }
                     else
@@ -123,13 +123,13 @@ namespace ZalreLia.Helpers
                         result = ape.TrimEnd(separator);
                         if (string.IsNullOrEmpty(result))
                         {
-                            result = id3V2.TrimEnd(separator);
+                            result = id3V2?.TrimEnd(separator);
                         }
                     }
                     else
                     {
-                        if (id3V2 == null) return string.Empty;
-                        result = id3V2.TrimEnd(separator);
+                        // A null id3V2 is turned into "" here, so the search goes on to ape.
+                        result = id3V2?.TrimEnd(separator) ?? string.Empty;
                         if (string.IsNullOrEmpty(result))
                         {
                             result = ape.TrimEnd(separator);

@@ -50,12 +50,12 @@ namespace ZalreLia.TagFormats.APEv2
         }
 
         /// <summary>
-        /// Throws if PictureData was never assigned.
+        /// False while PictureData was never assigned, as after the early return in LoadFromStream.
         /// </summary>
         protected override bool GetExists()
         {
             // (pictures can't be empty, so just check for the data)
-            return PictureData.Length != 0;
+            return PictureData is { Length: > 0 };
         }
 
         /// <summary>
@@ -80,12 +80,13 @@ namespace ZalreLia.TagFormats.APEv2
                 
                 PictureType = id.GetPictureTypeFromString();
                 
-                // read description
-                Description = ValviDexHelpers.GetNullTerminatedString(stream);
+                // read description (UTF-8, as SaveToStream writes it)
+                long descriptionStart = stream.Position;
+                Description = ValviDexHelpers.GetNullTerminatedStringUtf8(stream);
                 
                 // read picture
-                // calculate size (total size minus null char minus description size)
-                int remainingSize = size - 1 - Description.Length;
+                // calculate size (total size minus the description's bytes and null char)
+                int remainingSize = size - (int)(stream.Position - descriptionStart);
                 if (remainingSize < 0)
                 {
                     throw new InvalidDataException("Invalid picture size.");

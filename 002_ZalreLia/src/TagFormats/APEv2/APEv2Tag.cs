@@ -154,6 +154,9 @@ namespace ZalreLia.TagFormats.APEv2
         public void LoadFromStream(Stream stream, string filename, SeekOrigin seekOrigin = SeekOrigin.Current, int offset = 0)
         {
             _frameList.Clear();
+            // A load that finds no tag must not report the previous load's tag.
+            _tagExists = false;
+            _validHeader = false;
             _stream = stream;
             _stream.Seek(offset, seekOrigin);
             // The caller must leave the stream just past the footer, or reach that point through
@@ -180,7 +183,8 @@ namespace ZalreLia.TagFormats.APEv2
                     _offsetInStream = stream.Position;
                 }
 
-                if (_validHeader)
+                // A tag without a header is read on the footer alone.
+                if (_validHeader || !_hasHeader)
                 {
                     ReadIndividualFields();
                     _tagExists = true;
@@ -1440,10 +1444,9 @@ namespace ZalreLia.TagFormats.APEv2
         #region ITagPropertySetter Implementations
         private void SetString(string key, string content)
         {
-            // Unlike reads, this lookup is case-sensitive. A stored key that differs only in case
-            // gets a second frame, and reads then return whichever of the two comes first in the
-            // list.
-            var field = _frameList.FirstOrDefault(k => k.Key == key);
+            // Keys match case-insensitively, as in reads, so a stored key that differs only in
+            // case is updated in place and keeps its stored case.
+            var field = _frameList.FirstOrDefault(k => k.Key.Equals(key, StringComparison.InvariantCultureIgnoreCase));
             if (field != null)
             {
                 ((APEv2TextFrame)field).Content = content;
