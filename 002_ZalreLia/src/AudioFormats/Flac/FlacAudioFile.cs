@@ -196,6 +196,7 @@ namespace ZalreLia.AudioFormats.Flac
 
                 _appDataSize = 0;
                 _seekTableSize = 0;
+                _cueSheetSize = 0;
                 _numberOfUnknownBlocks = 0;
                 _hasUnknownBlocks = false;
                 _rawDataStart = 0;
@@ -565,7 +566,8 @@ namespace ZalreLia.AudioFormats.Flac
             var normalTagSize = vorbisTag.Size + 4 + vorbisTag.PictureSize + _seekTableSize + _cueSheetSize + _appDataSize;
             var origTagSize = _originalTagSize + _paddingSize + 4;
 
-            if (normalTagSize <= origTagSize && _paddingOffsets.Count == 1)
+            //Cue sheet and unknown blocks are only kept by the full rewrite
+            if (normalTagSize <= origTagSize && _paddingOffsets.Count == 1 && !originalHasUnknownBlocks && _cueSheetSize == 0)
             {
                 SaveTagUseExistingPadding(filename, vorbisTag, originalHasUnknownBlocks);
                 return;
@@ -604,12 +606,18 @@ namespace ZalreLia.AudioFormats.Flac
                 hdr.LoadFromStream(stream);
             }
 
+            //The vorbis comment block always follows STREAMINFO, so STREAMINFO is written as not last
+            var streamInfoBlockHeader = hdr.MetaDataBlockHeader[0];
+            hdr.MetaDataBlockHeader[0] &= 0x7F;
             hdr.SaveToStream(tempStream);
+            hdr.MetaDataBlockHeader[0] = streamInfoBlockHeader;
 
             var metaDataBlockPointer = stream.Position;
 
             var hasPictures = vorbisTag.HasPictures;
-            var hadUnknownBlock = originalHasUnknownBlocks;
+            //Seek table, application and cue sheet blocks are copied along with the unknown blocks
+            var copiedBlocksCount = numberOfUnknownBlocks + _frameTypeList.Count(x => x.FrameType is 2 or 3 or 5);
+            var hadUnknownBlock = originalHasUnknownBlocks || copiedBlocksCount > 0;
             var hasPadding = originalHasPadding || hasPictures;
 
             if (hdr.StreamMarker != "fLaC")
@@ -699,7 +707,7 @@ namespace ZalreLia.AudioFormats.Flac
                             default:
                                 unknownBlocksCount++;
 
-                                if (unknownBlocksCount == numberOfUnknownBlocks)
+                                if (unknownBlocksCount == copiedBlocksCount)
                                 {
                                     //Found the last block
                                     frame[0] = (byte)(blockType + 128);
@@ -762,8 +770,13 @@ namespace ZalreLia.AudioFormats.Flac
             }
             catch
             {
-                //Assuming we had a problem writing a new file - delete it...
-                File.Delete(tempFilename);
+                //Assuming we had a problem writing a new file - delete it, unless the original is already gone...
+                if (File.Exists(filename))
+                {
+                    File.Delete(tempFilename);
+                }
+
+                throw;
             }
         }
 
