@@ -43,8 +43,7 @@ namespace ZalreLia.Helpers
         }
 
         /// <summary>
-        /// Write failures are swallowed, so a failed save leaves the file as it was and tells
-        /// nobody.
+        /// Write failures reach the caller, so a failed save is not taken for a saved mapping.
         /// </summary>
         public void Save(string filename)
         {
@@ -55,6 +54,7 @@ namespace ZalreLia.Helpers
             }
             catch (Exception)
             {
+                throw;
             }
         }
     }

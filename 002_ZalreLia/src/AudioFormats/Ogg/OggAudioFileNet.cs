@@ -84,8 +84,8 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
     /// </summary>
     private readonly List<VorbisMetaField> _commentFields;
     /// <summary>
-    /// Built only by ConvertRatings during a load. SetRating writes the H2_RATING text instead, so
-    /// Rating and Ratings keep showing the loaded values until the next load.
+    /// Built by ConvertRatings during a load and again by SetRating after it writes the H2_RATING
+    /// text, so Rating and Ratings show the set values.
     /// </summary>
     private readonly List<Id3V2POPMFrame> _ratingsList;
     /// <summary>
@@ -428,10 +428,9 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
     /// </summary>
     public static void RemoveAllTags(string filename)
     {
-        var tagFile = File.Create(filename);
+        using var tagFile = File.Create(filename);
         tagFile.RemoveTags(TagTypes.AllTags);
         tagFile.Save();
-        tagFile.Dispose();
     }
 
     #region Extras
@@ -1311,6 +1310,8 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
         }
 
         SetString("H2_RATING", sb.ToString());
+        _ratingsList.Clear();
+        ConvertRatings();
     }
 
     public void SetObscure(int obscure)
@@ -1603,7 +1604,7 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
         }
         else
         {
-            SetDate("TAGGING_TIME", taggingTime);
+            SetString("TAGGING_TIME", string.Empty);
         }
     }
 

@@ -51,6 +51,7 @@ namespace ZalreLia.TagFormats.Vorbis
 
             if (_pictureSize < 0 || _pictureSize > stream.Length - stream.Position)
             {
+                _pictureSize = 0;
                 return;
             }
 
@@ -60,7 +61,7 @@ namespace ZalreLia.TagFormats.Vorbis
 
         public void LoadPictureFromFile(string filename, ImPictureFrame source)
         {
-            using var fileStream = new FileStream(filename, FileMode.Open);
+            using var fileStream = new FileStream(filename, FileMode.Open, FileAccess.Read);
             _pictureSize = (int)fileStream.Length;
             _pictureData = new byte[_pictureSize];
             fileStream.ReadExactly(_pictureData, 0, _pictureSize);

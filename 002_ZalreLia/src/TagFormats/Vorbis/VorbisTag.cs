@@ -975,6 +975,7 @@ public class VorbisTag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagD
         SetString("H2_RATING", popmIndex);
         var closestRating = GetRatingForCompatibility(max);
         SetString("RATING", closestRating.ToString());
+        ConvertRatings();
     }
 
     public void SetObscure(int obscure)
@@ -1254,7 +1255,7 @@ public class VorbisTag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagD
         }
         else
         {
-            SetDate("TAGGING_TIME", taggingTime);
+            SetString("TAGGING_TIME", string.Empty);
         }
     }
 
