@@ -193,16 +193,14 @@ namespace ZalreLia.AudioFormats.DSF
 
                     using (var stream = new FileStream(filename, FileMode.Open, FileAccess.ReadWrite))
                     {
-                        // Write new metadata to end of file
+                        // Write new metadata to end of file; the metadata chunk is the ID3v2 tag itself
                         stream.Position = targetPointer;
-                        var tagEndBytes = new byte[] { 0x49, 0x44, 0x33, 0x20 }; // 'ID3 ' chunk id
-                        stream.Write(tagEndBytes, 0, 4);
-
-                        ValviDexHelpers.WriteSize(stream, (int)memory.Length);
                         var outputBytes = new byte[memory.Length];
                         memory.Position = 0;
                         memory.ReadExactly(outputBytes, 0, (int)memory.Length);
                         stream.Write(outputBytes, 0, outputBytes.Length);
+                        // Drop what is left of a longer old tag
+                        stream.SetLength(stream.Position);
 
                         var fileLength = stream.Length;
 
@@ -212,7 +210,7 @@ namespace ZalreLia.AudioFormats.DSF
                         stream.Write(dataLengthBytes, 0, dataLengthBytes.Length);
 
                         // Adjust metadata pointer
-                        dataLengthBytes = BitConverter.GetBytes(targetPointer + 8);
+                        dataLengthBytes = BitConverter.GetBytes(targetPointer);
                         stream.Write(dataLengthBytes, 0, dataLengthBytes.Length);
                     }
                 }

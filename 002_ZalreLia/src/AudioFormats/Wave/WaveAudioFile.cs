@@ -316,6 +316,14 @@ namespace ZalreLia.AudioFormats.Wave
                         break;
                     }
 
+                    // A leading zero byte is the pad byte after an odd-sized chunk; re-read the
+                    // header one byte later.
+                    if (chunk.Header[0] == 0)
+                    {
+                        sourceStream.Position -= 7;
+                        chunk.LoadFromStream(reader);
+                    }
+
                     if (!chunk.IsValidHeader)
                     {
                         // A header whose first character is not a letter stops copying; the output
@@ -329,6 +337,11 @@ namespace ZalreLia.AudioFormats.Wave
                         chunk.SaveToStream(writer);
                         byte[] contents = ReadChunkContents(sourceStream, chunk.Size);
                         destStream.Write(contents, 0, contents.Length);
+                        // Odd-sized chunks are followed by a pad byte
+                        if ((chunk.Size & 1) == 1)
+                        {
+                            destStream.WriteByte(0);
+                        }
                     }
                     else
                     {
@@ -345,9 +358,8 @@ namespace ZalreLia.AudioFormats.Wave
                             headerText = LIST_ID;
                             header = Encoding.ASCII.GetBytes(headerText);
                             destStream.Write(header, 0, header.Length);
-                            // The written size is the tag size alone, with no 4 added for "INFO",
-                            // unlike SaveTag.
-                            int listSize = (int)waveTag.Size;
+                            // The written size also counts the 4 bytes of "INFO".
+                            int listSize = (int)waveTag.Size + 4;
                             writer.Write(listSize);
                             headerText = INFO_ID;
                             header = Encoding.ASCII.GetBytes(headerText);
@@ -365,6 +377,11 @@ namespace ZalreLia.AudioFormats.Wave
                             chunk.SaveToStream(writer);
                             byte[] contents = ReadChunkContents(sourceStream, chunk.Size);
                             destStream.Write(contents, 0, contents.Length);
+                            // Odd-sized chunks are followed by a pad byte
+                            if ((chunk.Size & 1) == 1)
+                            {
+                                destStream.WriteByte(0);
+                            }
                         }
                     }
                 }
@@ -375,7 +392,7 @@ namespace ZalreLia.AudioFormats.Wave
                     string headerText = LIST_ID;
                     byte[] header = Encoding.ASCII.GetBytes(headerText);
                     destStream.Write(header, 0, header.Length);
-                    int listSize = (int)waveTag.Size;
+                    int listSize = (int)waveTag.Size + 4;
                     writer.Write(listSize);
                     headerText = INFO_ID;
                     header = Encoding.ASCII.GetBytes(headerText);
@@ -391,8 +408,8 @@ namespace ZalreLia.AudioFormats.Wave
 
             destStream.Close();
             sourceStream.Close();
-            // Only the creation time is copied to the temp file, and a failure to set it is
-            // ignored.
+            // The creation and last write times are copied to the temp file, and a failure to set
+            // them is ignored.
             if (!updateFileTime)
             {
                 // Maintain write time
@@ -400,6 +417,7 @@ namespace ZalreLia.AudioFormats.Wave
                 try
                 {
                     File.SetCreationTime(tempFileName, ft);
+                    File.SetLastWriteTime(tempFileName, File.GetLastWriteTime(filename));
                 }
                 catch (Exception)
                 {
@@ -551,6 +569,7 @@ namespace ZalreLia.AudioFormats.Wave
                 try
                 {
                     File.SetCreationTime(tempFileName, ft);
+                    File.SetLastWriteTime(tempFileName, File.GetLastWriteTime(filename));
                 }
                 catch (Exception)
                 {
@@ -594,12 +613,30 @@ namespace ZalreLia.AudioFormats.Wave
                 {
                     WaveChunkHeader chunk = new WaveChunkHeader();
                     chunk.LoadFromStream(reader);
+                    if (chunk.Size == 0)
+                    {
+                        break;
+                    }
+
+                    // A leading zero byte is the pad byte after an odd-sized chunk; re-read the
+                    // header one byte later.
+                    if (chunk.Header[0] == 0)
+                    {
+                        sourceStream.Position -= 7;
+                        chunk.LoadFromStream(reader);
+                    }
+
                     if (chunk.Header != LIST_ID)
                     {
                         // Copy chunk
                         chunk.SaveToStream(writer);
                         byte[] contents = ReadChunkContents(sourceStream, chunk.Size);
                         destStream.Write(contents, 0, contents.Length);
+                        // Odd-sized chunks are followed by a pad byte
+                        if ((chunk.Size & 1) == 1)
+                        {
+                            destStream.WriteByte(0);
+                        }
                     }
                     else
                     {
@@ -623,6 +660,11 @@ namespace ZalreLia.AudioFormats.Wave
                             chunk.SaveToStream(writer);
                             byte[] contents = ReadChunkContents(sourceStream, chunk.Size);
                             destStream.Write(contents, 0, contents.Length);
+                            // Odd-sized chunks are followed by a pad byte
+                            if ((chunk.Size & 1) == 1)
+                            {
+                                destStream.WriteByte(0);
+                            }
                         }
                     }
                 }
