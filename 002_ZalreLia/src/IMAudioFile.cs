@@ -146,8 +146,7 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
 
    /// <summary>
    /// Builds the tag objects that need settings and the field mapper, then applies the ID3v2 mode
-   /// set last. The settings parameter is nullable, but LoadFile, the write and cache methods and
-   /// ReleaseDate dereference it with !, so any instance that loads files needs a non-null one.
+   /// set last. The settings parameter is nullable; without settings the defaults apply.
    /// </summary>
    public IMAudioFile(Id3V2TagModes modes, IIMTagSettings? iimTagSettings, ICustomFieldMapper customFieldMapper, bool fastDecoding = false, IValviDexLogger? log = null)
    {
@@ -231,9 +230,11 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
          return false;
       }
 
-      // Written before the size check and dereferenced with !, so this method needs a non-null
-      // settings object.
-      _iimTagSettings!.ActiveAudioFile = filename;
+      // Written before the size check.
+      if (_iimTagSettings != null)
+      {
+         _iimTagSettings.ActiveAudioFile = filename;
+      }
 
       IsOpusFile = false;
       var fInfo = new FileInfo(filename);
@@ -381,7 +382,7 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
       var saveStream = new FileStream(filename, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);
       // Applies only when compatible mode, v2.4 output and the settings flag are all on. In that
       // case the TDRC date is dropped in favour of TYER before serialising.
-      if (_id3V2Tag.TagModes.CompatibleMode && _id3V2Tag.TagModes.SaveId3V24 && _iimTagSettings!.ConvertTdrcToTyer)
+      if (_id3V2Tag.TagModes.CompatibleMode && _id3V2Tag.TagModes.SaveId3V24 && _iimTagSettings?.ConvertTdrcToTyer == true)
       {
          _id3V2Tag.RemoveTdrcAndKeepTyer(); // we have problems with Wmp..
       }
@@ -525,7 +526,7 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
             break;
 
          case AudioFileTypes.Mpeg:
-            ImGeneralHelper.WriteId3TagsForMpegFileFromId3v2Cache(this, filename, id3V2, id3V1, lyrics3, _iimTagSettings!.ClearId3v1);
+            ImGeneralHelper.WriteId3TagsForMpegFileFromId3v2Cache(this, filename, id3V2, id3V1, lyrics3, _iimTagSettings?.ClearId3v1 ?? false);
             break;
 
          case AudioFileTypes.Ogg:
@@ -666,27 +667,27 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
       catch (Exception ex)
       {
          Log?.Info("Error clear tags: " + ex.Message);
+         throw;
       }
    }
 
    /// <summary>
-   /// Switches this instance into cache mode, marks the ID3v2 cache as existing, and saves the WMA
-   /// tag from it, so WMA fields are overwritten with the cache's contents. ActiveFileType stays
-   /// Id3V2Cache after the call.
+   /// Saves the WMA tag from the empty ID3v2 cache of a fresh instance in cache mode, so every WMA
+   /// field is emptied. This instance keeps its type and its own cache.
    /// </summary>
    private void ClearWmaTags(string filename)
    {
       var iimFile = new IMAudioFile(ImGeneralHelper.DefaultTagModes, _iimTagSettings, _customFieldMapper);
       iimFile.SetRating(Array.Empty<IId3V2POPMFrame>());
-      ActiveFileType = AudioFileTypes.Id3V2Cache;
-      _id3V2Tag.ForceSetExists();
-      _wmaTag.SaveTag(filename, _id3V2Tag);
+      iimFile.ForceId3V2CacheMode();
+      iimFile.Id3V2Tag.ForceSetExists();
+      _wmaTag.SaveTag(filename, iimFile.Id3V2Tag);
    }
 
    /// <summary>
-   /// First removes tags native to the container when asked. WMA, WAV, AIFF and DSF return
+   /// First removes tags native to the container when asked. WMA, Ogg, WAV, AIFF and DSF return
    /// straight after their own clear and skip the rebuild. Every other type then goes through InternalClearTags
-   /// for ID3v2, APEv2, Lyrics3 and ID3v1 removal, where exceptions are only logged.
+   /// for ID3v2, APEv2, Lyrics3 and ID3v1 removal, where exceptions are logged and rethrown.
    /// </summary>
    public void RemoveSpecificTags(string filename, TagDeleteTypes[] tagTypes)
    {
@@ -719,7 +720,7 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
             {
                InternalClearOggTags(filename);
             }
-            break;
+            return;
 
          case AudioFileTypes.Flac:
             if (tagTypes.Contains(TagDeleteTypes.OggVorbis))
@@ -745,6 +746,7 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
       catch (Exception ex)
       {
          Log?.Info("Error clear tags(3): " + ex.Message);
+         throw;
       }
    }
 
@@ -1161,11 +1163,12 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
 
    /// <summary>
    /// ID3v1 is a fixed 128-byte block at the file's end. _endOffset becomes 128 when it is found
-   /// and 0 when it is not. An IOException, as on a file shorter than the block, also leaves 0
-   /// instead of failing the load.
+   /// and 0 when it is not, is skipped or is not supported. An IOException, as on a file shorter
+   /// than the block, also leaves 0 instead of failing the load.
    /// </summary>
    private void InternalLoadId3V1(Stream stream, bool skipId3v1)
    {
+      _endOffset = 0;
       if (ValviDexHelpers.SupportsId3V1(ActiveFileType) && !skipId3v1)
       {
          try
@@ -1775,7 +1778,7 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
       get
       {
          var date = WeigthenedDate(_id3V2Tag.ReleaseDate, _apev2Tag.ReleaseDate, _vorbisTag.ReleaseDate, _oggTag.ReleaseDate, _wmaTag.ReleaseDate, _m4ATag.ReleaseDate, WaveTag.ReleaseDate, _lyrics3Tag.ReleaseDate, _id3V1Tag.ReleaseDate);
-         if (date.Year <= 0 && _iimTagSettings!.FallbackYear)
+         if (date.Year <= 0 && _iimTagSettings?.FallbackYear == true)
          {
              // if we do not have a year as release date, take recording date
              date = WeigthenedDate(_id3V2Tag.RecordingDate, _apev2Tag.RecordingDate, _vorbisTag.RecordingDate, _oggTag.RecordingDate, _wmaTag.RecordingDate, _m4ATag.RecordingDate, WaveTag.RecordingDate, _lyrics3Tag.RecordingDate, _id3V1Tag.RecordingDate);

@@ -104,11 +104,12 @@ namespace ZalreLia.Helpers
             }
             else
             {
-                // we can't append the tag to the end so we have to rewrite the file
-                byte[] audioData = new byte[source.AudioDataSize];
+                // we can't append the tag to the end so we have to rewrite the file, keeping a
+                // leading ID3v2 tag with the audio
+                byte[] audioData = new byte[source.AudioEndPosition];
                 var ts2 = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite, System.IO.FileShare.ReadWrite)
                 {
-                    Position = source.AudioStartPosition
+                    Position = 0
                 };
                 ts2.ReadExactly(audioData, 0, audioData.Length);
                 ts2.Close();
@@ -191,8 +192,8 @@ namespace ZalreLia.Helpers
                 ts1.LoadFile(id3V2CacheName);
             }
 
-            // The fields copied earlier are cleared here, so the saved APE tag holds only what
-            // SetTagFieldsFromGetter sets from the ID3v2 cache.
+            // Only frames whose key holds "H2_" are emptied here; the other copied fields are kept
+            // unless SetTagFieldsFromGetter sets them from the ID3v2 cache.
             ts.ClearFrames();
             string apeCacheFile = System.IO.Path.ChangeExtension(id3V2CacheName, ".ape2");            
 
@@ -787,7 +788,7 @@ namespace ZalreLia.Helpers
 
             var rebuildFile = false;
             var oldId3V2Size = source.Id3V2Tag.Size;
-            var oldId3V1Size = 0;
+            var oldLyrics3Size = source.Lyrics3Tag.Size;
             // A smaller ID3v2 cache fits into the old tag space, so the file is patched in place.
             // An equal or larger one forces a rebuild, except when the sizes match exactly.
             if (id3V2CacheSize < oldId3V2Size)
@@ -800,9 +801,9 @@ namespace ZalreLia.Helpers
                 {
                     if (lyrics3CacheSize > 0)
                     {
-                        // oldId3V1Size is always 0 here, so this comparison is never true and an
-                        // equal-size ID3v2 cache alone never triggers a rebuild.
-                        if (lyrics3CacheSize < oldId3V1Size)
+                        // The in-place write cannot shorten the file, so a Lyrics3 cache smaller
+                        // than the file's Lyrics3 tag forces a rebuild.
+                        if (lyrics3CacheSize < oldLyrics3Size)
                         {
                             rebuildFile = true;
                         }
@@ -824,6 +825,11 @@ namespace ZalreLia.Helpers
                     {
                         rebuildFile = true;
                     }
+                }
+                // The same holds for a Lyrics3 tag that a smaller or absent Lyrics3 cache replaces.
+                if (lyrics3CacheSize < oldLyrics3Size)
+                {
+                    rebuildFile = true;
                 }
             }
 
@@ -890,9 +896,7 @@ namespace ZalreLia.Helpers
 
                 if (source.APEv2Tag.Exists)
                 {
-                    // This dereferences ValviDexSettings without the null check used elsewhere, so a
-                    // file with an APEv2 tag needs settings present on this path.
-                    if (!source.ValviDexSettings.DoNotClearApeTagsWhenSavingId3v2)
+                    if (source.ValviDexSettings is not { DoNotClearApeTagsWhenSavingId3v2: true })
                     {
                         source.APEv2Tag.ClearAllExceptReplayGain();
                     }
