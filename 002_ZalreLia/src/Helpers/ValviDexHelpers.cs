@@ -691,8 +691,8 @@ namespace ZalreLia.Helpers
 
         /// <summary>
         /// Returns the bytes this text takes as UTF-16 with a two-byte mark, plus two more for a
-        /// terminator when nullTerminated is set. The mark's two bytes are added only when the
-        /// first encoded byte is not 255 and the second is not 239. Example: "ab" encodes to 4
+        /// terminator when nullTerminated is set. The mark's two bytes are added unless the text
+        /// already starts with one (encoded bytes 255 254). Example: "ab" encodes to 4
         /// bytes and becomes 6, or 8 when null-terminated. An empty string counts as 2, or 4 when
         /// null-terminated.
         /// </summary>
@@ -702,7 +702,7 @@ namespace ZalreLia.Helpers
             var bomString = bytes.Length;
             if (bytes.Length > 1)
             {
-                if ((int)bytes[0] != (int)byte.MaxValue && (int)bytes[1] != 239)
+                if ((int)bytes[0] != (int)byte.MaxValue || (int)bytes[1] != 254)
                     bomString += 2;
             }
             else if (string.IsNullOrEmpty(data))

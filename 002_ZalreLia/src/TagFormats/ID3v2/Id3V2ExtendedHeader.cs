@@ -5,10 +5,14 @@ namespace ZalreLia.TagFormats.ID3v2;
 /// </summary>
 public static class Id3V2ExtendedHeader
 {
-    public static int Decode(Stream stream)
+    /// <summary>
+    /// Reads the size field and returns the bytes of the extended header that follow it: ID3v2.3
+    /// counts only those bytes, ID3v2.4 counts the whole header in a sync-safe integer.
+    /// </summary>
+    public static int Decode(Stream stream, int majorVersion)
     {
-        byte[] size = new byte[10];
-        stream.ReadExactly(size, 0, 10);
-        return size.GetSyncSafeInteger() + 10;
+        byte[] size = new byte[4];
+        stream.ReadExactly(size, 0, 4);
+        return majorVersion == 4 ? Id3V2Helpers.ConvertToSyncSafeInteger(size) - 4 : size.GetSyncSafeInteger();
     }
 }

@@ -27,7 +27,7 @@ public static class Id3V2Helpers
                 }
 
                 //trim off a leading BOM, which encodes as '?'
-                if (rawData[0] == 63)
+                if (data[0] == '\uFEFF')
                 {
                     byte[] newData = rawData.Skip(1).Take((rawData.Length - 1)).ToArray();
                     stream.Write(newData, 0, newData.Length);
@@ -64,9 +64,9 @@ public static class Id3V2Helpers
                     return;
                 }
 
-                // Both bytes must differ for the BOM to be added; rawData has at least two bytes
-                // here because UTF-16 emits two per char.
-                if (rawData[0] != 0xFF && rawData[1] != 0xEF)
+                // The BOM is added unless the text already starts with one; rawData has at least two
+                // bytes here because UTF-16 emits two per char.
+                if (rawData[0] != 0xFF || rawData[1] != 0xFE)
                 {
                     byte[] preamble = Encoding.Unicode.GetPreamble();
                     stream.Write(preamble, 0, preamble.Length);
@@ -110,14 +110,14 @@ public static class Id3V2Helpers
     }
 
     /// <summary>
-    /// Mirrors the ASCII writer: drops one from the count when the first byte is '?'. Counts
+    /// Mirrors the ASCII writer: drops one from the count when the text starts with a BOM. Counts
     /// characters, which match bytes for ISO-8859-1.
     /// </summary>
     public static int LengthOfASCIIString(string data)
     {
         byte[] rawData = Encoding.GetEncoding("ISO-8859-1").GetBytes(data);
 
-        if (rawData.Length != 0 && rawData[0] == 63)
+        if (rawData.Length != 0 && data[0] == '\uFEFF')
         {
             return data.Length - 1;
         }
@@ -262,7 +262,7 @@ public static class Id3V2Helpers
 
             if (temp != data)
             {
-                processedGenre = processedGenre + temp + ", ";
+                processedGenre = processedGenre + data + ", ";
             }
             else
             {

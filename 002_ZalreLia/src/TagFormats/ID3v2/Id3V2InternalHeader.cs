@@ -97,10 +97,7 @@ public class Id3V2InternalHeader
             _extendedHeader = flags.GetBit(6);
             // bit 5 indicates the tag is experimental
             _experimental = flags.GetBit(5);
-            _footerPresent = flags.GetBit(4) && 
-                             flags.GetBit(3) && 
-                             flags.GetBit(2) && 
-                             flags.GetBit(0);
+            _footerPresent = flags.GetBit(4);
                            
             byte[] sizeData = reader.ReadBytes(4);
             _tagSize = Id3V2Helpers.ConvertToSyncSafeInteger(sizeData);

@@ -142,11 +142,11 @@ public class Id3V2TXXXWXXXFrame : Id3V2BaseTagFrame, IId3V2TxxxFrame
                         else
                         {
                             Description = ValviDexHelpers.GetNullTerminatedString(stream);
-                            contentStreamLength = (int)frameSize - Description.Length + 1; // +1 because we're using LATIN1 in this case, stream is 1 char = 1 byte
+                            contentStreamLength = (int)frameSize - Description.Length - 2; // -2 for the encoding byte and the terminator; LATIN1 here, stream is 1 char = 1 byte
                         }
                         encodingByteRead = stream.ReadByte();
                         stream.Position -= 1;
-                        Content = encodingByteRead == 255 ? ValviDexHelpers.GetFixedSizeUnicodeStringWithEndianCheck(stream, contentStreamLength) : ValviDexHelpers.GetFixedSizeString(stream, contentStreamLength - 1);
+                        Content = encodingByteRead == 255 ? ValviDexHelpers.GetFixedSizeUnicodeStringWithEndianCheck(stream, contentStreamLength) : ValviDexHelpers.GetFixedSizeString(stream, contentStreamLength);
                         break;
                     }
                 }
@@ -186,7 +186,7 @@ public class Id3V2TXXXWXXXFrame : Id3V2BaseTagFrame, IId3V2TxxxFrame
         {
             if (Key == "WXXX")
             {
-                frameSize += ValviDexHelpers.GetLengthOfUnicodeBomString(Description, true) + Content.Length;
+                frameSize += ValviDexHelpers.GetLengthOfUnicodeBomString(Description, true) + Id3V2Helpers.LengthOfUtf8String(Content);
             }
             else
             {

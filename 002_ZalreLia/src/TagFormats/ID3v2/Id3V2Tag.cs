@@ -119,9 +119,9 @@ namespace ZalreLia.TagFormats.ID3v2
 
             TagModes.TrueId3V24 = _majorVersion == 4;
 
-            if (_id3V2InternalHeader.Experimental)
+            if (_id3V2InternalHeader.ExtendedHeader)
             {
-                reader.BaseStream.Seek(Id3V2ExtendedHeader.Decode(stream), SeekOrigin.Current);
+                reader.BaseStream.Seek(Id3V2ExtendedHeader.Decode(stream, _majorVersion), SeekOrigin.Current);
             }
 
             if (_majorVersion is 3 or 4)
@@ -138,6 +138,8 @@ namespace ZalreLia.TagFormats.ID3v2
 
         public void SaveToStream(Stream stream)
         {
+            ClearMmjbFields();
+
             // ★ helium rating and rating can be out of sync - this fixes the problem.
             ApplyHeliumRatingToMmjbFrame();
 
@@ -145,8 +147,6 @@ namespace ZalreLia.TagFormats.ID3v2
             AdjustSortOrderFieldsForSave();
 
             ConvertReleaseTypeToITunes();
-
-            ClearMmjbFields();
 
             CleanupOldFields();
 
@@ -178,7 +178,7 @@ namespace ZalreLia.TagFormats.ID3v2
 
             foreach (var frame in _frameList)
             {
-                if (frame is Id3V2TXXXWXXXFrame wxxx)
+                if (frame is Id3V2TXXXWXXXFrame wxxx && wxxx.Key != "WXXX")
                 {
                     wxxx.Key = "TXXX";
                 }

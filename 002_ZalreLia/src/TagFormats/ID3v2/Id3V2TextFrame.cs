@@ -89,11 +89,12 @@ public class Id3V2TextFrame : Id3V2BaseTagFrame
             case Id3V2TextEncoding.UTF8:
                 Content = _textEncoding == Id3V2TextEncoding.UTF8 ? ValviDexHelpers.GetFixedSizeStringUtf8(stream, (int)frameSize - 1) : ValviDexHelpers.GetFixedSizeString(stream, (int)frameSize - 1);
                 //check for embedded id3v2.4 and unsynchronized frames 
+                string untrimmed = Content;
                 Content = Content.Trim(['\0', ' ']);
                 if (!string.IsNullOrEmpty(Content) && Content != "\0")
                 {
-                    if (Content.Length > 6 && Content[0] == 0 && Content[1] == 0 && Content[3] == 1 && Content[4] == 255 &&
-                                Content[5] == 0 && Content[6] == 254)
+                    if (untrimmed.Length > 6 && untrimmed[0] == 0 && untrimmed[1] == 0 && untrimmed[3] == 1 && untrimmed[4] == 255 &&
+                                untrimmed[5] == 0 && untrimmed[6] == 254)
                     {
                         stream.Position = streamPosition + 4;
                         EnsureAvailable(stream, frameSize - 1 - 4);
@@ -178,6 +179,7 @@ public class Id3V2TextFrame : Id3V2BaseTagFrame
     /// <inheritdoc/>
     public override void SaveToStream(Stream stream, Id3V2TagModes modes, IIMTagSettings session)
     {
+        string content = Content;
         if (Key == "TDRC" && !modes.SaveId3V24 && IsMp3File)
         {
             //fallback but we still need this info - so use TYER to save as wel..
@@ -206,6 +208,7 @@ public class Id3V2TextFrame : Id3V2BaseTagFrame
         _textEncoding = modes.SaveInUnicode ? Id3V2TextEncoding.Unicode : Id3V2TextEncoding.UTF8;
         stream.WriteByte((byte)_textEncoding);
         Id3V2Helpers.WriteEncodedString(stream, Content, _textEncoding);
+        Content = content;
     }
 
     /// <summary>
