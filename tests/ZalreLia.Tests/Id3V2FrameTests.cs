@@ -2,17 +2,14 @@
  * ID3v2 frames read from hand-built ID3v2.4 tags and saved by Id3V2Tag: user text/URL frame
  * lengths, the save options that rewrite frames (PCDJ BPM, MMJB preference) and UTF-16 BOMs.
  */
-using System.Text;
 using ZalreLia.TagFormats.ID3v2;
+using static ZalreLia.Tests.Id3V2CommApicFrameTests;
 
 namespace ZalreLia.Tests;
 
 public class Id3V2FrameTests
 {
-    private static byte[] SyncSafe(int value) =>
-        [(byte)((value >> 21) & 0x7F), (byte)((value >> 14) & 0x7F), (byte)((value >> 7) & 0x7F), (byte)(value & 0x7F)];
-
-    private static byte[] Frame(string id, byte[] data) => [.. Encoding.ASCII.GetBytes(id), .. SyncSafe(data.Length), 0, 0, .. data];
+    private static byte[] Frame(string id, byte[] data) => Id3V2CommApicFrameTests.Frame(id, data, false);
 
     private static Id3V2Tag Load(byte[] tagBytes)
     {
@@ -21,14 +18,6 @@ public class Id3V2FrameTests
         tag.LoadFromStream(ms, string.Empty, SeekOrigin.Begin, 0);
         return tag;
     }
-
-    private static Id3V2Tag LoadV24(params byte[][] frames)
-    {
-        var body = frames.SelectMany(f => f).Concat(new byte[16]).ToArray(); // frames + padding
-        return Load([.. "ID3"u8, 4, 0, 0, .. SyncSafe(body.Length), .. body]);
-    }
-
-    private static byte[] Latin1(string s) => Encoding.Latin1.GetBytes(s);
 
     [Theory]
     // Unicode flag, description without BOM, content with BOM.

@@ -790,26 +790,14 @@ namespace ZalreLia.Helpers
             var oldId3V2Size = source.Id3V2Tag.Size;
             var oldLyrics3Size = source.Lyrics3Tag.Size;
             // A smaller ID3v2 cache fits into the old tag space, so the file is patched in place.
-            // An equal or larger one forces a rebuild, except when the sizes match exactly.
+            // A larger one forces a rebuild; an equal one is patched in place too.
             if (id3V2CacheSize < oldId3V2Size)
             {
                 rebuildFile = false;
             }
             else
             {
-                if (oldId3V2Size == id3V2CacheSize)
-                {
-                    if (lyrics3CacheSize > 0)
-                    {
-                        // The in-place write cannot shorten the file, so a Lyrics3 cache smaller
-                        // than the file's Lyrics3 tag forces a rebuild.
-                        if (lyrics3CacheSize < oldLyrics3Size)
-                        {
-                            rebuildFile = true;
-                        }
-                    }
-                }
-                else
+                if (oldId3V2Size != id3V2CacheSize)
                 {
                     rebuildFile = true;
                 }
@@ -826,7 +814,8 @@ namespace ZalreLia.Helpers
                         rebuildFile = true;
                     }
                 }
-                // The same holds for a Lyrics3 tag that a smaller or absent Lyrics3 cache replaces.
+                // The same holds for a Lyrics3 tag that a smaller or absent Lyrics3 cache replaces,
+                // whatever the ID3v2 cache's size.
                 if (lyrics3CacheSize < oldLyrics3Size)
                 {
                     rebuildFile = true;

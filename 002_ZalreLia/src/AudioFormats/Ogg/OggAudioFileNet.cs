@@ -488,11 +488,12 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
     #endregion
 
     /// <summary>
-    /// Builds _ratingsList from two sources, adding entries from both when both are present: the
+    /// Builds _ratingsList anew from two sources, adding entries from both when both are present: the
     /// H2_RATING list written by SetRating and a plain RATING value.
     /// </summary>
     private void ConvertRatings()
     {
+        _ratingsList.Clear();
         var ratingContent = GetTextContent("H2_RATING");
         if (!string.IsNullOrEmpty(ratingContent))
         {
@@ -1310,7 +1311,6 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
         }
 
         SetString("H2_RATING", sb.ToString());
-        _ratingsList.Clear();
         ConvertRatings();
     }
 

@@ -337,11 +337,7 @@ namespace ZalreLia.AudioFormats.Wave
                         chunk.SaveToStream(writer);
                         byte[] contents = ReadChunkContents(sourceStream, chunk.Size);
                         destStream.Write(contents, 0, contents.Length);
-                        // Odd-sized chunks are followed by a pad byte
-                        if ((chunk.Size & 1) == 1)
-                        {
-                            destStream.WriteByte(0);
-                        }
+                        WritePadByte(destStream, chunk.Size);
                     }
                     else
                     {
@@ -377,11 +373,7 @@ namespace ZalreLia.AudioFormats.Wave
                             chunk.SaveToStream(writer);
                             byte[] contents = ReadChunkContents(sourceStream, chunk.Size);
                             destStream.Write(contents, 0, contents.Length);
-                            // Odd-sized chunks are followed by a pad byte
-                            if ((chunk.Size & 1) == 1)
-                            {
-                                destStream.WriteByte(0);
-                            }
+                            WritePadByte(destStream, chunk.Size);
                         }
                     }
                 }
@@ -496,6 +488,17 @@ namespace ZalreLia.AudioFormats.Wave
             byte[] contents = new byte[size];
             source.ReadExactly(contents, 0, contents.Length);
             return contents;
+        }
+
+        /// <summary>
+        /// Writes the pad byte that follows an odd-sized chunk.
+        /// </summary>
+        private static void WritePadByte(Stream dest, long size)
+        {
+            if ((size & 1) == 1)
+            {
+                dest.WriteByte(0);
+            }
         }
 
         /// <summary>
@@ -632,11 +635,7 @@ namespace ZalreLia.AudioFormats.Wave
                         chunk.SaveToStream(writer);
                         byte[] contents = ReadChunkContents(sourceStream, chunk.Size);
                         destStream.Write(contents, 0, contents.Length);
-                        // Odd-sized chunks are followed by a pad byte
-                        if ((chunk.Size & 1) == 1)
-                        {
-                            destStream.WriteByte(0);
-                        }
+                        WritePadByte(destStream, chunk.Size);
                     }
                     else
                     {
@@ -660,11 +659,7 @@ namespace ZalreLia.AudioFormats.Wave
                             chunk.SaveToStream(writer);
                             byte[] contents = ReadChunkContents(sourceStream, chunk.Size);
                             destStream.Write(contents, 0, contents.Length);
-                            // Odd-sized chunks are followed by a pad byte
-                            if ((chunk.Size & 1) == 1)
-                            {
-                                destStream.WriteByte(0);
-                            }
+                            WritePadByte(destStream, chunk.Size);
                         }
                     }
                 }

@@ -115,9 +115,7 @@ public static class Id3V2Helpers
     /// </summary>
     public static int LengthOfASCIIString(string data)
     {
-        byte[] rawData = Encoding.GetEncoding("ISO-8859-1").GetBytes(data);
-
-        if (rawData.Length != 0 && data[0] == '\uFEFF')
+        if (data.Length != 0 && data[0] == '\uFEFF')
         {
             return data.Length - 1;
         }
