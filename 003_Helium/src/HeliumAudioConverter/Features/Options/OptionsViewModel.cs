@@ -42,6 +42,12 @@ public class OptionsViewModel : ViewModelBase
 
             AvailableLanguages = System.Text.Json.JsonSerializer.Deserialize<AvailableLanguages>(srlz);
         }
+        else
+        {
+            // Without the index the languages beside the program are listed.
+            AvailableLanguages = new AvailableLanguages();
+            AvailableLanguages.DefaultPopulate();
+        }
 
         _tempPath = HacGlobal.Instance.TempPath;
 
