@@ -316,13 +316,7 @@ namespace ZalreLia.AudioFormats.Wave
                         break;
                     }
 
-                    // A leading zero byte is the pad byte after an odd-sized chunk; re-read the
-                    // header one byte later.
-                    if (chunk.Header[0] == 0)
-                    {
-                        sourceStream.Position -= 7;
-                        chunk.LoadFromStream(reader);
-                    }
+                    StepOverPadByte(ref chunk, reader);
 
                     if (!chunk.IsValidHeader)
                     {
@@ -491,6 +485,19 @@ namespace ZalreLia.AudioFormats.Wave
         }
 
         /// <summary>
+        /// A header read with a leading zero byte began at the pad byte after an odd-sized chunk, so
+        /// it is read again one byte later.
+        /// </summary>
+        private static void StepOverPadByte(ref WaveChunkHeader chunk, BinaryReader reader)
+        {
+            if (chunk.Header[0] == 0)
+            {
+                reader.BaseStream.Position -= 7;
+                chunk.LoadFromStream(reader);
+            }
+        }
+
+        /// <summary>
         /// Writes the pad byte that follows an odd-sized chunk.
         /// </summary>
         private static void WritePadByte(Stream dest, long size)
@@ -621,13 +628,7 @@ namespace ZalreLia.AudioFormats.Wave
                         break;
                     }
 
-                    // A leading zero byte is the pad byte after an odd-sized chunk; re-read the
-                    // header one byte later.
-                    if (chunk.Header[0] == 0)
-                    {
-                        sourceStream.Position -= 7;
-                        chunk.LoadFromStream(reader);
-                    }
+                    StepOverPadByte(ref chunk, reader);
 
                     if (chunk.Header != LIST_ID)
                     {
