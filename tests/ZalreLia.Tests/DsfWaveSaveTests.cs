@@ -2,7 +2,6 @@
  * Tag saving of DSF (the metadata chunk is the ID3v2 tag itself, pointed at from the DSD header)
  * and of WAV through WaveAudioFile.SaveTagOld and SaveTag, on files built from their layouts.
  */
-using System.Text;
 using ZalreLia.AudioFormats.DSF;
 using ZalreLia.AudioFormats.Wave;
 using ZalreLia.TagFormats.Wave;
@@ -43,43 +42,18 @@ public sealed class DsfWaveSaveTests : IDisposable
     {
         var body = new MemoryStream();
         var w = new BinaryWriter(body);
-        w.Write("WAVEfmt "u8);
-        w.Write(16);
-        w.Write([1, 0, 1, 0, 0x40, 0x1F, 0, 0, 0x40, 0x1F, 0, 0, 1, 0, 8, 0]);
-        w.Write("junk"u8);
-        w.Write(3);
-        w.Write([1, 2, 3, 0]);
+        w.Write("WAVE"u8);
+        WaveTagTests.WriteChunk(w, "fmt ", [1, 0, 1, 0, 0x40, 0x1F, 0, 0, 0x40, 0x1F, 0, 0, 1, 0, 8, 0]);
+        WaveTagTests.WriteChunk(w, "junk", [1, 2, 3]);
         if (withList)
         {
-            w.Write("LIST"u8);
-            w.Write(16);
-            w.Write("INFOIART"u8);
-            w.Write(4);
-            w.Write("Old\0"u8);
+            WaveTagTests.WriteChunk(w, "LIST", [.. "INFOIART"u8, 4, 0, 0, 0, .. "Old\0"u8]);
         }
 
-        w.Write("data"u8);
-        w.Write(6);
-        w.Write([9, 8, 7, 6, 5, 4]);
+        WaveTagTests.WriteChunk(w, "data", [9, 8, 7, 6, 5, 4]);
         var file = Path.Combine(_folder, "a.wav");
         File.WriteAllBytes(file, [.. "RIFF"u8, .. BitConverter.GetBytes((int)body.Length), .. body.ToArray()]);
         return file;
-    }
-
-    /// <summary>
-    /// Walks the chunks by their sizes and pad bytes, so every chunk must start where the one
-    /// before ends.
-    /// </summary>
-    private static Dictionary<string, byte[]> Chunks(string file)
-    {
-        var bytes = File.ReadAllBytes(file);
-        var chunks = new Dictionary<string, byte[]>();
-        for (var pos = 12; pos < bytes.Length; pos += 8 + BitConverter.ToInt32(bytes, pos + 4) + (bytes[pos + 4] & 1))
-        {
-            chunks[Encoding.ASCII.GetString(bytes, pos, 4)] = bytes[(pos + 8)..(pos + 8 + BitConverter.ToInt32(bytes, pos + 4))];
-        }
-
-        return chunks;
     }
 
     [Fact]
@@ -89,7 +63,7 @@ public sealed class DsfWaveSaveTests : IDisposable
 
         new WaveAudioFile().DeleteWaveTagOld(file);
 
-        var chunks = Chunks(file);
+        var chunks = WaveTagTests.Chunks(file);
         Assert.Equal([9, 8, 7, 6, 5, 4], chunks["data"]);
         Assert.Equal([1, 2, 3], chunks["junk"]);
         Assert.False(chunks.ContainsKey("LIST"));
@@ -121,7 +95,7 @@ public sealed class DsfWaveSaveTests : IDisposable
         }
 
         Assert.Equal(time, File.GetLastWriteTime(file));
-        var chunks = Chunks(file);
+        var chunks = WaveTagTests.Chunks(file);
         Assert.Equal([9, 8, 7, 6, 5, 4], chunks["data"]);
         Assert.Equal(tag.Size + 4, chunks["LIST"].Length);
         Assert.Equal(old, chunks.ContainsKey("junk"));

@@ -27,7 +27,7 @@ public sealed class WaveTagTests : IDisposable
         }
     }
 
-    private static void WriteChunk(BinaryWriter w, string id, byte[] data)
+    internal static void WriteChunk(BinaryWriter w, string id, byte[] data)
     {
         w.Write(Encoding.ASCII.GetBytes(id));
         w.Write(data.Length);
@@ -91,22 +91,20 @@ public sealed class WaveTagTests : IDisposable
         return (wave, tag);
     }
 
-    private static byte[] DataChunk(string file)
+    /// <summary>
+    /// Walks the chunks by their sizes and pad bytes, so every chunk must start where the one
+    /// before ends.
+    /// </summary>
+    internal static Dictionary<string, byte[]> Chunks(string file)
     {
         var bytes = File.ReadAllBytes(file);
-        var pos = 12;
-        while (pos + 8 <= bytes.Length)
+        var chunks = new Dictionary<string, byte[]>();
+        for (var pos = 12; pos < bytes.Length; pos += 8 + BitConverter.ToInt32(bytes, pos + 4) + (bytes[pos + 4] & 1))
         {
-            var size = BitConverter.ToInt32(bytes, pos + 4);
-            if (Encoding.ASCII.GetString(bytes, pos, 4) == "data")
-            {
-                return bytes[(pos + 8)..(pos + 8 + size)];
-            }
-
-            pos += 8 + size + (size & 1);
+            chunks[Encoding.ASCII.GetString(bytes, pos, 4)] = bytes[(pos + 8)..(pos + 8 + BitConverter.ToInt32(bytes, pos + 4))];
         }
 
-        return [];
+        return chunks;
     }
 
     [Fact]
@@ -151,7 +149,7 @@ public sealed class WaveTagTests : IDisposable
         wave.SaveTag(file, tag, true, false, null, cache);
 
         var (rewave, reread) = Load(file);
-        Assert.Equal(AudioBytes, DataChunk(file));
+        Assert.Equal(AudioBytes, Chunks(file)["data"]);
         Assert.Equal("New Artist", reread.Artist);
         Assert.Equal("Odd", reread.Title);
         Assert.Equal(7, reread.CurrentTrack);
