@@ -252,7 +252,7 @@ public class Id3V1Tag : IBaseTag, ITagPropertyGetter, ITagDictionary
 				}
 			}
 
-			writer.Write((byte)_genreFrame.GenreIndex);
+			writer.Write(_genreFrame.GenreIndex);
 		}
 	}
 	#endregion CONSTRUCTORS
