@@ -13,9 +13,9 @@ namespace ZalreLia.TagFormats
         {
             // Unparseable text leaves the previous value unchanged. Zero or negative numbers are
             // stored but report the field as absent.
-            if (int.TryParse(value,out int num))
+            if (int.TryParse(value,out int number))
             {
-                Content = num;
+                Content = number;
             }
         }
     }

@@ -16,11 +16,11 @@ namespace ZalreLia.TagFormats.ID3v1
         /// </summary>
         public Id3V1GenreObject()
         {
-            List<string> all = new List<string>(148);
+            List<string> genres = new List<string>(148);
             // SetCount fixes the length at 148 before the span is filled. Writing past the last
             // slot throws, and a slot left unfilled stays null.
-            CollectionsMarshal.SetCount(all, 148);
-            Span<string> list = CollectionsMarshal.AsSpan(all);
+            CollectionsMarshal.SetCount(genres, 148);
+            Span<string> list = CollectionsMarshal.AsSpan(genres);
             int i = 0;
             list[i++] = "Blues";
             list[i++] = "Classic Rock";
@@ -171,7 +171,7 @@ namespace ZalreLia.TagFormats.ID3v1
             list[i++] = "JPop";
             list[i++] = "Synthpop";
             // Every one of the 148 slots is assigned above, so no lookup returns null.
-            _genreList = all;
+            _genreList = genres;
         }
 
         /// <summary>

@@ -325,13 +325,13 @@ public class Id3V1Tag : IBaseTag, ITagPropertyGetter, ITagDictionary
 	{
 		get
 		{
-			var str = _genreFrame.Content;
-			if (string.IsNullOrEmpty(str))
+			var genre = _genreFrame.Content;
+			if (string.IsNullOrEmpty(genre))
 			{
-				str = string.Empty;
+				genre = string.Empty;
 			}
 
-			return str;
+			return genre;
 		}
 	}
 

@@ -42,8 +42,8 @@ public class Id3V1GenreFrame : Id3V1TextFrame
 		set
 		{
 			_genreIndex = value;
-			Id3V1GenreObject genre = new();
-			base.SetContent(genre.Genre(_genreIndex));
+			Id3V1GenreObject genreObject = new();
+			base.SetContent(genreObject.Genre(_genreIndex));
 		}
 	}
 
