@@ -428,8 +428,8 @@ public class WmaTagNet : IAudioFile, ITagPropertyGetter, ITagDictionary
             return -1;
         }
 
-        int.TryParse(content, out var i);
-        return i;
+        int.TryParse(content, out var result);
+        return result;
     }
 
     private ImTrackNumber GetTrack(string key)
@@ -567,7 +567,7 @@ public class WmaTagNet : IAudioFile, ITagPropertyGetter, ITagDictionary
     /// Invariant culture; absent or unparseable text gives 0.
     /// </summary>
     public float Temperature =>
-        float.TryParse(GetString(nameof(Temperature)), NumberStyles.Float, CultureInfo.InvariantCulture, out var t) ? t : 0f;
+        float.TryParse(GetString(nameof(Temperature)), NumberStyles.Float, CultureInfo.InvariantCulture, out var temperature) ? temperature : 0f;
 
     public ImDate RecordingDate => GetDate("WM/Year");
 
