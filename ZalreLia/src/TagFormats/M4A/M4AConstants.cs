@@ -36,7 +36,7 @@ public static class M4ATagConstants
     public const string ITUNES_RECORDING_YEAR = "©day";
     public const string ITUNES_BPM = "tmpo";
     public const string ITUNES_SOFTWARE_SETTINGS = "©too";
-    public const string ITUNES_NORMALISATION = "----";
+    public const string ITUNES_FREEFORM = "----";
     public const string ITUNES_COMPOSER = "©wrt";
     public const string ITUNES_TRACK = "trkn";
     public const string ITUNES_CD = "disk";

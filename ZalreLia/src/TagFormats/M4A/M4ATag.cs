@@ -204,7 +204,7 @@ public class M4ATag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagDict
         foreach (var item in _items)
         {
             using var content = new MemoryStream();
-            if (item.Name == M4ATagConstants.ITUNES_NORMALISATION)
+            if (item.Name == M4ATagConstants.ITUNES_FREEFORM)
             {
                 var mean = Encoding.UTF8.GetBytes(item.Mean ?? FREEFORM_MEAN);
                 WriteAtomHeader(content, 12 + mean.Length, "mean");
@@ -255,7 +255,7 @@ public class M4ATag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagDict
     /// Free-form names are matched by exact text, case and spacing.
     /// </summary>
     private M4AItem FindFreeform(string freeName) =>
-        _items.FirstOrDefault(i => i.Name == M4ATagConstants.ITUNES_NORMALISATION && i.FreeName == freeName);
+        _items.FirstOrDefault(i => i.Name == M4ATagConstants.ITUNES_FREEFORM && i.FreeName == freeName);
 
     /// <summary>
     /// The first data atom as text: integers as decimal digits, a gnre code as its genre name,
@@ -381,10 +381,10 @@ public class M4ATag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagDict
 
     private void SetFreeform(string freeName, string value)
     {
-        _items.RemoveAll(i => i.Name == M4ATagConstants.ITUNES_NORMALISATION && i.FreeName == freeName);
+        _items.RemoveAll(i => i.Name == M4ATagConstants.ITUNES_FREEFORM && i.FreeName == freeName);
         if (!string.IsNullOrEmpty(value))
         {
-            var item = new M4AItem { Name = M4ATagConstants.ITUNES_NORMALISATION, Mean = FREEFORM_MEAN, FreeName = freeName };
+            var item = new M4AItem { Name = M4ATagConstants.ITUNES_FREEFORM, Mean = FREEFORM_MEAN, FreeName = freeName };
             item.Values.Add((DATA_TYPE_UTF8, Encoding.UTF8.GetBytes(value)));
             _items.Add(item);
         }
@@ -820,7 +820,7 @@ public class M4ATag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagDict
             var result = new List<PlainTagFrame>();
             foreach (var item in _items.Where(i => i.Name != M4ATagConstants.ITUNES_PICTURE))
             {
-                var key = item.Name == M4ATagConstants.ITUNES_NORMALISATION ? item.FreeName : item.Name;
+                var key = item.Name == M4ATagConstants.ITUNES_FREEFORM ? item.FreeName : item.Name;
                 var value = item.Name == M4ATagConstants.ITUNES_TRACK || item.Name == M4ATagConstants.ITUNES_CD
                     ? $"{Math.Max(0, GetNumberPart(item.Name, 2))}/{Math.Max(0, GetNumberPart(item.Name, 4))}"
                     : ItemText(item);
