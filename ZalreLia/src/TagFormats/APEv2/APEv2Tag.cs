@@ -271,8 +271,8 @@ namespace ZalreLia.TagFormats.APEv2
             // leaveOpen is true so the caller's stream stays open after the footer is read.
             using (var reader = new BinaryReader(stream, Encoding.ASCII, true))
             {
-                var note = new string(reader.ReadChars(APE_HEADER_FOOTER_NAME.Length));
-                _validFooter = note == APE_HEADER_FOOTER_NAME;
+                var footerName = new string(reader.ReadChars(APE_HEADER_FOOTER_NAME.Length));
+                _validFooter = footerName == APE_HEADER_FOOTER_NAME;
                 // The footer's version is read and discarded, so only the header's version is
                 // tested.
                 reader.ReadInt32();
@@ -328,10 +328,10 @@ namespace ZalreLia.TagFormats.APEv2
                 // Keys match case-insensitively here, and the first match in list order wins. Any
                 // exception during lookup or the cast yields an empty string, the same result as a
                 // missing key.
-                var tempField = _frameList.FirstOrDefault(k => k.Key.Equals(key, StringComparison.InvariantCultureIgnoreCase));
-                if (tempField != null)
+                var field = _frameList.FirstOrDefault(k => k.Key.Equals(key, StringComparison.InvariantCultureIgnoreCase));
+                if (field != null)
                 {
-                    return ((APEv2TextFrame)tempField).Content;
+                    return ((APEv2TextFrame)field).Content;
                 }
             }
             catch (Exception)
@@ -356,13 +356,13 @@ namespace ZalreLia.TagFormats.APEv2
 
         private ImDate GetImDateOrDefault(string key)
         {
-            var tempStr = GetStringOrDefault(key);
+            var value = GetStringOrDefault(key);
 
-            if (!string.IsNullOrEmpty(tempStr))
+            if (!string.IsNullOrEmpty(value))
             {
-                var txTempDate = new ImDate();
-                txTempDate.Populate(tempStr);
-                return txTempDate;
+                var date = new ImDate();
+                date.Populate(value);
+                return date;
             }
 
             return new ImDate();
@@ -370,12 +370,12 @@ namespace ZalreLia.TagFormats.APEv2
 
         private ImTrackNumber GetImTrackNumberOrDefault(string key)
         {
-            var tempStr = GetStringOrDefault(key);
-            if (!string.IsNullOrEmpty(tempStr))
+            var value = GetStringOrDefault(key);
+            if (!string.IsNullOrEmpty(value))
             {
-                var txTempTrack = new ImTrackNumber();
-                txTempTrack.Populate(tempStr);
-                return txTempTrack;
+                var trackNumber = new ImTrackNumber();
+                trackNumber.Populate(value);
+                return trackNumber;
             }
 
             // Both parts are -1 when the key is absent, which lets the disc getters move on to the
@@ -1026,26 +1026,26 @@ namespace ZalreLia.TagFormats.APEv2
         {
             get
             {
-                var bt = string.Empty;
+                var value = string.Empty;
                 if (_customFieldMapper != null)
                 {
                     // A mapped key is tried first. If the mapper or its key is null, the lookup
                     // just yields an empty string, and the chain moves on to "Custom1" and then
                     // "H2_Custom1".
-                    bt = GetStringOrDefault(_customFieldMapper.CustomFieldMap1);
+                    value = GetStringOrDefault(_customFieldMapper.CustomFieldMap1);
                 }
 
-                if (string.IsNullOrEmpty(bt))
+                if (string.IsNullOrEmpty(value))
                 {
-                    bt = GetStringOrDefault("Custom1");
+                    value = GetStringOrDefault("Custom1");
                 }
 
-                if (string.IsNullOrEmpty(bt))
+                if (string.IsNullOrEmpty(value))
                 {
-                    bt = GetStringOrDefault("H2_Custom1");
+                    value = GetStringOrDefault("H2_Custom1");
                 }
 
-                return bt;
+                return value;
             }
         }
 
@@ -1053,22 +1053,22 @@ namespace ZalreLia.TagFormats.APEv2
         {
             get
             {
-                var bt = string.Empty;
+                var value = string.Empty;
                 if (_customFieldMapper != null)
                 {
-                    bt = GetStringOrDefault(_customFieldMapper.CustomFieldMap2);
+                    value = GetStringOrDefault(_customFieldMapper.CustomFieldMap2);
                 }
 
-                if (string.IsNullOrEmpty(bt))
+                if (string.IsNullOrEmpty(value))
                 {
-                    bt = GetStringOrDefault("Custom2");
+                    value = GetStringOrDefault("Custom2");
                 }
 
-                if (string.IsNullOrEmpty(bt))
+                if (string.IsNullOrEmpty(value))
                 {
-                    bt = GetStringOrDefault("H2_Custom2");
+                    value = GetStringOrDefault("H2_Custom2");
                 }
-                return bt;
+                return value;
             }
         }
 
@@ -1076,23 +1076,23 @@ namespace ZalreLia.TagFormats.APEv2
         {
             get
             {
-                var bt = string.Empty;
+                var value = string.Empty;
                 if (_customFieldMapper != null)
                 {
-                    bt = GetStringOrDefault(_customFieldMapper.CustomFieldMap3);
+                    value = GetStringOrDefault(_customFieldMapper.CustomFieldMap3);
                 }
 
-                if (string.IsNullOrEmpty(bt))
+                if (string.IsNullOrEmpty(value))
                 {
-                    bt = GetStringOrDefault("Custom3");
+                    value = GetStringOrDefault("Custom3");
                 }
 
-                if (string.IsNullOrEmpty(bt))
+                if (string.IsNullOrEmpty(value))
                 {
-                    bt = GetStringOrDefault("H2_Custom3");
+                    value = GetStringOrDefault("H2_Custom3");
                 }
 
-                return bt;
+                return value;
             }
         }
 
@@ -1100,23 +1100,23 @@ namespace ZalreLia.TagFormats.APEv2
         {
             get
             {
-                var bt = string.Empty;
+                var value = string.Empty;
                 if (_customFieldMapper != null)
                 {
-                    bt = GetStringOrDefault(_customFieldMapper.CustomFieldMap4);
+                    value = GetStringOrDefault(_customFieldMapper.CustomFieldMap4);
                 }
 
-                if (string.IsNullOrEmpty(bt))
+                if (string.IsNullOrEmpty(value))
                 {
-                    bt = GetStringOrDefault("Custom4");
+                    value = GetStringOrDefault("Custom4");
                 }
 
-                if (string.IsNullOrEmpty(bt))
+                if (string.IsNullOrEmpty(value))
                 {
-                    bt = GetStringOrDefault("H2_Custom4");
+                    value = GetStringOrDefault("H2_Custom4");
                 }
 
-                return bt;
+                return value;
             }
         }
 
@@ -1124,23 +1124,23 @@ namespace ZalreLia.TagFormats.APEv2
         {
             get
             {
-                var bt = string.Empty;
+                var value = string.Empty;
                 if (_customFieldMapper != null)
                 {
-                    bt = GetStringOrDefault(_customFieldMapper.CustomFieldMap5);
+                    value = GetStringOrDefault(_customFieldMapper.CustomFieldMap5);
                 }
 
-                if (string.IsNullOrEmpty(bt))
+                if (string.IsNullOrEmpty(value))
                 {
-                    bt = GetStringOrDefault("Custom5");
+                    value = GetStringOrDefault("Custom5");
                 }
 
-                if (string.IsNullOrEmpty(bt))
+                if (string.IsNullOrEmpty(value))
                 {
-                    bt = GetStringOrDefault("H2_Custom5");
+                    value = GetStringOrDefault("H2_Custom5");
                 }
 
-                return bt;
+                return value;
             }
         }
 
@@ -1148,23 +1148,23 @@ namespace ZalreLia.TagFormats.APEv2
         {
             get
             {
-                var bt = string.Empty;
+                var value = string.Empty;
                 if (_customFieldMapper != null)
                 {
-                    bt = GetStringOrDefault(_customFieldMapper.CustomFieldMap6);
+                    value = GetStringOrDefault(_customFieldMapper.CustomFieldMap6);
                 }
 
-                if (string.IsNullOrEmpty(bt))
+                if (string.IsNullOrEmpty(value))
                 {
-                    bt = GetStringOrDefault("Custom6");
+                    value = GetStringOrDefault("Custom6");
                 }
 
-                if (string.IsNullOrEmpty(bt))
+                if (string.IsNullOrEmpty(value))
                 {
-                    bt = GetStringOrDefault("H2_Custom6");
+                    value = GetStringOrDefault("H2_Custom6");
                 }
 
-                return bt;
+                return value;
             }
         }
 
@@ -1172,23 +1172,23 @@ namespace ZalreLia.TagFormats.APEv2
         {
             get
             {
-                var bt = string.Empty;
+                var value = string.Empty;
                 if (_customFieldMapper != null)
                 {
-                    bt = GetStringOrDefault(_customFieldMapper.CustomFieldMap7);
+                    value = GetStringOrDefault(_customFieldMapper.CustomFieldMap7);
                 }
 
-                if (string.IsNullOrEmpty(bt))
+                if (string.IsNullOrEmpty(value))
                 {
-                    bt = GetStringOrDefault("Custom7");
+                    value = GetStringOrDefault("Custom7");
                 }
 
-                if (string.IsNullOrEmpty(bt))
+                if (string.IsNullOrEmpty(value))
                 {
-                    bt = GetStringOrDefault("H2_Custom7");
+                    value = GetStringOrDefault("H2_Custom7");
                 }
 
-                return bt;
+                return value;
             }
         }
 
@@ -1196,23 +1196,23 @@ namespace ZalreLia.TagFormats.APEv2
         {
             get
             {
-                var bt = string.Empty;
+                var value = string.Empty;
                 if (_customFieldMapper != null)
                 {
-                    bt = GetStringOrDefault(_customFieldMapper.CustomFieldMap8);
+                    value = GetStringOrDefault(_customFieldMapper.CustomFieldMap8);
                 }
 
-                if (string.IsNullOrEmpty(bt))
+                if (string.IsNullOrEmpty(value))
                 {
-                    bt = GetStringOrDefault("Custom8");
+                    value = GetStringOrDefault("Custom8");
                 }
 
-                if (string.IsNullOrEmpty(bt))
+                if (string.IsNullOrEmpty(value))
                 {
-                    bt = GetStringOrDefault("H2_Custom8");
+                    value = GetStringOrDefault("H2_Custom8");
                 }
 
-                return bt;
+                return value;
             }
         }
 
@@ -1220,23 +1220,23 @@ namespace ZalreLia.TagFormats.APEv2
         {
             get
             {
-                var bt = string.Empty;
+                var value = string.Empty;
                 if (_customFieldMapper != null)
                 {
-                    bt = GetStringOrDefault(_customFieldMapper.CustomFieldMap9);
+                    value = GetStringOrDefault(_customFieldMapper.CustomFieldMap9);
                 }
 
-                if (string.IsNullOrEmpty(bt))
+                if (string.IsNullOrEmpty(value))
                 {
-                    bt = GetStringOrDefault("Custom9");
+                    value = GetStringOrDefault("Custom9");
                 }
 
-                if (string.IsNullOrEmpty(bt))
+                if (string.IsNullOrEmpty(value))
                 {
-                    bt = GetStringOrDefault("H2_Custom9");
+                    value = GetStringOrDefault("H2_Custom9");
                 }
 
-                return bt;
+                return value;
             }
         }
 
@@ -1244,23 +1244,23 @@ namespace ZalreLia.TagFormats.APEv2
         {
             get
             {
-                var bt = string.Empty;
+                var value = string.Empty;
                 if (_customFieldMapper != null)
                 {
-                    bt = GetStringOrDefault(_customFieldMapper.CustomFieldMap10);
+                    value = GetStringOrDefault(_customFieldMapper.CustomFieldMap10);
                 }
 
-                if (string.IsNullOrEmpty(bt))
+                if (string.IsNullOrEmpty(value))
                 {
-                    bt = GetStringOrDefault("Custom10");
+                    value = GetStringOrDefault("Custom10");
                 }
 
-                if (string.IsNullOrEmpty(bt))
+                if (string.IsNullOrEmpty(value))
                 {
-                    bt = GetStringOrDefault("H2_Custom10");
+                    value = GetStringOrDefault("H2_Custom10");
                 }
 
-                return bt;
+                return value;
             }
         }
 
@@ -1407,10 +1407,10 @@ namespace ZalreLia.TagFormats.APEv2
             {
                 // The match here is exact and case-sensitive, relying on the loader and
                 // SetPictures always writing "IMAGE".
-                var tp = _frameList.Where(k => k.Key == "IMAGE");
+                var imageFrames = _frameList.Where(k => k.Key == "IMAGE");
 
                 var frames = new List<ImPictureFrame>();
-                foreach (APEv2ImageFrame frame in tp)
+                foreach (APEv2ImageFrame frame in imageFrames)
                 {
                     var pic = frame.MapToImPictureFrame();
                     frames.Add(pic);
@@ -1453,13 +1453,13 @@ namespace ZalreLia.TagFormats.APEv2
             }
             else
             {
-                var tagIn = new APEv2TextFrame
+                var newFrame = new APEv2TextFrame
                 {
                     Key = key,
                     Content = content
                 };
 
-                _frameList.Add(tagIn);
+                _frameList.Add(newFrame);
             }
         }
 
@@ -2032,7 +2032,7 @@ namespace ZalreLia.TagFormats.APEv2
         {
             get
             {
-                var bq = new List<PlainTagFrame>();
+                var frames = new List<PlainTagFrame>();
 
                 foreach (var field in _frameList)
                 {
@@ -2040,11 +2040,11 @@ namespace ZalreLia.TagFormats.APEv2
                     {
                         // Only text frames are listed, so pictures never show up in this
                         // dictionary.
-                        bq.Add(new PlainTagFrame(field.Key, textFrame.Content, false));
+                        frames.Add(new PlainTagFrame(field.Key, textFrame.Content, false));
                     }
                 }
 
-                return bq;
+                return frames;
             }
         }
         #endregion ITagDictionary
