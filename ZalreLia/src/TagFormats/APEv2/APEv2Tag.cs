@@ -210,7 +210,7 @@ namespace ZalreLia.TagFormats.APEv2
                 {
                     // Step back over the eight characters just read and one more byte, then read
                     // the signature again from its real start.
-                    _stream.Position -= 8; 
+                    _stream.Position -= APE_HEADER_FOOTER_NAME.Length;
                     _stream.Position -= 1;
                     headerFooterName = new string(reader.ReadChars(APE_HEADER_FOOTER_NAME.Length));
                     headerFooterNameFound = true;
@@ -220,7 +220,7 @@ namespace ZalreLia.TagFormats.APEv2
                 {
                     // The position is now eight bytes past the signature's start, so the offset
                     // points at the signature itself.
-                    _offsetInStream = _stream.Position - 8;
+                    _offsetInStream = _stream.Position - APE_HEADER_FOOTER_NAME.Length;
 
                     var version = reader.ReadInt32();
                     // The APE format uses the value 2000 for version 2.0 (1000 for version 1.0).
