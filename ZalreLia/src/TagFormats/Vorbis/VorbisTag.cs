@@ -134,29 +134,29 @@ public class VorbisTag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagD
     private void ConvertRatings()
     {
         _ratingsList.Clear();
-        var id3V2 = GetTextContent("H2_RATING");
-        if (!string.IsNullOrEmpty(id3V2))
+        var ratingTag = GetTextContent("H2_RATING");
+        if (!string.IsNullOrEmpty(ratingTag))
         {
-            var strArray = id3V2.Split(';').ToList();
-            foreach (var str in strArray)
+            var ratings = ratingTag.Split(';').ToList();
+            foreach (var rating in ratings)
             {
-                var num = str.IndexOf('=');
+                var position = rating.IndexOf('=');
                 // An entry without "=" is taken as a bare rating with an empty email. A number
                 // that fails to parse becomes 0.
-                if (num != -1)
+                if (position != -1)
                 {
-                    var str2 = str[..num];
-                    int.TryParse(str[(num + 1)..], out int result);
+                    var email = rating[..position];
+                    int.TryParse(rating[(position + 1)..], out int result);
                     var frame = new Id3V2POPMFrame("POPM")
                     {
-                        EMail = str2,
+                        EMail = email,
                         Rating = (byte)result,
                     };
                     _ratingsList.Add(frame);
                 }
                 else
                 {
-                    int.TryParse(str, out int result);
+                    int.TryParse(rating, out int result);
                     var frame = new Id3V2POPMFrame("POPM")
                     {
                         EMail = string.Empty,
@@ -171,15 +171,15 @@ public class VorbisTag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagD
         // invariant culture.
         var commentField = _commentFields.FirstOrDefault(x => x.Key!.Equals("RATING", StringComparison.CurrentCultureIgnoreCase));
         if (commentField == null) return;
-        int.TryParse(commentField.Content, out int result2);
-        if (result2 < 0.0)
+        int.TryParse(commentField.Content, out int ratingValue);
+        if (ratingValue < 0.0)
             return;
-        var frame2 = new Id3V2POPMFrame("POPM")
+        var ratingFrame = new Id3V2POPMFrame("POPM")
         {
             EMail = string.Empty,
-            Rating = GetClosestRating((byte)result2),
+            Rating = GetClosestRating((byte)ratingValue),
         };
-        _ratingsList.Add(frame2);
+        _ratingsList.Add(ratingFrame);
     }
 
     /// <summary>
@@ -198,10 +198,10 @@ public class VorbisTag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagD
         }
 
         _pictureList = new List<VorbisPicture>();
-        foreach (var t in offsets)
+        foreach (var offset in offsets)
         {
             var item = new VorbisPicture();
-            item.LoadFromStream(stream, t);
+            item.LoadFromStream(stream, offset);
             if (item.PictureDataSize > 0)
             {
                 _pictureList.Add(item);
@@ -278,25 +278,25 @@ public class VorbisTag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagD
         stream.Seek(_offsetInStream, seekOrigin);
         using (var fileStreamReader = new BinaryReader(stream, Encoding.ASCII, true))
         {
-            var i = fileStreamReader.ReadInt32();
+            var vendorLength = fileStreamReader.ReadInt32();
             // A negative length or one longer than the bytes left in the stream means the block is
             // corrupt, so it is rejected before ReadChars can try to allocate or read past the
             // end.
-            if (i < 0 || i > stream.Length - stream.Position)
+            if (vendorLength < 0 || vendorLength > stream.Length - stream.Position)
             {
                 throw new InvalidDataException("Invalid Vorbis vendor length.");
             }
 
-            VendorName = new string(fileStreamReader.ReadChars(i));
-            var num = fileStreamReader.ReadInt32();
+            VendorName = new string(fileStreamReader.ReadChars(vendorLength));
+            var commentCount = fileStreamReader.ReadInt32();
             // Each comment starts with its own 4-byte length, so a count above a quarter of the
             // remaining bytes cannot be real. For example, 40 bytes left allows at most 10
             // comments.
-            if (num > (stream.Length - stream.Position) / 4)
+            if (commentCount > (stream.Length - stream.Position) / 4)
             {
                 throw new InvalidDataException("Invalid Vorbis comment count.");
             }
-            for (var j = 0; j < num; j++)
+            for (var j = 0; j < commentCount; j++)
             {
                 var item = new VorbisCommentField();
                 item.LoadFromStream(stream, false);
@@ -329,7 +329,7 @@ public class VorbisTag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagD
     {
         // The count is taken from the same Exists filter the loop uses, so the stored count always
         // matches the number of comments written.
-        var i = _commentFields.Where(k => k.Exists).Count();
+        var fieldCount = _commentFields.Where(k => k.Exists).Count();
         // Ogg streams need the tag identifier written in front of the block, and their vendor
         // string is replaced on every save. FLAC keeps its identifier elsewhere and keeps the
         // loaded vendor.
@@ -343,15 +343,15 @@ public class VorbisTag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagD
         using var fileStreamWriter = new BinaryWriter(stream, Encoding.ASCII, true);
         // The length prefix is the character count. Because the vendor is written as ASCII at one
         // byte per character, this equals the byte count.
-        var num = string.IsNullOrEmpty(VendorName) ? 0 : VendorName.Length;
-        fileStreamWriter.Write(num);
+        var vendorLength = string.IsNullOrEmpty(VendorName) ? 0 : VendorName.Length;
+        fileStreamWriter.Write(vendorLength);
         if (!string.IsNullOrEmpty(VendorName))
         {
-            var bytes2 = Encoding.ASCII.GetBytes(VendorName);
-            stream.Write(bytes2, 0, bytes2.Length);
+            var vendorBytes = Encoding.ASCII.GetBytes(VendorName);
+            stream.Write(vendorBytes, 0, vendorBytes.Length);
         }
 
-        fileStreamWriter.Write(i);
+        fileStreamWriter.Write(fieldCount);
         foreach (var f in _commentFields.Where(f => f.Exists))
         {
             f.SaveToStream(stream);
@@ -365,24 +365,24 @@ public class VorbisTag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagD
     {
         get
         {
-            var num = 0;
+            var size = 0;
             if (_pictureList != null)
             {
                 foreach (var p in _pictureList)
                 {
-                    num += p.TotalFrameSize;
+                    size += p.TotalFrameSize;
                 }
             }
-            return num;
+            return size;
         }
     }
 
     public void SavePicturesToStream(Stream stream)
     {
         if (_pictureList == null) return;
-        foreach (var t in _pictureList)
+        foreach (var picture in _pictureList)
         {
-            t.SaveToStream(stream, true);
+            picture.SaveToStream(stream, true);
         }
     }
 
@@ -953,27 +953,27 @@ public class VorbisTag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagD
     /// </summary>
     public void SetRating(IEnumerable<IId3V2POPMFrame?> ratings)
     {
-        var popmIndex = string.Empty;
-        var max = -1;
+        var ratingsTag = string.Empty;
+        var firstRating = -1;
         foreach (var f in ratings)
         {
-            popmIndex += $"{f!.EMail}={f.Rating}";
-            popmIndex += ";";
-            if (max == -1)
+            ratingsTag += $"{f!.EMail}={f.Rating}";
+            ratingsTag += ";";
+            if (firstRating == -1)
             {
-                max = f.Rating;
+                firstRating = f.Rating;
             }
         }
 
-        if (!string.IsNullOrEmpty(popmIndex))
+        if (!string.IsNullOrEmpty(ratingsTag))
         {
             // Drops the trailing ";" left by the loop. An empty list leaves H2_RATING set to an
             // empty string.
-            popmIndex = popmIndex[..^1];
+            ratingsTag = ratingsTag[..^1];
         }
 
-        SetString("H2_RATING", popmIndex);
-        var closestRating = GetRatingForCompatibility(max);
+        SetString("H2_RATING", ratingsTag);
+        var closestRating = GetRatingForCompatibility(firstRating);
         SetString("RATING", closestRating.ToString());
         ConvertRatings();
     }
