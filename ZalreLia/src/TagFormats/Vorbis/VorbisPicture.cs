@@ -73,18 +73,18 @@ namespace ZalreLia.TagFormats.Vorbis
         public void SaveToStream(Stream stream, bool writeMarker = true)
         {
             var frameSize = FrameSize;
-            var fsh = frameSize % 0x1000000;
-            var fsb = fsh / 0x10000;
-            var fsm = fsh % 0x10000;
-            var fsl = fsm / 0x100;
-            var fsvl = (byte)(fsm % 0x100);
+            var size24 = frameSize % 0x1000000;
+            var highByte = size24 / 0x10000;
+            var low16 = size24 % 0x10000;
+            var middleByte = low16 / 0x100;
+            var lowByte = (byte)(low16 % 0x100);
 
             var marker = new byte[]
             {
                 0x06,
-                (byte)fsb,
-                (byte)fsl,
-                (byte)fsvl
+                (byte)highByte,
+                (byte)middleByte,
+                (byte)lowByte
             };
 
             if (writeMarker)
