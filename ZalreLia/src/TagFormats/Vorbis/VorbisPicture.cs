@@ -84,7 +84,7 @@ namespace ZalreLia.TagFormats.Vorbis
                 0x06,
                 (byte)highByte,
                 (byte)middleByte,
-                (byte)lowByte
+                lowByte
             };
 
             if (writeMarker)
