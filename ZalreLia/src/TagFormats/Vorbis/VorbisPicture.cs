@@ -1,4 +1,5 @@
 using ZalreLia.Abstractions.Types;
+using ZalreLia.AudioFormats.Flac;
 using ZalreLia.Helpers;
 using ZalreLia.TagFormats.ID3v2;
 
@@ -81,7 +82,7 @@ namespace ZalreLia.TagFormats.Vorbis
 
             var marker = new byte[]
             {
-                0x06,
+                FlacConstants.HEADER_TYPE_PICTURE,
                 (byte)highByte,
                 (byte)middleByte,
                 lowByte
