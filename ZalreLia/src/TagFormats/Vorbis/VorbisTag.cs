@@ -172,7 +172,7 @@ public class VorbisTag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagD
         var commentField = _commentFields.FirstOrDefault(x => x.Key!.Equals("RATING", StringComparison.CurrentCultureIgnoreCase));
         if (commentField == null) return;
         int.TryParse(commentField.Content, out int ratingValue);
-        if (ratingValue < 0.0)
+        if (ratingValue < 0)
             return;
         var ratingFrame = new Id3V2POPMFrame("POPM")
         {
