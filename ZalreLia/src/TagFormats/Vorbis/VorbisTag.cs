@@ -1262,7 +1262,6 @@ public class VorbisTag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagD
     public void SetReleaseDate(ImDate releaseDate)
     {
         SetDate("RELEASEYEAR", releaseDate);
-        SetDate("RELEASEYEAR", releaseDate);
     }
 
     public void SetPuid(string? puid)
