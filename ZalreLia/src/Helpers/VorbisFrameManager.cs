@@ -49,8 +49,8 @@ namespace ZalreLia.Helpers
         {
             try
             {
-                var jobj = JsonSerializer.Serialize(VorbisFrameMapper.FrameConverter);
-                File.WriteAllText(filename, jobj);
+                var json = JsonSerializer.Serialize(VorbisFrameMapper.FrameConverter);
+                File.WriteAllText(filename, json);
             }
             catch (Exception)
             {

@@ -28,14 +28,14 @@ namespace ZalreLia.TagFormats.Vorbis
             {
                 return;
             }
-            var dataArray = ValviDexHelpers.GetFixedSizeStringUtf8(stream, _tagLength);
+            var comment = ValviDexHelpers.GetFixedSizeStringUtf8(stream, _tagLength);
 
-            var index = dataArray.IndexOf('=');
+            var index = comment.IndexOf('=');
             if (index > -1)
             {
-                var key = dataArray.Substring(0, index);
+                var key = comment.Substring(0, index);
                 Key = key.Trim().ToUpper();
-                var content = dataArray.Substring(index + 1);
+                var content = comment.Substring(index + 1);
                 SetContent(content);
             }
             if (Key == "H2_RATING" && int.TryParse(Content, out _))
