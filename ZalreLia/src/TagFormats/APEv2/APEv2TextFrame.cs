@@ -127,8 +127,7 @@ namespace ZalreLia.TagFormats.APEv2
                 
                 // Flags are always written as 0. Since IsPicture needs non-zero flags, a frame
                 // saved here reads back as non-picture.
-                len = 0;
-                w.Write(len);
+                w.Write(0);
 
                 //key
                 byte[] keyBytes = Encoding.UTF8.GetBytes(this.Key);
