@@ -105,7 +105,7 @@ namespace ZalreLia.TagFormats.Vorbis
         {
             get
             {
-                var tags = new List<string>
+                var knownFields = new List<string>
                 {
                     "TITLE",
                     "MUSICIP_PUID"
@@ -217,7 +217,7 @@ namespace ZalreLia.TagFormats.Vorbis
                     "REPLAYGAIN_ALBUM_PEAK",
                     "REPLAYGAIN_ALBUM_GAIN"
                 };
-                return tags.IndexOf(Key) != -1;
+                return knownFields.IndexOf(Key) != -1;
             }
         }
         protected override long GetFrameSize()
