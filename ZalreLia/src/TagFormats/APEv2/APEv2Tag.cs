@@ -1412,8 +1412,7 @@ namespace ZalreLia.TagFormats.APEv2
                 var frames = new List<ImPictureFrame>();
                 foreach (APEv2ImageFrame frame in imageFrames)
                 {
-                    var pic = frame.MapToImPictureFrame();
-                    frames.Add(pic);
+                    frames.Add(frame.MapToImPictureFrame());
                 }
 
                 return frames;

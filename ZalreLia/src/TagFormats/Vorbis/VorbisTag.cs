@@ -677,8 +677,7 @@ public class VorbisTag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagD
             {
                 foreach (var p in this._pictureList)
                 {
-                    var picture = p.MapToImPictureFrame();
-                    result.Add(picture);
+                    result.Add(p.MapToImPictureFrame());
                 }
             }
             return result;
