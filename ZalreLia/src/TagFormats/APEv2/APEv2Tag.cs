@@ -289,9 +289,9 @@ namespace ZalreLia.TagFormats.APEv2
 
         private void ReadIndividualFields()
         {
-            for (var itemCount = 0;
-                itemCount < _numberOfItems;
-                itemCount++)
+            for (var itemIndex = 0;
+                itemIndex < _numberOfItems;
+                itemIndex++)
             {
                 var currentPosition = _stream.Position;
 
