@@ -453,9 +453,9 @@ public class VorbisTag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagD
     /// </summary>
     private string? GetContent(IEnumerable<string?> list)
     {
-        foreach (var tag in list)
+        foreach (var key in list)
         {
-            var vorbisCommentField = _commentFields.FirstOrDefault(i => i.Key == tag);
+            var vorbisCommentField = _commentFields.FirstOrDefault(i => i.Key == key);
             if (vorbisCommentField != null)
             {
                 return vorbisCommentField.Content;
