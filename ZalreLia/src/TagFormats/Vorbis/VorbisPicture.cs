@@ -1,4 +1,5 @@
 using ZalreLia.Abstractions.Types;
+using ZalreLia.AudioFormats.Flac;
 using ZalreLia.Helpers;
 using ZalreLia.TagFormats.ID3v2;
 
@@ -73,18 +74,18 @@ namespace ZalreLia.TagFormats.Vorbis
         public void SaveToStream(Stream stream, bool writeMarker = true)
         {
             var frameSize = FrameSize;
-            var fsh = frameSize % 0x1000000;
-            var fsb = fsh / 0x10000;
-            var fsm = fsh % 0x10000;
-            var fsl = fsm / 0x100;
-            var fsvl = (byte)(fsm % 0x100);
+            var size24 = frameSize % 0x1000000;
+            var highByte = size24 / 0x10000;
+            var low16 = size24 % 0x10000;
+            var middleByte = low16 / 0x100;
+            var lowByte = (byte)(low16 % 0x100);
 
             var marker = new byte[]
             {
-                0x06,
-                (byte)fsb,
-                (byte)fsl,
-                (byte)fsvl
+                FlacConstants.HEADER_TYPE_PICTURE,
+                (byte)highByte,
+                (byte)middleByte,
+                lowByte
             };
 
             if (writeMarker)
