@@ -243,35 +243,35 @@ namespace ZalreLia.TagFormats.ID3v2
                 return;
             }
 
-            var tSoaFrame = FindFrame("TSOA");
+            var sortFrame = FindFrame("TSOA");
 
-            if (tSoaFrame is { Exists: true })
+            if (sortFrame is { Exists: true })
             {
-                Id3V2TextFrame textFrame = (Id3V2TextFrame)tSoaFrame;
-                var albumSortStr = GetTextFrameContent("TALB");
-                if (string.Equals(textFrame.Content, albumSortStr))
+                Id3V2TextFrame textFrame = (Id3V2TextFrame)sortFrame;
+                var albumStr = GetTextFrameContent("TALB");
+                if (string.Equals(textFrame.Content, albumStr))
                 {
                     textFrame.SetContent(string.Empty);
                 }
             }
 
-            tSoaFrame = FindFrame("TSOP");
+            sortFrame = FindFrame("TSOP");
 
-            if (tSoaFrame is { Exists: true })
+            if (sortFrame is { Exists: true })
             {
-                Id3V2TextFrame textFrame = (Id3V2TextFrame)tSoaFrame;
-                var albumArtistStr = GetTextFrameContent("TPE1");
-                if (string.Equals(textFrame.Content, albumArtistStr))
+                Id3V2TextFrame textFrame = (Id3V2TextFrame)sortFrame;
+                var artistStr = GetTextFrameContent("TPE1");
+                if (string.Equals(textFrame.Content, artistStr))
                 {
                     textFrame.SetContent(string.Empty);
                 }
             }
 
-            tSoaFrame = FindFrame("TSOT");
+            sortFrame = FindFrame("TSOT");
 
-            if (tSoaFrame is { Exists: true })
+            if (sortFrame is { Exists: true })
             {
-                Id3V2TextFrame textFrame = (Id3V2TextFrame)tSoaFrame;
+                Id3V2TextFrame textFrame = (Id3V2TextFrame)sortFrame;
                 var titleStr = GetTextFrameContent("TIT2");
                 if (string.Equals(textFrame.Content, titleStr))
                 {
@@ -344,7 +344,7 @@ namespace ZalreLia.TagFormats.ID3v2
                 return;
             }
 
-            var needTcmp = false;
+            var removeTcmp = false;
 
             txxx = FindTxxxFrame("ReleaseType");
             if (txxx != null)
@@ -371,18 +371,18 @@ namespace ZalreLia.TagFormats.ID3v2
                 else
                 {
                     {
-                        needTcmp = true;
+                        removeTcmp = true;
                     }
                 }
             }
             else
             {
                 {
-                    needTcmp = true;
+                    removeTcmp = true;
                 }
             }
 
-            if (!needTcmp)
+            if (!removeTcmp)
             {
                 return;
             }
@@ -444,10 +444,10 @@ namespace ZalreLia.TagFormats.ID3v2
             // clear all these comm frames
             foreach (var field in commFields)
             {
-                var txxx = FindCommFrame(field);
-                if (txxx != null)
+                var comm = FindCommFrame(field);
+                if (comm != null)
                 {
-                    txxx.Content = string.Empty;
+                    comm.Content = string.Empty;
                 }
             }
         }
@@ -499,13 +499,13 @@ namespace ZalreLia.TagFormats.ID3v2
 
         private long CalculateTotalTagSize()
         {
-            long temp = 0;
-            foreach (var base1 in _frameList)
+            long totalSize = 0;
+            foreach (var frame in _frameList)
             {
-                temp += base1.TotalFrameSize;
+                totalSize += frame.TotalFrameSize;
             }
 
-            return temp;
+            return totalSize;
         }
 
         private static void SortAttachedPictures()
