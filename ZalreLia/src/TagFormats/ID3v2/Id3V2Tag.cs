@@ -749,7 +749,7 @@ namespace ZalreLia.TagFormats.ID3v2
             var breakout = false;
             long prevOffset = 0;
             var lockCount = 0;
-            var normal = false;
+            var hasNormFrame = false;
 
             var tagSize = _id3V2InternalHeader.TagSize + GlobalTagOffset;
 
@@ -807,7 +807,7 @@ namespace ZalreLia.TagFormats.ID3v2
                         reader.BaseStream.Position += 4;
                     }
 
-                    long nextFrameKey;
+                    long nextFramePosition;
                     string testKey;
 
                     // iTunes NCON frame.
@@ -816,9 +816,9 @@ namespace ZalreLia.TagFormats.ID3v2
                         var undefinedFrame = new Id3V2UndefinedFrame(id3V2FrameHeader, string.Empty);
                         undefinedFrame.LoadFromStream(reader.BaseStream, false);
 
-                        nextFrameKey = reader.BaseStream.Position;
+                        nextFramePosition = reader.BaseStream.Position;
                         testKey = ValviDexHelpers.GetFixedSizeString(reader.BaseStream, 4);
-                        reader.BaseStream.Position = nextFrameKey;
+                        reader.BaseStream.Position = nextFramePosition;
 
                         if (!ValidId3V2Frames.IsValid(testKey))
                         {
@@ -840,7 +840,7 @@ namespace ZalreLia.TagFormats.ID3v2
                     {
                         if (id3V2FrameHeader.Key == "NORM")
                         {
-                            normal = true;
+                            hasNormFrame = true;
 
                             // seek past the 86 bytes of nulls right after the first frame
                             reader.BaseStream.Position += 86;
@@ -915,9 +915,9 @@ namespace ZalreLia.TagFormats.ID3v2
                             id3V2FrameHeader.LoadFromStream(reader, TagModes);
                         }
 
-                        nextFrameKey = reader.BaseStream.Position;
+                        nextFramePosition = reader.BaseStream.Position;
                         testKey = ValviDexHelpers.GetFixedSizeString(reader.BaseStream, 4);
-                        reader.BaseStream.Position = nextFrameKey;
+                        reader.BaseStream.Position = nextFramePosition;
 
                         if (!ValidId3V2Frames.IsValid(testKey))
                         {
@@ -1070,11 +1070,11 @@ namespace ZalreLia.TagFormats.ID3v2
                             }
                             else if (Id3V2WebFrames.IsWebFrame(id3V2FrameHeader.Key))
                             {
-                                var ft = new Id3V2WebFrame(id3V2FrameHeader, string.Empty);
-                                ft.LoadFromStream(reader.BaseStream, id3V2FrameHeader.Unsynchronization);
+                                var webFrame = new Id3V2WebFrame(id3V2FrameHeader, string.Empty);
+                                webFrame.LoadFromStream(reader.BaseStream, id3V2FrameHeader.Unsynchronization);
                                 if (_frameList.FirstOrDefault(x => x.Key == id3V2FrameHeader.Key) == null)
                                 {
-                                    _frameList.Add(ft);
+                                    _frameList.Add(webFrame);
                                 }
                             }
                             else if (Id3V2Helpers.IsExperimentalFrame(id3V2FrameHeader.Key))
@@ -1089,17 +1089,17 @@ namespace ZalreLia.TagFormats.ID3v2
                             }
                             else if (Id3V2UnhandledFrames.IsUnhandledFrame(id3V2FrameHeader.Key))
                             {
-                                var ft = new Id3V2UndefinedFrame(id3V2FrameHeader, string.Empty);
-                                ft.LoadFromStream(reader.BaseStream, id3V2FrameHeader.Unsynchronization);
-                                _frameList.Add(ft);
+                                var unhandledFrame = new Id3V2UndefinedFrame(id3V2FrameHeader, string.Empty);
+                                unhandledFrame.LoadFromStream(reader.BaseStream, id3V2FrameHeader.Unsynchronization);
+                                _frameList.Add(unhandledFrame);
                             }
                             else if (Id3V2TextFrames.IsTextFrame(id3V2FrameHeader.Key))
                             {
-                                var ft = new Id3V2TextFrame(id3V2FrameHeader, string.Empty);
-                                ft.LoadFromStream(reader.BaseStream, id3V2FrameHeader.Unsynchronization);
+                                var textFrame = new Id3V2TextFrame(id3V2FrameHeader, string.Empty);
+                                textFrame.LoadFromStream(reader.BaseStream, id3V2FrameHeader.Unsynchronization);
                                 if (_frameList.FirstOrDefault(x => x.Key == id3V2FrameHeader.Key) == null)
                                 {
-                                    _frameList.Add(ft);
+                                    _frameList.Add(textFrame);
                                 }
                             }
                             else
@@ -1138,7 +1138,7 @@ namespace ZalreLia.TagFormats.ID3v2
                 ((Id3V2TextFrame)tYerFrame).SetContent(string.Empty);
             }
 
-            if (normal)
+            if (hasNormFrame)
             {
                 ConvertNormTag(reader);
             }
@@ -1185,39 +1185,39 @@ namespace ZalreLia.TagFormats.ID3v2
 
         private void ConvertMp3TagFields()
         {
-            var sub = FindTxxxFrame("SETSUBTITLE");
-            if (sub != null)
+            var txxx = FindTxxxFrame("SETSUBTITLE");
+            if (txxx != null)
             {
                 if (_frameList.FirstOrDefault(k => k.Key == "TSST") == null)
                 {
                     var textFrame = new Id3V2TextFrame("TSST");
-                    textFrame.SetContent(sub.Content);
+                    textFrame.SetContent(txxx.Content);
                     _frameList.Add(textFrame);
                 }
             }
 
-            sub = FindTxxxFrame("AlbumArtist");
-            if (sub != null)
+            txxx = FindTxxxFrame("AlbumArtist");
+            if (txxx != null)
             {
                 if (_frameList.FirstOrDefault(k => k.Key == "TPE2") == null && _iimTagSettings.StoreITunesTags)
                 {
                     var textFrame = new Id3V2TextFrame("TPE2");
-                    textFrame.SetContent(sub.Content);
+                    textFrame.SetContent(txxx.Content);
                     _frameList.Add(textFrame);
                 }
             }
 
             if (ReleaseType == ReleaseTypes.NotSet)
             {
-                sub = FindTxxxFrame("releasetype");
+                txxx = FindTxxxFrame("releasetype");
 
-                if (sub != null && _iimTagSettings.ReleaseTypeMapper != null)
+                if (txxx != null && _iimTagSettings.ReleaseTypeMapper != null)
                 {
                     foreach (var type in _iimTagSettings.ReleaseTypeMapper.Keys)
                     {
-                        if (_iimTagSettings.ReleaseTypeMapper[type].Equals(sub.Content, StringComparison.CurrentCultureIgnoreCase))
+                        if (_iimTagSettings.ReleaseTypeMapper[type].Equals(txxx.Content, StringComparison.CurrentCultureIgnoreCase))
                         {
-                            sub.Content = string.Empty;
+                            txxx.Content = string.Empty;
                             SetReleaseType(type);
                             return;
                         }
