@@ -1410,10 +1410,10 @@ namespace ZalreLia.TagFormats.ID3v2
 
         ImDate GetDate(string key)
         {
-            var t = GetTextFrameContent(key);
-            ImDate ret = new ImDate();
-            ret.Populate(t);
-            return ret;
+            var content = GetTextFrameContent(key);
+            ImDate date = new ImDate();
+            date.Populate(content);
+            return date;
         }
 
         ImTrackNumber GetTrackNumber(string key)
@@ -1758,30 +1758,30 @@ namespace ZalreLia.TagFormats.ID3v2
         {
             get
             {
-                var txxx = string.Empty;
+                var content = string.Empty;
                 var desc = "Obscure";
                 var frame = FindTxxxFrame(desc);
                 if (frame != null)
                 {
-                    txxx = frame.Content;
+                    content = frame.Content;
                 }
 
                 // TAG_CONVERT_1_5_TO 1.6
-                if (txxx == string.Empty)
+                if (content == string.Empty)
                 {
                     desc = "#Helium Obscure";
                     frame = FindTxxxFrame(desc);
                     if (frame != null)
                     {
-                        txxx = frame.Content;
+                        content = frame.Content;
                     }
                 }
 
-                if (txxx != string.Empty)
+                if (content != string.Empty)
                 {
-                    if (int.TryParse(txxx, out var temp))
+                    if (int.TryParse(content, out var obscure))
                     {
-                        return temp;
+                        return obscure;
                     }
 
                     return 0;
@@ -1796,22 +1796,22 @@ namespace ZalreLia.TagFormats.ID3v2
             get
             {
                 // TAG_CONVERT_1_5_TO 1.6
-                var txxx = GetTxxxFrameContent("ReleaseType");
+                var content = GetTxxxFrameContent("ReleaseType");
 
-                if (string.IsNullOrEmpty(txxx))
+                if (string.IsNullOrEmpty(content))
                 {
-                    txxx = GetTxxxFrameContent("#Helium2 ReleaseType");
+                    content = GetTxxxFrameContent("#Helium2 ReleaseType");
                 }
 
                 // RECYCLED
-                if (string.IsNullOrEmpty(txxx))
+                if (string.IsNullOrEmpty(content))
                 {
-                    txxx = GetTxxxFrameContent("H2_RELEASE_TYPE");
+                    content = GetTxxxFrameContent("H2_RELEASE_TYPE");
                 }
 
-                if (int.TryParse(txxx, out var temp))
+                if (int.TryParse(content, out var releaseType))
                 {
-                    return (ReleaseTypes)(byte)temp;
+                    return (ReleaseTypes)(byte)releaseType;
                 }
 
                 // last ditch chance for iTunes frames.
@@ -1856,9 +1856,9 @@ namespace ZalreLia.TagFormats.ID3v2
         /// <summary>
         /// Internals the get custom field.
         /// </summary>
-        /// <param name="custom">The custom.</param>
-        /// <param name="f1">The f1.</param>
-        /// <param name="f2">The f2.</param>
+        /// <param name="customKey">The custom key.</param>
+        /// <param name="defaultKey">The default key.</param>
+        /// <param name="fallbackKey">The fallback key.</param>
         /// <returns>The get custom field.</returns>
         /// <remarks>
         /// Custom fields are used by many apps to store song database and other values.  They are based
@@ -1866,30 +1866,30 @@ namespace ZalreLia.TagFormats.ID3v2
         /// the content and/or description.  The agreement isn't perfect, hence the need to check several different
         /// fields.
         /// </remarks>
-        private string InternalGetCustomField(string custom, string f1, string f2)
+        private string InternalGetCustomField(string customKey, string defaultKey, string fallbackKey)
         {
-            var one = GetTxxxFrameContent(f1);
-            if (!string.IsNullOrEmpty(one))
+            var value = GetTxxxFrameContent(defaultKey);
+            if (!string.IsNullOrEmpty(value))
             {
-                return one;
+                return value;
             }
 
-            if (!string.IsNullOrEmpty(custom))
+            if (!string.IsNullOrEmpty(customKey))
             {
-                one = GetCommFrameContent(custom);
+                value = GetCommFrameContent(customKey);
 
-                if (string.IsNullOrEmpty(one))
+                if (string.IsNullOrEmpty(value))
                 {
-                    one = GetTxxxFrameContent(custom);
+                    value = GetTxxxFrameContent(customKey);
                 }
             }
 
-            if (string.IsNullOrEmpty(one))
+            if (string.IsNullOrEmpty(value))
             {
-                one = GetTxxxFrameContent(f2);
+                value = GetTxxxFrameContent(fallbackKey);
             }
 
-            return one;
+            return value;
         }
 
         public string CustomTagField1 => InternalGetCustomField(_customFieldMapper != null ? _customFieldMapper.CustomFieldMap1 : string.Empty, "#Helium Custom Field 1", "Songs-DB_Custom1");
@@ -1977,17 +1977,17 @@ namespace ZalreLia.TagFormats.ID3v2
         {
             get
             {
-                var t = GetTextFrameContent("TDRC");
+                var content = GetTextFrameContent("TDRC");
 
-                if (string.IsNullOrEmpty(t))
+                if (string.IsNullOrEmpty(content))
                 {
-                    t = GetTextFrameContent("TYER");
+                    content = GetTextFrameContent("TYER");
                 }
 
-                var ret = new ImDate();
-                ret.Populate(t);
+                var date = new ImDate();
+                date.Populate(content);
 
-                return ret;
+                return date;
             }
         }
 
@@ -1997,25 +1997,25 @@ namespace ZalreLia.TagFormats.ID3v2
         {
             get
             {
-                var t = GetDate("TDRL");
+                var date = GetDate("TDRL");
 
-                if (t.Year <= 0)
+                if (date.Year <= 0)
                 {
-                    var re = FindTxxxFrame("release date");
+                    var releaseDateFrame = FindTxxxFrame("release date");
 
-                    if (re != null)
+                    if (releaseDateFrame != null)
                     {
-                        ImDate d = new ImDate();
+                        ImDate txxxDate = new ImDate();
 
-                        d.Populate(re.Content);
-                        if (d.Year > 0)
+                        txxxDate.Populate(releaseDateFrame.Content);
+                        if (txxxDate.Year > 0)
                         {
-                            return d;
+                            return txxxDate;
                         }
                     }
                 }
 
-                return t;
+                return date;
             }
         }
 
@@ -2185,9 +2185,9 @@ namespace ZalreLia.TagFormats.ID3v2
         {
             if (_iimTagSettings.SaveBpmAsInt)
             {
-                if (float.TryParse(bpm, out var buf))
+                if (float.TryParse(bpm, out var bpmValue))
                 {
-                    bpm = ((int)Math.Truncate(buf)).ToString();
+                    bpm = ((int)Math.Truncate(bpmValue)).ToString();
                 }
             }
             else
@@ -2789,10 +2789,10 @@ namespace ZalreLia.TagFormats.ID3v2
 
             SetTextContent("TDRC", ValviDexHelpers.GetDateTimeStringForSave(recordingDate));
 
-            var rdcFrame = FindFrame("TYER");
-            if (rdcFrame != null && rdcFrame is Id3V2TextFrame textRdFrame)
+            var tyerFrame = FindFrame("TYER");
+            if (tyerFrame != null && tyerFrame is Id3V2TextFrame tyerTextFrame)
             {
-                textRdFrame.Content = ValviDexHelpers.GetDateTimeStringForSave(recordingDate);
+                tyerTextFrame.Content = ValviDexHelpers.GetDateTimeStringForSave(recordingDate);
             }
         }
 
@@ -2880,12 +2880,12 @@ namespace ZalreLia.TagFormats.ID3v2
                 return;
             }
 
-            foreach (var cp in pictures)
+            foreach (var picture in pictures)
             {
                 try
                 {
                     var frame = new Id3V2APICFrame("APIC");
-                    frame.MapFromImPicture(cp);
+                    frame.MapFromImPicture(picture);
                     _frameList.Add(frame);
                 }
                 catch
