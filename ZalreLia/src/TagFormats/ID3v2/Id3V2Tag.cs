@@ -1258,7 +1258,7 @@ namespace ZalreLia.TagFormats.ID3v2
 
                     if (releaseTypeHorius == null)
                     {
-                        var txxx = new Id3V2TXXXWXXXFrame(id3V2FrameHeader, "TXXX")
+                        releaseTypeHorius = new Id3V2TXXXWXXXFrame(id3V2FrameHeader, "TXXX")
                         {
                             Description = "ReleaseType",
 
@@ -1266,7 +1266,6 @@ namespace ZalreLia.TagFormats.ID3v2
                             Content = ((int)ReleaseTypes.Compilation).ToString()
                         };
 
-                        releaseTypeHorius = txxx;
                         _frameList.Add(releaseTypeHorius);
                     }
                 }
@@ -1759,8 +1758,7 @@ namespace ZalreLia.TagFormats.ID3v2
             get
             {
                 var content = string.Empty;
-                var desc = "Obscure";
-                var frame = FindTxxxFrame(desc);
+                var frame = FindTxxxFrame("Obscure");
                 if (frame != null)
                 {
                     content = frame.Content;
@@ -1769,8 +1767,7 @@ namespace ZalreLia.TagFormats.ID3v2
                 // TAG_CONVERT_1_5_TO 1.6
                 if (content == string.Empty)
                 {
-                    desc = "#Helium Obscure";
-                    frame = FindTxxxFrame(desc);
+                    frame = FindTxxxFrame("#Helium Obscure");
                     if (frame != null)
                     {
                         content = frame.Content;
@@ -2037,8 +2034,7 @@ namespace ZalreLia.TagFormats.ID3v2
                 return;
             }
 
-            var tf = new Id3V2TextFrame(key) { Content = content };
-            _frameList.Add(tf);
+            _frameList.Add(new Id3V2TextFrame(key) { Content = content });
         }
 
         private void SetWebContent(string key, string content)
@@ -2051,8 +2047,7 @@ namespace ZalreLia.TagFormats.ID3v2
                 return;
             }
 
-            var tf = new Id3V2WebFrame(key) { Url = content };
-            _frameList.Add(tf);
+            _frameList.Add(new Id3V2WebFrame(key) { Url = content });
         }
 
         private void SetTxxxContent(string key, string content)
@@ -2905,7 +2900,7 @@ namespace ZalreLia.TagFormats.ID3v2
                     return ((Id3V2PCNTFrame)pcnt).Counter;
                 }
 
-                return (uint)0;
+                return 0;
             }
         }
 
