@@ -59,7 +59,7 @@ public class Id3V2TextFrame : Id3V2BaseTagFrame
             return;
 
         long streamLength;
-        MemoryStream ut = new MemoryStream();
+        MemoryStream unsynchronizedStream = new MemoryStream();
 
         if (unsynchroization)
         {
@@ -69,8 +69,8 @@ public class Id3V2TextFrame : Id3V2BaseTagFrame
             byte[] data = new byte[frameSize - dataLengthCorrection];
             stream.ReadExactly(data, 0, data.Length);
             byte[] newData = Id3V2Helpers.UnsynchronizeData(data, out streamLength);
-            ut.Write(newData, 0, (int)streamLength);
-            stream = ut;
+            unsynchronizedStream.Write(newData, 0, (int)streamLength);
+            stream = unsynchronizedStream;
             stream.Position = 0;
             frameSize = streamLength;
         }

@@ -63,18 +63,18 @@ public class Id3V2USLTFrame : Id3V2BaseTagFrame
 		{
 			// Four bytes are subtracted when a data length indicator is present, because they are
 			// not part of the text payload.
-			var i = DataLengthIndicator ? 4 : 0;
-			var dataLength = frameSize - i;
+			var dataLengthCorrection = DataLengthIndicator ? 4 : 0;
+			var dataLength = frameSize - dataLengthCorrection;
 			// A negative length or one running past the end of a seekable stream is rejected
 			// before any allocation.
 			if (dataLength < 0 || (stream.CanSeek && dataLength > stream.Length - stream.Position))
 			{
 				throw new EndOfStreamException();
 			}
-			var bt = new byte[dataLength];
-			stream.ReadExactly(bt, 0, bt.Length);
-			var buf = Id3V2Helpers.UnsynchronizeData(bt, out var length);
-			ms.Write(buf, 0, (int)length);
+			var data = new byte[dataLength];
+			stream.ReadExactly(data, 0, data.Length);
+			var newData = Id3V2Helpers.UnsynchronizeData(data, out var length);
+			ms.Write(newData, 0, (int)length);
 			stream = ms;
 			stream.Position = 0;
 			// frameSize now holds the decoded length, so the length arithmetic below works on the
@@ -82,8 +82,8 @@ public class Id3V2USLTFrame : Id3V2BaseTagFrame
 			frameSize = length;
 		}
 
-		var c = stream.ReadByte();
-		_textEncoding = Id3V2Helpers.GetTextEncoding((byte)c);
+		var encodingByteRead = stream.ReadByte();
+		_textEncoding = Id3V2Helpers.GetTextEncoding((byte)encodingByteRead);
 		Language = Helpers.ValviDexHelpers.GetFixedSizeString(stream, length: 3);
 		int len;
 		switch (_textEncoding)
@@ -135,13 +135,13 @@ public class Id3V2USLTFrame : Id3V2BaseTagFrame
 					{
 						// The description takes a 2-byte BOM, 2 bytes per character and a 2-byte
 						// terminator. For example, "abc" gives 2 + 6 + 2 = 10.
-						var tmpLen = 2 + Description.Length * 2 + 2;
+						var descriptionLength = 2 + Description.Length * 2 + 2;
 						if (nullTermLength == 1)
 						{
-							tmpLen -= 1;
+							descriptionLength -= 1;
 						}
 
-						len = (int)frameSize - 1 - 3 - tmpLen;
+						len = (int)frameSize - 1 - 3 - descriptionLength;
 					}
 
 					if (len <= 0)
