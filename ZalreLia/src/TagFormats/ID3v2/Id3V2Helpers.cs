@@ -128,8 +128,7 @@ public static class Id3V2Helpers
     /// </summary>
     public static int LengthOfUtf8String(string data)
     {
-        byte[] rawData = Encoding.UTF8.GetBytes(data);
-        return rawData.Length;
+        return Encoding.UTF8.GetBytes(data).Length;
     }
 
     /// <summary>
@@ -382,8 +381,7 @@ public static class Id3V2Helpers
         // The loop always runs i up to data.Length, so this branch does not run.
         if (i < data.Length)
         {
-            byte val = data[i];
-            stream.WriteByte(val);
+            stream.WriteByte(data[i]);
         }
 
         stream.Position = 0;

@@ -64,9 +64,7 @@ public class Id3V2POPMFrame : Id3V2BaseTagFrame, IId3V2POPMFrame
             }
         }
 
-        var rat = (byte)stream.ReadByte();
-
-        this.Rating = rat;
+        this.Rating = (byte)stream.ReadByte();
 
         // This is what is left after the email, terminator and rating. For frameSize 10 and email
         // "a@b" it is 10 - (3 + 2) - 0 = 5 counter bytes.

@@ -183,13 +183,11 @@ public class Id3V2TextFrame : Id3V2BaseTagFrame
         if (Key == "TDRC" && !modes.SaveId3V24 && IsMp3File)
         {
             //fallback but we still need this info - so use TYER to save as wel..
-            const string key2x = "TYER";
-            Key = key2x;
+            Key = "TYER";
         }
         else if (Key == "TIPL" && !modes.SaveId3V24)
         {
-            const string newKey = "IPLS";
-            Key = newKey;
+            Key = "IPLS";
         }
         else if (Key == "TBPM")
         {

@@ -37,8 +37,7 @@ public class Id3V2WebFrame : Id3V2BaseTagFrame
 	public override void SaveToStream(Stream stream, Id3V2TagModes modes, IIMTagSettings session)
 	{
 		base.SaveToStream(stream, modes, session);
-		var encoding = Encoding.ASCII;
-		var bytes = encoding.GetBytes(Url);
+		var bytes = Encoding.ASCII.GetBytes(Url);
 		stream.Write(bytes, 0, bytes.Length);
 	}
 
