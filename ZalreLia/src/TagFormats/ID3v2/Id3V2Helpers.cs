@@ -140,10 +140,9 @@ public static class Id3V2Helpers
     }
 
     /// <summary>
-    /// Despite the name, this is a plain big-endian 8-bit-per-byte value; bytes 00 00 02 01 give
-    /// 513.
+    /// Not sync-safe: a plain big-endian 8-bit-per-byte value; bytes 00 00 02 01 give 513.
     /// </summary>
-    public static int GetSyncSafeInteger(this byte[] data)
+    public static int GetBigEndianInteger(this byte[] data)
     {
         return (data[0] * 16777216 + data[1] * 65536 + data[2] * 256 + data[3]);
     }
@@ -323,14 +322,14 @@ public static class Id3V2Helpers
         byte[] rawData = new byte[4];
         stream.ReadExactly(rawData, 0, 4);
         asString = DataToString(rawData);
-        return Id3V2Helpers.GetSyncSafeInteger(rawData);
+        return Id3V2Helpers.GetBigEndianInteger(rawData);
     }
 
     public static int GetId3V2SizeFromStream(Stream stream)
     {
         byte[] rawData = new byte[4];
         stream.ReadExactly(rawData, 0, 4);
-        return Id3V2Helpers.GetSyncSafeInteger(rawData);
+        return Id3V2Helpers.GetBigEndianInteger(rawData);
     }
 
     public static bool IsValidId3V2Key(string key)
