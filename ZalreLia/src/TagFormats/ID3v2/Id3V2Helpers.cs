@@ -253,10 +253,10 @@ public static class Id3V2Helpers
         // unless it equals the whole result without commas.
         if (!string.IsNullOrEmpty(data))
         {
-            string temp = processedGenre.Replace(",", "");
-            temp = temp.Trim();
+            string withoutCommas = processedGenre.Replace(",", "");
+            withoutCommas = withoutCommas.Trim();
 
-            if (temp != data)
+            if (withoutCommas != data)
             {
                 processedGenre = processedGenre + data + ", ";
             }

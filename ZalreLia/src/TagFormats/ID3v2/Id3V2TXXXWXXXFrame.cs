@@ -60,8 +60,8 @@ public class Id3V2TXXXWXXXFrame : Id3V2BaseTagFrame, IId3V2TxxxFrame
     /// <param name="stream">A Stream containing the TXXXWXXXFrame.</param>
     public override void LoadFromStream(Stream stream, bool unsynchroization = false)
     {
-        long headerStreamPosition = stream.Position;
-        long totalFrameSize = frameSize;
+        long dataStartPosition = stream.Position;
+        long originalFrameSize = frameSize;
 
         //read the header part from the stream
         base.LoadFromStream(stream, unsynchroization);
@@ -155,7 +155,7 @@ public class Id3V2TXXXWXXXFrame : Id3V2BaseTagFrame, IId3V2TxxxFrame
         }
         Description = Description.Trim([' ', '\0']);
         Content = Content.Trim([' ', '\0']);
-        stream.Position = headerStreamPosition + totalFrameSize;
+        stream.Position = dataStartPosition + originalFrameSize;
     }
 
     /// <summary>

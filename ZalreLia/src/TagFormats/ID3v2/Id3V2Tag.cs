@@ -1154,13 +1154,13 @@ namespace ZalreLia.TagFormats.ID3v2
 
             var tpe1AsText = (Id3V2TextFrame)tpe1Frame;
 
-            var tPe1 = tpe1AsText.Content;
-            if (!tPe1.Contains('\0'))
+            var tpe1Content = tpe1AsText.Content;
+            if (!tpe1Content.Contains('\0'))
             {
                 return;
             }
 
-            var tokens = tPe1.Split('\0');
+            var tokens = tpe1Content.Split('\0');
             var artists = string.Join(",", tokens);
             tpe1AsText.SetContent(artists);
 
@@ -1683,13 +1683,13 @@ namespace ZalreLia.TagFormats.ID3v2
         private List<Id3V2POPMFrame> RatingList()
         {
             var list = from frame in _frameList where frame.Key == "POPM" select frame;
-            var data = new List<Id3V2POPMFrame>();
+            var ratings = new List<Id3V2POPMFrame>();
             foreach (var frame in list)
             {
-                data.Add((Id3V2POPMFrame)frame);
+                ratings.Add((Id3V2POPMFrame)frame);
             }
 
-            return data;
+            return ratings;
         }
 
         /// <summary>

@@ -168,9 +168,9 @@ public class Id3V2TextFrame : Id3V2BaseTagFrame
         //sanitize TBPM values            
         if (Key == "TBPM" && !string.IsNullOrEmpty(Content) && Content.Length == 5 && !Content.Contains('.') && !Content.Contains(','))
         {
-            string content = Content[..3];
-            string repair = Content[3..];
-            Content = $"{content}.{repair}";
+            string wholePart = Content[..3];
+            string fractionPart = Content[3..];
+            Content = $"{wholePart}.{fractionPart}";
         }
 
         Content = Content.Trim();
