@@ -1350,7 +1350,7 @@ namespace ZalreLia.TagFormats.ID3v2
             {
                 if (frame is TextInformationFrame textFrame)
                 {
-                    var key = Encoding.ASCII.GetString(((ByteVector)textFrame.FrameId).Data);
+                    var key = Encoding.ASCII.GetString(textFrame.FrameId.Data);
                     var value = textFrame.Text.FirstOrDefault();
                     if (!string.IsNullOrEmpty(value))
                     {
@@ -1363,7 +1363,6 @@ namespace ZalreLia.TagFormats.ID3v2
                 }
                 else if (frame is TagLib.Id3v2.CommentsFrame commentFrame)
                 {
-                    var key = Encoding.ASCII.GetString(((ByteVector)commentFrame.FrameId).Data);
                     var desc = commentFrame.Description;
                     var value = commentFrame.Text;
                     if (!string.IsNullOrEmpty(value))
