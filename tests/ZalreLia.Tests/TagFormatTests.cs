@@ -145,7 +145,7 @@ public class TagFormatTests
         var read = ReadFrame(new MemoryStream(bytes), new Id3V2TagModes());
 
         Assert.Equal("a\u00ffb\u00ff\0c", read.Content);
-        Assert.Equal(new byte[] { 0xFF, 0xFF, 0x00 }, Id3V2Helpers.UnsynchronizeData([0xFF, 0x00, 0xFF, 0x00, 0x00], out var size));
+        Assert.Equal(new byte[] { 0xFF, 0xFF, 0x00 }, Id3V2Helpers.ResynchronizeData([0xFF, 0x00, 0xFF, 0x00, 0x00], out var size));
         Assert.Equal(3, size);
     }
 

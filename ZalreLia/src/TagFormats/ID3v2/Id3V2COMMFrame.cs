@@ -168,7 +168,7 @@ public class Id3V2COMMFrame : Id3V2BaseTagFrame, IId3V2CommFrame
 
 		var data = new byte[dataLength];
 		stream.ReadExactly(data, 0, data.Length);
-		return unsynchronization ? Id3V2Helpers.UnsynchronizeData(data, out _) : data;
+		return unsynchronization ? Id3V2Helpers.ResynchronizeData(data, out _) : data;
 	}
 
 	/// <summary>

@@ -346,7 +346,7 @@ public static class Id3V2Helpers
     /// Reverses unsynchronisation by dropping each 0x00 that follows 0xFF. The 0x00 is skipped by
     /// advancing i, so FF 00 FF 00 gives FF FF.
     /// </summary>
-    public static byte[] UnsynchronizeData(byte[] data, out long newSize)
+    public static byte[] ResynchronizeData(byte[] data, out long newSize)
     {
         MemoryStream stream = new MemoryStream();
 

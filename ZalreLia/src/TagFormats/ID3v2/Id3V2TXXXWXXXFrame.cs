@@ -68,7 +68,7 @@ public class Id3V2TXXXWXXXFrame : Id3V2BaseTagFrame, IId3V2TxxxFrame
 
         //encrypted and/or zip compression (as a result of error while saving id3v24 files with mp3tag)
         //since the stream can not be seek we use a memory stream as a workaround
-        MemoryStream unsynchronizedStream = new MemoryStream();
+        MemoryStream resynchronizedStream = new MemoryStream();
 
         //workaround for ID3v2.4 frames with syncsave data in it:
         if (unsynchroization)
@@ -80,9 +80,9 @@ public class Id3V2TXXXWXXXFrame : Id3V2BaseTagFrame, IId3V2TxxxFrame
                 throw new EndOfStreamException();
             byte[] data = new byte[dataLength];
             stream.ReadExactly(data, 0, data.Length);
-            byte[] newData = Id3V2Helpers.UnsynchronizeData(data, out long streamLength);
-            unsynchronizedStream.Write(newData, 0, (int)streamLength);
-            stream = unsynchronizedStream;
+            byte[] newData = Id3V2Helpers.ResynchronizeData(data, out long streamLength);
+            resynchronizedStream.Write(newData, 0, (int)streamLength);
+            stream = resynchronizedStream;
             stream.Position = 0;
             frameSize = streamLength;
         }

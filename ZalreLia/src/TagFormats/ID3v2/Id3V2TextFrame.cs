@@ -59,7 +59,7 @@ public class Id3V2TextFrame : Id3V2BaseTagFrame
             return;
 
         long streamLength;
-        MemoryStream unsynchronizedStream = new MemoryStream();
+        MemoryStream resynchronizedStream = new MemoryStream();
 
         if (unsynchroization)
         {
@@ -68,9 +68,9 @@ public class Id3V2TextFrame : Id3V2BaseTagFrame
             EnsureAvailable(stream, frameSize - dataLengthCorrection);
             byte[] data = new byte[frameSize - dataLengthCorrection];
             stream.ReadExactly(data, 0, data.Length);
-            byte[] newData = Id3V2Helpers.UnsynchronizeData(data, out streamLength);
-            unsynchronizedStream.Write(newData, 0, (int)streamLength);
-            stream = unsynchronizedStream;
+            byte[] newData = Id3V2Helpers.ResynchronizeData(data, out streamLength);
+            resynchronizedStream.Write(newData, 0, (int)streamLength);
+            stream = resynchronizedStream;
             stream.Position = 0;
             frameSize = streamLength;
         }
@@ -100,7 +100,7 @@ public class Id3V2TextFrame : Id3V2BaseTagFrame
                         EnsureAvailable(stream, frameSize - 1 - 4);
                         byte[] data = new byte[frameSize - 1];
                         stream.ReadExactly(data, 0, (int)frameSize - 1 - 4);
-                        byte[] newData = Id3V2Helpers.UnsynchronizeData(data, out streamLength);
+                        byte[] newData = Id3V2Helpers.ResynchronizeData(data, out streamLength);
                         MemoryStream unsync = new MemoryStream();
                         unsync.Write(newData, 0, (int)streamLength);
                         unsync.Position = 0;

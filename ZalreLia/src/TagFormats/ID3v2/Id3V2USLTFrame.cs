@@ -73,7 +73,7 @@ public class Id3V2USLTFrame : Id3V2BaseTagFrame
 			}
 			var data = new byte[dataLength];
 			stream.ReadExactly(data, 0, data.Length);
-			var newData = Id3V2Helpers.UnsynchronizeData(data, out var length);
+			var newData = Id3V2Helpers.ResynchronizeData(data, out var length);
 			ms.Write(newData, 0, (int)length);
 			stream = ms;
 			stream.Position = 0;
