@@ -130,7 +130,7 @@ public class Id3V2APICFrame : Id3V2BaseTagFrame
         stream.Write(_pictureData, 0, _pictureData.Length);
     }
 
-    protected override void UpdateTagSize(Id3V2TagModes modes)
+    protected override void UpdateFrameSize(Id3V2TagModes modes)
     {
         // encoding byte, terminated MIME type, picture type byte
         frameSize = 1 + Id3V2Helpers.LengthOfASCIIString(_mime) + 1 + 1;

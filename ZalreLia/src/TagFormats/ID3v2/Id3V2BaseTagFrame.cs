@@ -47,7 +47,7 @@ public class Id3V2BaseTagFrame : BaseTagField
     //Abstract methods or properties are problematic since each derived id3v2 frame has other but not fixed attributes
         
     //Atm for ID3Tag that's the only way detect writing a field
-    protected virtual void UpdateTagSize(Id3V2TagModes modes)
+    protected virtual void UpdateFrameSize(Id3V2TagModes modes)
     {}
 
     protected override long GetFrameSize()
@@ -67,7 +67,7 @@ public class Id3V2BaseTagFrame : BaseTagField
     /// <inheritdoc/>
     public virtual void SaveToStream(Stream stream, Id3V2TagModes modes, IIMTagSettings session)
     {
-        UpdateTagSize(modes);
+        UpdateFrameSize(modes);
         byte[] frameId = System.Text.Encoding.ASCII.GetBytes(Key);
         stream.Write(frameId, 0, Key.Length);
         if (modes.SaveId3V24)

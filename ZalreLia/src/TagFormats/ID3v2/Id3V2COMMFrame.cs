@@ -114,7 +114,7 @@ public class Id3V2COMMFrame : Id3V2BaseTagFrame, IId3V2CommFrame
 	{
 		base.SaveToStream(stream, modes, session);
 		// The encoding byte written here decides how Description and Content are encoded below, so
-		// it must match the mode used by UpdateTagSize.
+		// it must match the mode used by UpdateFrameSize.
 		var textEncoding = modes.SaveInUnicode ? Id3V2TextEncoding.Unicode : Id3V2TextEncoding.ASCII;
 		stream.WriteByte((byte)textEncoding);
 		var bytes = Encoding.ASCII.GetBytes(LanguageCode);
@@ -129,7 +129,7 @@ public class Id3V2COMMFrame : Id3V2BaseTagFrame, IId3V2CommFrame
 	/// </summary>
 	private string LanguageCode => (Language ?? string.Empty).PadRight(3)[..3];
 
-	protected override void UpdateTagSize(Id3V2TagModes modes)
+	protected override void UpdateFrameSize(Id3V2TagModes modes)
 	{
 		// The starting 4 counts the encoding byte and the three-byte language code.
 		frameSize = 4L;

@@ -32,7 +32,7 @@ public class Id3V2PCNTFrame : Id3V2BaseTagFrame
         writer.Write(BinaryPrimitives.ReverseEndianness(this.Counter));
     }
 
-    protected override void UpdateTagSize(Id3V2TagModes modes)
+    protected override void UpdateFrameSize(Id3V2TagModes modes)
     {
         // Always four bytes, matching the single uint written in SaveToStream.
         frameSize = 4;

@@ -145,7 +145,7 @@ public class Id3V2POPMFrame : Id3V2BaseTagFrame, IId3V2POPMFrame
     /// <summary>
     /// The size must match what SaveToStream writes: email, terminator, rating and counter.
     /// </summary>
-    protected override void UpdateTagSize(Id3V2TagModes modes)
+    protected override void UpdateFrameSize(Id3V2TagModes modes)
     {
         // Email + '0x0' + (Rating)
         this.frameSize = ValviDexHelpers.GetZeroStringLength(this.EMail!) + 1;

@@ -178,7 +178,7 @@ public class Id3V2TXXXWXXXFrame : Id3V2BaseTagFrame, IId3V2TxxxFrame
     /// <summary>
     /// This method is used internaly to update the size of the <see cref="Id3V2TXXXWXXXFrame"/>.
     /// </summary>
-    protected override void UpdateTagSize(Id3V2TagModes modes)
+    protected override void UpdateFrameSize(Id3V2TagModes modes)
     {
         frameSize = 1;
 

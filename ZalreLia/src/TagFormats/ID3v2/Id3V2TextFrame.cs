@@ -214,7 +214,7 @@ public class Id3V2TextFrame : Id3V2BaseTagFrame
     /// This method assumes that the Unicode-Format is one of IsoLatin1, UTF8 or Unicode and not one
     /// of the undefined. 
     /// </summary>
-    protected override void UpdateTagSize(Id3V2TagModes modes)
+    protected override void UpdateFrameSize(Id3V2TagModes modes)
     {
         if (modes.SaveInUnicode)
         {

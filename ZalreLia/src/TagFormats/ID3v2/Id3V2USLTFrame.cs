@@ -174,7 +174,7 @@ public class Id3V2USLTFrame : Id3V2BaseTagFrame
 	{
 		base.SaveToStream(stream, modes, session);
 		// The encoding byte written here decides how Description and Content are encoded below, so
-		// it must match the mode used by UpdateTagSize.
+		// it must match the mode used by UpdateFrameSize.
 		_textEncoding = modes.SaveInUnicode ? Id3V2TextEncoding.Unicode : Id3V2TextEncoding.ASCII;
 		stream.WriteByte((byte)_textEncoding);
 		var bytes = Encoding.ASCII.GetBytes(Language);
@@ -190,7 +190,7 @@ public class Id3V2USLTFrame : Id3V2BaseTagFrame
 	private static int ClampToRemaining(Stream stream, int length) =>
 		stream.CanSeek ? (int)Math.Min(length, Math.Max(0L, stream.Length - stream.Position)) : length;
 
-	protected override void UpdateTagSize(Id3V2TagModes modes)
+	protected override void UpdateFrameSize(Id3V2TagModes modes)
 	{
 		// The starting 4 counts the encoding byte and the three-byte language code.
 		frameSize = 4L;

@@ -38,7 +38,7 @@ public class Id3V2UndefinedFrame : Id3V2BaseTagFrame
         stream.Write(_data, 0, _data.Length);
     }
 
-    protected override void UpdateTagSize(Id3V2TagModes modes)
+    protected override void UpdateFrameSize(Id3V2TagModes modes)
     {
         // The size always follows the stored bytes, since the payload is never re-encoded.
         frameSize = _data.Length;

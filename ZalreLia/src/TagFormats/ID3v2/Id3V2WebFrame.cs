@@ -45,7 +45,7 @@ public class Id3V2WebFrame : Id3V2BaseTagFrame
 	/// Size is the character count, which equals the byte count written only while the URL is pure
 	/// ASCII.
 	/// </summary>
-	protected override void UpdateTagSize(Id3V2TagModes modes) => frameSize = Url.Length;
+	protected override void UpdateFrameSize(Id3V2TagModes modes) => frameSize = Url.Length;
 
 	/// <summary>
 	/// <inheritdoc/>
