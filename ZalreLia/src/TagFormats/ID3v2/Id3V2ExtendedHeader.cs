@@ -13,6 +13,6 @@ public static class Id3V2ExtendedHeader
     {
         byte[] size = new byte[4];
         stream.ReadExactly(size, 0, 4);
-        return majorVersion == 4 ? Id3V2Helpers.ConvertToSyncSafeInteger(size) - 4 : size.GetBigEndianInteger();
+        return majorVersion == 4 ? Id3V2Helpers.DecodeSyncSafeInteger(size) - 4 : size.GetBigEndianInteger();
     }
 }

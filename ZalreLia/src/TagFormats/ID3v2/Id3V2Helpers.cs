@@ -134,7 +134,7 @@ public static class Id3V2Helpers
     /// <summary>
     /// Each byte carries 7 bits; bytes 00 00 02 01 give 2*128 + 1 = 257.
     /// </summary>
-    public static int ConvertToSyncSafeInteger(byte[] data)
+    public static int DecodeSyncSafeInteger(byte[] data)
     {
         return (data[0] * 2097152 + data[1] * 16384 + data[2] * 128 + data[3]);
     }
@@ -314,7 +314,7 @@ public static class Id3V2Helpers
         byte[] rawData = new byte[4];
         stream.ReadExactly(rawData, 0, 4);
         asString = DataToString(rawData);
-        return Id3V2Helpers.ConvertToSyncSafeInteger(rawData);
+        return Id3V2Helpers.DecodeSyncSafeInteger(rawData);
     }
 
     public static int GetId3V2SizeFromStream(Stream stream, out string asString)

@@ -100,7 +100,7 @@ public class Id3V2InternalHeader
             _footerPresent = flags.GetBit(4);
                            
             byte[] sizeData = reader.ReadBytes(4);
-            _tagSize = Id3V2Helpers.ConvertToSyncSafeInteger(sizeData);
+            _tagSize = Id3V2Helpers.DecodeSyncSafeInteger(sizeData);
 
             //broken tag check
             if(checkEnd && _tagSize >= stream.Length)
