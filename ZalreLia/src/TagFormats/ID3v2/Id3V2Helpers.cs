@@ -128,23 +128,21 @@ public static class Id3V2Helpers
     /// </summary>
     public static int LengthOfUtf8String(string data)
     {
-        byte[] rawData = Encoding.UTF8.GetBytes(data);
-        return rawData.Length;
+        return Encoding.UTF8.GetBytes(data).Length;
     }
 
     /// <summary>
     /// Each byte carries 7 bits; bytes 00 00 02 01 give 2*128 + 1 = 257.
     /// </summary>
-    public static int ConvertToSyncSafeInteger(byte[] data)
+    public static int DecodeSyncSafeInteger(byte[] data)
     {
         return (data[0] * 2097152 + data[1] * 16384 + data[2] * 128 + data[3]);
     }
 
     /// <summary>
-    /// Despite the name, this is a plain big-endian 8-bit-per-byte value; bytes 00 00 02 01 give
-    /// 513.
+    /// Not sync-safe: a plain big-endian 8-bit-per-byte value; bytes 00 00 02 01 give 513.
     /// </summary>
-    public static int GetSyncSafeInteger(this byte[] data)
+    public static int GetBigEndianInteger(this byte[] data)
     {
         return (data[0] * 16777216 + data[1] * 65536 + data[2] * 256 + data[3]);
     }
@@ -255,10 +253,10 @@ public static class Id3V2Helpers
         // unless it equals the whole result without commas.
         if (!string.IsNullOrEmpty(data))
         {
-            string temp = processedGenre.Replace(",", "");
-            temp = temp.Trim();
+            string withoutCommas = processedGenre.Replace(",", "");
+            withoutCommas = withoutCommas.Trim();
 
-            if (temp != data)
+            if (withoutCommas != data)
             {
                 processedGenre = processedGenre + data + ", ";
             }
@@ -316,7 +314,7 @@ public static class Id3V2Helpers
         byte[] rawData = new byte[4];
         stream.ReadExactly(rawData, 0, 4);
         asString = DataToString(rawData);
-        return Id3V2Helpers.ConvertToSyncSafeInteger(rawData);
+        return Id3V2Helpers.DecodeSyncSafeInteger(rawData);
     }
 
     public static int GetId3V2SizeFromStream(Stream stream, out string asString)
@@ -324,14 +322,14 @@ public static class Id3V2Helpers
         byte[] rawData = new byte[4];
         stream.ReadExactly(rawData, 0, 4);
         asString = DataToString(rawData);
-        return Id3V2Helpers.GetSyncSafeInteger(rawData);
+        return Id3V2Helpers.GetBigEndianInteger(rawData);
     }
 
     public static int GetId3V2SizeFromStream(Stream stream)
     {
         byte[] rawData = new byte[4];
         stream.ReadExactly(rawData, 0, 4);
-        return Id3V2Helpers.GetSyncSafeInteger(rawData);
+        return Id3V2Helpers.GetBigEndianInteger(rawData);
     }
 
     public static bool IsValidId3V2Key(string key)
@@ -348,7 +346,7 @@ public static class Id3V2Helpers
     /// Reverses unsynchronisation by dropping each 0x00 that follows 0xFF. The 0x00 is skipped by
     /// advancing i, so FF 00 FF 00 gives FF FF.
     /// </summary>
-    public static byte[] UnsynchronizeData(byte[] data, out long newSize)
+    public static byte[] ResynchronizeData(byte[] data, out long newSize)
     {
         MemoryStream stream = new MemoryStream();
 
@@ -382,8 +380,7 @@ public static class Id3V2Helpers
         // The loop always runs i up to data.Length, so this branch does not run.
         if (i < data.Length)
         {
-            byte val = data[i];
-            stream.WriteByte(val);
+            stream.WriteByte(data[i]);
         }
 
         stream.Position = 0;

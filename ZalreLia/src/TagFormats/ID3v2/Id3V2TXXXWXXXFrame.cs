@@ -60,15 +60,15 @@ public class Id3V2TXXXWXXXFrame : Id3V2BaseTagFrame, IId3V2TxxxFrame
     /// <param name="stream">A Stream containing the TXXXWXXXFrame.</param>
     public override void LoadFromStream(Stream stream, bool unsynchroization = false)
     {
-        long headerStreamPosition = stream.Position;
-        long totalFrameSize = frameSize;
+        long dataStartPosition = stream.Position;
+        long originalFrameSize = frameSize;
 
         //read the header part from the stream
         base.LoadFromStream(stream, unsynchroization);
 
         //encrypted and/or zip compression (as a result of error while saving id3v24 files with mp3tag)
         //since the stream can not be seek we use a memory stream as a workaround
-        MemoryStream ut = new MemoryStream();
+        MemoryStream resynchronizedStream = new MemoryStream();
 
         //workaround for ID3v2.4 frames with syncsave data in it:
         if (unsynchroization)
@@ -80,9 +80,9 @@ public class Id3V2TXXXWXXXFrame : Id3V2BaseTagFrame, IId3V2TxxxFrame
                 throw new EndOfStreamException();
             byte[] data = new byte[dataLength];
             stream.ReadExactly(data, 0, data.Length);
-            byte[] newData = Id3V2Helpers.UnsynchronizeData(data, out long streamLength);
-            ut.Write(newData, 0, (int)streamLength);
-            stream = ut;
+            byte[] newData = Id3V2Helpers.ResynchronizeData(data, out long streamLength);
+            resynchronizedStream.Write(newData, 0, (int)streamLength);
+            stream = resynchronizedStream;
             stream.Position = 0;
             frameSize = streamLength;
         }
@@ -155,7 +155,7 @@ public class Id3V2TXXXWXXXFrame : Id3V2BaseTagFrame, IId3V2TxxxFrame
         }
         Description = Description.Trim([' ', '\0']);
         Content = Content.Trim([' ', '\0']);
-        stream.Position = headerStreamPosition + totalFrameSize;
+        stream.Position = dataStartPosition + originalFrameSize;
     }
 
     /// <summary>
@@ -178,7 +178,7 @@ public class Id3V2TXXXWXXXFrame : Id3V2BaseTagFrame, IId3V2TxxxFrame
     /// <summary>
     /// This method is used internaly to update the size of the <see cref="Id3V2TXXXWXXXFrame"/>.
     /// </summary>
-    protected override void UpdateTagSize(Id3V2TagModes modes)
+    protected override void UpdateFrameSize(Id3V2TagModes modes)
     {
         frameSize = 1;
 

@@ -243,35 +243,35 @@ namespace ZalreLia.TagFormats.ID3v2
                 return;
             }
 
-            var tSoaFrame = FindFrame("TSOA");
+            var sortFrame = FindFrame("TSOA");
 
-            if (tSoaFrame is { Exists: true })
+            if (sortFrame is { Exists: true })
             {
-                Id3V2TextFrame textFrame = (Id3V2TextFrame)tSoaFrame;
-                var albumSortStr = GetTextFrameContent("TALB");
-                if (string.Equals(textFrame.Content, albumSortStr))
+                Id3V2TextFrame textFrame = (Id3V2TextFrame)sortFrame;
+                var albumStr = GetTextFrameContent("TALB");
+                if (string.Equals(textFrame.Content, albumStr))
                 {
                     textFrame.SetContent(string.Empty);
                 }
             }
 
-            tSoaFrame = FindFrame("TSOP");
+            sortFrame = FindFrame("TSOP");
 
-            if (tSoaFrame is { Exists: true })
+            if (sortFrame is { Exists: true })
             {
-                Id3V2TextFrame textFrame = (Id3V2TextFrame)tSoaFrame;
-                var albumArtistStr = GetTextFrameContent("TPE1");
-                if (string.Equals(textFrame.Content, albumArtistStr))
+                Id3V2TextFrame textFrame = (Id3V2TextFrame)sortFrame;
+                var artistStr = GetTextFrameContent("TPE1");
+                if (string.Equals(textFrame.Content, artistStr))
                 {
                     textFrame.SetContent(string.Empty);
                 }
             }
 
-            tSoaFrame = FindFrame("TSOT");
+            sortFrame = FindFrame("TSOT");
 
-            if (tSoaFrame is { Exists: true })
+            if (sortFrame is { Exists: true })
             {
-                Id3V2TextFrame textFrame = (Id3V2TextFrame)tSoaFrame;
+                Id3V2TextFrame textFrame = (Id3V2TextFrame)sortFrame;
                 var titleStr = GetTextFrameContent("TIT2");
                 if (string.Equals(textFrame.Content, titleStr))
                 {
@@ -344,7 +344,7 @@ namespace ZalreLia.TagFormats.ID3v2
                 return;
             }
 
-            var needTcmp = false;
+            var removeTcmp = false;
 
             txxx = FindTxxxFrame("ReleaseType");
             if (txxx != null)
@@ -371,18 +371,18 @@ namespace ZalreLia.TagFormats.ID3v2
                 else
                 {
                     {
-                        needTcmp = true;
+                        removeTcmp = true;
                     }
                 }
             }
             else
             {
                 {
-                    needTcmp = true;
+                    removeTcmp = true;
                 }
             }
 
-            if (!needTcmp)
+            if (!removeTcmp)
             {
                 return;
             }
@@ -444,10 +444,10 @@ namespace ZalreLia.TagFormats.ID3v2
             // clear all these comm frames
             foreach (var field in commFields)
             {
-                var txxx = FindCommFrame(field);
-                if (txxx != null)
+                var comm = FindCommFrame(field);
+                if (comm != null)
                 {
-                    txxx.Content = string.Empty;
+                    comm.Content = string.Empty;
                 }
             }
         }
@@ -499,13 +499,13 @@ namespace ZalreLia.TagFormats.ID3v2
 
         private long CalculateTotalTagSize()
         {
-            long temp = 0;
-            foreach (var base1 in _frameList)
+            long totalSize = 0;
+            foreach (var frame in _frameList)
             {
-                temp += base1.TotalFrameSize;
+                totalSize += frame.TotalFrameSize;
             }
 
-            return temp;
+            return totalSize;
         }
 
         private static void SortAttachedPictures()
@@ -749,7 +749,7 @@ namespace ZalreLia.TagFormats.ID3v2
             var breakout = false;
             long prevOffset = 0;
             var lockCount = 0;
-            var normal = false;
+            var hasNormFrame = false;
 
             var tagSize = _id3V2InternalHeader.TagSize + GlobalTagOffset;
 
@@ -807,7 +807,7 @@ namespace ZalreLia.TagFormats.ID3v2
                         reader.BaseStream.Position += 4;
                     }
 
-                    long nextFrameKey;
+                    long nextFramePosition;
                     string testKey;
 
                     // iTunes NCON frame.
@@ -816,9 +816,9 @@ namespace ZalreLia.TagFormats.ID3v2
                         var undefinedFrame = new Id3V2UndefinedFrame(id3V2FrameHeader, string.Empty);
                         undefinedFrame.LoadFromStream(reader.BaseStream, false);
 
-                        nextFrameKey = reader.BaseStream.Position;
+                        nextFramePosition = reader.BaseStream.Position;
                         testKey = ValviDexHelpers.GetFixedSizeString(reader.BaseStream, 4);
-                        reader.BaseStream.Position = nextFrameKey;
+                        reader.BaseStream.Position = nextFramePosition;
 
                         if (!ValidId3V2Frames.IsValid(testKey))
                         {
@@ -840,7 +840,7 @@ namespace ZalreLia.TagFormats.ID3v2
                     {
                         if (id3V2FrameHeader.Key == "NORM")
                         {
-                            normal = true;
+                            hasNormFrame = true;
 
                             // seek past the 86 bytes of nulls right after the first frame
                             reader.BaseStream.Position += 86;
@@ -915,9 +915,9 @@ namespace ZalreLia.TagFormats.ID3v2
                             id3V2FrameHeader.LoadFromStream(reader, TagModes);
                         }
 
-                        nextFrameKey = reader.BaseStream.Position;
+                        nextFramePosition = reader.BaseStream.Position;
                         testKey = ValviDexHelpers.GetFixedSizeString(reader.BaseStream, 4);
-                        reader.BaseStream.Position = nextFrameKey;
+                        reader.BaseStream.Position = nextFramePosition;
 
                         if (!ValidId3V2Frames.IsValid(testKey))
                         {
@@ -1070,11 +1070,11 @@ namespace ZalreLia.TagFormats.ID3v2
                             }
                             else if (Id3V2WebFrames.IsWebFrame(id3V2FrameHeader.Key))
                             {
-                                var ft = new Id3V2WebFrame(id3V2FrameHeader, string.Empty);
-                                ft.LoadFromStream(reader.BaseStream, id3V2FrameHeader.Unsynchronization);
+                                var webFrame = new Id3V2WebFrame(id3V2FrameHeader, string.Empty);
+                                webFrame.LoadFromStream(reader.BaseStream, id3V2FrameHeader.Unsynchronization);
                                 if (_frameList.FirstOrDefault(x => x.Key == id3V2FrameHeader.Key) == null)
                                 {
-                                    _frameList.Add(ft);
+                                    _frameList.Add(webFrame);
                                 }
                             }
                             else if (Id3V2Helpers.IsExperimentalFrame(id3V2FrameHeader.Key))
@@ -1089,17 +1089,17 @@ namespace ZalreLia.TagFormats.ID3v2
                             }
                             else if (Id3V2UnhandledFrames.IsUnhandledFrame(id3V2FrameHeader.Key))
                             {
-                                var ft = new Id3V2UndefinedFrame(id3V2FrameHeader, string.Empty);
-                                ft.LoadFromStream(reader.BaseStream, id3V2FrameHeader.Unsynchronization);
-                                _frameList.Add(ft);
+                                var unhandledFrame = new Id3V2UndefinedFrame(id3V2FrameHeader, string.Empty);
+                                unhandledFrame.LoadFromStream(reader.BaseStream, id3V2FrameHeader.Unsynchronization);
+                                _frameList.Add(unhandledFrame);
                             }
                             else if (Id3V2TextFrames.IsTextFrame(id3V2FrameHeader.Key))
                             {
-                                var ft = new Id3V2TextFrame(id3V2FrameHeader, string.Empty);
-                                ft.LoadFromStream(reader.BaseStream, id3V2FrameHeader.Unsynchronization);
+                                var textFrame = new Id3V2TextFrame(id3V2FrameHeader, string.Empty);
+                                textFrame.LoadFromStream(reader.BaseStream, id3V2FrameHeader.Unsynchronization);
                                 if (_frameList.FirstOrDefault(x => x.Key == id3V2FrameHeader.Key) == null)
                                 {
-                                    _frameList.Add(ft);
+                                    _frameList.Add(textFrame);
                                 }
                             }
                             else
@@ -1138,7 +1138,7 @@ namespace ZalreLia.TagFormats.ID3v2
                 ((Id3V2TextFrame)tYerFrame).SetContent(string.Empty);
             }
 
-            if (normal)
+            if (hasNormFrame)
             {
                 ConvertNormTag(reader);
             }
@@ -1154,13 +1154,13 @@ namespace ZalreLia.TagFormats.ID3v2
 
             var tpe1AsText = (Id3V2TextFrame)tpe1Frame;
 
-            var tPe1 = tpe1AsText.Content;
-            if (!tPe1.Contains('\0'))
+            var tpe1Content = tpe1AsText.Content;
+            if (!tpe1Content.Contains('\0'))
             {
                 return;
             }
 
-            var tokens = tPe1.Split('\0');
+            var tokens = tpe1Content.Split('\0');
             var artists = string.Join(",", tokens);
             tpe1AsText.SetContent(artists);
 
@@ -1185,39 +1185,39 @@ namespace ZalreLia.TagFormats.ID3v2
 
         private void ConvertMp3TagFields()
         {
-            var sub = FindTxxxFrame("SETSUBTITLE");
-            if (sub != null)
+            var txxx = FindTxxxFrame("SETSUBTITLE");
+            if (txxx != null)
             {
                 if (_frameList.FirstOrDefault(k => k.Key == "TSST") == null)
                 {
                     var textFrame = new Id3V2TextFrame("TSST");
-                    textFrame.SetContent(sub.Content);
+                    textFrame.SetContent(txxx.Content);
                     _frameList.Add(textFrame);
                 }
             }
 
-            sub = FindTxxxFrame("AlbumArtist");
-            if (sub != null)
+            txxx = FindTxxxFrame("AlbumArtist");
+            if (txxx != null)
             {
                 if (_frameList.FirstOrDefault(k => k.Key == "TPE2") == null && _iimTagSettings.StoreITunesTags)
                 {
                     var textFrame = new Id3V2TextFrame("TPE2");
-                    textFrame.SetContent(sub.Content);
+                    textFrame.SetContent(txxx.Content);
                     _frameList.Add(textFrame);
                 }
             }
 
             if (ReleaseType == ReleaseTypes.NotSet)
             {
-                sub = FindTxxxFrame("releasetype");
+                txxx = FindTxxxFrame("releasetype");
 
-                if (sub != null && _iimTagSettings.ReleaseTypeMapper != null)
+                if (txxx != null && _iimTagSettings.ReleaseTypeMapper != null)
                 {
                     foreach (var type in _iimTagSettings.ReleaseTypeMapper.Keys)
                     {
-                        if (_iimTagSettings.ReleaseTypeMapper[type].Equals(sub.Content, StringComparison.CurrentCultureIgnoreCase))
+                        if (_iimTagSettings.ReleaseTypeMapper[type].Equals(txxx.Content, StringComparison.CurrentCultureIgnoreCase))
                         {
-                            sub.Content = string.Empty;
+                            txxx.Content = string.Empty;
                             SetReleaseType(type);
                             return;
                         }
@@ -1258,7 +1258,7 @@ namespace ZalreLia.TagFormats.ID3v2
 
                     if (releaseTypeHorius == null)
                     {
-                        var txxx = new Id3V2TXXXWXXXFrame(id3V2FrameHeader, "TXXX")
+                        releaseTypeHorius = new Id3V2TXXXWXXXFrame(id3V2FrameHeader, "TXXX")
                         {
                             Description = "ReleaseType",
 
@@ -1266,7 +1266,6 @@ namespace ZalreLia.TagFormats.ID3v2
                             Content = ((int)ReleaseTypes.Compilation).ToString()
                         };
 
-                        releaseTypeHorius = txxx;
                         _frameList.Add(releaseTypeHorius);
                     }
                 }
@@ -1351,7 +1350,7 @@ namespace ZalreLia.TagFormats.ID3v2
             {
                 if (frame is TextInformationFrame textFrame)
                 {
-                    var key = Encoding.ASCII.GetString(((ByteVector)textFrame.FrameId).Data);
+                    var key = Encoding.ASCII.GetString(textFrame.FrameId.Data);
                     var value = textFrame.Text.FirstOrDefault();
                     if (!string.IsNullOrEmpty(value))
                     {
@@ -1364,7 +1363,6 @@ namespace ZalreLia.TagFormats.ID3v2
                 }
                 else if (frame is TagLib.Id3v2.CommentsFrame commentFrame)
                 {
-                    var key = Encoding.ASCII.GetString(((ByteVector)commentFrame.FrameId).Data);
                     var desc = commentFrame.Description;
                     var value = commentFrame.Text;
                     if (!string.IsNullOrEmpty(value))
@@ -1410,10 +1408,10 @@ namespace ZalreLia.TagFormats.ID3v2
 
         ImDate GetDate(string key)
         {
-            var t = GetTextFrameContent(key);
-            ImDate ret = new ImDate();
-            ret.Populate(t);
-            return ret;
+            var content = GetTextFrameContent(key);
+            ImDate date = new ImDate();
+            date.Populate(content);
+            return date;
         }
 
         ImTrackNumber GetTrackNumber(string key)
@@ -1684,13 +1682,13 @@ namespace ZalreLia.TagFormats.ID3v2
         private List<Id3V2POPMFrame> RatingList()
         {
             var list = from frame in _frameList where frame.Key == "POPM" select frame;
-            var data = new List<Id3V2POPMFrame>();
+            var ratings = new List<Id3V2POPMFrame>();
             foreach (var frame in list)
             {
-                data.Add((Id3V2POPMFrame)frame);
+                ratings.Add((Id3V2POPMFrame)frame);
             }
 
-            return data;
+            return ratings;
         }
 
         /// <summary>
@@ -1758,30 +1756,28 @@ namespace ZalreLia.TagFormats.ID3v2
         {
             get
             {
-                var txxx = string.Empty;
-                var desc = "Obscure";
-                var frame = FindTxxxFrame(desc);
+                var content = string.Empty;
+                var frame = FindTxxxFrame("Obscure");
                 if (frame != null)
                 {
-                    txxx = frame.Content;
+                    content = frame.Content;
                 }
 
                 // TAG_CONVERT_1_5_TO 1.6
-                if (txxx == string.Empty)
+                if (content == string.Empty)
                 {
-                    desc = "#Helium Obscure";
-                    frame = FindTxxxFrame(desc);
+                    frame = FindTxxxFrame("#Helium Obscure");
                     if (frame != null)
                     {
-                        txxx = frame.Content;
+                        content = frame.Content;
                     }
                 }
 
-                if (txxx != string.Empty)
+                if (content != string.Empty)
                 {
-                    if (int.TryParse(txxx, out var temp))
+                    if (int.TryParse(content, out var obscure))
                     {
-                        return temp;
+                        return obscure;
                     }
 
                     return 0;
@@ -1796,22 +1792,22 @@ namespace ZalreLia.TagFormats.ID3v2
             get
             {
                 // TAG_CONVERT_1_5_TO 1.6
-                var txxx = GetTxxxFrameContent("ReleaseType");
+                var content = GetTxxxFrameContent("ReleaseType");
 
-                if (string.IsNullOrEmpty(txxx))
+                if (string.IsNullOrEmpty(content))
                 {
-                    txxx = GetTxxxFrameContent("#Helium2 ReleaseType");
+                    content = GetTxxxFrameContent("#Helium2 ReleaseType");
                 }
 
                 // RECYCLED
-                if (string.IsNullOrEmpty(txxx))
+                if (string.IsNullOrEmpty(content))
                 {
-                    txxx = GetTxxxFrameContent("H2_RELEASE_TYPE");
+                    content = GetTxxxFrameContent("H2_RELEASE_TYPE");
                 }
 
-                if (int.TryParse(txxx, out var temp))
+                if (int.TryParse(content, out var releaseType))
                 {
-                    return (ReleaseTypes)(byte)temp;
+                    return (ReleaseTypes)(byte)releaseType;
                 }
 
                 // last ditch chance for iTunes frames.
@@ -1856,9 +1852,9 @@ namespace ZalreLia.TagFormats.ID3v2
         /// <summary>
         /// Internals the get custom field.
         /// </summary>
-        /// <param name="custom">The custom.</param>
-        /// <param name="f1">The f1.</param>
-        /// <param name="f2">The f2.</param>
+        /// <param name="customKey">The custom key.</param>
+        /// <param name="defaultKey">The default key.</param>
+        /// <param name="fallbackKey">The fallback key.</param>
         /// <returns>The get custom field.</returns>
         /// <remarks>
         /// Custom fields are used by many apps to store song database and other values.  They are based
@@ -1866,30 +1862,30 @@ namespace ZalreLia.TagFormats.ID3v2
         /// the content and/or description.  The agreement isn't perfect, hence the need to check several different
         /// fields.
         /// </remarks>
-        private string InternalGetCustomField(string custom, string f1, string f2)
+        private string InternalGetCustomField(string customKey, string defaultKey, string fallbackKey)
         {
-            var one = GetTxxxFrameContent(f1);
-            if (!string.IsNullOrEmpty(one))
+            var value = GetTxxxFrameContent(defaultKey);
+            if (!string.IsNullOrEmpty(value))
             {
-                return one;
+                return value;
             }
 
-            if (!string.IsNullOrEmpty(custom))
+            if (!string.IsNullOrEmpty(customKey))
             {
-                one = GetCommFrameContent(custom);
+                value = GetCommFrameContent(customKey);
 
-                if (string.IsNullOrEmpty(one))
+                if (string.IsNullOrEmpty(value))
                 {
-                    one = GetTxxxFrameContent(custom);
+                    value = GetTxxxFrameContent(customKey);
                 }
             }
 
-            if (string.IsNullOrEmpty(one))
+            if (string.IsNullOrEmpty(value))
             {
-                one = GetTxxxFrameContent(f2);
+                value = GetTxxxFrameContent(fallbackKey);
             }
 
-            return one;
+            return value;
         }
 
         public string CustomTagField1 => InternalGetCustomField(_customFieldMapper != null ? _customFieldMapper.CustomFieldMap1 : string.Empty, "#Helium Custom Field 1", "Songs-DB_Custom1");
@@ -1977,17 +1973,17 @@ namespace ZalreLia.TagFormats.ID3v2
         {
             get
             {
-                var t = GetTextFrameContent("TDRC");
+                var content = GetTextFrameContent("TDRC");
 
-                if (string.IsNullOrEmpty(t))
+                if (string.IsNullOrEmpty(content))
                 {
-                    t = GetTextFrameContent("TYER");
+                    content = GetTextFrameContent("TYER");
                 }
 
-                var ret = new ImDate();
-                ret.Populate(t);
+                var date = new ImDate();
+                date.Populate(content);
 
-                return ret;
+                return date;
             }
         }
 
@@ -1997,25 +1993,25 @@ namespace ZalreLia.TagFormats.ID3v2
         {
             get
             {
-                var t = GetDate("TDRL");
+                var date = GetDate("TDRL");
 
-                if (t.Year <= 0)
+                if (date.Year <= 0)
                 {
-                    var re = FindTxxxFrame("release date");
+                    var releaseDateFrame = FindTxxxFrame("release date");
 
-                    if (re != null)
+                    if (releaseDateFrame != null)
                     {
-                        ImDate d = new ImDate();
+                        ImDate txxxDate = new ImDate();
 
-                        d.Populate(re.Content);
-                        if (d.Year > 0)
+                        txxxDate.Populate(releaseDateFrame.Content);
+                        if (txxxDate.Year > 0)
                         {
-                            return d;
+                            return txxxDate;
                         }
                     }
                 }
 
-                return t;
+                return date;
             }
         }
 
@@ -2037,8 +2033,7 @@ namespace ZalreLia.TagFormats.ID3v2
                 return;
             }
 
-            var tf = new Id3V2TextFrame(key) { Content = content };
-            _frameList.Add(tf);
+            _frameList.Add(new Id3V2TextFrame(key) { Content = content });
         }
 
         private void SetWebContent(string key, string content)
@@ -2051,8 +2046,7 @@ namespace ZalreLia.TagFormats.ID3v2
                 return;
             }
 
-            var tf = new Id3V2WebFrame(key) { Url = content };
-            _frameList.Add(tf);
+            _frameList.Add(new Id3V2WebFrame(key) { Url = content });
         }
 
         private void SetTxxxContent(string key, string content)
@@ -2185,9 +2179,9 @@ namespace ZalreLia.TagFormats.ID3v2
         {
             if (_iimTagSettings.SaveBpmAsInt)
             {
-                if (float.TryParse(bpm, out var buf))
+                if (float.TryParse(bpm, out var bpmValue))
                 {
-                    bpm = ((int)Math.Truncate(buf)).ToString();
+                    bpm = ((int)Math.Truncate(bpmValue)).ToString();
                 }
             }
             else
@@ -2789,10 +2783,10 @@ namespace ZalreLia.TagFormats.ID3v2
 
             SetTextContent("TDRC", ValviDexHelpers.GetDateTimeStringForSave(recordingDate));
 
-            var rdcFrame = FindFrame("TYER");
-            if (rdcFrame != null && rdcFrame is Id3V2TextFrame textRdFrame)
+            var tyerFrame = FindFrame("TYER");
+            if (tyerFrame != null && tyerFrame is Id3V2TextFrame tyerTextFrame)
             {
-                textRdFrame.Content = ValviDexHelpers.GetDateTimeStringForSave(recordingDate);
+                tyerTextFrame.Content = ValviDexHelpers.GetDateTimeStringForSave(recordingDate);
             }
         }
 
@@ -2880,12 +2874,12 @@ namespace ZalreLia.TagFormats.ID3v2
                 return;
             }
 
-            foreach (var cp in pictures)
+            foreach (var picture in pictures)
             {
                 try
                 {
                     var frame = new Id3V2APICFrame("APIC");
-                    frame.MapFromImPicture(cp);
+                    frame.MapFromImPicture(picture);
                     _frameList.Add(frame);
                 }
                 catch
@@ -2905,7 +2899,7 @@ namespace ZalreLia.TagFormats.ID3v2
                     return ((Id3V2PCNTFrame)pcnt).Counter;
                 }
 
-                return (uint)0;
+                return 0;
             }
         }
 

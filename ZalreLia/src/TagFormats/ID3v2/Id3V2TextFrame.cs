@@ -59,7 +59,7 @@ public class Id3V2TextFrame : Id3V2BaseTagFrame
             return;
 
         long streamLength;
-        MemoryStream ut = new MemoryStream();
+        MemoryStream resynchronizedStream = new MemoryStream();
 
         if (unsynchroization)
         {
@@ -68,9 +68,9 @@ public class Id3V2TextFrame : Id3V2BaseTagFrame
             EnsureAvailable(stream, frameSize - dataLengthCorrection);
             byte[] data = new byte[frameSize - dataLengthCorrection];
             stream.ReadExactly(data, 0, data.Length);
-            byte[] newData = Id3V2Helpers.UnsynchronizeData(data, out streamLength);
-            ut.Write(newData, 0, (int)streamLength);
-            stream = ut;
+            byte[] newData = Id3V2Helpers.ResynchronizeData(data, out streamLength);
+            resynchronizedStream.Write(newData, 0, (int)streamLength);
+            stream = resynchronizedStream;
             stream.Position = 0;
             frameSize = streamLength;
         }
@@ -100,7 +100,7 @@ public class Id3V2TextFrame : Id3V2BaseTagFrame
                         EnsureAvailable(stream, frameSize - 1 - 4);
                         byte[] data = new byte[frameSize - 1];
                         stream.ReadExactly(data, 0, (int)frameSize - 1 - 4);
-                        byte[] newData = Id3V2Helpers.UnsynchronizeData(data, out streamLength);
+                        byte[] newData = Id3V2Helpers.ResynchronizeData(data, out streamLength);
                         MemoryStream unsync = new MemoryStream();
                         unsync.Write(newData, 0, (int)streamLength);
                         unsync.Position = 0;
@@ -168,9 +168,9 @@ public class Id3V2TextFrame : Id3V2BaseTagFrame
         //sanitize TBPM values            
         if (Key == "TBPM" && !string.IsNullOrEmpty(Content) && Content.Length == 5 && !Content.Contains('.') && !Content.Contains(','))
         {
-            string content = Content[..3];
-            string repair = Content[3..];
-            Content = $"{content}.{repair}";
+            string wholePart = Content[..3];
+            string fractionPart = Content[3..];
+            Content = $"{wholePart}.{fractionPart}";
         }
 
         Content = Content.Trim();
@@ -183,13 +183,11 @@ public class Id3V2TextFrame : Id3V2BaseTagFrame
         if (Key == "TDRC" && !modes.SaveId3V24 && IsMp3File)
         {
             //fallback but we still need this info - so use TYER to save as wel..
-            const string key2x = "TYER";
-            Key = key2x;
+            Key = "TYER";
         }
         else if (Key == "TIPL" && !modes.SaveId3V24)
         {
-            const string newKey = "IPLS";
-            Key = newKey;
+            Key = "IPLS";
         }
         else if (Key == "TBPM")
         {
@@ -216,7 +214,7 @@ public class Id3V2TextFrame : Id3V2BaseTagFrame
     /// This method assumes that the Unicode-Format is one of IsoLatin1, UTF8 or Unicode and not one
     /// of the undefined. 
     /// </summary>
-    protected override void UpdateTagSize(Id3V2TagModes modes)
+    protected override void UpdateFrameSize(Id3V2TagModes modes)
     {
         if (modes.SaveInUnicode)
         {
