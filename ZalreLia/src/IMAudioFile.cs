@@ -1228,7 +1228,7 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
    /// Runs after all tags are read, because it needs the final ID3v2, APEv2 and ID3v1 sizes to
    /// correct the bitrate.
    /// </summary>
-   private void InternalLoadMpcTags()
+   private void InternalRecalculateMpcBitrate()
    {
       if (ActiveFileType == AudioFileTypes.Musepack)
       {
@@ -1298,7 +1298,7 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
          InternalLoadId3V1(stream, skipId3V1);
          InternalLoadLyrics3(stream);
          InternalLoadApev2Tags(stream);
-         InternalLoadMpcTags();
+         InternalRecalculateMpcBitrate();
          InternalRecalculateMonkeyBitrate();
       }
       catch (IOException ex)
@@ -1526,7 +1526,7 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
    /// Clears the tag objects only. Unlike ClearDataBeforeLoad, it leaves parser Exists flags and
    /// the settings' active file untouched.
    /// </summary>
-   public void CLearAllocatedData()
+   public void ClearAllocatedData()
    {
       _vorbisTag?.Clear();
       _wmaTag?.Clear();
