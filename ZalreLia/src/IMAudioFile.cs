@@ -8,7 +8,6 @@
  * Writing and tag removal then branch on file type into helpers that rebuild the file from that
  * cache.
  */
-using System.Diagnostics;
 using Helium.Abstractions.Types;
 using ZalreLia.Abstractions.Interfaces;
 using ZalreLia.Abstractions.Structs;
@@ -1078,8 +1077,6 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
       // but only extract the tag part
       try
       {
-         var sw = Stopwatch.StartNew();
-
          _waveAudioFile.LoadFromStream(stream, ActiveFileName, 0);
          if (!_waveAudioFile.Exists)
          {
@@ -1091,7 +1088,6 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
              WaveTag.Logger = Log;
              WaveTag.ListSize = WaveAudioFile.ListSize;
              WaveTag.SkipClearFields = false;
-             sw.Restart();
              WaveTag.LoadFromStream(stream, ActiveFileName, SeekOrigin.Begin, (int)WaveAudioFile.ListPosition);
              var file = _waveAudioFile;
              if (WaveTag.Id3V2Pos > 0 || file.Id3Position > 0)
@@ -1099,12 +1095,10 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
                  var fields = WaveTag.SnapshotFields();
                  var filepos = (int)WaveTag.Id3V2Pos > 0 ? (int)WaveTag.Id3V2Pos : file.Id3Position;
                  var localId3V2 = new Id3V2Tag(_iimTagSettings, _customFieldMapper);
-                 sw.Restart();
                  localId3V2.LoadFromStream(stream, ActiveFileName, SeekOrigin.Current, (int)filepos);
                  ValviDexHelpers.SetTagFieldsFromGetter(localId3V2, WaveTag);
                  WaveTag.OverlayNativeFields(fields);
              }
-             _ = WaveTag.Error;
          }
       }
       catch (Exception ex)
