@@ -31,10 +31,10 @@ namespace ZalreLia.Helpers
         public static string GetTxxxContent(string key, IMAudioFile af)
         {
             var result = string.Empty;
-            var t = af.Id3V2Tag.FindTxxxFrame(key);
-            if (t != null)
+            var frame = af.Id3V2Tag.FindTxxxFrame(key);
+            if (frame != null)
             {
-                result = t.Content;
+                result = frame.Content;
                 // TXXX content is cut at the first null, and remaining nulls and spaces are
                 // trimmed. "-6.2 dB\0x" becomes "-6.2 dB". A missing frame yields an empty string.
                 var pos = result.IndexOf('\0');
@@ -59,79 +59,79 @@ namespace ZalreLia.Helpers
             }
             var oldCreated = System.IO.File.GetCreationTime(filename);
 
-            var ts = new System.IO.FileInfo(apeCacheFile);
-            long apeSize = ts.Length;
-            var fs = new System.IO.FileInfo(filename);
-            long filesize = fs.Length;
+            var apeCacheInfo = new System.IO.FileInfo(apeCacheFile);
+            long apeSize = apeCacheInfo.Length;
+            var fileInfo = new System.IO.FileInfo(filename);
+            long filesize = fileInfo.Length;
             long newSize = source.AudioDataSize + apeSize;
             byte[] id3V1Data = null;
             byte[] apeData = new byte[apeSize];
             if (System.IO.File.Exists(id3V1CacheName))
             {
-                System.IO.FileStream ts1 = new System.IO.FileStream(id3V1CacheName, System.IO.FileMode.Open);
-                id3V1Data = new byte[ts1.Length];
-                ts1.ReadExactly(id3V1Data, 0, id3V1Data.Length);
-                ts1.Close();
+                System.IO.FileStream id3V1Stream = new System.IO.FileStream(id3V1CacheName, System.IO.FileMode.Open);
+                id3V1Data = new byte[id3V1Stream.Length];
+                id3V1Stream.ReadExactly(id3V1Data, 0, id3V1Data.Length);
+                id3V1Stream.Close();
             }
-            System.IO.FileStream ts3 = new System.IO.FileStream(apeCacheFile, System.IO.FileMode.Open);
-            ts3.ReadExactly(apeData, 0, apeData.Length);
-            ts3.Close();
+            System.IO.FileStream apeStream = new System.IO.FileStream(apeCacheFile, System.IO.FileMode.Open);
+            apeStream.ReadExactly(apeData, 0, apeData.Length);
+            apeStream.Close();
             // If the audio plus the new APE tag is at least the current file length, the writes
             // from AudioEndPosition cover all old trailing bytes. A shorter result would leave
             // stale bytes, so the file is recreated instead.
             if (newSize >= filesize)
             {
                 // we can simply attach the ape tag to the ends ow the file
-                var ts2 = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite, System.IO.FileShare.ReadWrite)
+                var fileStream = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite, System.IO.FileShare.ReadWrite)
                 {
                     Position = source.AudioEndPosition
                 };
-                ts2.Write(apeData, 0, apeData.Length);
+                fileStream.Write(apeData, 0, apeData.Length);
                 if (source.Lyrics3Tag.Exists)
                 {
-                    source.Lyrics3Tag.SaveToStream(ts2);
+                    source.Lyrics3Tag.SaveToStream(fileStream);
                 }
                 if (id3V1Data != null)
                 {
-                    ts2.Write(id3V1Data, 0, id3V1Data.Length);
+                    fileStream.Write(id3V1Data, 0, id3V1Data.Length);
                 }
                 else if (source.Id3V1Tag.Exists)
                 {
-                    source.Id3V1Tag.SaveToStream(ts2);
+                    source.Id3V1Tag.SaveToStream(fileStream);
                 }
 
-                ts2.Close();
+                fileStream.Close();
             }
             else
             {
                 // we can't append the tag to the end so we have to rewrite the file, keeping a
                 // leading ID3v2 tag with the audio
                 byte[] audioData = new byte[source.AudioEndPosition];
-                var ts2 = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite, System.IO.FileShare.ReadWrite)
+                var fileStream = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite, System.IO.FileShare.ReadWrite)
                 {
                     Position = 0
                 };
-                ts2.ReadExactly(audioData, 0, audioData.Length);
-                ts2.Close();
+                fileStream.ReadExactly(audioData, 0, audioData.Length);
+                fileStream.Close();
                 // FileMode.Create truncates the file, so the audio must already be held in memory
                 // before this reopen.
-                ts2 = new System.IO.FileStream(filename, System.IO.FileMode.Create);
-                ts2.Write(audioData, 0, audioData.Length);
-                ts2.Write(apeData, 0, apeData.Length);
+                fileStream = new System.IO.FileStream(filename, System.IO.FileMode.Create);
+                fileStream.Write(audioData, 0, audioData.Length);
+                fileStream.Write(apeData, 0, apeData.Length);
                 if (source.Lyrics3Tag.Exists)
                 {
-                    source.Lyrics3Tag.SaveToStream(ts2);
+                    source.Lyrics3Tag.SaveToStream(fileStream);
                 }
                 if (id3V1Data != null)
                 {
-                    ts2.Write(id3V1Data, 0, id3V1Data.Length);
+                    fileStream.Write(id3V1Data, 0, id3V1Data.Length);
                 }
                 else if (source.Id3V1Tag.Exists)
                 {
-                    source.Id3V1Tag.SaveToStream(ts2);
+                    source.Id3V1Tag.SaveToStream(fileStream);
                 }
 
-                ts2.Close();
+                fileStream.Close();
             }
             // Creation time is captured before any write and restored only when
             // UpdateFileTimeOnSave is off.
@@ -164,47 +164,47 @@ namespace ZalreLia.Helpers
                 }
             }
 
-            var ts = new APEv2Tag();
-            ts.BindInterfaces(source.ValviDexSettings, source.CustomFieldMapper);
+            var apeTag = new APEv2Tag();
+            apeTag.BindInterfaces(source.ValviDexSettings, source.CustomFieldMapper);
             var loadedTags = false;
-            var ts1 = new IMAudioFile(DefaultTagModes, source.ValviDexSettings, source.CustomFieldMapper);
+            var audioFile = new IMAudioFile(DefaultTagModes, source.ValviDexSettings, source.CustomFieldMapper);
             if (copyOriginalFields)
             {
-                ts1.LoadFile(filename);
-                if (ts1.GetTags().ApeV2)
+                audioFile.LoadFile(filename);
+                if (audioFile.GetTags().ApeV2)
                 {
-                    ts.CopyFrom(ts1.APEv2Tag);
+                    apeTag.CopyFrom(audioFile.APEv2Tag);
                 }
                 loadedTags = true;
             }
             if (!loadedTags)
             {
-                ts1.LoadFile(filename);
+                audioFile.LoadFile(filename);
             }
 
-            if (ts1.GetTags().ApeV2)
+            if (audioFile.GetTags().ApeV2)
             {
-                ts.CopyNeededFields(ts1.APEv2Tag);
+                apeTag.CopyNeededFields(audioFile.APEv2Tag);
             }
 
             if (System.IO.File.Exists(id3V2CacheName))
             {
-                ts1.LoadFile(id3V2CacheName);
+                audioFile.LoadFile(id3V2CacheName);
             }
 
             // Only frames whose key holds "H2_" are emptied here; the other copied fields are kept
             // unless SetTagFieldsFromGetter sets them from the ID3v2 cache.
-            ts.ClearFrames();
+            apeTag.ClearFrames();
             string apeCacheFile = System.IO.Path.ChangeExtension(id3V2CacheName, ".ape2");            
 
-            ValviDexHelpers.SetTagFieldsFromGetter(ts1.Id3V2Tag, (ITagPropertySetter)ts);
-            System.IO.FileStream ts2 = new System.IO.FileStream(apeCacheFile, System.IO.FileMode.Create);
-            ts.SaveToStream(ts2);
-            ts2.Close();
+            ValviDexHelpers.SetTagFieldsFromGetter(audioFile.Id3V2Tag, (ITagPropertySetter)apeTag);
+            System.IO.FileStream apeCacheStream = new System.IO.FileStream(apeCacheFile, System.IO.FileMode.Create);
+            apeTag.SaveToStream(apeCacheStream);
+            apeCacheStream.Close();
             // The file is reloaded so that the audio positions and the Lyrics3 and ID3v1 tags
             // passed to ApplyCachedApe2Tag describe the file on disk, not the cache.
-            ts1.LoadFile(filename);
-            ApplyCachedApe2Tag(ts1, filename, id3V1CacheName, apeCacheFile);
+            audioFile.LoadFile(filename);
+            ApplyCachedApe2Tag(audioFile, filename, id3V1CacheName, apeCacheFile);
             if (readOnlyAttribRemoved)
             {
                 ValviDexHelpers.AddReadOnlyAttribute(filename);
@@ -213,16 +213,16 @@ namespace ZalreLia.Helpers
 
         public static void WriteOggTagFromId3V2Cache(this IMAudioFile source, string filename, string cacheName)
         {
-            var ts = new IMAudioFile(DefaultTagModes, source.ValviDexSettings, source.CustomFieldMapper);
-            ts.LoadFile(cacheName);
-            source.OggTag.SaveTag(filename, ts.Id3V2Tag);
+            var cacheFile = new IMAudioFile(DefaultTagModes, source.ValviDexSettings, source.CustomFieldMapper);
+            cacheFile.LoadFile(cacheName);
+            source.OggTag.SaveTag(filename, cacheFile.Id3V2Tag);
         }
 
         public static void WriteWmaTagFromId3V2Cache(this IMAudioFile source, string filename, string cacheName)
         {
-            var ts = new IMAudioFile(DefaultTagModes, source.ValviDexSettings, source.CustomFieldMapper);
-            ts.LoadFile(cacheName);
-            source.WmaTag.SaveTag(filename, ts.Id3V2Tag);
+            var cacheFile = new IMAudioFile(DefaultTagModes, source.ValviDexSettings, source.CustomFieldMapper);
+            cacheFile.LoadFile(cacheName);
+            source.WmaTag.SaveTag(filename, cacheFile.Id3V2Tag);
         }
 
         public static void WriteM4ATagToFileFromId3V2Tag(this IMAudioFile source, string filename, string id3V2CacheName)
@@ -245,18 +245,18 @@ namespace ZalreLia.Helpers
             }
 
             var createCopy = false;
-            var id3V2Tag = new IMAudioFile(DefaultTagModes, source.ValviDexSettings, source.CustomFieldMapper);
-            var ts = new M4AAudioFile();
-            var ts1 = new M4AAudioFile();
+            var cacheFile = new IMAudioFile(DefaultTagModes, source.ValviDexSettings, source.CustomFieldMapper);
+            var m4aFile = new M4AAudioFile();
+            var m4aCopy = new M4AAudioFile();
             var cacheFileName = System.IO.Path.GetTempFileName();
             bool moovAppearsAfterMdat = false, endSizeBigger = false;
             uint sizeChange = 0;
             var needsInitialVersion = false;
             using (var inputStream = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
             {
-                ts.LoadStco = true;
-                ts.LoadFromStream(inputStream, filename, 0);
-                var initialMetaAtom = ts.MetaAtom ?? ts.CreateMetaAtom();
+                m4aFile.LoadStco = true;
+                m4aFile.LoadFromStream(inputStream, filename, 0);
+                var initialMetaAtom = m4aFile.MetaAtom ?? m4aFile.CreateMetaAtom();
                 if (initialMetaAtom is null)
                 {
                     needsInitialVersion = true;
@@ -268,50 +268,50 @@ namespace ZalreLia.Helpers
             // from the cache.
             if (needsInitialVersion)
             {
-                var tf = TagLib.File.Create(filename);
-                tf.Tag.Title = "temp";
-                tf.Save();
-                tf.Dispose();
+                var tagLibFile = TagLib.File.Create(filename);
+                tagLibFile.Tag.Title = "temp";
+                tagLibFile.Save();
+                tagLibFile.Dispose();
             }
 
             using (var inputStream = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
             using (var outputStream = new System.IO.FileStream(cacheFileName, System.IO.FileMode.Create))
             {
-                ts.LoadStco = true;
-                ts.LoadFromStream(inputStream, filename, 0);
-                var tag = ts.MetaAtom ?? ts.CreateMetaAtom();
-                if (tag is not null)
+                m4aFile.LoadStco = true;
+                m4aFile.LoadFromStream(inputStream, filename, 0);
+                var metaAtom = m4aFile.MetaAtom ?? m4aFile.CreateMetaAtom();
+                if (metaAtom is not null)
                 {
-                    var ts2 = new M4ATag(source.ValviDexSettings, source.CustomFieldMapper);
+                    var m4aTag = new M4ATag(source.ValviDexSettings, source.CustomFieldMapper);
                     // The meta atom's payload starts 8 bytes past its offset, after its 4-byte
                     // size and 4-byte type.
-                    ts2.LoadFromStream(inputStream, filename, System.IO.SeekOrigin.Begin, (int)tag.Offset + 8);
+                    m4aTag.LoadFromStream(inputStream, filename, System.IO.SeekOrigin.Begin, (int)metaAtom.Offset + 8);
                     if (System.IO.File.Exists(id3V2CacheName))
                     {
-                        id3V2Tag.LoadFile(id3V2CacheName);
+                        cacheFile.LoadFile(id3V2CacheName);
                     }
-                    ValviDexHelpers.SetTagFieldsFromGetter(id3V2Tag.Id3V2Tag, (ITagPropertySetter)ts2);
+                    ValviDexHelpers.SetTagFieldsFromGetter(cacheFile.Id3V2Tag, (ITagPropertySetter)m4aTag);
                     // The flag is the negation of MoovAtomAppearsAfterMdatAtom. When it is set,
                     // the stco chunk offsets are shifted by the meta size change.
-                    moovAppearsAfterMdat = !ts.MoovAtomAppearsAfterMdatAtom;
+                    moovAppearsAfterMdat = !m4aFile.MoovAtomAppearsAfterMdatAtom;
                     // sizeChange is stored as an unsigned magnitude, and endSizeBigger records the
                     // direction. For example, an old meta of 500 and a new meta of 420 give a
                     // sizeChange of 80 with endSizeBigger true, so each parent size shrinks by 80.
-                    endSizeBigger = tag.Size > ts2.MetaDataSize;
+                    endSizeBigger = metaAtom.Size > m4aTag.MetaDataSize;
                     if (endSizeBigger)
                     {
-                        sizeChange = tag.Size - ts2.MetaDataSize;
+                        sizeChange = metaAtom.Size - m4aTag.MetaDataSize;
                     }
                     else
                     {
-                        sizeChange = ts2.MetaDataSize - tag.Size;
+                        sizeChange = m4aTag.MetaDataSize - metaAtom.Size;
                     }
                     inputStream.Position = 0;
                     // The output is the bytes before the meta atom, then the new meta, then
                     // everything after the old meta's end. Only the meta region changes length.
-                    ValviDexHelpers.CopyStream(inputStream, outputStream, tag.Offset);
-                    ts2.SaveToStream(outputStream);
-                    inputStream.Position = tag.Offset + tag.Size;
+                    ValviDexHelpers.CopyStream(inputStream, outputStream, metaAtom.Offset);
+                    m4aTag.SaveToStream(outputStream);
+                    inputStream.Position = metaAtom.Offset + metaAtom.Size;
                     var data = inputStream.Length - inputStream.Position;
                     if (data > 0)
                     {
@@ -319,10 +319,10 @@ namespace ZalreLia.Helpers
                     }
                     // Every ancestor atom's 32-bit big-endian size field is rewritten in the
                     // output, so container sizes still enclose the resized meta atom.
-                    var parent = tag;
+                    var parent = metaAtom;
                     while (parent is not null)
                     {
-                        parent = ts.ParentAtom(parent);
+                        parent = m4aFile.ParentAtom(parent);
                         if (parent is not null)
                         {
                         outputStream.Position = parent.Offset;
@@ -344,31 +344,31 @@ namespace ZalreLia.Helpers
 
             if (moovAppearsAfterMdat)
             {
-                using (var inputStream1 = new System.IO.FileStream(cacheFileName, System.IO.FileMode.Open))
+                using (var copyStream = new System.IO.FileStream(cacheFileName, System.IO.FileMode.Open))
                 {
-                    inputStream1.Position = 0;
-                    ts1.LoadStco = true;
-                    ts1.LoadFromStream(inputStream1, cacheFileName, 0);
+                    copyStream.Position = 0;
+                    m4aCopy.LoadStco = true;
+                    m4aCopy.LoadFromStream(copyStream, cacheFileName, 0);
 
-                    var stco1 = ts1.M4AstcoAtom;
-                    var pos = stco1.Offset;
-                    var stco2 = ts.M4AstcoAtom;
-                    inputStream1.Position = pos;
+                    var copyStco = m4aCopy.M4AstcoAtom;
+                    var pos = copyStco.Offset;
+                    var stco = m4aFile.M4AstcoAtom;
+                    copyStream.Position = pos;
                     // The stco entries start 8 bytes into the atom's data. Each chunk offset is
                     // rewritten in place by the same sizeChange as the meta atom.
-                    inputStream1.Position += 8;
-                    for (var i = 0; i < stco2.NumberOfEntries; i++)
+                    copyStream.Position += 8;
+                    for (var i = 0; i < stco.NumberOfEntries; i++)
                     {
                         if (endSizeBigger)
                         {
-                            stco2.ChunkList[i] = stco2.ChunkList[i] - sizeChange;
+                            stco.ChunkList[i] = stco.ChunkList[i] - sizeChange;
                         }
                         else
                         {
-                            stco2.ChunkList[i] = stco2.ChunkList[i] + sizeChange;
+                            stco.ChunkList[i] = stco.ChunkList[i] + sizeChange;
                         }
-                        var val = stco2.ChunkList[i];
-                        M4AHelpers.WriteBigEndian(inputStream1, (int)val);
+                        var val = stco.ChunkList[i];
+                        M4AHelpers.WriteBigEndian(copyStream, (int)val);
                     }
                 }
             }
@@ -415,54 +415,54 @@ namespace ZalreLia.Helpers
                 }
             }
 
-            var ts = new IMAudioFile(DefaultTagModes, source.ValviDexSettings, source.CustomFieldMapper);
+            var audioFile = new IMAudioFile(DefaultTagModes, source.ValviDexSettings, source.CustomFieldMapper);
             var loadedTags = false;
-            var ts1 = new WaveTag(source.ValviDexSettings, source.CustomFieldMapper);
+            var waveTag = new WaveTag(source.ValviDexSettings, source.CustomFieldMapper);
             if (copyOriginalFields)
             {
-                ts.LoadFile(filename);
-                if (ts.GetTags().Wave)
+                audioFile.LoadFile(filename);
+                if (audioFile.GetTags().Wave)
                 {
-                    ts1.CopyFrom(ts.WaveTag);
+                    waveTag.CopyFrom(audioFile.WaveTag);
                 }
                 loadedTags = true;
             }
             if (!loadedTags)
             {
-                ts.LoadFile(filename);
+                audioFile.LoadFile(filename);
             }
 
-            if (ts.GetTags().Wave)
+            if (audioFile.GetTags().Wave)
             {
-                ts1.CopyNeededFields(ts.WaveTag);
+                waveTag.CopyNeededFields(audioFile.WaveTag);
             }
 
             // With no cache file, the Wave tag and the WAV-specific fields are cleared, so the
             // save removes the existing metadata.
             if (System.IO.File.Exists(cacheName))
             {
-                ts.LoadFile(cacheName);
+                audioFile.LoadFile(cacheName);
                 if (source.ValviDexSettings is not null)
                 {
                     if (source.ValviDexSettings.ForceClearWaveIntergerTags)
                     {
-                        ts.ClearWaveIntegerTags();
+                        audioFile.ClearWaveIntegerTags();
                     }
                 }
             }
             else
             {
-                ts1.Clear();
-                ts.ClearWaveTag();
+                waveTag.Clear();
+                audioFile.ClearWaveTag();
             }
 
-            ValviDexHelpers.SetTagFieldsFromGetter(ts.Id3V2Tag, (ITagPropertySetter)ts1);
+            ValviDexHelpers.SetTagFieldsFromGetter(audioFile.Id3V2Tag, (ITagPropertySetter)waveTag);
             var updateTime = true;
             if (source.ValviDexSettings is not null)
             {
                 updateTime = source.ValviDexSettings.UpdateFileTimeOnSave;
             }
-            source.WaveAudioFile.SaveTag(filename, ts1, updateTime, readOnlyAttribRemoved, log, cacheName);
+            source.WaveAudioFile.SaveTag(filename, waveTag, updateTime, readOnlyAttribRemoved, log, cacheName);
         }
 
         public static void WriteVorbisTagForFlacFileFromId3V2Cache(this IMAudioFile source, string filename, string cacheName, string vendorName, bool copyOriginalFields = false)
@@ -485,66 +485,66 @@ namespace ZalreLia.Helpers
             }
 
             var loadedTags = false;
-            var ts = new VorbisTag(source.ValviDexSettings, source.CustomFieldMapper);
-            var ts1 = new IMAudioFile(DefaultTagModes, source.ValviDexSettings, source.CustomFieldMapper);
+            var vorbisTag = new VorbisTag(source.ValviDexSettings, source.CustomFieldMapper);
+            var audioFile = new IMAudioFile(DefaultTagModes, source.ValviDexSettings, source.CustomFieldMapper);
             if (copyOriginalFields)
             {
-                ts1.LoadFile(filename);
-                if (ts1.GetTags().Vorbis)
+                audioFile.LoadFile(filename);
+                if (audioFile.GetTags().Vorbis)
                 {
-                    ts.CopyFrom(ts1.VorbisTag);
+                    vorbisTag.CopyFrom(audioFile.VorbisTag);
                 }
                 loadedTags = true;
             }
             if (!loadedTags)
             {
-                ts1.LoadFile(filename);
+                audioFile.LoadFile(filename);
             }
 
-            // FLAC layout facts are read from the original file before ts1 is reloaded from the
+            // FLAC layout facts are read from the original file before audioFile is reloaded from the
             // cache, because after that reload they would describe the cache.
-            var hasPadding = ts1.FlacAudioFile.HasPadding;
-            var rawStart = ts1.FlacAudioFile.RawDataStart;
-            var hasUnknown = ts1.FlacAudioFile.HasUnknownBlocks;
-            var howManyUnknown = ts1.FlacAudioFile.NumberOfUnknownBlocks;
+            var hasPadding = audioFile.FlacAudioFile.HasPadding;
+            var rawStart = audioFile.FlacAudioFile.RawDataStart;
+            var hasUnknown = audioFile.FlacAudioFile.HasUnknownBlocks;
+            var howManyUnknown = audioFile.FlacAudioFile.NumberOfUnknownBlocks;
 
-            if (ts1.GetTags().Vorbis)
+            if (audioFile.GetTags().Vorbis)
             {
-                ts.CopyNeededFields(ts1.VorbisTag);
+                vorbisTag.CopyNeededFields(audioFile.VorbisTag);
             }
 
             if (System.IO.File.Exists(cacheName))
             {
-                ts1.LoadFile(cacheName);
+                audioFile.LoadFile(cacheName);
             }            
 
             if (source.ValviDexSettings is not null)
             {
                 if (source.ValviDexSettings.RemoveExistingVorbisFieldsOnSave)
                 {
-                    ts.ClearTag();
+                    vorbisTag.ClearTag();
                 }
 
                 if (source.ValviDexSettings.ForceSaveGainTags)
                 {
-                    ts.SetField("REPLAYGAIN_ALBUM_GAIN", GetTxxxContent("REPLAYGAIN_ALBUM_GAIN", ts1));
-                    ts.SetField("REPLAYGAIN_TRACK_GAIN", GetTxxxContent("REPLAYGAIN_TRACK_GAIN", ts1));
-                    ts.SetField("REPLAYGAIN_ALBUM_PEAK", GetTxxxContent("REPLAYGAIN_ALBUM_PEAK", ts1));
-                    ts.SetField("REPLAYGAIN_TRACK_PEAK", GetTxxxContent("REPLAYGAIN_TRACK_PEAK", ts1));
+                    vorbisTag.SetField("REPLAYGAIN_ALBUM_GAIN", GetTxxxContent("REPLAYGAIN_ALBUM_GAIN", audioFile));
+                    vorbisTag.SetField("REPLAYGAIN_TRACK_GAIN", GetTxxxContent("REPLAYGAIN_TRACK_GAIN", audioFile));
+                    vorbisTag.SetField("REPLAYGAIN_ALBUM_PEAK", GetTxxxContent("REPLAYGAIN_ALBUM_PEAK", audioFile));
+                    vorbisTag.SetField("REPLAYGAIN_TRACK_PEAK", GetTxxxContent("REPLAYGAIN_TRACK_PEAK", audioFile));
                 }
             }
 
             // The ordering matters here. Clearing fields and forcing ReplayGain values come before
             // SetTagFieldsFromGetter, and the subtrack clear comes after it so the cache cannot
             // restore subtracks.
-            ts.ClearOldFields();
-            ValviDexHelpers.SetTagFieldsFromGetter(ts1.Id3V2Tag, (ITagPropertySetter)ts);
+            vorbisTag.ClearOldFields();
+            ValviDexHelpers.SetTagFieldsFromGetter(audioFile.Id3V2Tag, (ITagPropertySetter)vorbisTag);
 
             if (source.ValviDexSettings is not null)
             {
                 if (source.ValviDexSettings.ForceClearSubtracks)
                 {
-                    ts.SetSubtracks(string.Empty);
+                    vorbisTag.SetSubtracks(string.Empty);
                 }
             }
             var updateTime = true;
@@ -553,11 +553,11 @@ namespace ZalreLia.Helpers
                 updateTime = source.ValviDexSettings.UpdateFileTimeOnSave;
             }
 
-            ts.VendorName = vendorName;
+            vorbisTag.VendorName = vendorName;
 
             source.FlacAudioFile.SaveTag(
                 filename,
-                ts,
+                vorbisTag,
                 source.Id3V1Tag.Exists,
                 hasPadding,
                 hasUnknown,
@@ -668,15 +668,15 @@ namespace ZalreLia.Helpers
                 // before its bytes are read, so the written tag includes the adjustment.
                 if (source.Id3V2Tag.TagModes.SaveInCompatibleID3v2Mode)
                 {
-                    var ts2 = new IMAudioFile(source.Id3V2Tag.TagModes, source.ValviDexSettings, source.CustomFieldMapper);
-                    ts2.LoadFile(id3V2CacheName);
-                    ts2.Id3V2Tag.AdjustAlbumArtistForCompatibleMode();
-                    ts2.SaveId3V2CacheAsFile(id3V2CacheName, true);
+                    var cacheFile = new IMAudioFile(source.Id3V2Tag.TagModes, source.ValviDexSettings, source.CustomFieldMapper);
+                    cacheFile.LoadFile(id3V2CacheName);
+                    cacheFile.Id3V2Tag.AdjustAlbumArtistForCompatibleMode();
+                    cacheFile.SaveId3V2CacheAsFile(id3V2CacheName, true);
                 }
-                System.IO.FileStream ts = new System.IO.FileStream(id3V2CacheName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
-                id3V2Data = new byte[ts.Length];
-                ts.ReadExactly(id3V2Data, 0, id3V2Data.Length);
-                ts.Close();
+                System.IO.FileStream id3V2Stream = new System.IO.FileStream(id3V2CacheName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
+                id3V2Data = new byte[id3V2Stream.Length];
+                id3V2Stream.ReadExactly(id3V2Data, 0, id3V2Data.Length);
+                id3V2Stream.Close();
             }
             else
             {
@@ -698,18 +698,18 @@ namespace ZalreLia.Helpers
             lyrics3Data = null;
             if (System.IO.File.Exists(lyrics3CacheName))
             {
-                System.IO.FileStream ts1 = new System.IO.FileStream(lyrics3CacheName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
-                lyrics3Data = new byte[ts1.Length];
-                ts1.ReadExactly(lyrics3Data, 0, lyrics3Data.Length);
-                ts1.Close();
+                System.IO.FileStream lyrics3Stream = new System.IO.FileStream(lyrics3CacheName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
+                lyrics3Data = new byte[lyrics3Stream.Length];
+                lyrics3Stream.ReadExactly(lyrics3Data, 0, lyrics3Data.Length);
+                lyrics3Stream.Close();
             }
 
             if (System.IO.File.Exists(id3V1CacheName))
             {
-                System.IO.FileStream ts1 = new System.IO.FileStream(id3V1CacheName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
-                id3V1Data = new byte[ts1.Length];
-                ts1.ReadExactly(id3V1Data, 0, id3V1Data.Length);
-                ts1.Close();
+                System.IO.FileStream id3V1Stream = new System.IO.FileStream(id3V1CacheName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
+                id3V1Data = new byte[id3V1Stream.Length];
+                id3V1Stream.ReadExactly(id3V1Data, 0, id3V1Data.Length);
+                id3V1Stream.Close();
                 // An ID3v1 cache judged empty counts as no ID3v1 data. If the file currently has
                 // an ID3v1 tag, this triggers a rebuild that drops it.
                 if (ValviDexHelpers.CheckEmptyId3V1Tag(id3V1Data))
@@ -835,20 +835,20 @@ namespace ZalreLia.Helpers
                 if (!largeAudioDataFile)
                 {
                     //load audio payload directly into memory
-                    var ts1 = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite)
+                    var audioStream = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite)
                     {
                         Position = source.AudioStartPosition
                     };
                     audioData = new byte[source.AudioDataSize];
-                    ts1.ReadExactly(audioData, 0, audioData.Length);
-                    ts1.Close();
+                    audioStream.ReadExactly(audioData, 0, audioData.Length);
+                    audioStream.Close();
                 }
                 else
                 {
                     //prepare a alt filename
                     destFileName = System.IO.Path.GetTempFileName();
                 }
-                System.IO.FileStream ts2 = new System.IO.FileStream(destFileName, System.IO.FileMode.Create);
+                System.IO.FileStream outputStream = new System.IO.FileStream(destFileName, System.IO.FileMode.Create);
 
                 //write ID3v2
                 if (id3V2CacheSize > 0 && id3V2Cache is not null)
@@ -858,29 +858,29 @@ namespace ZalreLia.Helpers
                     var padding = new byte[2048];
                     header.UpdateHeaderSize(header.SizeOnDisc + 2048);
                     UpdateId3V2HeaderWithPaddingSize(id3V2Cache, header);
-                    ts2.Write(padding, 0, padding.Length);
-                    ts2.Position = 0;
-                    ts2.Write(id3V2Cache, 0, id3V2Cache.Length);
+                    outputStream.Write(padding, 0, padding.Length);
+                    outputStream.Position = 0;
+                    outputStream.Write(id3V2Cache, 0, id3V2Cache.Length);
                     // Seeks to the end of the header-declared tag area, so the audio lands after
                     // the padding and not straight after the cached frames.
-                    ts2.Position = header.SizeOnDisc;
+                    outputStream.Position = header.SizeOnDisc;
                 }
 
                 //write audio payload                
                 if (largeAudioDataFile)
                 {
                     //payload to large to load into memory copy it from originating file to destination file
-                    var ts1 = new System.IO.FileStream(filename, System.IO.FileMode.Open)
+                    var audioStream = new System.IO.FileStream(filename, System.IO.FileMode.Open)
                     {
                         Position = source.AudioStartPosition
                     };
-                    ValviDexHelpers.CopyStream(ts1, ts2, source.AudioDataSize);
-                    ts1.Close();
+                    ValviDexHelpers.CopyStream(audioStream, outputStream, source.AudioDataSize);
+                    audioStream.Close();
                 }
                 else
                 {
                     //payload small enough so it could load in memory already
-                    ts2.Write(audioData, 0, audioData.Length);
+                    outputStream.Write(audioData, 0, audioData.Length);
                 }
 
                 if (source.APEv2Tag.Exists)
@@ -889,21 +889,21 @@ namespace ZalreLia.Helpers
                     {
                         source.APEv2Tag.ClearAllExceptReplayGain();
                     }
-                    source.APEv2Tag.SaveToStream(ts2);
+                    source.APEv2Tag.SaveToStream(outputStream);
                 }
 
                 //write lyrics to new file
                 if (lyrics3CacheSize > 0 && lyrics3V2Cache is not null)
                 {
-                    ts2.Write(lyrics3V2Cache, 0, lyrics3V2Cache.Length);
+                    outputStream.Write(lyrics3V2Cache, 0, lyrics3V2Cache.Length);
                 }
 
                 //write id3v1 to new file
                 if (id3V1CacheSize > 0 && id3V1Cache is not null && !clearId3V1)
                 {
-                    ts2.Write(id3V1Cache, 0, id3V1Cache.Length);
+                    outputStream.Write(id3V1Cache, 0, id3V1Cache.Length);
                 }
-                ts2.Close();
+                outputStream.Close();
                 //replace old file with new one
                 if (largeAudioDataFile)
                 {
@@ -914,15 +914,15 @@ namespace ZalreLia.Helpers
             else
             {
                 //rewrite metadata in place, leaving audio payload unaltered
-                var ts2 = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Write, System.IO.FileShare.ReadWrite);
+                var outputStream = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Write, System.IO.FileShare.ReadWrite);
 
                 //update ID3v2
                 if (id3V2CacheSize > 0 && id3V2Cache is not null)
                 {
                     //fill up old id3v2 space with null bytes
                     var inBetweenPadding = new byte[oldId3V2Size];
-                    ts2.Write(inBetweenPadding, 0, inBetweenPadding.Length);
-                    ts2.Position = 0;
+                    outputStream.Write(inBetweenPadding, 0, inBetweenPadding.Length);
+                    outputStream.Position = 0;
 
                     //write new id3v2 in place
                     var header = new Id3V2InternalHeader();
@@ -932,28 +932,28 @@ namespace ZalreLia.Helpers
                     // footprint and the audio offset is unchanged.
                     header.UpdateHeaderSize((int)oldId3V2Size - 10);
                     UpdateId3V2HeaderWithPaddingSize(id3V2Cache, header);
-                    ts2.Write(id3V2Cache, 0, id3V2Cache.Length);
+                    outputStream.Write(id3V2Cache, 0, id3V2Cache.Length);
                 }
 
                 //update ape
-                ts2.Position = source.AudioEndPosition;
+                outputStream.Position = source.AudioEndPosition;
                 if (source.APEv2Tag.Exists)
                 {
-                    source.APEv2Tag.SaveToStream(ts2);
+                    source.APEv2Tag.SaveToStream(outputStream);
                 }
 
                 //update lyrics
                 if (lyrics3CacheSize > 0 && lyrics3V2Cache is not null)
                 {
-                    ts2.Write(lyrics3V2Cache, 0, lyrics3V2Cache.Length);
+                    outputStream.Write(lyrics3V2Cache, 0, lyrics3V2Cache.Length);
                 }
 
                 //update id3v1
                 if (id3V1CacheSize > 0 && id3V1Cache is not null)
                 {
-                    ts2.Write(id3V1Cache, 0, id3V1Cache.Length);
+                    outputStream.Write(id3V1Cache, 0, id3V1Cache.Length);
                 }
-                ts2.Close();
+                outputStream.Close();
             }
             // Creation time is captured before writing and restored afterwards, because recreating
             // or moving the file changes it.
@@ -975,15 +975,15 @@ namespace ZalreLia.Helpers
         /// </summary>
         private static void UpdateId3V2HeaderWithPaddingSize(byte[] id3V2Cache, Id3V2InternalHeader header)
         {
-            using (var ts = new System.IO.MemoryStream())
+            using (var headerStream = new System.IO.MemoryStream())
             {
-                header.SaveToStream(ts);
-                var ts1 = new byte[10];
-                ts.Position = 0;
-                ts.ReadExactly(ts1, 0, ts1.Length);
-                for (var i = 0; i < ts1.Length; i++)
+                header.SaveToStream(headerStream);
+                var headerBytes = new byte[10];
+                headerStream.Position = 0;
+                headerStream.ReadExactly(headerBytes, 0, headerBytes.Length);
+                for (var i = 0; i < headerBytes.Length; i++)
                 {
-                    id3V2Cache[i] = ts1[i];
+                    id3V2Cache[i] = headerBytes[i];
                 }
             }
         }
