@@ -249,7 +249,7 @@ namespace ZalreLia.Helpers
             var m4aFile = new M4AAudioFile();
             var m4aCopy = new M4AAudioFile();
             var cacheFileName = System.IO.Path.GetTempFileName();
-            bool moovAppearsAfterMdat = false, endSizeBigger = false;
+            bool shiftChunkOffsets = false, metaShrinks = false;
             uint sizeChange = 0;
             var needsInitialVersion = false;
             using (var inputStream = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
@@ -293,12 +293,12 @@ namespace ZalreLia.Helpers
                     ValviDexHelpers.SetTagFieldsFromGetter(cacheFile.Id3V2Tag, (ITagPropertySetter)m4aTag);
                     // The flag is the negation of MoovAtomAppearsAfterMdatAtom. When it is set,
                     // the stco chunk offsets are shifted by the meta size change.
-                    moovAppearsAfterMdat = !m4aFile.MoovAtomAppearsAfterMdatAtom;
-                    // sizeChange is stored as an unsigned magnitude, and endSizeBigger records the
+                    shiftChunkOffsets = !m4aFile.MoovAtomAppearsAfterMdatAtom;
+                    // sizeChange is stored as an unsigned magnitude, and metaShrinks records the
                     // direction. For example, an old meta of 500 and a new meta of 420 give a
-                    // sizeChange of 80 with endSizeBigger true, so each parent size shrinks by 80.
-                    endSizeBigger = metaAtom.Size > m4aTag.MetaDataSize;
-                    if (endSizeBigger)
+                    // sizeChange of 80 with metaShrinks true, so each parent size shrinks by 80.
+                    metaShrinks = metaAtom.Size > m4aTag.MetaDataSize;
+                    if (metaShrinks)
                     {
                         sizeChange = metaAtom.Size - m4aTag.MetaDataSize;
                     }
@@ -327,7 +327,7 @@ namespace ZalreLia.Helpers
                         {
                         outputStream.Position = parent.Offset;
                             uint newSize;
-                            if (endSizeBigger)
+                            if (metaShrinks)
                             {
                                 newSize = parent.Size - sizeChange;
                             }
@@ -342,7 +342,7 @@ namespace ZalreLia.Helpers
                 }
             }
 
-            if (moovAppearsAfterMdat)
+            if (shiftChunkOffsets)
             {
                 using (var copyStream = new System.IO.FileStream(cacheFileName, System.IO.FileMode.Open))
                 {
@@ -359,7 +359,7 @@ namespace ZalreLia.Helpers
                     copyStream.Position += 8;
                     for (var i = 0; i < stco.NumberOfEntries; i++)
                     {
-                        if (endSizeBigger)
+                        if (metaShrinks)
                         {
                             stco.ChunkList[i] = stco.ChunkList[i] - sizeChange;
                         }
