@@ -197,7 +197,7 @@ namespace ZalreLia.Helpers
             apeTag.ClearFrames();
             string apeCacheFile = System.IO.Path.ChangeExtension(id3V2CacheName, ".ape2");            
 
-            ValviDexHelpers.SetTagFieldsFromGetter(audioFile.Id3V2Tag, (ITagPropertySetter)apeTag);
+            ValviDexHelpers.SetTagFieldsFromGetter(audioFile.Id3V2Tag, apeTag);
             System.IO.FileStream apeCacheStream = new System.IO.FileStream(apeCacheFile, System.IO.FileMode.Create);
             apeTag.SaveToStream(apeCacheStream);
             apeCacheStream.Close();
@@ -290,7 +290,7 @@ namespace ZalreLia.Helpers
                     {
                         cacheFile.LoadFile(id3V2CacheName);
                     }
-                    ValviDexHelpers.SetTagFieldsFromGetter(cacheFile.Id3V2Tag, (ITagPropertySetter)m4aTag);
+                    ValviDexHelpers.SetTagFieldsFromGetter(cacheFile.Id3V2Tag, m4aTag);
                     // The flag is the negation of MoovAtomAppearsAfterMdatAtom. When it is set,
                     // the stco chunk offsets are shifted by the meta size change.
                     shiftChunkOffsets = !m4aFile.MoovAtomAppearsAfterMdatAtom;
@@ -456,7 +456,7 @@ namespace ZalreLia.Helpers
                 audioFile.ClearWaveTag();
             }
 
-            ValviDexHelpers.SetTagFieldsFromGetter(audioFile.Id3V2Tag, (ITagPropertySetter)waveTag);
+            ValviDexHelpers.SetTagFieldsFromGetter(audioFile.Id3V2Tag, waveTag);
             var updateTime = true;
             if (source.ValviDexSettings is not null)
             {
@@ -538,7 +538,7 @@ namespace ZalreLia.Helpers
             // SetTagFieldsFromGetter, and the subtrack clear comes after it so the cache cannot
             // restore subtracks.
             vorbisTag.ClearOldFields();
-            ValviDexHelpers.SetTagFieldsFromGetter(audioFile.Id3V2Tag, (ITagPropertySetter)vorbisTag);
+            ValviDexHelpers.SetTagFieldsFromGetter(audioFile.Id3V2Tag, vorbisTag);
 
             if (source.ValviDexSettings is not null)
             {
