@@ -1089,11 +1089,10 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
              WaveTag.ListSize = WaveAudioFile.ListSize;
              WaveTag.SkipClearFields = false;
              WaveTag.LoadFromStream(stream, ActiveFileName, SeekOrigin.Begin, (int)WaveAudioFile.ListPosition);
-             var file = _waveAudioFile;
-             if (WaveTag.Id3V2Pos > 0 || file.Id3Position > 0)
+             if (WaveTag.Id3V2Pos > 0 || _waveAudioFile.Id3Position > 0)
              {
                  var fields = WaveTag.SnapshotFields();
-                 var filepos = (int)WaveTag.Id3V2Pos > 0 ? (int)WaveTag.Id3V2Pos : file.Id3Position;
+                 var filepos = (int)WaveTag.Id3V2Pos > 0 ? (int)WaveTag.Id3V2Pos : _waveAudioFile.Id3Position;
                  var localId3V2 = new Id3V2Tag(_iimTagSettings, _customFieldMapper);
                  localId3V2.LoadFromStream(stream, ActiveFileName, SeekOrigin.Current, (int)filepos);
                  ValviDexHelpers.SetTagFieldsFromGetter(localId3V2, WaveTag);

@@ -59,10 +59,8 @@ namespace ZalreLia.Helpers
             }
             var oldCreated = System.IO.File.GetCreationTime(filename);
 
-            var apeCacheInfo = new System.IO.FileInfo(apeCacheFile);
-            long apeSize = apeCacheInfo.Length;
-            var fileInfo = new System.IO.FileInfo(filename);
-            long filesize = fileInfo.Length;
+            long apeSize = new System.IO.FileInfo(apeCacheFile).Length;
+            long filesize = new System.IO.FileInfo(filename).Length;
             long newSize = source.AudioDataSize + apeSize;
             byte[] id3V1Data = null;
             byte[] apeData = new byte[apeSize];
@@ -351,9 +349,8 @@ namespace ZalreLia.Helpers
                     m4aCopy.LoadFromStream(copyStream, cacheFileName, 0);
 
                     var copyStco = m4aCopy.M4AstcoAtom;
-                    var pos = copyStco.Offset;
                     var stco = m4aFile.M4AstcoAtom;
-                    copyStream.Position = pos;
+                    copyStream.Position = copyStco.Offset;
                     // The stco entries start 8 bytes into the atom's data. Each chunk offset is
                     // rewritten in place by the same sizeChange as the meta atom.
                     copyStream.Position += 8;
@@ -367,8 +364,7 @@ namespace ZalreLia.Helpers
                         {
                             stco.ChunkList[i] = stco.ChunkList[i] + sizeChange;
                         }
-                        var val = stco.ChunkList[i];
-                        M4AHelpers.WriteBigEndian(copyStream, (int)val);
+                        M4AHelpers.WriteBigEndian(copyStream, (int)stco.ChunkList[i]);
                     }
                 }
             }
