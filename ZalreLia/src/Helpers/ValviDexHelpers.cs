@@ -217,11 +217,11 @@ namespace ZalreLia.Helpers
                 // The minimum is at most 65536, so it fits in an int even when length is very
                 // large.
                 var bytesToRead = (int)Math.Min(length - bytesCopied, bufferSize);
-                var num = source.Read(data, 0, bytesToRead);
-                if (num == 0)
+                var bytesRead = source.Read(data, 0, bytesToRead);
+                if (bytesRead == 0)
                     break;
-                dest.Write(data, 0, num);
-                bytesCopied += num;
+                dest.Write(data, 0, bytesRead);
+                bytesCopied += bytesRead;
             } while (bytesCopied < length);
         }
 
@@ -233,16 +233,16 @@ namespace ZalreLia.Helpers
         public static void WriteSize(this Stream stream, int size)
         {
             var value = size;
-            var num1 = (byte)(value / 16777216);
-            stream.WriteByte(num1);
-            var num2 = value % 16777216;
-            var num3 = (byte)(num2 / 65536);
-            stream.WriteByte(num3);
-            var num4 = num2 % 65536;
-            var num5 = (byte)(num4 / 256);
-            stream.WriteByte(num5);
-            var num6 = (byte)(num4 % 256);
-            stream.WriteByte(num6);
+            var highByte = (byte)(value / 16777216);
+            stream.WriteByte(highByte);
+            var low24Bits = value % 16777216;
+            var secondByte = (byte)(low24Bits / 65536);
+            stream.WriteByte(secondByte);
+            var low16Bits = low24Bits % 65536;
+            var thirdByte = (byte)(low16Bits / 256);
+            stream.WriteByte(thirdByte);
+            var lowByte = (byte)(low16Bits % 256);
+            stream.WriteByte(lowByte);
         }
 
         /// <summary>
@@ -253,16 +253,16 @@ namespace ZalreLia.Helpers
         public static void WriteSyncSafeInteger(this Stream stream, int size)
         {
             var value = size;
-            var num1 = (byte)(value / 2097152);
-            stream.WriteByte(num1);
-            var num2 = value % 2097152;
-            var num3 = (byte)(num2 / 16384);
-            stream.WriteByte(num3);
-            var num4 = num2 % 16384;
-            var num5 = (byte)(num4 / 128);
-            stream.WriteByte(num5);
-            var num6 = (byte)(num4 % 128);
-            stream.WriteByte(num6);
+            var highByte = (byte)(value / 2097152);
+            stream.WriteByte(highByte);
+            var low21Bits = value % 2097152;
+            var secondByte = (byte)(low21Bits / 16384);
+            stream.WriteByte(secondByte);
+            var low14Bits = low21Bits % 16384;
+            var thirdByte = (byte)(low14Bits / 128);
+            stream.WriteByte(thirdByte);
+            var lowByte = (byte)(low14Bits % 128);
+            stream.WriteByte(lowByte);
         }
 
         public static void WriteNullTermination(Stream stream)
@@ -402,15 +402,15 @@ namespace ZalreLia.Helpers
         /// </summary>
         public static string GetNullTerminatedString(Stream stream)
         {
-            var charArray = new char[2] { '\0', ' ' };
+            var trimChars = new char[2] { '\0', ' ' };
             var stringBuilder = new StringBuilder();
             // Starts non-zero so the loop body runs at least once.
-            var num1 = byte.MaxValue;
-            while (num1 != (byte)0)
+            var lastByte = byte.MaxValue;
+            while (lastByte != (byte)0)
             {
-                var num2 = (byte)stream.ReadByte();
-                num1 = num2;
-                var ch = (char)num2;
+                var readByte = (byte)stream.ReadByte();
+                lastByte = readByte;
+                var ch = (char)readByte;
                 stringBuilder.Append(ch);
                 // Stops at the end of the stream even without a terminator; the last byte read has
                 // already been appended.
@@ -418,7 +418,7 @@ namespace ZalreLia.Helpers
                     break;
             }
 
-            return stringBuilder.ToString().TrimEnd(charArray);
+            return stringBuilder.ToString().TrimEnd(trimChars);
         }
 
         /// <summary>
@@ -428,20 +428,20 @@ namespace ZalreLia.Helpers
         /// </summary>
         public static string GetNullTerminatedStringUtf8(Stream stream)
         {
-            var charArray = new char[2] { '\0', ' ' };
+            var trimChars = new char[2] { '\0', ' ' };
             var data = new List<byte>();
-            var num1 = byte.MaxValue;
-            while (num1 != (byte)0)
+            var lastByte = byte.MaxValue;
+            while (lastByte != (byte)0)
             {
-                var num2 = (byte)stream.ReadByte();
-                num1 = num2;
-                data.Add(num1);
+                var readByte = (byte)stream.ReadByte();
+                lastByte = readByte;
+                data.Add(lastByte);
                 if (stream.Position == stream.Length)
                 {
                     break;
                 }
             }
-            return Encoding.UTF8.GetString(data.ToArray()).TrimEnd(charArray);
+            return Encoding.UTF8.GetString(data.ToArray()).TrimEnd(trimChars);
         }
 
         /// <summary>
@@ -492,9 +492,9 @@ namespace ZalreLia.Helpers
                     // Slice to skip BOM - much more efficient than copying
                     var unicodeData = data.Slice(2);
                     result = Encoding.Unicode.GetString(unicodeData);
-                    var length1 = result.IndexOf('\0');
-                    if (length1 != -1)
-                        result = result.Substring(0, length1);
+                    var nulIndex = result.IndexOf('\0');
+                    if (nulIndex != -1)
+                        result = result.Substring(0, nulIndex);
                 }
                 else
                 {
@@ -512,9 +512,9 @@ namespace ZalreLia.Helpers
                     // Skip BOM
                     var unicodeData = data[2..];
                     result = Encoding.Unicode.GetString(unicodeData);
-                    var length1 = result.IndexOf('\0');
-                    if (length1 != -1)
-                        result = result.Substring(0, length1);
+                    var nulIndex = result.IndexOf('\0');
+                    if (nulIndex != -1)
+                        result = result.Substring(0, nulIndex);
                 }
                 else
                 {
@@ -621,21 +621,21 @@ namespace ZalreLia.Helpers
         /// </summary>
         public static string GetFixedSizeUnicodeStringWithEndianCheck(Stream stream, int length)
         {
-            var num1 = length - 2;
-            var num2 = stream.ReadByte();
-            var num3 = stream.ReadByte();
-            var flag = num2 == 254 && num3 == 255;
+            var byteCount = length - 2;
+            var firstByte = stream.ReadByte();
+            var secondByte = stream.ReadByte();
+            var isBigEndian = firstByte == 254 && secondByte == 255;
             // On a seekable stream the byte count is capped to what remains, and Math.Max keeps
-            // that cap at zero or above. The minimum never exceeds num1, so it fits in an int.
+            // that cap at zero or above. The minimum never exceeds byteCount, so it fits in an int.
             if (stream.CanSeek)
-                num1 = (int)Math.Min(num1, Math.Max(stream.Length - stream.Position, 0L));
-            if (num2 == 255 && num3 == 254)
+                byteCount = (int)Math.Min(byteCount, Math.Max(stream.Length - stream.Position, 0L));
+            if (firstByte == 255 && secondByte == 254)
             {
-                var num4 = num1 / 2;
+                var charCount = byteCount / 2;
                 // leaveOpen is true, so disposing the reader does not close the caller's stream.
                 using (var binaryReader = new BinaryReader(stream, Encoding.Unicode, true))
                 {
-                    var chars = binaryReader.ReadChars(num4);
+                    var chars = binaryReader.ReadChars(charCount);
                     var stringBuilder = new StringBuilder();
                     foreach (var ch in chars)
                         stringBuilder.Append(ch);
@@ -643,12 +643,12 @@ namespace ZalreLia.Helpers
                 }
             }
 
-            if (flag)
+            if (isBigEndian)
             {
-                var num5 = num1 / 2;
+                var charCount = byteCount / 2;
                 using (var binaryReader = new BinaryReader(stream, Encoding.BigEndianUnicode, true))
                 {
-                    var chars = binaryReader.ReadChars(num5);
+                    var chars = binaryReader.ReadChars(charCount);
                     var stringBuilder = new StringBuilder();
                     foreach (var ch in chars)
                         stringBuilder.Append(ch);
@@ -699,21 +699,21 @@ namespace ZalreLia.Helpers
         public static int GetLengthOfUnicodeBomString(string data, bool nullTerminated = false)
         {
             var bytes = Encoding.Unicode.GetBytes(data);
-            var bomString = bytes.Length;
+            var length = bytes.Length;
             if (bytes.Length > 1)
             {
                 if ((int)bytes[0] != (int)byte.MaxValue || (int)bytes[1] != 254)
-                    bomString += 2;
+                    length += 2;
             }
             else if (string.IsNullOrEmpty(data))
-                bomString = 2;
+                length = 2;
 
             if (nullTerminated)
             {
-                bomString += 2;
+                length += 2;
             }
 
-            return bomString;
+            return length;
         }
 
         public static string RemapQuality(TrackQuality quality)
@@ -772,17 +772,17 @@ namespace ZalreLia.Helpers
         /// </summary>
         public static bool IsPicture(string value)
         {
-            var flag = false;
+            var found = false;
             foreach(var picType in PictureTagTypes.PictureTypes)
             {
                 if (string.Equals(picType, value, StringComparison.OrdinalIgnoreCase))
                 {
-                    flag = true;
+                    found = true;
                     break;
                 }
             }
 
-            return flag;
+            return found;
         }
 
         /// <summary>
