@@ -232,10 +232,9 @@ namespace ZalreLia.Helpers
         /// </summary>
         public static void WriteSize(this Stream stream, int size)
         {
-            var value = size;
-            var highByte = (byte)(value / 16777216);
+            var highByte = (byte)(size / 16777216);
             stream.WriteByte(highByte);
-            var low24Bits = value % 16777216;
+            var low24Bits = size % 16777216;
             var secondByte = (byte)(low24Bits / 65536);
             stream.WriteByte(secondByte);
             var low16Bits = low24Bits % 65536;
@@ -252,10 +251,9 @@ namespace ZalreLia.Helpers
         /// </summary>
         public static void WriteSyncSafeInteger(this Stream stream, int size)
         {
-            var value = size;
-            var highByte = (byte)(value / 2097152);
+            var highByte = (byte)(size / 2097152);
             stream.WriteByte(highByte);
-            var low21Bits = value % 2097152;
+            var low21Bits = size % 2097152;
             var secondByte = (byte)(low21Bits / 16384);
             stream.WriteByte(secondByte);
             var low14Bits = low21Bits % 16384;
@@ -408,10 +406,8 @@ namespace ZalreLia.Helpers
             var lastByte = byte.MaxValue;
             while (lastByte != (byte)0)
             {
-                var readByte = (byte)stream.ReadByte();
-                lastByte = readByte;
-                var ch = (char)readByte;
-                stringBuilder.Append(ch);
+                lastByte = (byte)stream.ReadByte();
+                stringBuilder.Append((char)lastByte);
                 // Stops at the end of the stream even without a terminator; the last byte read has
                 // already been appended.
                 if (stream.Position == stream.Length)
@@ -433,8 +429,7 @@ namespace ZalreLia.Helpers
             var lastByte = byte.MaxValue;
             while (lastByte != (byte)0)
             {
-                var readByte = (byte)stream.ReadByte();
-                lastByte = readByte;
+                lastByte = (byte)stream.ReadByte();
                 data.Add(lastByte);
                 if (stream.Position == stream.Length)
                 {
