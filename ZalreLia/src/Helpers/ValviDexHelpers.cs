@@ -195,9 +195,9 @@ namespace ZalreLia.Helpers
         public static bool CheckEmptyId3V1Tag(byte[] data)
         {
             for (var index = 3; index < data.Length - 1; ++index)
-                if (data[index] != (byte)0)
+                if (data[index] != 0)
                     return false;
-            return data[data.Length - 1] == (byte)255;
+            return data[data.Length - 1] == 255;
         }
 
         /// <summary>
@@ -267,14 +267,14 @@ namespace ZalreLia.Helpers
         {
             // This single zero byte is the terminator that GetZeroStringLength counts as its extra
             // 1.
-            stream.WriteByte((byte)0);
+            stream.WriteByte(0);
         }
 
         public static string ZeroPadString(int value, int len)
         {
             // Pads with leading zeros to at least len digits: (7, 3) gives "007". A longer number
             // is not cut, so (1234, 2) gives "1234".
-            return string.Format("{0:D" + len.ToString() + "}", (object)value);
+            return string.Format("{0:D" + len.ToString() + "}", value);
         }
 
         /// <summary>
@@ -291,7 +291,7 @@ namespace ZalreLia.Helpers
                 return data;
             }
 
-            data = $"{(object)date.Year:D4}";
+            data = $"{date.Year:D4}";
 
             if (date.Month <= 0 || date.Day <= 0)
             {
@@ -404,7 +404,7 @@ namespace ZalreLia.Helpers
             var stringBuilder = new StringBuilder();
             // Starts non-zero so the loop body runs at least once.
             var lastByte = byte.MaxValue;
-            while (lastByte != (byte)0)
+            while (lastByte != 0)
             {
                 lastByte = (byte)stream.ReadByte();
                 stringBuilder.Append((char)lastByte);
@@ -427,7 +427,7 @@ namespace ZalreLia.Helpers
             var trimChars = new char[2] { '\0', ' ' };
             var data = new List<byte>();
             var lastByte = byte.MaxValue;
-            while (lastByte != (byte)0)
+            while (lastByte != 0)
             {
                 lastByte = (byte)stream.ReadByte();
                 data.Add(lastByte);
@@ -697,7 +697,7 @@ namespace ZalreLia.Helpers
             var length = bytes.Length;
             if (bytes.Length > 1)
             {
-                if ((int)bytes[0] != (int)byte.MaxValue || (int)bytes[1] != 254)
+                if (bytes[0] != byte.MaxValue || bytes[1] != 254)
                     length += 2;
             }
             else if (string.IsNullOrEmpty(data))
