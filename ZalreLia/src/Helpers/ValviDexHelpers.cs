@@ -558,7 +558,7 @@ namespace ZalreLia.Helpers
         /// is decoded as UTF-16 little-endian. The text is not cut at a NUL, so embedded and
         /// trailing NULs come back in the string.
         /// </summary>
-        public static string GetFixedSizeStringUnicodeReplaceNullsWithBr(Stream stream, int length)
+        public static string GetFixedSizeStringUnicodeKeepNulls(Stream stream, int length)
         {
             EnsureRemaining(stream, length);
             const int bufferSize = 1024;

@@ -142,7 +142,7 @@ public class Id3V2TextFrame : Id3V2BaseTagFrame
                             case 255: //Used little-endian
                                 if (Key == "TIPL" || Key == "TMCL")
                                 {
-                                    string temp = ValviDexHelpers.GetFixedSizeStringUnicodeReplaceNullsWithBr(stream, (int)(frameSize - 1)); //with unicode line is empty it is not detected as such:
+                                    string temp = ValviDexHelpers.GetFixedSizeStringUnicodeKeepNulls(stream, (int)(frameSize - 1)); //with unicode line is empty it is not detected as such:
                                     Content = temp.Replace("\0", Environment.NewLine);
                                 }
                                 else
