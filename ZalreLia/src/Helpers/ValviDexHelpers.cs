@@ -739,9 +739,9 @@ namespace ZalreLia.Helpers
         /// </summary>
         public static string UpsizeSmallRating(string rating)
         {
-            if (byte.TryParse(rating, out var num))
+            if (byte.TryParse(rating, out var stars))
             {
-                switch (num)
+                switch (stars)
                 {
                     case 0:
                         return 0.ToString();
