@@ -310,10 +310,10 @@ namespace ZalreLia.Helpers
                     ValviDexHelpers.CopyStream(inputStream, outputStream, metaAtom.Offset);
                     m4aTag.SaveToStream(outputStream);
                     inputStream.Position = metaAtom.Offset + metaAtom.Size;
-                    var data = inputStream.Length - inputStream.Position;
-                    if (data > 0)
+                    var bytesAfterMeta = inputStream.Length - inputStream.Position;
+                    if (bytesAfterMeta > 0)
                     {
-                        ValviDexHelpers.CopyStream(inputStream, outputStream, data);
+                        ValviDexHelpers.CopyStream(inputStream, outputStream, bytesAfterMeta);
                     }
                     // Every ancestor atom's 32-bit big-endian size field is rewritten in the
                     // output, so container sizes still enclose the resized meta atom.
