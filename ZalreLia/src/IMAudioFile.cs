@@ -8,7 +8,6 @@
  * Writing and tag removal then branch on file type into helpers that rebuild the file from that
  * cache.
  */
-using System.Diagnostics;
 using Helium.Abstractions.Types;
 using ZalreLia.Abstractions.Interfaces;
 using ZalreLia.Abstractions.Structs;
@@ -1078,8 +1077,6 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
       // but only extract the tag part
       try
       {
-         var sw = Stopwatch.StartNew();
-
          _waveAudioFile.LoadFromStream(stream, ActiveFileName, 0);
          if (!_waveAudioFile.Exists)
          {
@@ -1091,20 +1088,16 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
              WaveTag.Logger = Log;
              WaveTag.ListSize = WaveAudioFile.ListSize;
              WaveTag.SkipClearFields = false;
-             sw.Restart();
              WaveTag.LoadFromStream(stream, ActiveFileName, SeekOrigin.Begin, (int)WaveAudioFile.ListPosition);
-             var file = _waveAudioFile;
-             if (WaveTag.Id3V2Pos > 0 || file.Id3Position > 0)
+             if (WaveTag.Id3V2Pos > 0 || _waveAudioFile.Id3Position > 0)
              {
                  var fields = WaveTag.SnapshotFields();
-                 var filepos = (int)WaveTag.Id3V2Pos > 0 ? (int)WaveTag.Id3V2Pos : file.Id3Position;
+                 var filepos = (int)WaveTag.Id3V2Pos > 0 ? (int)WaveTag.Id3V2Pos : _waveAudioFile.Id3Position;
                  var localId3V2 = new Id3V2Tag(_iimTagSettings, _customFieldMapper);
-                 sw.Restart();
                  localId3V2.LoadFromStream(stream, ActiveFileName, SeekOrigin.Current, (int)filepos);
                  ValviDexHelpers.SetTagFieldsFromGetter(localId3V2, WaveTag);
                  WaveTag.OverlayNativeFields(fields);
              }
-             _ = WaveTag.Error;
          }
       }
       catch (Exception ex)
@@ -1228,7 +1221,7 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
    /// Runs after all tags are read, because it needs the final ID3v2, APEv2 and ID3v1 sizes to
    /// correct the bitrate.
    /// </summary>
-   private void InternalLoadMpcTags()
+   private void InternalRecalculateMpcBitrate()
    {
       if (ActiveFileType == AudioFileTypes.Musepack)
       {
@@ -1298,7 +1291,7 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
          InternalLoadId3V1(stream, skipId3V1);
          InternalLoadLyrics3(stream);
          InternalLoadApev2Tags(stream);
-         InternalLoadMpcTags();
+         InternalRecalculateMpcBitrate();
          InternalRecalculateMonkeyBitrate();
       }
       catch (IOException ex)
@@ -1526,7 +1519,7 @@ public class IMAudioFile : ITagPropertyGetter, ITagPropertySetter, IIMAudioFile
    /// Clears the tag objects only. Unlike ClearDataBeforeLoad, it leaves parser Exists flags and
    /// the settings' active file untouched.
    /// </summary>
-   public void CLearAllocatedData()
+   public void ClearAllocatedData()
    {
       _vorbisTag?.Clear();
       _wmaTag?.Clear();

@@ -195,9 +195,9 @@ namespace ZalreLia.Helpers
         public static bool CheckEmptyId3V1Tag(byte[] data)
         {
             for (var index = 3; index < data.Length - 1; ++index)
-                if (data[index] != (byte)0)
+                if (data[index] != 0)
                     return false;
-            return data[data.Length - 1] == (byte)255;
+            return data[data.Length - 1] == 255;
         }
 
         /// <summary>
@@ -217,11 +217,11 @@ namespace ZalreLia.Helpers
                 // The minimum is at most 65536, so it fits in an int even when length is very
                 // large.
                 var bytesToRead = (int)Math.Min(length - bytesCopied, bufferSize);
-                var num = source.Read(data, 0, bytesToRead);
-                if (num == 0)
+                var bytesRead = source.Read(data, 0, bytesToRead);
+                if (bytesRead == 0)
                     break;
-                dest.Write(data, 0, num);
-                bytesCopied += num;
+                dest.Write(data, 0, bytesRead);
+                bytesCopied += bytesRead;
             } while (bytesCopied < length);
         }
 
@@ -232,17 +232,16 @@ namespace ZalreLia.Helpers
         /// </summary>
         public static void WriteSize(this Stream stream, int size)
         {
-            var value = size;
-            var num1 = (byte)(value / 16777216);
-            stream.WriteByte(num1);
-            var num2 = value % 16777216;
-            var num3 = (byte)(num2 / 65536);
-            stream.WriteByte(num3);
-            var num4 = num2 % 65536;
-            var num5 = (byte)(num4 / 256);
-            stream.WriteByte(num5);
-            var num6 = (byte)(num4 % 256);
-            stream.WriteByte(num6);
+            var highByte = (byte)(size / 16777216);
+            stream.WriteByte(highByte);
+            var low24Bits = size % 16777216;
+            var secondByte = (byte)(low24Bits / 65536);
+            stream.WriteByte(secondByte);
+            var low16Bits = low24Bits % 65536;
+            var thirdByte = (byte)(low16Bits / 256);
+            stream.WriteByte(thirdByte);
+            var lowByte = (byte)(low16Bits % 256);
+            stream.WriteByte(lowByte);
         }
 
         /// <summary>
@@ -252,31 +251,30 @@ namespace ZalreLia.Helpers
         /// </summary>
         public static void WriteSyncSafeInteger(this Stream stream, int size)
         {
-            var value = size;
-            var num1 = (byte)(value / 2097152);
-            stream.WriteByte(num1);
-            var num2 = value % 2097152;
-            var num3 = (byte)(num2 / 16384);
-            stream.WriteByte(num3);
-            var num4 = num2 % 16384;
-            var num5 = (byte)(num4 / 128);
-            stream.WriteByte(num5);
-            var num6 = (byte)(num4 % 128);
-            stream.WriteByte(num6);
+            var highByte = (byte)(size / 2097152);
+            stream.WriteByte(highByte);
+            var low21Bits = size % 2097152;
+            var secondByte = (byte)(low21Bits / 16384);
+            stream.WriteByte(secondByte);
+            var low14Bits = low21Bits % 16384;
+            var thirdByte = (byte)(low14Bits / 128);
+            stream.WriteByte(thirdByte);
+            var lowByte = (byte)(low14Bits % 128);
+            stream.WriteByte(lowByte);
         }
 
         public static void WriteNullTermination(Stream stream)
         {
             // This single zero byte is the terminator that GetZeroStringLength counts as its extra
             // 1.
-            stream.WriteByte((byte)0);
+            stream.WriteByte(0);
         }
 
         public static string ZeroPadString(int value, int len)
         {
             // Pads with leading zeros to at least len digits: (7, 3) gives "007". A longer number
             // is not cut, so (1234, 2) gives "1234".
-            return string.Format("{0:D" + len.ToString() + "}", (object)value);
+            return string.Format("{0:D" + len.ToString() + "}", value);
         }
 
         /// <summary>
@@ -293,7 +291,7 @@ namespace ZalreLia.Helpers
                 return data;
             }
 
-            data = $"{(object)date.Year:D4}";
+            data = $"{date.Year:D4}";
 
             if (date.Month <= 0 || date.Day <= 0)
             {
@@ -402,23 +400,21 @@ namespace ZalreLia.Helpers
         /// </summary>
         public static string GetNullTerminatedString(Stream stream)
         {
-            var charArray = new char[2] { '\0', ' ' };
+            var trimChars = new char[2] { '\0', ' ' };
             var stringBuilder = new StringBuilder();
             // Starts non-zero so the loop body runs at least once.
-            var num1 = byte.MaxValue;
-            while (num1 != (byte)0)
+            var lastByte = byte.MaxValue;
+            while (lastByte != 0)
             {
-                var num2 = (byte)stream.ReadByte();
-                num1 = num2;
-                var ch = (char)num2;
-                stringBuilder.Append(ch);
+                lastByte = (byte)stream.ReadByte();
+                stringBuilder.Append((char)lastByte);
                 // Stops at the end of the stream even without a terminator; the last byte read has
                 // already been appended.
                 if (stream.Position == stream.Length)
                     break;
             }
 
-            return stringBuilder.ToString().TrimEnd(charArray);
+            return stringBuilder.ToString().TrimEnd(trimChars);
         }
 
         /// <summary>
@@ -428,20 +424,19 @@ namespace ZalreLia.Helpers
         /// </summary>
         public static string GetNullTerminatedStringUtf8(Stream stream)
         {
-            var charArray = new char[2] { '\0', ' ' };
+            var trimChars = new char[2] { '\0', ' ' };
             var data = new List<byte>();
-            var num1 = byte.MaxValue;
-            while (num1 != (byte)0)
+            var lastByte = byte.MaxValue;
+            while (lastByte != 0)
             {
-                var num2 = (byte)stream.ReadByte();
-                num1 = num2;
-                data.Add(num1);
+                lastByte = (byte)stream.ReadByte();
+                data.Add(lastByte);
                 if (stream.Position == stream.Length)
                 {
                     break;
                 }
             }
-            return Encoding.UTF8.GetString(data.ToArray()).TrimEnd(charArray);
+            return Encoding.UTF8.GetString(data.ToArray()).TrimEnd(trimChars);
         }
 
         /// <summary>
@@ -492,9 +487,9 @@ namespace ZalreLia.Helpers
                     // Slice to skip BOM - much more efficient than copying
                     var unicodeData = data.Slice(2);
                     result = Encoding.Unicode.GetString(unicodeData);
-                    var length1 = result.IndexOf('\0');
-                    if (length1 != -1)
-                        result = result.Substring(0, length1);
+                    var nulIndex = result.IndexOf('\0');
+                    if (nulIndex != -1)
+                        result = result.Substring(0, nulIndex);
                 }
                 else
                 {
@@ -512,9 +507,9 @@ namespace ZalreLia.Helpers
                     // Skip BOM
                     var unicodeData = data[2..];
                     result = Encoding.Unicode.GetString(unicodeData);
-                    var length1 = result.IndexOf('\0');
-                    if (length1 != -1)
-                        result = result.Substring(0, length1);
+                    var nulIndex = result.IndexOf('\0');
+                    if (nulIndex != -1)
+                        result = result.Substring(0, nulIndex);
                 }
                 else
                 {
@@ -563,7 +558,7 @@ namespace ZalreLia.Helpers
         /// is decoded as UTF-16 little-endian. The text is not cut at a NUL, so embedded and
         /// trailing NULs come back in the string.
         /// </summary>
-        public static string GetFixedSizeStringUnicodeReplaceNullsWithBr(Stream stream, int length)
+        public static string GetFixedSizeStringUnicodeKeepNulls(Stream stream, int length)
         {
             EnsureRemaining(stream, length);
             const int bufferSize = 1024;
@@ -621,21 +616,21 @@ namespace ZalreLia.Helpers
         /// </summary>
         public static string GetFixedSizeUnicodeStringWithEndianCheck(Stream stream, int length)
         {
-            var num1 = length - 2;
-            var num2 = stream.ReadByte();
-            var num3 = stream.ReadByte();
-            var flag = num2 == 254 && num3 == 255;
+            var byteCount = length - 2;
+            var firstByte = stream.ReadByte();
+            var secondByte = stream.ReadByte();
+            var isBigEndian = firstByte == 254 && secondByte == 255;
             // On a seekable stream the byte count is capped to what remains, and Math.Max keeps
-            // that cap at zero or above. The minimum never exceeds num1, so it fits in an int.
+            // that cap at zero or above. The minimum never exceeds byteCount, so it fits in an int.
             if (stream.CanSeek)
-                num1 = (int)Math.Min(num1, Math.Max(stream.Length - stream.Position, 0L));
-            if (num2 == 255 && num3 == 254)
+                byteCount = (int)Math.Min(byteCount, Math.Max(stream.Length - stream.Position, 0L));
+            if (firstByte == 255 && secondByte == 254)
             {
-                var num4 = num1 / 2;
+                var charCount = byteCount / 2;
                 // leaveOpen is true, so disposing the reader does not close the caller's stream.
                 using (var binaryReader = new BinaryReader(stream, Encoding.Unicode, true))
                 {
-                    var chars = binaryReader.ReadChars(num4);
+                    var chars = binaryReader.ReadChars(charCount);
                     var stringBuilder = new StringBuilder();
                     foreach (var ch in chars)
                         stringBuilder.Append(ch);
@@ -643,12 +638,12 @@ namespace ZalreLia.Helpers
                 }
             }
 
-            if (flag)
+            if (isBigEndian)
             {
-                var num5 = num1 / 2;
+                var charCount = byteCount / 2;
                 using (var binaryReader = new BinaryReader(stream, Encoding.BigEndianUnicode, true))
                 {
-                    var chars = binaryReader.ReadChars(num5);
+                    var chars = binaryReader.ReadChars(charCount);
                     var stringBuilder = new StringBuilder();
                     foreach (var ch in chars)
                         stringBuilder.Append(ch);
@@ -699,21 +694,21 @@ namespace ZalreLia.Helpers
         public static int GetLengthOfUnicodeBomString(string data, bool nullTerminated = false)
         {
             var bytes = Encoding.Unicode.GetBytes(data);
-            var bomString = bytes.Length;
+            var length = bytes.Length;
             if (bytes.Length > 1)
             {
-                if ((int)bytes[0] != (int)byte.MaxValue || (int)bytes[1] != 254)
-                    bomString += 2;
+                if (bytes[0] != byte.MaxValue || bytes[1] != 254)
+                    length += 2;
             }
             else if (string.IsNullOrEmpty(data))
-                bomString = 2;
+                length = 2;
 
             if (nullTerminated)
             {
-                bomString += 2;
+                length += 2;
             }
 
-            return bomString;
+            return length;
         }
 
         public static string RemapQuality(TrackQuality quality)
@@ -744,9 +739,9 @@ namespace ZalreLia.Helpers
         /// </summary>
         public static string UpsizeSmallRating(string rating)
         {
-            if (byte.TryParse(rating, out var num))
+            if (byte.TryParse(rating, out var stars))
             {
-                switch (num)
+                switch (stars)
                 {
                     case 0:
                         return 0.ToString();
@@ -772,17 +767,17 @@ namespace ZalreLia.Helpers
         /// </summary>
         public static bool IsPicture(string value)
         {
-            var flag = false;
+            var found = false;
             foreach(var picType in PictureTagTypes.PictureTypes)
             {
                 if (string.Equals(picType, value, StringComparison.OrdinalIgnoreCase))
                 {
-                    flag = true;
+                    found = true;
                     break;
                 }
             }
 
-            return flag;
+            return found;
         }
 
         /// <summary>
