@@ -87,7 +87,7 @@ namespace ZalreLia.AudioFormats.Flac
 
         #region properties
         public int NumberOfUnknownFrames => _frameTypeList.Count(x => x.FrameType > 6);
-        public FrameHelper HeaderFrame => _frameTypeList.FirstOrDefault(x => x.FrameType == 4);
+        public FrameHelper HeaderFrame => _frameTypeList.FirstOrDefault(x => x.FrameType == FlacConstants.HEADER_TYPE_VORBIS_COMMENT);
         public bool HasPadding => _paddingOffsets.Count > 0;
         public bool HasPictures => _pictureOffsets.Count > 0;
         public long RawDataStart => _rawDataStart;
@@ -157,12 +157,12 @@ namespace ZalreLia.AudioFormats.Flac
             {
                 switch (frame.FrameType)
                 {
-                    case 1:
-                    case 2:
-                    case 3:
-                    case 4:
-                    case 5:
-                    case 6:
+                    case FlacConstants.HEADER_TYPE_PADDING:
+                    case FlacConstants.HEADER_TYPE_APPLICATION:
+                    case FlacConstants.HEADER_TYPE_SEEKTABLE:
+                    case FlacConstants.HEADER_TYPE_VORBIS_COMMENT:
+                    case FlacConstants.HEADER_TYPE_CUESHEET:
+                    case FlacConstants.HEADER_TYPE_PICTURE:
                         offset += frame.Offset;
                         continue;
                     default:
@@ -261,14 +261,14 @@ namespace ZalreLia.AudioFormats.Flac
 
                         switch (frameType)
                         {
-                            case 6: //Picture
+                            case FlacConstants.HEADER_TYPE_PICTURE:
 #pragma warning disable CA1508
                                 _pictureOffsets.Add(stream.Position);
 #pragma warning restore CA1508
                                 stream.Seek(frameSize, SeekOrigin.Current);
                                 _originalTagSize += frameSize + 4;
                                 break;
-                            case 4: //Vorbis comment
+                            case FlacConstants.HEADER_TYPE_VORBIS_COMMENT:
                                 if (_vorbisCommentsOffset == -1)
                                 {
                                     _vorbisCommentsOffset = stream.Position;
@@ -277,26 +277,26 @@ namespace ZalreLia.AudioFormats.Flac
                                 stream.Seek(frameSize, SeekOrigin.Current);
                                 _originalTagSize += frameSize + 4;
                                 break;
-                            case 1:
+                            case FlacConstants.HEADER_TYPE_PADDING:
                                 _paddingOffsets.Add(stream.Position);
                                 stream.Seek(frameSize, SeekOrigin.Current);
                                 _paddingSize += frameSize;
                                 break;
-                            case 3:
+                            case FlacConstants.HEADER_TYPE_SEEKTABLE:
                                 var seekTableFrame = new AppDataFrame { Offset = (int)stream.Position, Data = new byte[frameSize] };
                                 stream.ReadExactly(seekTableFrame.Data, 0, frameSize);
                                 _seektableFrames.Add(seekTableFrame);
                                 _seekTableSize += (frameSize + 4);
                                 _originalTagSize += frameSize + 4;
                                 break;
-                            case 2:
+                            case FlacConstants.HEADER_TYPE_APPLICATION:
                                 var appDataFrame = new AppDataFrame { Offset = (int)stream.Position, Data = new byte[frameSize] };
                                 stream.ReadExactly(appDataFrame.Data, 0, frameSize);
                                 _appdataFrames.Add(appDataFrame);
                                 _appDataSize += (frameSize + 4);
                                 _originalTagSize += frameSize + 4;
                                 break;
-                            case 5:
+                            case FlacConstants.HEADER_TYPE_CUESHEET:
                                 _cueSheetSize = frameSize;
                                 stream.Seek(frameSize, SeekOrigin.Current);
                                 _originalTagSize += frameSize + 4;
@@ -352,7 +352,7 @@ namespace ZalreLia.AudioFormats.Flac
 
             // Block type 4 is VORBIS, block type 0 is STREAMINFO.  
             // The last 3 bytes form the size...
-            metaDataBlockHeader[0] = isLastBlock ? (byte)132 : (byte)4;
+            metaDataBlockHeader[0] = isLastBlock ? (byte)132 : (byte)FlacConstants.HEADER_TYPE_VORBIS_COMMENT;
             metaDataBlockHeader[1] = (byte)byte1;
             metaDataBlockHeader[2] = (byte)byte3;
             metaDataBlockHeader[3] = (byte)byte4;
@@ -378,7 +378,7 @@ namespace ZalreLia.AudioFormats.Flac
             }
             else
             {
-                tmpArr[0] = 1;
+                tmpArr[0] = FlacConstants.HEADER_TYPE_PADDING;
             }
 
             tmpArr[1] = (byte)byte1;
@@ -404,7 +404,7 @@ namespace ZalreLia.AudioFormats.Flac
                 var byte3 = byte2 / 0x100;
                 var byte4 = byte2 % 0x100;
 
-                tmpArr[0] = 2;
+                tmpArr[0] = FlacConstants.HEADER_TYPE_APPLICATION;
                 tmpArr[1] = (byte)byte1;
                 tmpArr[2] = (byte)byte3;
                 tmpArr[3] = (byte)byte4;
@@ -427,7 +427,7 @@ namespace ZalreLia.AudioFormats.Flac
                 var byte3 = byte2 / 0x100;
                 var byte4 = byte2 % 0x100;
 
-                tmpArr[0] = 3;
+                tmpArr[0] = FlacConstants.HEADER_TYPE_SEEKTABLE;
                 tmpArr[1] = (byte)byte1;
                 tmpArr[2] = (byte)byte3;
                 tmpArr[3] = (byte)byte4;
@@ -616,7 +616,7 @@ namespace ZalreLia.AudioFormats.Flac
 
             var hasPictures = vorbisTag.HasPictures;
             //Seek table, application and cue sheet blocks are copied along with the unknown blocks
-            var copiedBlocksCount = numberOfUnknownBlocks + _frameTypeList.Count(x => x.FrameType is 2 or 3 or 5);
+            var copiedBlocksCount = numberOfUnknownBlocks + _frameTypeList.Count(x => x.FrameType is FlacConstants.HEADER_TYPE_APPLICATION or FlacConstants.HEADER_TYPE_SEEKTABLE or FlacConstants.HEADER_TYPE_CUESHEET);
             var hadUnknownBlock = originalHasUnknownBlocks || copiedBlocksCount > 0;
             var hasPadding = originalHasPadding || hasPictures;
 
@@ -641,7 +641,7 @@ namespace ZalreLia.AudioFormats.Flac
 
                         currentBytesCount = (frame[1] << 16) | (frame[2] << 8) | frame[3];
 
-                        if ((frame[0] & 0x7F) == 4) //Vorbis comment 
+                        if ((frame[0] & 0x7F) == FlacConstants.HEADER_TYPE_VORBIS_COMMENT)
                         {
                             //Just need to reset this position to the initial vorbis location
                             //As we ignore the value coming back from the VorbisTag.SaveToStream
@@ -680,7 +680,7 @@ namespace ZalreLia.AudioFormats.Flac
                 {
                     var isLastBlock = !hadUnknownBlock;
 
-                    WritePadding(tempStream, 4096, isLastBlock);
+                    WritePadding(tempStream, PADDING_SIZE, isLastBlock);
 
                 }
 
@@ -699,9 +699,9 @@ namespace ZalreLia.AudioFormats.Flac
                         var blockType = frame[0] & 0x7F;
                         switch (blockType)
                         {
-                            case 6: //Picture
-                            case 4: //Vorbis comment
-                            case 1: //Padding
+                            case FlacConstants.HEADER_TYPE_PICTURE:
+                            case FlacConstants.HEADER_TYPE_VORBIS_COMMENT:
+                            case FlacConstants.HEADER_TYPE_PADDING:
                                 stream.Position += currentBytesCount;
                                 break;
                             default:
@@ -798,7 +798,7 @@ namespace ZalreLia.AudioFormats.Flac
                 stream.Position = offset - 4;
 
                 //Write the PADDING BlockType, keeping the last-block marker
-                stream.WriteByte((byte)((tmpArr[0] & 0x80) | 1));
+                stream.WriteByte((byte)((tmpArr[0] & 0x80) | FlacConstants.HEADER_TYPE_PADDING));
             }
         }
 
