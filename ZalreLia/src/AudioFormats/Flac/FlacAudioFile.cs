@@ -344,18 +344,18 @@ namespace ZalreLia.AudioFormats.Flac
         public static void WriteVorbisTag(Stream stream, VorbisTag vorbisTag,
             bool isLastBlock, byte[] metaDataBlockHeader)
         {
-            var byte0 = (int)(vorbisTag.Size % 0x1000000L);
-            var byte1 = byte0 / 0x10000;
-            var byte2 = byte0 % 0x10000;
-            var byte3 = byte2 / 0x100;
-            var byte4 = byte2 % 0x100;
+            var blockSize = (int)(vorbisTag.Size % 0x1000000L);
+            var highByte = blockSize / 0x10000;
+            var lowWord = blockSize % 0x10000;
+            var middleByte = lowWord / 0x100;
+            var lowByte = lowWord % 0x100;
 
             // Block type 4 is VORBIS, block type 0 is STREAMINFO.  
             // The last 3 bytes form the size...
             metaDataBlockHeader[0] = isLastBlock ? (byte)132 : (byte)FlacConstants.HEADER_TYPE_VORBIS_COMMENT;
-            metaDataBlockHeader[1] = (byte)byte1;
-            metaDataBlockHeader[2] = (byte)byte3;
-            metaDataBlockHeader[3] = (byte)byte4;
+            metaDataBlockHeader[1] = (byte)highByte;
+            metaDataBlockHeader[2] = (byte)middleByte;
+            metaDataBlockHeader[3] = (byte)lowByte;
 
             // Add block type 4 (VORBIS) ontop of StreamInfo's block type of 0
             stream.Write(metaDataBlockHeader, 0, metaDataBlockHeader.Length);
@@ -364,29 +364,29 @@ namespace ZalreLia.AudioFormats.Flac
 
         public static void WritePadding(Stream stream, long paddingSize, bool isLastBlock)
         {
-            var tmpArr = new byte[4];
+            var blockHeader = new byte[4];
 
-            var byte0 = (int)(paddingSize % 0x1000000L);
-            var byte1 = byte0 / 0x10000;
-            var byte2 = byte0 % 0x10000;
-            var byte3 = byte2 / 0x100;
-            var byte4 = byte2 % 0x100;
+            var blockSize = (int)(paddingSize % 0x1000000L);
+            var highByte = blockSize / 0x10000;
+            var lowWord = blockSize % 0x10000;
+            var middleByte = lowWord / 0x100;
+            var lowByte = lowWord % 0x100;
 
             if (isLastBlock)
             {
-                tmpArr[0] = 129;
+                blockHeader[0] = 129;
             }
             else
             {
-                tmpArr[0] = FlacConstants.HEADER_TYPE_PADDING;
+                blockHeader[0] = FlacConstants.HEADER_TYPE_PADDING;
             }
 
-            tmpArr[1] = (byte)byte1;
-            tmpArr[2] = (byte)byte3;
-            tmpArr[3] = (byte)byte4;
+            blockHeader[1] = (byte)highByte;
+            blockHeader[2] = (byte)middleByte;
+            blockHeader[3] = (byte)lowByte;
 
             // Add block type 1 (PADDING)
-            stream.Write(tmpArr, 0, tmpArr.Length);
+            stream.Write(blockHeader, 0, blockHeader.Length);
 
             var padBytes = new byte[paddingSize];
             stream.Write(padBytes, 0, padBytes.Length);
@@ -394,46 +394,46 @@ namespace ZalreLia.AudioFormats.Flac
 
         private void WriteAppDataBlocks(FileStream stream)
         {
-            var tmpArr = new byte[4];
+            var blockHeader = new byte[4];
 
             foreach (var frame in _appdataFrames)
             {
-                var byte0 = frame.Data.Length % 0x1000000;
-                var byte1 = byte0 / 0x10000;
-                var byte2 = byte0 % 0x10000;
-                var byte3 = byte2 / 0x100;
-                var byte4 = byte2 % 0x100;
+                var blockSize = frame.Data.Length % 0x1000000;
+                var highByte = blockSize / 0x10000;
+                var lowWord = blockSize % 0x10000;
+                var middleByte = lowWord / 0x100;
+                var lowByte = lowWord % 0x100;
 
-                tmpArr[0] = FlacConstants.HEADER_TYPE_APPLICATION;
-                tmpArr[1] = (byte)byte1;
-                tmpArr[2] = (byte)byte3;
-                tmpArr[3] = (byte)byte4;
+                blockHeader[0] = FlacConstants.HEADER_TYPE_APPLICATION;
+                blockHeader[1] = (byte)highByte;
+                blockHeader[2] = (byte)middleByte;
+                blockHeader[3] = (byte)lowByte;
 
                 // Add block type 2 (APPLICATION)
-                stream.Write(tmpArr, 0, tmpArr.Length);
+                stream.Write(blockHeader, 0, blockHeader.Length);
                 stream.Write(frame.Data, 0, frame.Data.Length);
             }
         }
 
         private void WriteSeektableBlocks(FileStream stream)
         {
-            var tmpArr = new byte[4];
+            var blockHeader = new byte[4];
 
             foreach (var frame in _seektableFrames)
             {
-                var byte0 = frame.Data.Length % 0x1000000;
-                var byte1 = byte0 / 0x10000;
-                var byte2 = byte0 % 0x10000;
-                var byte3 = byte2 / 0x100;
-                var byte4 = byte2 % 0x100;
+                var blockSize = frame.Data.Length % 0x1000000;
+                var highByte = blockSize / 0x10000;
+                var lowWord = blockSize % 0x10000;
+                var middleByte = lowWord / 0x100;
+                var lowByte = lowWord % 0x100;
 
-                tmpArr[0] = FlacConstants.HEADER_TYPE_SEEKTABLE;
-                tmpArr[1] = (byte)byte1;
-                tmpArr[2] = (byte)byte3;
-                tmpArr[3] = (byte)byte4;
+                blockHeader[0] = FlacConstants.HEADER_TYPE_SEEKTABLE;
+                blockHeader[1] = (byte)highByte;
+                blockHeader[2] = (byte)middleByte;
+                blockHeader[3] = (byte)lowByte;
 
                 // Add block type 3 (SEEKTABLE)
-                stream.Write(tmpArr, 0, tmpArr.Length);
+                stream.Write(blockHeader, 0, blockHeader.Length);
                 stream.Write(frame.Data, 0, frame.Data.Length);
             }
         }
@@ -787,18 +787,18 @@ namespace ZalreLia.AudioFormats.Flac
                 return;
             }
 
-            var tmpArr = new byte[4];
+            var blockHeader = new byte[4];
             using var stream = new FileStream(filename, FileMode.OpenOrCreate, FileAccess.ReadWrite);
             foreach (var offset in _pictureOffsets)
             {
                 stream.Position = offset - 4;
-                stream.ReadExactly(tmpArr, 0, tmpArr.Length);
-                var padBytes = new byte[(tmpArr[1] << 16) | (tmpArr[2] << 8) | tmpArr[3]];
+                stream.ReadExactly(blockHeader, 0, blockHeader.Length);
+                var padBytes = new byte[(blockHeader[1] << 16) | (blockHeader[2] << 8) | blockHeader[3]];
                 stream.Write(padBytes, 0, padBytes.Length);
                 stream.Position = offset - 4;
 
                 //Write the PADDING BlockType, keeping the last-block marker
-                stream.WriteByte((byte)((tmpArr[0] & 0x80) | FlacConstants.HEADER_TYPE_PADDING));
+                stream.WriteByte((byte)((blockHeader[0] & 0x80) | FlacConstants.HEADER_TYPE_PADDING));
             }
         }
 
