@@ -208,7 +208,7 @@ namespace ZalreLia.AudioFormats.Flac
 
                 stream.Seek(offset + 16, SeekOrigin.Begin);
 
-                var dsdFormat = stream.GetFixedSizeString(6);
+                var mimeType = stream.GetFixedSizeString(6);
 
                 stream.Seek(offset, SeekOrigin.Begin);
                 hdr.LoadFromStream(stream);
@@ -218,7 +218,7 @@ namespace ZalreLia.AudioFormats.Flac
                 var headerFound = hdr.HeaderFound;
                 ApplicationDataOffset = 0;
 
-                if (dsdFormat.Equals("IMAGE/", StringComparison.CurrentCultureIgnoreCase))
+                if (mimeType.Equals("IMAGE/", StringComparison.CurrentCultureIgnoreCase))
                 {
                     _pictureOffsets.Add(offset + 8);
                     var picture = new VorbisPicture();
@@ -447,10 +447,10 @@ namespace ZalreLia.AudioFormats.Flac
             //------------------------
 
             var newRequiredSpace = vorbisTag.Size + 4 + vorbisTag.PictureSize + _seekTableSize + _cueSheetSize + _appDataSize;
-            var orginalTagSize = _originalTagSize + _paddingSize + 4;
+            var originalTagSize = _originalTagSize + _paddingSize + 4;
 
             //!!!We take away 4 to make up for the header...
-            var bytesLeftOver = orginalTagSize - newRequiredSpace - 4;
+            var bytesLeftOver = originalTagSize - newRequiredSpace - 4;
             if (!vorbisTag.HasPictures)
             {
                 if (_paddingSize == 0 && _pictureOffsets.Count == 0)
@@ -498,8 +498,8 @@ namespace ZalreLia.AudioFormats.Flac
 
             if (vorbisTag != null)
             {
-                var hasPaddingElements = !hasPictures && !hasPadding && !hadUnknownBlock;
-                WriteVorbisTag(stream, vorbisTag, hasPaddingElements, metaDataBlockHeader);
+                var isLastBlock = !hasPictures && !hasPadding && !hadUnknownBlock;
+                WriteVorbisTag(stream, vorbisTag, isLastBlock, metaDataBlockHeader);
             }
 
             if (hasPictures)
@@ -561,7 +561,7 @@ namespace ZalreLia.AudioFormats.Flac
 
             var hasValidVorbisHeader = false;
 
-            var pictureCountError = false;
+            var missingFlacMarker = false;
 
             var normalTagSize = vorbisTag.Size + 4 + vorbisTag.PictureSize + _seekTableSize + _cueSheetSize + _appDataSize;
             var origTagSize = _originalTagSize + _paddingSize + 4;
@@ -592,9 +592,9 @@ namespace ZalreLia.AudioFormats.Flac
             //Read header if its present...
             stream.Position = id3V2.Size + 16;
 
-            var dsdFormat = stream.GetFixedSizeString(6);
+            var mimeType = stream.GetFixedSizeString(6);
 
-            if (dsdFormat.Equals("IMAGE/", StringComparison.CurrentCultureIgnoreCase))
+            if (mimeType.Equals("IMAGE/", StringComparison.CurrentCultureIgnoreCase))
             {
                 var picture = new VorbisPicture();
                 picture.LoadFromStream(stream, id3V2.Size + 8);
@@ -622,7 +622,7 @@ namespace ZalreLia.AudioFormats.Flac
 
             if (hdr.StreamMarker != "fLaC")
             {
-                pictureCountError = true; //not a valid flac file
+                missingFlacMarker = true; //not a valid flac file
             }
             else
             {
@@ -740,7 +740,7 @@ namespace ZalreLia.AudioFormats.Flac
             tempStream.Close();
             stream.Close();
 
-            if (pictureCountError)
+            if (missingFlacMarker)
             {
                 throw new Exception("File " + filename + " does not contain a valid FLAC signature");
             }
