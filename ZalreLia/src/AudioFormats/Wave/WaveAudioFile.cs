@@ -243,10 +243,7 @@ namespace ZalreLia.AudioFormats.Wave
             set => _exists = value;
         }
 
-        /// <summary>
-        /// The format field is bits per sample, despite its name.
-        /// </summary>
-        public int BitsPerSample => (int)_fmtChunk.SignificantBytesPerSample;
+        public int BitsPerSample => (int)_fmtChunk.BitsPerSample;
 
         /// <summary>
         /// This is the RIFF size field, which is 8 bytes less than the file on disk.
@@ -273,7 +270,7 @@ namespace ZalreLia.AudioFormats.Wave
 
         public int SampleRate => _fmtChunk.SampleRate;
 
-        public string ProfileName => _fmtChunk.GetCompressionCode;
+        public string ProfileName => _fmtChunk.CompressionName;
 
         public long Filetime => _fileTime;
         public string Filetype => @"WAV";
@@ -808,7 +805,7 @@ namespace ZalreLia.AudioFormats.Wave
         public int SampleRate;
         public int AverageBytesPerSecond;
         public uint BlockAlign;
-        public uint SignificantBytesPerSample;
+        public uint BitsPerSample;
 
         public void LoadFromStream(BinaryReader reader)
         {
@@ -817,10 +814,10 @@ namespace ZalreLia.AudioFormats.Wave
             SampleRate = reader.ReadInt32();
             AverageBytesPerSecond = reader.ReadInt32();
             BlockAlign = reader.ReadUInt16();
-            SignificantBytesPerSample = reader.ReadUInt16();
+            BitsPerSample = reader.ReadUInt16();
         }
 
-        public string GetCompressionCode => CompressionCode switch
+        public string CompressionName => CompressionCode switch
         {
             0x0001 => @"PCM/uncompressed",
             0x0002 => @"Microsoft ADPCM",
