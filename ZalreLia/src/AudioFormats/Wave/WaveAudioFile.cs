@@ -175,8 +175,7 @@ namespace ZalreLia.AudioFormats.Wave
                     }
                     else
                     {
-                        uint offsetSize = listChunk.Size;
-                        reader.BaseStream.Position += offsetSize;
+                        reader.BaseStream.Position += listChunk.Size;
                     }
                 }
 
@@ -225,8 +224,7 @@ namespace ZalreLia.AudioFormats.Wave
                 }
                 else
                 {
-                    uint offsetSize = listChunk.Size;
-                    reader.BaseStream.Position += offsetSize;
+                    reader.BaseStream.Position += listChunk.Size;
                 }
             }
         }
@@ -248,7 +246,7 @@ namespace ZalreLia.AudioFormats.Wave
         /// <summary>
         /// This is the RIFF size field, which is 8 bytes less than the file on disk.
         /// </summary>
-        public long FileSize => (long)_riffSize;
+        public long FileSize => _riffSize;
 
         public int Bitrate => (int)_fmtChunk.Bitrate;
 
@@ -261,7 +259,7 @@ namespace ZalreLia.AudioFormats.Wave
                     // Uses the whole RIFF size rather than the data size, so the headers add
                     // slightly to the result. With a RIFF size of 1,764,036 and 176,400 bytes per
                     // second, this gives 10 seconds.
-                    return (long)_riffSize / _fmtChunk.AverageBytesPerSecond;
+                    return _riffSize / _fmtChunk.AverageBytesPerSecond;
                 }
 
                 return 0;
@@ -455,8 +453,7 @@ namespace ZalreLia.AudioFormats.Wave
                 
                 lookup[listChunk.Header] = new WaveWriteChunk(sourceStream.Position - 8,
                     listChunk.Size + 8);
-                uint offsetSize = listChunk.Size;
-                reader.BaseStream.Position += offsetSize;
+                reader.BaseStream.Position += listChunk.Size;
             }
 
             return lookup;
@@ -722,8 +719,7 @@ namespace ZalreLia.AudioFormats.Wave
                     if ((size & 0x01) == 0x01)
                     {
                         // Pad byte is allowed but not subject to the ckSize
-                        byte extra = sourceReader.ReadByte();
-                        destWriter.Write(extra);
+                        destWriter.Write(sourceReader.ReadByte());
                     }
                 }
                 // Resets the position from the chunk start, so the pad byte is counted only once
