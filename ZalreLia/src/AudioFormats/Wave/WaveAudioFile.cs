@@ -42,10 +42,10 @@ namespace ZalreLia.AudioFormats.Wave
             WaveChunkHeader chunk = new WaveChunkHeader();
             chunk.LoadFromStream(reader);
             _riffSize = chunk.Size;
-            string riff = new string(reader.ReadChars(4));
+            string formType = new string(reader.ReadChars(4));
             
             // Valid only for a "RIFF" chunk with a nonzero size whose form type is "WAVE".
-            _validHeader = (chunk.Header == RIFF_ID) && (riff == WAVE_ID) && (chunk.Size != 0);
+            _validHeader = (chunk.Header == RIFF_ID) && (formType == WAVE_ID) && (chunk.Size != 0);
         }
 
         private static void WriteRiffHeader(BinaryWriter writer)
@@ -183,7 +183,7 @@ namespace ZalreLia.AudioFormats.Wave
                 // real stream length.
                 if (ListPosition == 0)
                 {
-                    RereadFramesWhenListIsNotFound(stream, reader);
+                    RereadChunksWhenListIsNotFound(stream, reader);
                 }
             }
             catch (IOException )
@@ -192,7 +192,7 @@ namespace ZalreLia.AudioFormats.Wave
             }
         }
 
-        private void RereadFramesWhenListIsNotFound(Stream stream, BinaryReader reader)
+        private void RereadChunksWhenListIsNotFound(Stream stream, BinaryReader reader)
         {
             stream.Position = 0;
             ReadRiffHeader(reader);
@@ -394,10 +394,10 @@ namespace ZalreLia.AudioFormats.Wave
             if (!updateFileTime)
             {
                 // Maintain write time
-                var ft = File.GetCreationTime(filename);
+                var creationTime = File.GetCreationTime(filename);
                 try
                 {
-                    File.SetCreationTime(tempFileName, ft);
+                    File.SetCreationTime(tempFileName, creationTime);
                     File.SetLastWriteTime(tempFileName, File.GetLastWriteTime(filename));
                 }
                 catch (Exception)
@@ -569,10 +569,10 @@ namespace ZalreLia.AudioFormats.Wave
             if (!updateFileTime)
             {
                 // Maintain write time
-                var ft = File.GetCreationTime(filename);
+                var creationTime = File.GetCreationTime(filename);
                 try
                 {
-                    File.SetCreationTime(tempFileName, ft);
+                    File.SetCreationTime(tempFileName, creationTime);
                     File.SetLastWriteTime(tempFileName, File.GetLastWriteTime(filename));
                 }
                 catch (Exception)
@@ -691,7 +691,7 @@ namespace ZalreLia.AudioFormats.Wave
             var comparison = StringComparison.CurrentCultureIgnoreCase;
             while (sourceStream.Position < sourceStream.Length)
             {
-                var typeChunk = new string(sourceReader.ReadChars(4));
+                var chunkId = new string(sourceReader.ReadChars(4));
                 // A negative size means a declared size over 2 GB or a corrupt file, and is
                 // rejected.
                 int size = sourceReader.ReadInt32();
@@ -701,7 +701,7 @@ namespace ZalreLia.AudioFormats.Wave
                 }
                 long curPos = sourceStream.Position;
 
-                if (typeChunk.Equals(LIST_ID, comparison) || typeChunk.Equals(ID3_ID, comparison))
+                if (chunkId.Equals(LIST_ID, comparison) || chunkId.Equals(ID3_ID, comparison))
                 {
                     sourceStream.Position += size;
                     // Odd-sized chunks carry a pad byte that their size does not count.
@@ -710,7 +710,7 @@ namespace ZalreLia.AudioFormats.Wave
                 }
                 else
                 {
-                    destWriter.Write(Encoding.ASCII.GetBytes(typeChunk));
+                    destWriter.Write(Encoding.ASCII.GetBytes(chunkId));
                     destWriter.Write(size);
                     // The copy is capped at the bytes left, so a truncated last chunk is copied
                     // short.
