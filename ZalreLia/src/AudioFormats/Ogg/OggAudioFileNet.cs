@@ -230,7 +230,7 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
     /// end of the file, or if no such packet turns up before the end.
     /// </summary>
     private static (long Offset, int Size)
-        FindVorbisCommentBlockOfsetAndSize(string filePath)
+        FindVorbisCommentBlockOffsetAndSize(string filePath)
     {
         using var fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
         using var br = new BinaryReader(fs);
@@ -247,7 +247,7 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
 
             // Starts at this page's first byte and later moves on by segment lengths only;
             // RecalculateBitrate uses only the Size half of the result.
-            long curOfst = br.BaseStream.Position - 4;
+            long offset = br.BaseStream.Position - 4;
 
             // Skip to the segment count and read it
             br.BaseStream.Seek(22, SeekOrigin.Current);
@@ -261,15 +261,15 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
             bool isVorbisComment = false;
             int blockSize = 0; // Reset block size for each page
 
-            foreach (byte segonePage in segmentTable)
+            foreach (byte segmentLength in segmentTable)
             {
                 // A zero lacing value has no data, so skipping it leaves the stream position
                 // correct.
-                if (segonePage == 0) continue; // Skip empty segments
+                if (segmentLength == 0) continue; // Skip empty segments
 
                 // Reading every segment in turn keeps the stream aligned, so the next page header
                 // starts right after the last segment.
-                byte[] segmentData = br.ReadBytes(segonePage);
+                byte[] segmentData = br.ReadBytes(segmentLength);
 
                 // Check if segment starts with Vorbis Comment identifier (0x03)
                 if (!isVorbisComment && segmentData.Length > 0 && segmentData[0] == 0x03)
@@ -279,18 +279,18 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
 
                 if (isVorbisComment)
                 {
-                    blockSize += segonePage;
+                    blockSize += segmentLength;
 
                     // If segment size < 255, this is the last segment of the block
-                    if (segonePage < 255)
+                    if (segmentLength < 255)
                     {
                         // Return the offset to the start of the first matching packet and the block size
-                        return (curOfst, blockSize);
+                        return (offset, blockSize);
                     }
                 }
 
                 // Track the offset of the current segment
-                curOfst += segonePage;
+                offset += segmentLength;
             }
         }
 
@@ -310,7 +310,7 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
         double commentBlockLength;
         try
         {
-            commentBlockLength = FindVorbisCommentBlockOfsetAndSize(filename).Size;
+            commentBlockLength = FindVorbisCommentBlockOffsetAndSize(filename).Size;
             commentBlockLength -= 8;
         }
         catch (Exception e)
@@ -320,18 +320,18 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
             commentBlockLength = 0;
         }
 
-        var originalBitrate = (double)Bitrate;
+        var bitrate = (double)Bitrate;
 
         var totalMilliseconds = Duration * 1000;
         // A zero Duration, for example a clip shorter than one second after truncation, keeps the
         // TagLibSharp bitrate unchanged.
         if (totalMilliseconds > 0)
         {
-            originalBitrate = ((FileSize - commentBlockLength) * 8) / totalMilliseconds;
+            bitrate = ((FileSize - commentBlockLength) * 8) / totalMilliseconds;
         }
 
         // The cast drops the fraction instead of rounding.
-        Bitrate = (int)originalBitrate;
+        Bitrate = (int)bitrate;
     }
 
     public void RecalculateBitrate(int id3V2Size, int apeSize, int id3V1Size)
