@@ -208,7 +208,7 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
                     InternalPictures.Add(lPicToAdd);
                 }
             }
-            catch (CorruptFileException _)
+            catch (CorruptFileException)
             {
             }
         }
@@ -313,7 +313,7 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
             commentBlockLength = FindVorbisCommentBlockOffsetAndSize(filename).Size;
             commentBlockLength -= 8;
         }
-        catch (Exception e)
+        catch (Exception)
         {
             // Any failure of the scan, such as no comment packet or no OggS pages, counts as a
             // zero-length block, and the estimate then covers the whole file.
