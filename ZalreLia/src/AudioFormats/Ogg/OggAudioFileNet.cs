@@ -501,18 +501,18 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
             // rating. For example, 'x=128;=255' gives two ratings: 128 for 'x' and 255 with an
             // empty email.
             var splittedContent = ratingContent.Split(';').ToList();
-            foreach (var subratingTag in splittedContent)
+            foreach (var entry in splittedContent)
             {
-                var splittedField = subratingTag.IndexOf('=');
-                if (splittedField == -1)
+                var separatorIndex = entry.IndexOf('=');
+                if (separatorIndex == -1)
                 {
                     // A piece that does not parse, including an empty piece after a trailing ';',
                     // gives a rating of 0. Parsed values are cast to byte, so 300 becomes 44.
-                    int.TryParse(subratingTag, out var dbl);
+                    int.TryParse(entry, out var rating);
                     var popm = new Id3V2POPMFrame("POPM")
                     {
                         EMail = string.Empty,
-                        Rating = (byte)dbl
+                        Rating = (byte)rating
                     };
                     _ratingsList.Add(popm);
                 }
@@ -520,12 +520,12 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
                 {
                     // Everything before the first '=' is the email, so a second '=' ends up in the
                     // rating part, which then fails to parse and gives 0.
-                    var email = subratingTag[..splittedField];
-                    int.TryParse(subratingTag[(splittedField + 1)..], out var dbl);
+                    var email = entry[..separatorIndex];
+                    int.TryParse(entry[(separatorIndex + 1)..], out var rating);
                     var popm = new Id3V2POPMFrame("POPM")
                     {
                         EMail = email,
-                        Rating = (byte)dbl
+                        Rating = (byte)rating
                     };
                     _ratingsList.Add(popm);
                 }
@@ -534,22 +534,22 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
 
         // The RATING key is matched with the current culture, unlike the invariant matching used
         // by the other lookups.
-        var importantAccess = _commentFields.FirstOrDefault(x =>
+        var ratingField = _commentFields.FirstOrDefault(x =>
             x.Key.Equals("RATING", StringComparison.CurrentCultureIgnoreCase));
 
-        if (importantAccess != null)
+        if (ratingField != null)
         {
             // RATING is read on a 0 to 100 scale and mapped through GetClosestRating. Text that
             // does not parse yields 0, passes the check and adds a zero rating; only a negative
             // number is skipped. Values above 255 wrap in the byte cast first, so 300 becomes 44
             // and then 102.
-            int.TryParse(importantAccess.Content, out int lDbl);
-            if (lDbl >= 0)
+            int.TryParse(ratingField.Content, out int rating);
+            if (rating >= 0)
             {
                 var popm = new Id3V2POPMFrame("POPM")
                 {
                     EMail = string.Empty,
-                    Rating = GetClosestRating((byte)lDbl)
+                    Rating = GetClosestRating((byte)rating)
                 };
                 _ratingsList.Add(popm);
             }
