@@ -177,17 +177,17 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
                 var tag = (XiphComment)fileObj.GetTag(TagTypes.Xiph);
                 // The tag enumerates field names. For each name only the first value is kept, so a
                 // file with two ARTIST values keeps just the first one.
-                foreach (var tagfield in tag)
+                foreach (var fieldName in tag)
                 {
-                    if (!string.IsNullOrEmpty(tagfield))
+                    if (!string.IsNullOrEmpty(fieldName))
                     {
-                        var f = tag.GetField(tagfield);
-                        if (f != null)
+                        var values = tag.GetField(fieldName);
+                        if (values != null)
                         {
                             _commentFields.Add(new VorbisMetaField
                             {
-                                Key = tagfield,
-                                Content = f.FirstOrDefault()
+                                Key = fieldName,
+                                Content = values.FirstOrDefault()
                             });
                         }
                     }
@@ -197,7 +197,7 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
                 // through its byte value.
                 foreach (var pic in tag.Pictures)
                 {
-                    var lPicToAdd = new ImPictureFrame
+                    var picture = new ImPictureFrame
                     {
                         Data = pic.Data.Data,
                         Description = pic.Description,
@@ -205,7 +205,7 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
                         PictureType = (ImPictureTypes)(byte)pic.Type
                     };
 
-                    InternalPictures.Add(lPicToAdd);
+                    InternalPictures.Add(picture);
                 }
             }
             catch (CorruptFileException)
@@ -388,9 +388,9 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
             // the loop that writes the field list.
             ValviDexHelpers.SetTagFieldsFromGetter(getter, this);
 
-            foreach (var f in _commentFields)
+            foreach (var field in _commentFields)
             {
-                tag.SetField(f.Key, f.Content);
+                tag.SetField(field.Key, field.Content);
             }
 
 
@@ -399,16 +399,16 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
             if (InternalPictures.Count > 0)
             {
                 var newPictures = new List<VorbisPictureMapper>();
-                foreach (var f in InternalPictures)
+                foreach (var picture in InternalPictures)
                 {
-                    var nv = new VorbisPictureMapper
+                    var mappedPicture = new VorbisPictureMapper
                     {
-                        Data = f.Data,
-                        Description = f.Description,
-                        MimeType = f.MIMEType,
-                        Type = (PictureType)(byte)f.PictureType
+                        Data = picture.Data,
+                        Description = picture.Description,
+                        MimeType = picture.MIMEType,
+                        Type = (PictureType)(byte)picture.PictureType
                     };
-                    newPictures.Add(nv);
+                    newPictures.Add(mappedPicture);
                 }
 
                 tag.Pictures = newPictures.ToArray<IPicture>();
@@ -575,9 +575,9 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
     /// </summary>
     private string GetContent(IEnumerable<string> list)
     {
-        foreach (var tag in list)
+        foreach (var key in list)
         {
-            var content = _commentFields.FirstOrDefault(i => i.Key == tag);
+            var content = _commentFields.FirstOrDefault(i => i.Key == key);
             if (content != null)
             {
                 return content.Content!;
