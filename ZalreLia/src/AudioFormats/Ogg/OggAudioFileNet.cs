@@ -144,10 +144,10 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
         // is involved.
         FileSize = new FileInfo(filename).Length;
 
-        using (var fileObj = File.Create(filename))
+        using (var file = File.Create(filename))
         {
-            IsValid = !fileObj.PossiblyCorrupt;
-            if (fileObj.PossiblyCorrupt)
+            IsValid = !file.PossiblyCorrupt;
+            if (file.PossiblyCorrupt)
             {
                 Exists = false;
                 return;
@@ -157,24 +157,24 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
             // stream.
             Version = string.Empty;
             IsVbr = true;
-            Channels = (byte)fileObj.Properties.AudioChannels;
+            Channels = (byte)file.Properties.AudioChannels;
 
             Exists = true;
             BitsPerSample = 16;
-            Bitrate = fileObj.Properties.AudioBitrate;
-            Duration = (long)fileObj.Properties.Duration.TotalSeconds;
-            SampleRate = fileObj.Properties.AudioSampleRate;
+            Bitrate = file.Properties.AudioBitrate;
+            Duration = (long)file.Properties.Duration.TotalSeconds;
+            SampleRate = file.Properties.AudioSampleRate;
             // ProfileName and Filetype both take the same TagLibSharp description text.
-            ProfileName = fileObj.Properties.Description;
+            ProfileName = file.Properties.Description;
             Filename = filename;
-            Filetype = fileObj.Properties.Description;
+            Filetype = file.Properties.Description;
 
             try
             {
                 // Only the Xiph comment is read. Fields and pictures collected before a
                 // CorruptFileException stay in the lists, because the catch below swallows that
                 // exception.
-                var tag = (XiphComment)fileObj.GetTag(TagTypes.Xiph);
+                var tag = (XiphComment)file.GetTag(TagTypes.Xiph);
                 // The tag enumerates field names. For each name only the first value is kept, so a
                 // file with two ARTIST values keeps just the first one.
                 foreach (var fieldName in tag)
@@ -378,12 +378,12 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
         // below changes it.
         LoadFromStream(null, filename);
 
-        using (var fileObj = File.Create(filename))
+        using (var file = File.Create(filename))
         {
             // Clearing the file's tags before writing leaves only what is set below, so keys
             // dropped from _commentFields disappear from the file.
-            fileObj.Tag.Clear();
-            var tag = (XiphComment)fileObj.GetTag(TagTypes.Xiph);
+            file.Tag.Clear();
+            var tag = (XiphComment)file.GetTag(TagTypes.Xiph);
             // Must come after the reload, which would otherwise discard its changes, and before
             // the loop that writes the field list.
             ValviDexHelpers.SetTagFieldsFromGetter(getter, this);
@@ -418,7 +418,7 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
                 tag.Pictures = [];
             }
 
-            fileObj.Save();
+            file.Save();
         }
     }
 
