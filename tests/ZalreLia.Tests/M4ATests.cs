@@ -89,7 +89,7 @@ public class M4ATests
         tag.SaveToStream(saved);
         Assert.Equal(tag.MetaDataSize, (uint)saved.Length);
         saved.Position = 0;
-        Assert.Equal(saved.Length, M4AHelpers.GetBytes(saved, 4));
+        Assert.Equal(saved.Length, M4AHelpers.ReadBigEndian(saved, 4));
         Assert.Equal("meta", M4AHelpers.GetString(saved, 4));
 
         var back = LoadTag(saved, new M4AAtom { Offset = 0 });

@@ -27,7 +27,7 @@ public class M4AAtom
         // Captured before reading size and type, so this marks where the box starts, not its
         // contents.
         Offset = stream.Position;
-        Size = M4AHelpers.GetBytes(stream, 4);
+        Size = M4AHelpers.ReadBigEndian(stream, 4);
         Name = M4AHelpers.GetString(stream, 4u);
     }
 }

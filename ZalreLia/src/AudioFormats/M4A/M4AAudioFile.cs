@@ -152,7 +152,7 @@ public class M4AAudioFile : IAudioFile
             var headerSize = 8;
             if (atom.Size == 1)
             {
-                size = ((long)M4AHelpers.GetBytes(stream, 4) << 32) | M4AHelpers.GetBytes(stream, 4);
+                size = ((long)M4AHelpers.ReadBigEndian(stream, 4) << 32) | M4AHelpers.ReadBigEndian(stream, 4);
                 headerSize = 16;
             }
             else if (atom.Size == 0)

@@ -13,7 +13,7 @@ public static class M4AHelpers
     /// Reads count bytes (at most 4) as one big-endian number: 00 00 01 2C gives 300. Reading
     /// past the end of the stream throws EndOfStreamException.
     /// </summary>
-    public static uint GetBytes(Stream stream, int count)
+    public static uint ReadBigEndian(Stream stream, int count)
     {
         uint result = 0;
         for (var i = 0; i < count; i++)

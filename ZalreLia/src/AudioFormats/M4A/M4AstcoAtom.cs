@@ -24,12 +24,12 @@ public class M4AstcoAtom
     public void LoadFromStream(Stream stream)
     {
         Offset = stream.Position;
-        M4AHelpers.GetBytes(stream, 4);
-        NumberOfEntries = M4AHelpers.GetBytes(stream, 4);
+        M4AHelpers.ReadBigEndian(stream, 4);
+        NumberOfEntries = M4AHelpers.ReadBigEndian(stream, 4);
         ChunkList = new uint[NumberOfEntries];
         for (var i = 0; i < NumberOfEntries; i++)
         {
-            ChunkList[i] = M4AHelpers.GetBytes(stream, 4);
+            ChunkList[i] = M4AHelpers.ReadBigEndian(stream, 4);
         }
     }
 }

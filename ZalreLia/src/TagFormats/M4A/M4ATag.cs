@@ -101,7 +101,7 @@ public class M4ATag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagDict
         }
 
         stream.Position = metaStart;
-        var metaEnd = metaStart + M4AHelpers.GetBytes(stream, 4);
+        var metaEnd = metaStart + M4AHelpers.ReadBigEndian(stream, 4);
         if (M4AHelpers.GetString(stream, 4) != M4ATagConstants.ITUNES_META)
         {
             return;
@@ -112,7 +112,7 @@ public class M4ATag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagDict
         while (stream.Position + 8 <= metaEnd)
         {
             var start = stream.Position;
-            var size = M4AHelpers.GetBytes(stream, 4);
+            var size = M4AHelpers.ReadBigEndian(stream, 4);
             var name = M4AHelpers.GetString(stream, 4);
             if (size < 8)
             {
@@ -133,7 +133,7 @@ public class M4ATag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagDict
         while (stream.Position + 8 <= end)
         {
             var start = stream.Position;
-            var size = M4AHelpers.GetBytes(stream, 4);
+            var size = M4AHelpers.ReadBigEndian(stream, 4);
             if (size < 8)
             {
                 break;
@@ -143,7 +143,7 @@ public class M4ATag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagDict
             while (stream.Position + 8 <= start + size)
             {
                 var childStart = stream.Position;
-                var childSize = M4AHelpers.GetBytes(stream, 4);
+                var childSize = M4AHelpers.ReadBigEndian(stream, 4);
                 var childName = M4AHelpers.GetString(stream, 4);
                 if (childSize < 8)
                 {
@@ -154,8 +154,8 @@ public class M4ATag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagDict
                 {
                     // The type code is the low 24 bits after a version byte; a 4-byte locale
                     // follows.
-                    var type = M4AHelpers.GetBytes(stream, 4) & 0xFFFFFF;
-                    M4AHelpers.GetBytes(stream, 4);
+                    var type = M4AHelpers.ReadBigEndian(stream, 4) & 0xFFFFFF;
+                    M4AHelpers.ReadBigEndian(stream, 4);
                     var value = new byte[childSize - 16];
                     stream.ReadExactly(value);
                     item.Values.Add((type, value));
@@ -163,7 +163,7 @@ public class M4ATag : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagDict
                 else if ((childName == "mean" || childName == "name") && childSize >= 12)
                 {
                     // Version and flags, then the text up to the end of the atom.
-                    M4AHelpers.GetBytes(stream, 4);
+                    M4AHelpers.ReadBigEndian(stream, 4);
                     var text = new byte[childSize - 12];
                     stream.ReadExactly(text);
                     if (childName == "mean")
