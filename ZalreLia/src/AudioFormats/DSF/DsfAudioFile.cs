@@ -112,7 +112,7 @@ namespace ZalreLia.AudioFormats.DSF
 
             var bitrate = (sampleRate * (long)bitsPerSample * channelCount) / 1000.0;
 
-            var returnInfo = new DsfInfo
+            return new DsfInfo
             {
                 Channels = channelCount,
                 SampleRate = sampleRate,
@@ -125,8 +125,6 @@ namespace ZalreLia.AudioFormats.DSF
                 FileSize = fileLength,
                 FileTime = modifyTime
             };
-
-            return returnInfo;
         }
 
         public static void ClearTags(string filename)

@@ -834,8 +834,7 @@ namespace ZalreLia.AudioFormats.Flac
 
         public void FindRawDataStartPosition(string filename)
         {
-            var headerFrame = HeaderFrame;
-            FindNextPos(filename, headerFrame.Offset);
+            FindNextPos(filename, HeaderFrame.Offset);
         }
         #endregion
 
