@@ -303,11 +303,11 @@ public class AiffAudioFile : IAudioFile
 
         public void LoadFromStream(Stream stream)
         {
-            byte[] tempBytes = new byte[4];
-            stream.ReadExactly(tempBytes, 0, 4);
-            ChunkName = Encoding.ASCII.GetString(tempBytes);
-            stream.ReadExactly(tempBytes, 0, 4);
-            Size = (tempBytes[0] << 24) | (tempBytes[1] << 16) | (tempBytes[2] << 8) | tempBytes[3];
+            byte[] buffer = new byte[4];
+            stream.ReadExactly(buffer, 0, 4);
+            ChunkName = Encoding.ASCII.GetString(buffer);
+            stream.ReadExactly(buffer, 0, 4);
+            Size = (buffer[0] << 24) | (buffer[1] << 16) | (buffer[2] << 8) | buffer[3];
         }
     }
 

@@ -646,15 +646,15 @@ namespace ZalreLia.AudioFormats.Flac
                             //Just need to reset this position to the initial vorbis location
                             //As we ignore the value coming back from the VorbisTag.SaveToStream
 
-                            var vendorLengthTemp = reader.ReadInt32();
-                            if (vendorLengthTemp >= 0 &&
-                                vendorLengthTemp <= currentBytesCount - 4 &&
-                                vendorLengthTemp <= fileLength - stream.Position)
+                            var vendorLength = reader.ReadInt32();
+                            if (vendorLength >= 0 &&
+                                vendorLength <= currentBytesCount - 4 &&
+                                vendorLength <= fileLength - stream.Position)
                             {
-                                var tempVendor = stream.GetFixedSizeString(vendorLengthTemp);
-                                if (!string.IsNullOrEmpty(tempVendor))
+                                var vendor = stream.GetFixedSizeString(vendorLength);
+                                if (!string.IsNullOrEmpty(vendor))
                                 {
-                                    vorbisTag.VendorName = tempVendor;
+                                    vorbisTag.VendorName = vendor;
                                 }
                             }
 
