@@ -145,37 +145,37 @@ namespace ZalreLia.AudioFormats.Wave
                 ProcessFmtChunk(reader, chunk.Size);
                 while (stream.Position < _riffSize)
                 {
-                    WaveChunkHeader listChunk = new WaveChunkHeader();
-                    listChunk.LoadFromStream(reader);
+                    WaveChunkHeader nextChunk = new WaveChunkHeader();
+                    nextChunk.LoadFromStream(reader);
                     // A zero size also comes from a header read at end of stream, so it ends the
                     // scan.
-                    if (listChunk.Size == 0)
+                    if (nextChunk.Size == 0)
                     {
                         break;
                     }
 
                     // A leading zero byte is taken as a pad byte. Stepping back 7 after the 8-byte
                     // read re-reads the header one byte later.
-                    if (listChunk.Header[0] == 0)
+                    if (nextChunk.Header[0] == 0)
                     {
                         stream.Position -= 7;
-                        listChunk.LoadFromStream(reader);
+                        nextChunk.LoadFromStream(reader);
                     }
 
-                    if (listChunk.Header == LIST_ID)
+                    if (nextChunk.Header == LIST_ID)
                     {
-                        ProcessListChunk(reader, listChunk.Size);
+                        ProcessListChunk(reader, nextChunk.Size);
                     }
-                    else if (listChunk.Header.TrimEnd().Equals("id3", StringComparison.OrdinalIgnoreCase))
+                    else if (nextChunk.Header.TrimEnd().Equals("id3", StringComparison.OrdinalIgnoreCase))
                     {
                         // The ID3 position points at the chunk data, just past its 8-byte header.
                         Id3Position = stream.Position;
-                        Id3Size = listChunk.Size;
+                        Id3Size = nextChunk.Size;
                         reader.BaseStream.Position += Id3Size;
                     }
                     else
                     {
-                        reader.BaseStream.Position += listChunk.Size;
+                        reader.BaseStream.Position += nextChunk.Size;
                     }
                 }
 
@@ -199,32 +199,32 @@ namespace ZalreLia.AudioFormats.Wave
             // Stops with fewer than 4 bytes left, since no full chunk header can follow.
             while (stream.Position < stream.Length - 4)
             {
-                WaveChunkHeader listChunk = new WaveChunkHeader();
-                listChunk.LoadFromStream(reader);
-                if (listChunk.Size == 0)
+                WaveChunkHeader chunk = new WaveChunkHeader();
+                chunk.LoadFromStream(reader);
+                if (chunk.Size == 0)
                 {
                     break;
                 }
 
-                if (listChunk.Header[0] == 0)
+                if (chunk.Header[0] == 0)
                 {
                     stream.Position -= 7;
-                    listChunk.LoadFromStream(reader);
+                    chunk.LoadFromStream(reader);
                 }
 
-                if (listChunk.Header == LIST_ID)
+                if (chunk.Header == LIST_ID)
                 {
-                    ProcessListChunk(reader, listChunk.Size);
+                    ProcessListChunk(reader, chunk.Size);
                 }
-                else if (listChunk.Header.TrimEnd().Equals("id3", StringComparison.OrdinalIgnoreCase))
+                else if (chunk.Header.TrimEnd().Equals("id3", StringComparison.OrdinalIgnoreCase))
                 {
                     Id3Position = stream.Position;
-                    Id3Size = listChunk.Size;
+                    Id3Size = chunk.Size;
                     reader.BaseStream.Position += Id3Size;
                 }
                 else
                 {
-                    reader.BaseStream.Position += listChunk.Size;
+                    reader.BaseStream.Position += chunk.Size;
                 }
             }
         }
@@ -438,22 +438,22 @@ namespace ZalreLia.AudioFormats.Wave
             ReadRiffHeader(reader);
             while (sourceStream.Position < _riffSize)
             {
-                WaveChunkHeader listChunk = new WaveChunkHeader();
-                listChunk.LoadFromStream(reader);
-                if (listChunk.Size == 0)
+                WaveChunkHeader chunk = new WaveChunkHeader();
+                chunk.LoadFromStream(reader);
+                if (chunk.Size == 0)
                 {
                     break;
                 }
 
-                if (listChunk.Header[0] == 0)
+                if (chunk.Header[0] == 0)
                 {
                     sourceStream.Position -= 7;
-                    listChunk.LoadFromStream(reader);
+                    chunk.LoadFromStream(reader);
                 }
                 
-                lookup[listChunk.Header] = new WaveWriteChunk(sourceStream.Position - 8,
-                    listChunk.Size + 8);
-                reader.BaseStream.Position += listChunk.Size;
+                lookup[chunk.Header] = new WaveWriteChunk(sourceStream.Position - 8,
+                    chunk.Size + 8);
+                reader.BaseStream.Position += chunk.Size;
             }
 
             return lookup;
