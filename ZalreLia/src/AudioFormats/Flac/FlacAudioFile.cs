@@ -87,7 +87,7 @@ namespace ZalreLia.AudioFormats.Flac
 
         #region properties
         public int NumberOfUnknownFrames => _frameTypeList.Count(x => x.FrameType > 6);
-        public FrameHelper HeaderFrame => _frameTypeList.FirstOrDefault(x => x.FrameType == 4);
+        public FrameHelper HeaderFrame => _frameTypeList.FirstOrDefault(x => x.FrameType == FlacConstants.HEADER_TYPE_VORBIS_COMMENT);
         public bool HasPadding => _paddingOffsets.Count > 0;
         public bool HasPictures => _pictureOffsets.Count > 0;
         public long RawDataStart => _rawDataStart;
@@ -157,12 +157,12 @@ namespace ZalreLia.AudioFormats.Flac
             {
                 switch (frame.FrameType)
                 {
-                    case 1:
-                    case 2:
-                    case 3:
-                    case 4:
-                    case 5:
-                    case 6:
+                    case FlacConstants.HEADER_TYPE_PADDING:
+                    case FlacConstants.HEADER_TYPE_APPLICATION:
+                    case FlacConstants.HEADER_TYPE_SEEKTABLE:
+                    case FlacConstants.HEADER_TYPE_VORBIS_COMMENT:
+                    case FlacConstants.HEADER_TYPE_CUESHEET:
+                    case FlacConstants.HEADER_TYPE_PICTURE:
                         offset += frame.Offset;
                         continue;
                     default:
@@ -208,7 +208,7 @@ namespace ZalreLia.AudioFormats.Flac
 
                 stream.Seek(offset + 16, SeekOrigin.Begin);
 
-                var dsdFormat = stream.GetFixedSizeString(6);
+                var mimeType = stream.GetFixedSizeString(6);
 
                 stream.Seek(offset, SeekOrigin.Begin);
                 hdr.LoadFromStream(stream);
@@ -218,7 +218,7 @@ namespace ZalreLia.AudioFormats.Flac
                 var headerFound = hdr.HeaderFound;
                 ApplicationDataOffset = 0;
 
-                if (dsdFormat.Equals("IMAGE/", StringComparison.CurrentCultureIgnoreCase))
+                if (mimeType.Equals("IMAGE/", StringComparison.CurrentCultureIgnoreCase))
                 {
                     _pictureOffsets.Add(offset + 8);
                     var picture = new VorbisPicture();
@@ -261,14 +261,14 @@ namespace ZalreLia.AudioFormats.Flac
 
                         switch (frameType)
                         {
-                            case 6: //Picture
+                            case FlacConstants.HEADER_TYPE_PICTURE:
 #pragma warning disable CA1508
                                 _pictureOffsets.Add(stream.Position);
 #pragma warning restore CA1508
                                 stream.Seek(frameSize, SeekOrigin.Current);
                                 _originalTagSize += frameSize + 4;
                                 break;
-                            case 4: //Vorbis comment
+                            case FlacConstants.HEADER_TYPE_VORBIS_COMMENT:
                                 if (_vorbisCommentsOffset == -1)
                                 {
                                     _vorbisCommentsOffset = stream.Position;
@@ -277,26 +277,26 @@ namespace ZalreLia.AudioFormats.Flac
                                 stream.Seek(frameSize, SeekOrigin.Current);
                                 _originalTagSize += frameSize + 4;
                                 break;
-                            case 1:
+                            case FlacConstants.HEADER_TYPE_PADDING:
                                 _paddingOffsets.Add(stream.Position);
                                 stream.Seek(frameSize, SeekOrigin.Current);
                                 _paddingSize += frameSize;
                                 break;
-                            case 3:
+                            case FlacConstants.HEADER_TYPE_SEEKTABLE:
                                 var seekTableFrame = new AppDataFrame { Offset = (int)stream.Position, Data = new byte[frameSize] };
                                 stream.ReadExactly(seekTableFrame.Data, 0, frameSize);
                                 _seektableFrames.Add(seekTableFrame);
                                 _seekTableSize += (frameSize + 4);
                                 _originalTagSize += frameSize + 4;
                                 break;
-                            case 2:
+                            case FlacConstants.HEADER_TYPE_APPLICATION:
                                 var appDataFrame = new AppDataFrame { Offset = (int)stream.Position, Data = new byte[frameSize] };
                                 stream.ReadExactly(appDataFrame.Data, 0, frameSize);
                                 _appdataFrames.Add(appDataFrame);
                                 _appDataSize += (frameSize + 4);
                                 _originalTagSize += frameSize + 4;
                                 break;
-                            case 5:
+                            case FlacConstants.HEADER_TYPE_CUESHEET:
                                 _cueSheetSize = frameSize;
                                 stream.Seek(frameSize, SeekOrigin.Current);
                                 _originalTagSize += frameSize + 4;
@@ -344,18 +344,18 @@ namespace ZalreLia.AudioFormats.Flac
         public static void WriteVorbisTag(Stream stream, VorbisTag vorbisTag,
             bool isLastBlock, byte[] metaDataBlockHeader)
         {
-            var byte0 = (int)(vorbisTag.Size % 0x1000000L);
-            var byte1 = byte0 / 0x10000;
-            var byte2 = byte0 % 0x10000;
-            var byte3 = byte2 / 0x100;
-            var byte4 = byte2 % 0x100;
+            var blockSize = (int)(vorbisTag.Size % 0x1000000L);
+            var highByte = blockSize / 0x10000;
+            var lowWord = blockSize % 0x10000;
+            var middleByte = lowWord / 0x100;
+            var lowByte = lowWord % 0x100;
 
             // Block type 4 is VORBIS, block type 0 is STREAMINFO.  
             // The last 3 bytes form the size...
-            metaDataBlockHeader[0] = isLastBlock ? (byte)132 : (byte)4;
-            metaDataBlockHeader[1] = (byte)byte1;
-            metaDataBlockHeader[2] = (byte)byte3;
-            metaDataBlockHeader[3] = (byte)byte4;
+            metaDataBlockHeader[0] = isLastBlock ? (byte)132 : (byte)FlacConstants.HEADER_TYPE_VORBIS_COMMENT;
+            metaDataBlockHeader[1] = (byte)highByte;
+            metaDataBlockHeader[2] = (byte)middleByte;
+            metaDataBlockHeader[3] = (byte)lowByte;
 
             // Add block type 4 (VORBIS) ontop of StreamInfo's block type of 0
             stream.Write(metaDataBlockHeader, 0, metaDataBlockHeader.Length);
@@ -364,29 +364,29 @@ namespace ZalreLia.AudioFormats.Flac
 
         public static void WritePadding(Stream stream, long paddingSize, bool isLastBlock)
         {
-            var tmpArr = new byte[4];
+            var blockHeader = new byte[4];
 
-            var byte0 = (int)(paddingSize % 0x1000000L);
-            var byte1 = byte0 / 0x10000;
-            var byte2 = byte0 % 0x10000;
-            var byte3 = byte2 / 0x100;
-            var byte4 = byte2 % 0x100;
+            var blockSize = (int)(paddingSize % 0x1000000L);
+            var highByte = blockSize / 0x10000;
+            var lowWord = blockSize % 0x10000;
+            var middleByte = lowWord / 0x100;
+            var lowByte = lowWord % 0x100;
 
             if (isLastBlock)
             {
-                tmpArr[0] = 129;
+                blockHeader[0] = 129;
             }
             else
             {
-                tmpArr[0] = 1;
+                blockHeader[0] = FlacConstants.HEADER_TYPE_PADDING;
             }
 
-            tmpArr[1] = (byte)byte1;
-            tmpArr[2] = (byte)byte3;
-            tmpArr[3] = (byte)byte4;
+            blockHeader[1] = (byte)highByte;
+            blockHeader[2] = (byte)middleByte;
+            blockHeader[3] = (byte)lowByte;
 
             // Add block type 1 (PADDING)
-            stream.Write(tmpArr, 0, tmpArr.Length);
+            stream.Write(blockHeader, 0, blockHeader.Length);
 
             var padBytes = new byte[paddingSize];
             stream.Write(padBytes, 0, padBytes.Length);
@@ -394,46 +394,46 @@ namespace ZalreLia.AudioFormats.Flac
 
         private void WriteAppDataBlocks(FileStream stream)
         {
-            var tmpArr = new byte[4];
+            var blockHeader = new byte[4];
 
             foreach (var frame in _appdataFrames)
             {
-                var byte0 = frame.Data.Length % 0x1000000;
-                var byte1 = byte0 / 0x10000;
-                var byte2 = byte0 % 0x10000;
-                var byte3 = byte2 / 0x100;
-                var byte4 = byte2 % 0x100;
+                var blockSize = frame.Data.Length % 0x1000000;
+                var highByte = blockSize / 0x10000;
+                var lowWord = blockSize % 0x10000;
+                var middleByte = lowWord / 0x100;
+                var lowByte = lowWord % 0x100;
 
-                tmpArr[0] = 2;
-                tmpArr[1] = (byte)byte1;
-                tmpArr[2] = (byte)byte3;
-                tmpArr[3] = (byte)byte4;
+                blockHeader[0] = FlacConstants.HEADER_TYPE_APPLICATION;
+                blockHeader[1] = (byte)highByte;
+                blockHeader[2] = (byte)middleByte;
+                blockHeader[3] = (byte)lowByte;
 
                 // Add block type 2 (APPLICATION)
-                stream.Write(tmpArr, 0, tmpArr.Length);
+                stream.Write(blockHeader, 0, blockHeader.Length);
                 stream.Write(frame.Data, 0, frame.Data.Length);
             }
         }
 
         private void WriteSeektableBlocks(FileStream stream)
         {
-            var tmpArr = new byte[4];
+            var blockHeader = new byte[4];
 
             foreach (var frame in _seektableFrames)
             {
-                var byte0 = frame.Data.Length % 0x1000000;
-                var byte1 = byte0 / 0x10000;
-                var byte2 = byte0 % 0x10000;
-                var byte3 = byte2 / 0x100;
-                var byte4 = byte2 % 0x100;
+                var blockSize = frame.Data.Length % 0x1000000;
+                var highByte = blockSize / 0x10000;
+                var lowWord = blockSize % 0x10000;
+                var middleByte = lowWord / 0x100;
+                var lowByte = lowWord % 0x100;
 
-                tmpArr[0] = 3;
-                tmpArr[1] = (byte)byte1;
-                tmpArr[2] = (byte)byte3;
-                tmpArr[3] = (byte)byte4;
+                blockHeader[0] = FlacConstants.HEADER_TYPE_SEEKTABLE;
+                blockHeader[1] = (byte)highByte;
+                blockHeader[2] = (byte)middleByte;
+                blockHeader[3] = (byte)lowByte;
 
                 // Add block type 3 (SEEKTABLE)
-                stream.Write(tmpArr, 0, tmpArr.Length);
+                stream.Write(blockHeader, 0, blockHeader.Length);
                 stream.Write(frame.Data, 0, frame.Data.Length);
             }
         }
@@ -447,10 +447,10 @@ namespace ZalreLia.AudioFormats.Flac
             //------------------------
 
             var newRequiredSpace = vorbisTag.Size + 4 + vorbisTag.PictureSize + _seekTableSize + _cueSheetSize + _appDataSize;
-            var orginalTagSize = _originalTagSize + _paddingSize + 4;
+            var originalTagSize = _originalTagSize + _paddingSize + 4;
 
             //!!!We take away 4 to make up for the header...
-            var bytesLeftOver = orginalTagSize - newRequiredSpace - 4;
+            var bytesLeftOver = originalTagSize - newRequiredSpace - 4;
             if (!vorbisTag.HasPictures)
             {
                 if (_paddingSize == 0 && _pictureOffsets.Count == 0)
@@ -498,8 +498,8 @@ namespace ZalreLia.AudioFormats.Flac
 
             if (vorbisTag != null)
             {
-                var hasPaddingElements = !hasPictures && !hasPadding && !hadUnknownBlock;
-                WriteVorbisTag(stream, vorbisTag, hasPaddingElements, metaDataBlockHeader);
+                var isLastBlock = !hasPictures && !hasPadding && !hadUnknownBlock;
+                WriteVorbisTag(stream, vorbisTag, isLastBlock, metaDataBlockHeader);
             }
 
             if (hasPictures)
@@ -561,7 +561,7 @@ namespace ZalreLia.AudioFormats.Flac
 
             var hasValidVorbisHeader = false;
 
-            var pictureCountError = false;
+            var missingFlacMarker = false;
 
             var normalTagSize = vorbisTag.Size + 4 + vorbisTag.PictureSize + _seekTableSize + _cueSheetSize + _appDataSize;
             var origTagSize = _originalTagSize + _paddingSize + 4;
@@ -592,9 +592,9 @@ namespace ZalreLia.AudioFormats.Flac
             //Read header if its present...
             stream.Position = id3V2.Size + 16;
 
-            var dsdFormat = stream.GetFixedSizeString(6);
+            var mimeType = stream.GetFixedSizeString(6);
 
-            if (dsdFormat.Equals("IMAGE/", StringComparison.CurrentCultureIgnoreCase))
+            if (mimeType.Equals("IMAGE/", StringComparison.CurrentCultureIgnoreCase))
             {
                 var picture = new VorbisPicture();
                 picture.LoadFromStream(stream, id3V2.Size + 8);
@@ -616,13 +616,13 @@ namespace ZalreLia.AudioFormats.Flac
 
             var hasPictures = vorbisTag.HasPictures;
             //Seek table, application and cue sheet blocks are copied along with the unknown blocks
-            var copiedBlocksCount = numberOfUnknownBlocks + _frameTypeList.Count(x => x.FrameType is 2 or 3 or 5);
+            var copiedBlocksCount = numberOfUnknownBlocks + _frameTypeList.Count(x => x.FrameType is FlacConstants.HEADER_TYPE_APPLICATION or FlacConstants.HEADER_TYPE_SEEKTABLE or FlacConstants.HEADER_TYPE_CUESHEET);
             var hadUnknownBlock = originalHasUnknownBlocks || copiedBlocksCount > 0;
             var hasPadding = originalHasPadding || hasPictures;
 
             if (hdr.StreamMarker != "fLaC")
             {
-                pictureCountError = true; //not a valid flac file
+                missingFlacMarker = true; //not a valid flac file
             }
             else
             {
@@ -641,20 +641,20 @@ namespace ZalreLia.AudioFormats.Flac
 
                         currentBytesCount = (frame[1] << 16) | (frame[2] << 8) | frame[3];
 
-                        if ((frame[0] & 0x7F) == 4) //Vorbis comment 
+                        if ((frame[0] & 0x7F) == FlacConstants.HEADER_TYPE_VORBIS_COMMENT)
                         {
                             //Just need to reset this position to the initial vorbis location
                             //As we ignore the value coming back from the VorbisTag.SaveToStream
 
-                            var vendorLengthTemp = reader.ReadInt32();
-                            if (vendorLengthTemp >= 0 &&
-                                vendorLengthTemp <= currentBytesCount - 4 &&
-                                vendorLengthTemp <= fileLength - stream.Position)
+                            var vendorLength = reader.ReadInt32();
+                            if (vendorLength >= 0 &&
+                                vendorLength <= currentBytesCount - 4 &&
+                                vendorLength <= fileLength - stream.Position)
                             {
-                                var tempVendor = stream.GetFixedSizeString(vendorLengthTemp);
-                                if (!string.IsNullOrEmpty(tempVendor))
+                                var vendor = stream.GetFixedSizeString(vendorLength);
+                                if (!string.IsNullOrEmpty(vendor))
                                 {
-                                    vorbisTag.VendorName = tempVendor;
+                                    vorbisTag.VendorName = vendor;
                                 }
                             }
 
@@ -680,7 +680,7 @@ namespace ZalreLia.AudioFormats.Flac
                 {
                     var isLastBlock = !hadUnknownBlock;
 
-                    WritePadding(tempStream, 4096, isLastBlock);
+                    WritePadding(tempStream, PADDING_SIZE, isLastBlock);
 
                 }
 
@@ -699,9 +699,9 @@ namespace ZalreLia.AudioFormats.Flac
                         var blockType = frame[0] & 0x7F;
                         switch (blockType)
                         {
-                            case 6: //Picture
-                            case 4: //Vorbis comment
-                            case 1: //Padding
+                            case FlacConstants.HEADER_TYPE_PICTURE:
+                            case FlacConstants.HEADER_TYPE_VORBIS_COMMENT:
+                            case FlacConstants.HEADER_TYPE_PADDING:
                                 stream.Position += currentBytesCount;
                                 break;
                             default:
@@ -740,7 +740,7 @@ namespace ZalreLia.AudioFormats.Flac
             tempStream.Close();
             stream.Close();
 
-            if (pictureCountError)
+            if (missingFlacMarker)
             {
                 throw new Exception("File " + filename + " does not contain a valid FLAC signature");
             }
@@ -787,18 +787,18 @@ namespace ZalreLia.AudioFormats.Flac
                 return;
             }
 
-            var tmpArr = new byte[4];
+            var blockHeader = new byte[4];
             using var stream = new FileStream(filename, FileMode.OpenOrCreate, FileAccess.ReadWrite);
             foreach (var offset in _pictureOffsets)
             {
                 stream.Position = offset - 4;
-                stream.ReadExactly(tmpArr, 0, tmpArr.Length);
-                var padBytes = new byte[(tmpArr[1] << 16) | (tmpArr[2] << 8) | tmpArr[3]];
+                stream.ReadExactly(blockHeader, 0, blockHeader.Length);
+                var padBytes = new byte[(blockHeader[1] << 16) | (blockHeader[2] << 8) | blockHeader[3]];
                 stream.Write(padBytes, 0, padBytes.Length);
                 stream.Position = offset - 4;
 
                 //Write the PADDING BlockType, keeping the last-block marker
-                stream.WriteByte((byte)((tmpArr[0] & 0x80) | 1));
+                stream.WriteByte((byte)((blockHeader[0] & 0x80) | FlacConstants.HEADER_TYPE_PADDING));
             }
         }
 
@@ -834,8 +834,7 @@ namespace ZalreLia.AudioFormats.Flac
 
         public void FindRawDataStartPosition(string filename)
         {
-            var headerFrame = HeaderFrame;
-            FindNextPos(filename, headerFrame.Offset);
+            FindNextPos(filename, HeaderFrame.Offset);
         }
         #endregion
 

@@ -144,10 +144,10 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
         // is involved.
         FileSize = new FileInfo(filename).Length;
 
-        using (var fileObj = File.Create(filename))
+        using (var file = File.Create(filename))
         {
-            IsValid = !fileObj.PossiblyCorrupt;
-            if (fileObj.PossiblyCorrupt)
+            IsValid = !file.PossiblyCorrupt;
+            if (file.PossiblyCorrupt)
             {
                 Exists = false;
                 return;
@@ -157,37 +157,37 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
             // stream.
             Version = string.Empty;
             IsVbr = true;
-            Channels = (byte)fileObj.Properties.AudioChannels;
+            Channels = (byte)file.Properties.AudioChannels;
 
             Exists = true;
             BitsPerSample = 16;
-            Bitrate = fileObj.Properties.AudioBitrate;
-            Duration = (long)fileObj.Properties.Duration.TotalSeconds;
-            SampleRate = fileObj.Properties.AudioSampleRate;
+            Bitrate = file.Properties.AudioBitrate;
+            Duration = (long)file.Properties.Duration.TotalSeconds;
+            SampleRate = file.Properties.AudioSampleRate;
             // ProfileName and Filetype both take the same TagLibSharp description text.
-            ProfileName = fileObj.Properties.Description;
+            ProfileName = file.Properties.Description;
             Filename = filename;
-            Filetype = fileObj.Properties.Description;
+            Filetype = file.Properties.Description;
 
             try
             {
                 // Only the Xiph comment is read. Fields and pictures collected before a
                 // CorruptFileException stay in the lists, because the catch below swallows that
                 // exception.
-                var tag = (XiphComment)fileObj.GetTag(TagTypes.Xiph);
+                var tag = (XiphComment)file.GetTag(TagTypes.Xiph);
                 // The tag enumerates field names. For each name only the first value is kept, so a
                 // file with two ARTIST values keeps just the first one.
-                foreach (var tagfield in tag)
+                foreach (var fieldName in tag)
                 {
-                    if (!string.IsNullOrEmpty(tagfield))
+                    if (!string.IsNullOrEmpty(fieldName))
                     {
-                        var f = tag.GetField(tagfield);
-                        if (f != null)
+                        var values = tag.GetField(fieldName);
+                        if (values != null)
                         {
                             _commentFields.Add(new VorbisMetaField
                             {
-                                Key = tagfield,
-                                Content = f.FirstOrDefault()
+                                Key = fieldName,
+                                Content = values.FirstOrDefault()
                             });
                         }
                     }
@@ -197,7 +197,7 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
                 // through its byte value.
                 foreach (var pic in tag.Pictures)
                 {
-                    var lPicToAdd = new ImPictureFrame
+                    var picture = new ImPictureFrame
                     {
                         Data = pic.Data.Data,
                         Description = pic.Description,
@@ -205,10 +205,10 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
                         PictureType = (ImPictureTypes)(byte)pic.Type
                     };
 
-                    InternalPictures.Add(lPicToAdd);
+                    InternalPictures.Add(picture);
                 }
             }
-            catch (CorruptFileException _)
+            catch (CorruptFileException)
             {
             }
         }
@@ -230,7 +230,7 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
     /// end of the file, or if no such packet turns up before the end.
     /// </summary>
     private static (long Offset, int Size)
-        FindVorbisCommentBlockOfsetAndSize(string filePath)
+        FindVorbisCommentBlockOffsetAndSize(string filePath)
     {
         using var fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
         using var br = new BinaryReader(fs);
@@ -247,7 +247,7 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
 
             // Starts at this page's first byte and later moves on by segment lengths only;
             // RecalculateBitrate uses only the Size half of the result.
-            long curOfst = br.BaseStream.Position - 4;
+            long offset = br.BaseStream.Position - 4;
 
             // Skip to the segment count and read it
             br.BaseStream.Seek(22, SeekOrigin.Current);
@@ -261,15 +261,15 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
             bool isVorbisComment = false;
             int blockSize = 0; // Reset block size for each page
 
-            foreach (byte segonePage in segmentTable)
+            foreach (byte segmentLength in segmentTable)
             {
                 // A zero lacing value has no data, so skipping it leaves the stream position
                 // correct.
-                if (segonePage == 0) continue; // Skip empty segments
+                if (segmentLength == 0) continue; // Skip empty segments
 
                 // Reading every segment in turn keeps the stream aligned, so the next page header
                 // starts right after the last segment.
-                byte[] segmentData = br.ReadBytes(segonePage);
+                byte[] segmentData = br.ReadBytes(segmentLength);
 
                 // Check if segment starts with Vorbis Comment identifier (0x03)
                 if (!isVorbisComment && segmentData.Length > 0 && segmentData[0] == 0x03)
@@ -279,18 +279,18 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
 
                 if (isVorbisComment)
                 {
-                    blockSize += segonePage;
+                    blockSize += segmentLength;
 
                     // If segment size < 255, this is the last segment of the block
-                    if (segonePage < 255)
+                    if (segmentLength < 255)
                     {
                         // Return the offset to the start of the first matching packet and the block size
-                        return (curOfst, blockSize);
+                        return (offset, blockSize);
                     }
                 }
 
                 // Track the offset of the current segment
-                curOfst += segonePage;
+                offset += segmentLength;
             }
         }
 
@@ -310,28 +310,28 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
         double commentBlockLength;
         try
         {
-            commentBlockLength = FindVorbisCommentBlockOfsetAndSize(filename).Size;
+            commentBlockLength = FindVorbisCommentBlockOffsetAndSize(filename).Size;
             commentBlockLength -= 8;
         }
-        catch (Exception e)
+        catch (Exception)
         {
             // Any failure of the scan, such as no comment packet or no OggS pages, counts as a
             // zero-length block, and the estimate then covers the whole file.
             commentBlockLength = 0;
         }
 
-        var originalBitrate = (double)Bitrate;
+        var bitrate = (double)Bitrate;
 
         var totalMilliseconds = Duration * 1000;
         // A zero Duration, for example a clip shorter than one second after truncation, keeps the
         // TagLibSharp bitrate unchanged.
         if (totalMilliseconds > 0)
         {
-            originalBitrate = ((FileSize - commentBlockLength) * 8) / totalMilliseconds;
+            bitrate = ((FileSize - commentBlockLength) * 8) / totalMilliseconds;
         }
 
         // The cast drops the fraction instead of rounding.
-        Bitrate = (int)originalBitrate;
+        Bitrate = (int)bitrate;
     }
 
     public void RecalculateBitrate(int id3V2Size, int apeSize, int id3V1Size)
@@ -378,19 +378,19 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
         // below changes it.
         LoadFromStream(null, filename);
 
-        using (var fileObj = File.Create(filename))
+        using (var file = File.Create(filename))
         {
             // Clearing the file's tags before writing leaves only what is set below, so keys
             // dropped from _commentFields disappear from the file.
-            fileObj.Tag.Clear();
-            var tag = (XiphComment)fileObj.GetTag(TagTypes.Xiph);
+            file.Tag.Clear();
+            var tag = (XiphComment)file.GetTag(TagTypes.Xiph);
             // Must come after the reload, which would otherwise discard its changes, and before
             // the loop that writes the field list.
             ValviDexHelpers.SetTagFieldsFromGetter(getter, this);
 
-            foreach (var f in _commentFields)
+            foreach (var field in _commentFields)
             {
-                tag.SetField(f.Key, f.Content);
+                tag.SetField(field.Key, field.Content);
             }
 
 
@@ -399,16 +399,16 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
             if (InternalPictures.Count > 0)
             {
                 var newPictures = new List<VorbisPictureMapper>();
-                foreach (var f in InternalPictures)
+                foreach (var picture in InternalPictures)
                 {
-                    var nv = new VorbisPictureMapper
+                    var mappedPicture = new VorbisPictureMapper
                     {
-                        Data = f.Data,
-                        Description = f.Description,
-                        MimeType = f.MIMEType,
-                        Type = (PictureType)(byte)f.PictureType
+                        Data = picture.Data,
+                        Description = picture.Description,
+                        MimeType = picture.MIMEType,
+                        Type = (PictureType)(byte)picture.PictureType
                     };
-                    newPictures.Add(nv);
+                    newPictures.Add(mappedPicture);
                 }
 
                 tag.Pictures = newPictures.ToArray<IPicture>();
@@ -418,7 +418,7 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
                 tag.Pictures = [];
             }
 
-            fileObj.Save();
+            file.Save();
         }
     }
 
@@ -501,18 +501,18 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
             // rating. For example, 'x=128;=255' gives two ratings: 128 for 'x' and 255 with an
             // empty email.
             var splittedContent = ratingContent.Split(';').ToList();
-            foreach (var subratingTag in splittedContent)
+            foreach (var entry in splittedContent)
             {
-                var splittedField = subratingTag.IndexOf('=');
-                if (splittedField == -1)
+                var separatorIndex = entry.IndexOf('=');
+                if (separatorIndex == -1)
                 {
                     // A piece that does not parse, including an empty piece after a trailing ';',
                     // gives a rating of 0. Parsed values are cast to byte, so 300 becomes 44.
-                    int.TryParse(subratingTag, out var dbl);
+                    int.TryParse(entry, out var rating);
                     var popm = new Id3V2POPMFrame("POPM")
                     {
                         EMail = string.Empty,
-                        Rating = (byte)dbl
+                        Rating = (byte)rating
                     };
                     _ratingsList.Add(popm);
                 }
@@ -520,12 +520,12 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
                 {
                     // Everything before the first '=' is the email, so a second '=' ends up in the
                     // rating part, which then fails to parse and gives 0.
-                    var email = subratingTag[..splittedField];
-                    int.TryParse(subratingTag[(splittedField + 1)..], out var dbl);
+                    var email = entry[..separatorIndex];
+                    int.TryParse(entry[(separatorIndex + 1)..], out var rating);
                     var popm = new Id3V2POPMFrame("POPM")
                     {
                         EMail = email,
-                        Rating = (byte)dbl
+                        Rating = (byte)rating
                     };
                     _ratingsList.Add(popm);
                 }
@@ -534,22 +534,22 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
 
         // The RATING key is matched with the current culture, unlike the invariant matching used
         // by the other lookups.
-        var importantAccess = _commentFields.FirstOrDefault(x =>
+        var ratingField = _commentFields.FirstOrDefault(x =>
             x.Key.Equals("RATING", StringComparison.CurrentCultureIgnoreCase));
 
-        if (importantAccess != null)
+        if (ratingField != null)
         {
             // RATING is read on a 0 to 100 scale and mapped through GetClosestRating. Text that
             // does not parse yields 0, passes the check and adds a zero rating; only a negative
             // number is skipped. Values above 255 wrap in the byte cast first, so 300 becomes 44
             // and then 102.
-            int.TryParse(importantAccess.Content, out int lDbl);
-            if (lDbl >= 0)
+            int.TryParse(ratingField.Content, out int rating);
+            if (rating >= 0)
             {
                 var popm = new Id3V2POPMFrame("POPM")
                 {
                     EMail = string.Empty,
-                    Rating = GetClosestRating((byte)lDbl)
+                    Rating = GetClosestRating((byte)rating)
                 };
                 _ratingsList.Add(popm);
             }
@@ -575,9 +575,9 @@ public class OggAudioFileNet : IAudioFile, ITagPropertyGetter, ITagPropertySette
     /// </summary>
     private string GetContent(IEnumerable<string> list)
     {
-        foreach (var tag in list)
+        foreach (var key in list)
         {
-            var content = _commentFields.FirstOrDefault(i => i.Key == tag);
+            var content = _commentFields.FirstOrDefault(i => i.Key == key);
             if (content != null)
             {
                 return content.Content!;

@@ -42,10 +42,10 @@ namespace ZalreLia.AudioFormats.Wave
             WaveChunkHeader chunk = new WaveChunkHeader();
             chunk.LoadFromStream(reader);
             _riffSize = chunk.Size;
-            string riff = new string(reader.ReadChars(4));
+            string formType = new string(reader.ReadChars(4));
             
             // Valid only for a "RIFF" chunk with a nonzero size whose form type is "WAVE".
-            _validHeader = (chunk.Header == RIFF_ID) && (riff == WAVE_ID) && (chunk.Size != 0);
+            _validHeader = (chunk.Header == RIFF_ID) && (formType == WAVE_ID) && (chunk.Size != 0);
         }
 
         private static void WriteRiffHeader(BinaryWriter writer)
@@ -145,38 +145,37 @@ namespace ZalreLia.AudioFormats.Wave
                 ProcessFmtChunk(reader, chunk.Size);
                 while (stream.Position < _riffSize)
                 {
-                    WaveChunkHeader listChunk = new WaveChunkHeader();
-                    listChunk.LoadFromStream(reader);
+                    WaveChunkHeader nextChunk = new WaveChunkHeader();
+                    nextChunk.LoadFromStream(reader);
                     // A zero size also comes from a header read at end of stream, so it ends the
                     // scan.
-                    if (listChunk.Size == 0)
+                    if (nextChunk.Size == 0)
                     {
                         break;
                     }
 
                     // A leading zero byte is taken as a pad byte. Stepping back 7 after the 8-byte
                     // read re-reads the header one byte later.
-                    if (listChunk.Header[0] == 0)
+                    if (nextChunk.Header[0] == 0)
                     {
                         stream.Position -= 7;
-                        listChunk.LoadFromStream(reader);
+                        nextChunk.LoadFromStream(reader);
                     }
 
-                    if (listChunk.Header == LIST_ID)
+                    if (nextChunk.Header == LIST_ID)
                     {
-                        ProcessListChunk(reader, listChunk.Size);
+                        ProcessListChunk(reader, nextChunk.Size);
                     }
-                    else if (listChunk.Header.TrimEnd().Equals("id3", StringComparison.OrdinalIgnoreCase))
+                    else if (nextChunk.Header.TrimEnd().Equals("id3", StringComparison.OrdinalIgnoreCase))
                     {
                         // The ID3 position points at the chunk data, just past its 8-byte header.
                         Id3Position = stream.Position;
-                        Id3Size = listChunk.Size;
+                        Id3Size = nextChunk.Size;
                         reader.BaseStream.Position += Id3Size;
                     }
                     else
                     {
-                        uint offsetSize = listChunk.Size;
-                        reader.BaseStream.Position += offsetSize;
+                        reader.BaseStream.Position += nextChunk.Size;
                     }
                 }
 
@@ -184,7 +183,7 @@ namespace ZalreLia.AudioFormats.Wave
                 // real stream length.
                 if (ListPosition == 0)
                 {
-                    RereadFramesWhenListIsNotFound(stream, reader);
+                    RereadChunksWhenListIsNotFound(stream, reader);
                 }
             }
             catch (IOException )
@@ -193,40 +192,39 @@ namespace ZalreLia.AudioFormats.Wave
             }
         }
 
-        private void RereadFramesWhenListIsNotFound(Stream stream, BinaryReader reader)
+        private void RereadChunksWhenListIsNotFound(Stream stream, BinaryReader reader)
         {
             stream.Position = 0;
             ReadRiffHeader(reader);
             // Stops with fewer than 4 bytes left, since no full chunk header can follow.
             while (stream.Position < stream.Length - 4)
             {
-                WaveChunkHeader listChunk = new WaveChunkHeader();
-                listChunk.LoadFromStream(reader);
-                if (listChunk.Size == 0)
+                WaveChunkHeader chunk = new WaveChunkHeader();
+                chunk.LoadFromStream(reader);
+                if (chunk.Size == 0)
                 {
                     break;
                 }
 
-                if (listChunk.Header[0] == 0)
+                if (chunk.Header[0] == 0)
                 {
                     stream.Position -= 7;
-                    listChunk.LoadFromStream(reader);
+                    chunk.LoadFromStream(reader);
                 }
 
-                if (listChunk.Header == LIST_ID)
+                if (chunk.Header == LIST_ID)
                 {
-                    ProcessListChunk(reader, listChunk.Size);
+                    ProcessListChunk(reader, chunk.Size);
                 }
-                else if (listChunk.Header.TrimEnd().Equals("id3", StringComparison.OrdinalIgnoreCase))
+                else if (chunk.Header.TrimEnd().Equals("id3", StringComparison.OrdinalIgnoreCase))
                 {
                     Id3Position = stream.Position;
-                    Id3Size = listChunk.Size;
+                    Id3Size = chunk.Size;
                     reader.BaseStream.Position += Id3Size;
                 }
                 else
                 {
-                    uint offsetSize = listChunk.Size;
-                    reader.BaseStream.Position += offsetSize;
+                    reader.BaseStream.Position += chunk.Size;
                 }
             }
         }
@@ -243,15 +241,12 @@ namespace ZalreLia.AudioFormats.Wave
             set => _exists = value;
         }
 
-        /// <summary>
-        /// The format field is bits per sample, despite its name.
-        /// </summary>
-        public int BitsPerSample => (int)_fmtChunk.SignificantBytesPerSample;
+        public int BitsPerSample => (int)_fmtChunk.BitsPerSample;
 
         /// <summary>
         /// This is the RIFF size field, which is 8 bytes less than the file on disk.
         /// </summary>
-        public long FileSize => (long)_riffSize;
+        public long FileSize => _riffSize;
 
         public int Bitrate => (int)_fmtChunk.Bitrate;
 
@@ -264,7 +259,7 @@ namespace ZalreLia.AudioFormats.Wave
                     // Uses the whole RIFF size rather than the data size, so the headers add
                     // slightly to the result. With a RIFF size of 1,764,036 and 176,400 bytes per
                     // second, this gives 10 seconds.
-                    return (long)_riffSize / _fmtChunk.AverageBytesPerSecond;
+                    return _riffSize / _fmtChunk.AverageBytesPerSecond;
                 }
 
                 return 0;
@@ -273,7 +268,7 @@ namespace ZalreLia.AudioFormats.Wave
 
         public int SampleRate => _fmtChunk.SampleRate;
 
-        public string ProfileName => _fmtChunk.GetCompressionCode;
+        public string ProfileName => _fmtChunk.CompressionName;
 
         public long Filetime => _fileTime;
         public string Filetype => @"WAV";
@@ -399,10 +394,10 @@ namespace ZalreLia.AudioFormats.Wave
             if (!updateFileTime)
             {
                 // Maintain write time
-                var ft = File.GetCreationTime(filename);
+                var creationTime = File.GetCreationTime(filename);
                 try
                 {
-                    File.SetCreationTime(tempFileName, ft);
+                    File.SetCreationTime(tempFileName, creationTime);
                     File.SetLastWriteTime(tempFileName, File.GetLastWriteTime(filename));
                 }
                 catch (Exception)
@@ -443,23 +438,22 @@ namespace ZalreLia.AudioFormats.Wave
             ReadRiffHeader(reader);
             while (sourceStream.Position < _riffSize)
             {
-                WaveChunkHeader listChunk = new WaveChunkHeader();
-                listChunk.LoadFromStream(reader);
-                if (listChunk.Size == 0)
+                WaveChunkHeader chunk = new WaveChunkHeader();
+                chunk.LoadFromStream(reader);
+                if (chunk.Size == 0)
                 {
                     break;
                 }
 
-                if (listChunk.Header[0] == 0)
+                if (chunk.Header[0] == 0)
                 {
                     sourceStream.Position -= 7;
-                    listChunk.LoadFromStream(reader);
+                    chunk.LoadFromStream(reader);
                 }
                 
-                lookup[listChunk.Header] = new WaveWriteChunk(sourceStream.Position - 8,
-                    listChunk.Size + 8);
-                uint offsetSize = listChunk.Size;
-                reader.BaseStream.Position += offsetSize;
+                lookup[chunk.Header] = new WaveWriteChunk(sourceStream.Position - 8,
+                    chunk.Size + 8);
+                reader.BaseStream.Position += chunk.Size;
             }
 
             return lookup;
@@ -575,10 +569,10 @@ namespace ZalreLia.AudioFormats.Wave
             if (!updateFileTime)
             {
                 // Maintain write time
-                var ft = File.GetCreationTime(filename);
+                var creationTime = File.GetCreationTime(filename);
                 try
                 {
-                    File.SetCreationTime(tempFileName, ft);
+                    File.SetCreationTime(tempFileName, creationTime);
                     File.SetLastWriteTime(tempFileName, File.GetLastWriteTime(filename));
                 }
                 catch (Exception)
@@ -697,7 +691,7 @@ namespace ZalreLia.AudioFormats.Wave
             var comparison = StringComparison.CurrentCultureIgnoreCase;
             while (sourceStream.Position < sourceStream.Length)
             {
-                var typeChunk = new string(sourceReader.ReadChars(4));
+                var chunkId = new string(sourceReader.ReadChars(4));
                 // A negative size means a declared size over 2 GB or a corrupt file, and is
                 // rejected.
                 int size = sourceReader.ReadInt32();
@@ -707,7 +701,7 @@ namespace ZalreLia.AudioFormats.Wave
                 }
                 long curPos = sourceStream.Position;
 
-                if (typeChunk.Equals(LIST_ID, comparison) || typeChunk.Equals(ID3_ID, comparison))
+                if (chunkId.Equals(LIST_ID, comparison) || chunkId.Equals(ID3_ID, comparison))
                 {
                     sourceStream.Position += size;
                     // Odd-sized chunks carry a pad byte that their size does not count.
@@ -716,7 +710,7 @@ namespace ZalreLia.AudioFormats.Wave
                 }
                 else
                 {
-                    destWriter.Write(Encoding.ASCII.GetBytes(typeChunk));
+                    destWriter.Write(Encoding.ASCII.GetBytes(chunkId));
                     destWriter.Write(size);
                     // The copy is capped at the bytes left, so a truncated last chunk is copied
                     // short.
@@ -725,8 +719,7 @@ namespace ZalreLia.AudioFormats.Wave
                     if ((size & 0x01) == 0x01)
                     {
                         // Pad byte is allowed but not subject to the ckSize
-                        byte extra = sourceReader.ReadByte();
-                        destWriter.Write(extra);
+                        destWriter.Write(sourceReader.ReadByte());
                     }
                 }
                 // Resets the position from the chunk start, so the pad byte is counted only once
@@ -808,7 +801,7 @@ namespace ZalreLia.AudioFormats.Wave
         public int SampleRate;
         public int AverageBytesPerSecond;
         public uint BlockAlign;
-        public uint SignificantBytesPerSample;
+        public uint BitsPerSample;
 
         public void LoadFromStream(BinaryReader reader)
         {
@@ -817,10 +810,10 @@ namespace ZalreLia.AudioFormats.Wave
             SampleRate = reader.ReadInt32();
             AverageBytesPerSecond = reader.ReadInt32();
             BlockAlign = reader.ReadUInt16();
-            SignificantBytesPerSample = reader.ReadUInt16();
+            BitsPerSample = reader.ReadUInt16();
         }
 
-        public string GetCompressionCode => CompressionCode switch
+        public string CompressionName => CompressionCode switch
         {
             0x0001 => @"PCM/uncompressed",
             0x0002 => @"Microsoft ADPCM",
