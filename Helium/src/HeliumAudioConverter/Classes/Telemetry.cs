@@ -17,7 +17,6 @@ namespace HeliumConverter64.Classes
 
         public static void TrackEvent(string key, IDictionary<string, string> properties = null, IDictionary<string, double> metrics = null)
         {
-            bool enabled = Enabled;
         }
 
         /// <summary>

@@ -198,9 +198,7 @@ public class EncoderSettings : IEncoderSettings
     {
         get
         {
-            var lameString = Mp3UseConstantBitrate ? string.Format(CBR_PRESET, Mp3ConstantBitrateActual) : string.Format(VBR_PRESET, Mp3VbrQuality);
-
-            return lameString;
+            return Mp3UseConstantBitrate ? string.Format(CBR_PRESET, Mp3ConstantBitrateActual) : string.Format(VBR_PRESET, Mp3VbrQuality);
         }
     }
 

@@ -98,8 +98,7 @@ namespace Helium.App.Dialogs
                             {
                                 // Percentage for a bar whose range is 0 to 100; for example, 4096
                                 // of 16384 bytes gives 25.
-                                var fl = ((double)totalRead / totalBytes) * 100;
-                                ProgressBar.Value = fl;
+                                ProgressBar.Value = ((double)totalRead / totalBytes) * 100;
                             }
                         }
                     }

@@ -31,8 +31,6 @@ public partial class FilePropertiesAPICUserControl
 
     private void ApicLb_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
     {
-        var selected = ApicLb.SelectedItem;
-
-        _apicVm.SelectedItem = (Editing.EditApicItem)selected;
+        _apicVm.SelectedItem = (Editing.EditApicItem)ApicLb.SelectedItem;
     }
 }

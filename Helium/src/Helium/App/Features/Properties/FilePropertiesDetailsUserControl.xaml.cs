@@ -75,8 +75,7 @@ public partial class FilePropertiesDetailsUserControl : UserControl
         if (af.GetTags().Wave)
         {
             attrs.Add(new PlainTagFrame("WAVE", string.Empty, true));
-            var toAdd = af.WaveTag.Frames.Where(x => !x.IsHeader && !x.Key.Equals("data", System.StringComparison.CurrentCultureIgnoreCase)).ToList();
-            attrs.AddRange(toAdd);
+            attrs.AddRange(af.WaveTag.Frames.Where(x => !x.IsHeader && !x.Key.Equals("data", System.StringComparison.CurrentCultureIgnoreCase)).ToList());
         }
 
         if (af.GetTags().M4A)
