@@ -59,13 +59,13 @@ public partial class MainWindow
             Dispatcher.Invoke(new Action(() => TotalProgressRing.UpdateProgress(current, total)));
         };
 
-        _viewModel.UpdateProgressConvertingAction += (current, total, asDouble) =>
+        _viewModel.UpdateProgressConvertingAction += (current, total, fraction) =>
         {
             Dispatcher.Invoke(() =>
             {
-                // asDouble is a fraction, e.g. 0.456 gives 45 (truncated), and the label shows the
+                // fraction runs from 0 to 1, e.g. 0.456 gives 45 (truncated), and the label shows the
                 // same value.
-                TotalProgressRing.Progress = (int)(asDouble * 100.0);
+                TotalProgressRing.Progress = (int)(fraction * 100.0);
                 TotalMessageLabel.Text = $@"{TranslationHelper.GetString("ConvertingFile")} {current}/{total} ({TotalProgressRing.Progress}%)";
             });
         };

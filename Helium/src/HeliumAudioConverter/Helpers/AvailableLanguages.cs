@@ -35,13 +35,13 @@ public class AvailableLanguages
             new HeliumLanguage() { DisplayName = "Hungarian", Filename = "Translation.hu.resx" },
         }.OrderBy(x => x.DisplayName);
 
-        foreach (var languages in defaults)
+        foreach (var language in defaults)
         {
-            var physfile = Path.Combine(dir, languages.Filename);
+            var file = Path.Combine(dir, language.Filename);
 
-            if (File.Exists(physfile))
+            if (File.Exists(file))
             {
-                langs.Add(languages);
+                langs.Add(language);
             }
         }
 

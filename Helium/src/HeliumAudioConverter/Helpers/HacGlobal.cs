@@ -123,8 +123,8 @@ public class HacGlobal : IIMTagSettings, Helium.Abstractions.Interfaces.IApplica
 
         try
         {
-            var srlz = JsonSerializer.Serialize(Instance);
-            File.WriteAllText(path, srlz);
+            var json = JsonSerializer.Serialize(Instance);
+            File.WriteAllText(path, json);
         }
         catch
         {
@@ -192,8 +192,8 @@ public class HacGlobal : IIMTagSettings, Helium.Abstractions.Interfaces.IApplica
                 {
                     if (File.Exists(AppPathsHelper.AppSettingsFile))
                     {
-                        var srlz = File.ReadAllText(AppPathsHelper.AppSettingsFile);
-                        if (string.IsNullOrEmpty(srlz))
+                        var json = File.ReadAllText(AppPathsHelper.AppSettingsFile);
+                        if (string.IsNullOrEmpty(json))
                         {
                             _instance = new HacGlobal();
                         }
@@ -201,7 +201,7 @@ public class HacGlobal : IIMTagSettings, Helium.Abstractions.Interfaces.IApplica
                         {
                             try
                             {
-                                _instance = JsonSerializer.Deserialize<HacGlobal>(srlz);
+                                _instance = JsonSerializer.Deserialize<HacGlobal>(json);
                             }
                             catch
                             {

@@ -15,21 +15,21 @@ public static class TranslationHelper
 
         var str = (string)translated;
 
-        string tempStr = string.Empty;
+        string result = string.Empty;
 
         switch (casing)
         {
             case StringCasing.Normal:
-                tempStr = str;
+                result = str;
                 break;
             case StringCasing.Lower:
-                tempStr = str.ToLower();
+                result = str.ToLower();
                 break;
             case StringCasing.Upper:
-                tempStr = str.ToUpper();
+                result = str.ToUpper();
                 break;
         }
 
-        return tempStr;
+        return result;
     }
 }

@@ -49,11 +49,11 @@ public class LogService : IImLog
 
         EnsureLogFilename();
 
-        var ft = LogManager.Configuration.FindTargetByName("logfile") as FileTarget;
+        var fileTarget = LogManager.Configuration.FindTargetByName("logfile") as FileTarget;
 
-        if (ft != null)
+        if (fileTarget != null)
         {
-            ft.FileName = _activeLogFile;
+            fileTarget.FileName = _activeLogFile;
         }
     }
 
@@ -106,11 +106,11 @@ public class LogService : IImLog
 
     public void Error(string message, Exception exception, Dictionary<string, string> props)
     {
-        var le = new LogEventInfo(LogLevel.Error, LOG_NAME, _className + ":" + message) { Exception = exception };
+        var logEvent = new LogEventInfo(LogLevel.Error, LOG_NAME, _className + ":" + message) { Exception = exception };
         foreach (var item in props)
         {
-            le.Properties[item.Key] = item.Value;
+            logEvent.Properties[item.Key] = item.Value;
         }
-        _logger.Log(typeof(LogService), le);
+        _logger.Log(typeof(LogService), logEvent);
     }
 }

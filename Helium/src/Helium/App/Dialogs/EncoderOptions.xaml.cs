@@ -63,10 +63,10 @@ namespace Helium.App.Dialogs
             // Settings are loaded from the file before any page's Populate call.
             ServiceLocator.Resolve<IEncoderSettings>().LoadSettings(activeFilename);
 
-            var sRevTitle = TranslationHelper.GetString("ReversedTitleOptions");
+            var reversedTitle = TranslationHelper.GetString("ReversedTitleOptions");
             // The translation flag decides the word order of the header: "yes" gives, for example,
             // "options Mp3", and any other value gives "Mp3 options".
-            if (sRevTitle == "yes")
+            if (reversedTitle == "yes")
             {
                 TypeTb.Text = $"{TranslationHelper.GetString("options")} {mode}";
             }

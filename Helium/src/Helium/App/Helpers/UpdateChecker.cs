@@ -25,8 +25,8 @@ public class UpdateChecker
     {
         var client = new HttpClient();
         client.DefaultRequestHeaders.TryAddWithoutValidation("Content-Type", "application/json");
-        var fi = System.Diagnostics.FileVersionInfo.GetVersionInfo(Application.ResourceAssembly.Location);
-        var fullVersion = $"{fi.FileMajorPart}.{fi.FileMinorPart}.{fi.FileBuildPart}.{fi.FilePrivatePart}";
+        var versionInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(Application.ResourceAssembly.Location);
+        var fullVersion = $"{versionInfo.FileMajorPart}.{versionInfo.FileMinorPart}.{versionInfo.FileBuildPart}.{versionInfo.FilePrivatePart}";
 
         var postData = new StringBuilder();
         postData.AppendFormat("Version={0}&", fullVersion);

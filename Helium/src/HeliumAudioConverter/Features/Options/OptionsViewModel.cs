@@ -11,7 +11,7 @@ namespace HeliumConverter64.Features.Options;
 public class OptionsViewModel : ViewModelBase
 {
     private string _tempPath;
-    private IImTelemetryClient _tmc;
+    private IImTelemetryClient _telemetryClient;
 
     public string TempPath
     {
@@ -32,15 +32,15 @@ public class OptionsViewModel : ViewModelBase
 
     public RelayCommand CheckForUpdatesCommand { get; }
 
-    public OptionsViewModel(IImTelemetryClient tmc)
+    public OptionsViewModel(IImTelemetryClient telemetryClient)
     {
-        _tmc = tmc;
+        _telemetryClient = telemetryClient;
 
         if (File.Exists(AppPathsHelper.LanguageIndexFile))
         {
-            var srlz = File.ReadAllText(AppPathsHelper.LanguageIndexFile);
+            var json = File.ReadAllText(AppPathsHelper.LanguageIndexFile);
 
-            AvailableLanguages = System.Text.Json.JsonSerializer.Deserialize<AvailableLanguages>(srlz);
+            AvailableLanguages = System.Text.Json.JsonSerializer.Deserialize<AvailableLanguages>(json);
         }
         else
         {
@@ -53,32 +53,32 @@ public class OptionsViewModel : ViewModelBase
 
         ChangeTempFolderCommand = new RelayCommand(o =>
         {
-            var retVal = GeneralAppHelpers.SelectFolder(HacGlobal.Instance.TempPath);
+            var folder = GeneralAppHelpers.SelectFolder(HacGlobal.Instance.TempPath);
 
-            if (retVal.Item1)
+            if (folder.Item1)
             {
-                TempPath = AppPathsHelper.IncludeTrailingBackslash(retVal.Item2);
+                TempPath = AppPathsHelper.IncludeTrailingBackslash(folder.Item2);
                 HacGlobal.Instance.TempPath = TempPath;
             }
         });
 
         CheckForUpdatesCommand = new RelayCommand(async o =>
         {
-            _tmc.TrackEvent("Main_CheckForUpdates", new Dictionary<string, string>());
+            _telemetryClient.TrackEvent("Main_CheckForUpdates", new Dictionary<string, string>());
 
-            var vRes = await UpdateChecker.CheckForUpdates();
+            var update = await UpdateChecker.CheckForUpdates();
 
-            if (vRes != null && vRes.HasUpdate)
+            if (update != null && update.HasUpdate)
             {
                 var msg = new StringBuilder();
-                msg.AppendFormat("Helium Converter " + vRes.VersionDisplay + " is now available!");
+                msg.AppendFormat("Helium Converter " + update.VersionDisplay + " is now available!");
                 msg.AppendLine("");
                 msg.AppendLine("");
 
-                if (!string.IsNullOrEmpty(vRes.LatestNewsText))
+                if (!string.IsNullOrEmpty(update.LatestNewsText))
                 {
                     msg.AppendLine("News in this version:");
-                    msg.AppendLine(vRes.LatestNewsText.Replace("|", Environment.NewLine));
+                    msg.AppendLine(update.LatestNewsText.Replace("|", Environment.NewLine));
                     msg.AppendLine("");
                 }
 
@@ -86,17 +86,17 @@ public class OptionsViewModel : ViewModelBase
                 msg.AppendLine("");
                 msg.AppendLine("If you choose to download and install the new version, Helium Converter will be closed");
 
-                var mBox = System.Windows.MessageBox.Show(msg.ToString(), TranslationHelper.GetString("Updates"), System.Windows.MessageBoxButton.YesNo);
-                if (mBox == System.Windows.MessageBoxResult.Yes)
+                var answer = System.Windows.MessageBox.Show(msg.ToString(), TranslationHelper.GetString("Updates"), System.Windows.MessageBoxButton.YesNo);
+                if (answer == System.Windows.MessageBoxResult.Yes)
                 {
-                    var dlb = new DownloadFileProgressWindow() { DownloadUrl = vRes.DownloadUrl };
-                    dlb.ShowDialog();
+                    var downloadWindow = new DownloadFileProgressWindow() { DownloadUrl = update.DownloadUrl };
+                    downloadWindow.ShowDialog();
 
                     try
                     {
-                        if (!string.IsNullOrEmpty(dlb.LocalFilename))
+                        if (!string.IsNullOrEmpty(downloadWindow.LocalFilename))
                         {
-                            Process.Start(dlb.LocalFilename);
+                            Process.Start(downloadWindow.LocalFilename);
 
                             System.Windows.Application.Current.Shutdown();
                         }

@@ -19,7 +19,7 @@ namespace HeliumConverter64.Features.Options
         {
             // These two values are captured before the dialog opens so they can be compared after
             // Save has written the new ones.
-            var oldLighTheme = HacGlobal.Instance.UseLightTheme;
+            var oldLightTheme = HacGlobal.Instance.UseLightTheme;
             var oldLang = HacGlobal.Instance.ActiveLanguageFile;
 
             var window = new OptionsWindow();
@@ -32,7 +32,7 @@ namespace HeliumConverter64.Features.Options
                 window.Save();
                 HacGlobal.SaveSettings();
 
-                bool themeChanged = HacGlobal.Instance.UseLightTheme != oldLighTheme;
+                bool themeChanged = HacGlobal.Instance.UseLightTheme != oldLightTheme;
                 bool langChanged = HacGlobal.Instance.ActiveLanguageFile != oldLang;
 
                 if (themeChanged || langChanged)

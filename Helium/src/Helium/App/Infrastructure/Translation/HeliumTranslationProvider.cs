@@ -29,12 +29,12 @@ namespace Helium.App.Infrastructure.Translation
                 TranslationData = new Dictionary<string, string>(StringComparer.CurrentCultureIgnoreCase);
             // Entries without a name are skipped, a missing value becomes empty text, and a
             // repeated name keeps its last value. Lookups ignore case.
-            foreach (var ret in XDocument.Load(filename).Root.Descendants("data").Select(c => new KeyValuePairHelper { Key = c.Attribute("name")?.Value ?? string.Empty, Value = c.Element("value")?.Value ?? string.Empty }))
-                if (!string.IsNullOrEmpty(ret.Key))
+            foreach (var entry in XDocument.Load(filename).Root.Descendants("data").Select(c => new KeyValuePairHelper { Key = c.Attribute("name")?.Value ?? string.Empty, Value = c.Element("value")?.Value ?? string.Empty }))
+                if (!string.IsNullOrEmpty(entry.Key))
                     if (isDefault)
-                        DefaultTranslationData[ret.Key] = ret.Value;
+                        DefaultTranslationData[entry.Key] = entry.Value;
                     else
-                        TranslationData[ret.Key] = ret.Value;
+                        TranslationData[entry.Key] = entry.Value;
         }
 
         public IEnumerable<System.Globalization.CultureInfo> Languages =>
