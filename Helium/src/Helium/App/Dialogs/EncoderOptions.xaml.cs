@@ -156,7 +156,7 @@ namespace Helium.App.Dialogs
         /// With no active file, only a message is shown and nothing is saved; the window closes in
         /// both cases.
         /// </summary>
-        private void ButtonBase_OnClick(object sender, RoutedEventArgs e)
+        private void OkButton_OnClick(object sender, RoutedEventArgs e)
         {
             if (string.IsNullOrEmpty(_activeFilename))
             {

@@ -50,12 +50,12 @@ namespace Helium.App.Dialogs
             // Text is a plain property, so the labels are looked up here rather than bound in XAML.
             this.OverviewButton.Text = TranslationHelper.GetString("Overview");
             this.DetailsButton.Text = TranslationHelper.GetString("Details");
-            this.PictursButton.Text = TranslationHelper.GetString("Pictures");
+            this.PicturesButton.Text = TranslationHelper.GetString("Pictures");
             this.PlaylistsButton.Text = TranslationHelper.GetString("Playlists");
 
             this.OverviewButton.OnSelected = NavButtonSelected;
             this.DetailsButton.OnSelected = NavButtonSelected;
-            this.PictursButton.OnSelected = NavButtonSelected;
+            this.PicturesButton.OnSelected = NavButtonSelected;
             this.PlaylistsButton.OnSelected = NavButtonSelected;
             
             this.Owner = System.Windows.Application.Current.MainWindow;
@@ -84,7 +84,7 @@ namespace Helium.App.Dialogs
         {
             this.OverviewButton.IsSelected = false;
             this.DetailsButton.IsSelected = false;
-            this.PictursButton.IsSelected = false;
+            this.PicturesButton.IsSelected = false;
             this.PlaylistsButton.IsSelected = false;
 
             if (sender is NavLinkButtonUserControl navLinkButton)
@@ -92,7 +92,7 @@ namespace Helium.App.Dialogs
                 navLinkButton.IsSelected = true;
                 this.OverviewControl.Visibility = navLinkButton == this.OverviewButton ? Visibility.Visible : Visibility.Collapsed;
                 this.DetailsControl.Visibility = navLinkButton == this.DetailsButton ? Visibility.Visible : Visibility.Collapsed;
-                this.APICControl.Visibility = navLinkButton == this.PictursButton ? Visibility.Visible : Visibility.Collapsed;
+                this.APICControl.Visibility = navLinkButton == this.PicturesButton ? Visibility.Visible : Visibility.Collapsed;
                 this.PlaylistsControl.Visibility = navLinkButton == this.PlaylistsButton ? Visibility.Visible : Visibility.Collapsed;
             }
         }
@@ -156,7 +156,7 @@ namespace Helium.App.Dialogs
                 this.APICControl.SetProps(imAudioFile, _activeFilename);
                 // The pictures button appears only when the pictures panel found embedded pictures
                 // in this file.
-                this.PictursButton.Visibility = this.APICControl.HasPictures ? Visibility.Visible : Visibility.Collapsed;
+                this.PicturesButton.Visibility = this.APICControl.HasPictures ? Visibility.Visible : Visibility.Collapsed;
 
             }
 

@@ -80,7 +80,7 @@ namespace Helium.App.Features.Properties
                 LblChannels.Visibility = System.Windows.Visibility.Hidden;
             }
 
-            LblBitsPerSecond.Text = bits;
+            LblBitsPerSample.Text = bits;
             LblFileSize.Text = $"{af.GetAudioProperties.FileSize} bytes";
             LblVBR.Text = TranslationHelper.GetString(af.GetAudioProperties.IsVbr ? "Yes" : "No");
             LblFormat.Text = af.GetAudioProperties.Version;
