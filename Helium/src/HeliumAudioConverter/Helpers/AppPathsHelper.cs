@@ -4,11 +4,11 @@ public static class AppPathsHelper
 {
     private const string AppVersion = "2.0";
 
-    private static string AppNameWithVersion => "Helium Converter";
+    private static string AppName => "Helium Converter";
 
     private static string GetAppDataFolder()
     {
-        return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Northwind Labs", AppNameWithVersion);
+        return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Northwind Labs", AppName);
     }
 
     public static string AppRootFolder => GetAppDataFolder();
@@ -26,7 +26,7 @@ public static class AppPathsHelper
 
     public static string GetTempFolder()
     {
-        return Path.Combine(Path.GetTempPath(), AppNameWithVersion);
+        return Path.Combine(Path.GetTempPath(), AppName);
     }
 
     public static string IncludeTrailingBackslash(string path)

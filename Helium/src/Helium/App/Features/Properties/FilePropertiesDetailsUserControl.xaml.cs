@@ -91,19 +91,19 @@ public partial class FilePropertiesDetailsUserControl : UserControl
 
     private void RadMenuItem_OnClick(object sender, Telerik.Windows.RadRoutedEventArgs e)
     {
-        var parentFrame = (PlainTagFrame)AttributesListBox.SelectedItem;
+        var selectedFrame = (PlainTagFrame)AttributesListBox.SelectedItem;
 
-        if (parentFrame == null)
+        if (selectedFrame == null)
         {
             return;
         }
 
-        if (parentFrame.IsHeader)
+        if (selectedFrame.IsHeader)
         {
             return;
         }
 
-        var data = $"{parentFrame.Key}, {parentFrame.Value}";
+        var data = $"{selectedFrame.Key}, {selectedFrame.Value}";
         var clipThread = new Thread(() => Clipboard.SetText(data));
         clipThread.SetApartmentState(ApartmentState.STA);
         clipThread.Start();
