@@ -38,7 +38,7 @@ namespace HeliumAudioConverter.Bootstrapper
             }
         }
 
-        public Helium.Abstractions.Interfaces.IImTelemetryClient Tmc
+        public Helium.Abstractions.Interfaces.IImTelemetryClient TelemetryClient
         {
             get
             {

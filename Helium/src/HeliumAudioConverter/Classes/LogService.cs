@@ -56,10 +56,10 @@ namespace HeliumAudioConverter.Classes
         /// </summary>
         private void remapFilename()
         {
-            FileTarget ft = LogManager.Configuration.FindTargetByName("logfile") as FileTarget;
-            string p1 = Path.Combine(AppPathsHelper.AppRootFolder, "logs");
-            string p2 = Path.Combine(p1, HacGlobal.Instance.LogFilename);
-            ft.FileName = p2;
+            FileTarget fileTarget = LogManager.Configuration.FindTargetByName("logfile") as FileTarget;
+            string logsFolder = Path.Combine(AppPathsHelper.AppRootFolder, "logs");
+            string logFile = Path.Combine(logsFolder, HacGlobal.Instance.LogFilename);
+            fileTarget.FileName = logFile;
         }
 
         public void Debug(string message)

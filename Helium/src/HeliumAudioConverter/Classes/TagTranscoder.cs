@@ -39,16 +39,16 @@ namespace HeliumAudioConverter.Classes
                 srcFile.DeleteAllGainTags();
             }
 
-            string path = HacGlobal.Instance.TempPath;
+            string tempPath = HacGlobal.Instance.TempPath;
             System.Guid guid = System.Guid.NewGuid();
             // A fresh GUID gives each call its own cache files. TempPath is concatenated directly,
             // so it must end with a separator.
-            string idv23 = $"{path}{guid}.id32";
-            string id1 = $"{path}{guid}.id31";
-            string apeData = $"{path}{guid}.ape";
+            string id32TempPath = $"{tempPath}{guid}.id32";
+            string id31TempPath = $"{tempPath}{guid}.id31";
+            string apeTempPath = $"{tempPath}{guid}.ape";
 
-            srcFile.SaveId3V2CacheAsFile(idv23);
-            srcFile.SaveId3V1CacheAsFile(id1, true);
+            srcFile.SaveId3V2CacheAsFile(id32TempPath);
+            srcFile.SaveId3V1CacheAsFile(id31TempPath, true);
 
             #region process dest file
             // The same object is reused, and reloading it with dest replaces the source state. The
@@ -57,14 +57,14 @@ namespace HeliumAudioConverter.Classes
             // Tag write errors are ignored so that the temporary files below are still removed.
             try
             {
-                srcFile.WriteTagsToFile(dest, idv23, id1, string.Empty, copyOriginalFields);
+                srcFile.WriteTagsToFile(dest, id32TempPath, id31TempPath, string.Empty, copyOriginalFields);
             }
             catch { }
             #endregion
 
-            File.Delete(idv23);
-            File.Delete(id1);
-            File.Delete(apeData);
+            File.Delete(id32TempPath);
+            File.Delete(id31TempPath);
+            File.Delete(apeTempPath);
 #pragma warning restore CS0618 // Type or member is obsolete
         }
     }
