@@ -75,8 +75,7 @@ public partial class FilePropertiesDetailsUserControl : UserControl
         if (af.GetTags().Wave)
         {
             attrs.Add(new PlainTagFrame("WAVE", string.Empty, true));
-            var toAdd = af.WaveTag.Frames.Where(x => !x.IsHeader && !x.Key.Equals("data", System.StringComparison.CurrentCultureIgnoreCase)).ToList();
-            attrs.AddRange(toAdd);
+            attrs.AddRange(af.WaveTag.Frames.Where(x => !x.IsHeader && !x.Key.Equals("data", System.StringComparison.CurrentCultureIgnoreCase)).ToList());
         }
 
         if (af.GetTags().M4A)
@@ -92,19 +91,19 @@ public partial class FilePropertiesDetailsUserControl : UserControl
 
     private void RadMenuItem_OnClick(object sender, Telerik.Windows.RadRoutedEventArgs e)
     {
-        var parentFrame = (PlainTagFrame)AttributesListBox.SelectedItem;
+        var selectedFrame = (PlainTagFrame)AttributesListBox.SelectedItem;
 
-        if (parentFrame == null)
+        if (selectedFrame == null)
         {
             return;
         }
 
-        if (parentFrame.IsHeader)
+        if (selectedFrame.IsHeader)
         {
             return;
         }
 
-        var data = $"{parentFrame.Key}, {parentFrame.Value}";
+        var data = $"{selectedFrame.Key}, {selectedFrame.Value}";
         var clipThread = new Thread(() => Clipboard.SetText(data));
         clipThread.SetApartmentState(ApartmentState.STA);
         clipThread.Start();
